@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using BriviVik.Modules.Model;
+
+namespace DalnoTia.Modules.Quote.Model
+{
+    public class QuotesSetting
+    {
+        /// <summary>
+        /// GroupIds and QuotesTypeList start null; callers must assign them before use.
+        /// </summary>
+        public List<GroupID> GroupIds { get; set; }
+
+        public List<QuotesType> QuotesTypeList { get; set; }
+
+        public QuotesType SelectedQuotesType { get; set; }
+
+        public tbnative.NativeCodeID SelectedCodeID { get; set; }
+
+    }
+}
