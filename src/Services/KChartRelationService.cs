@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using BriviVik.Modules.Model.Templates;
 using DalnoTia.Modules.Quote.Messages;
 using DalnoTia.Modules.Quote.Model;
-using TBUtils;
+using Log = TBUtils.Log;
 
 namespace DalnoTia.Modules.Quote.Services
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using BriviVik.Common.Quote;
 using BriviVik.Modules.Model.Templates;
 using DalnoTia.Modules.Quote.Model;
-using TBUtils;
+using Log = TBUtils.Log;
 using BriviVik.Common;
 
 namespace DalnoTia.Modules.Quote.Services

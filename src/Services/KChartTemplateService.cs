@@ -9,7 +9,7 @@ using DevExpress.Mvvm;
 
 using DalnoTia.Modules.Quote.Messages;
 using BriviVik.Modules.Model.Templates;
-using TBUtils;
+using Log = TBUtils.Log;
 
 namespace DalnoTia.Modules.Quote.Services
 {

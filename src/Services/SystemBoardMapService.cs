@@ -8,7 +8,7 @@ using BriviVik.Modules.Model.Templates;
 using DalnoTia.Modules.Quote.Messages;
 using DalnoTia.Modules.Quote.Services.Layouts;
 using DalnoTia.Modules.Quote.Model;
-using TBUtils;
+using Log = TBUtils.Log;
 
 
 

@@ -8,7 +8,7 @@ using BriviVik.Common;
 using BriviVik.Common.Quote;
 using BriviVik.Modules.Model.Templates;
 using DalnoTia.Modules.Quote.Model;
-using TBUtils;
+using Log = TBUtils.Log;
 
 namespace DalnoTia.Modules.Quote.Services
 {

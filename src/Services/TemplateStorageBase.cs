@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using TBUtils;
+using Log = TBUtils.Log;
 using TBUtils.Common;
 using BriviVik.Common;
 using BriviVik.Modules.Model.Templates;

@@ -7,7 +7,7 @@ using BriviVik.Modules.Common.Model;
 using BriviVik.Modules.Model;
 using DalnoTia.Modules.Quote.Messages;
 using DalnoTia.Modules.Quote.Model;
-using static TBUtils.Log;
+using TBUtils.Log;
 
 namespace DalnoTia.Modules.Quote.Services.Layouts
 {

@@ -23,7 +23,7 @@ using BriviVik.Services.Model.Quote;
 using DalnoTia.Modules.Quote.Interface;
 using DalnoTia.Modules.Quote.Module;
 using DalnoTia.Modules.Quote.View.Group;
-using TBUtils;
+using Log = TBUtils.Log;
 
 namespace DalnoTia.Modules.Quote.View.Future
 {

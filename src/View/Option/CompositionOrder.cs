@@ -19,7 +19,7 @@ using BriviVik.Modules.Services;
 using BriviVik.Modules.Services.Option;
 using BriviVik.Modules.Smart.Common;
 using DalnoTia.Modules.Quote.ViewModel.Option;
-using TBUtils;
+using Log = TBUtils.Log;
 using TBUtils.Common;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;

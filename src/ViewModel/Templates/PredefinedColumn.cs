@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using DalnoTia.Modules.Quote.Model;
 
 namespace DalnoTia.Modules.Quote.ViewModel.Templates {

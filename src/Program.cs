@@ -1,0 +1,26 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.Windows.Forms;
+using BriviVik.Common;
+using Microsoft.Practices.ServiceLocation;
+
+namespace DalnoTia.Modules.Quote
+{
+    /// <summary>
+    /// 启动：MEF 容器（本模块与宿主替身）、服务定位器、宿主主窗口
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main()
+        {
+            Application.EnableVisualStyles();
+            var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(Program).Assembly), new AssemblyCatalog(typeof(AppHelper).Assembly));
+            var container = new CompositionContainer(catalog);
+            ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
+
+            AppHelper.CMainForm = new CMainForm();
+            Application.Run(AppHelper.CMainForm);
+        }
+    }
+}

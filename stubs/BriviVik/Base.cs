@@ -1,0 +1,85 @@
+// Stand-in for the terminal's BriviVik.Base: the user-data root (a setting) and the default-name resolver.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace BriviVik.Base
+{
+    public static class CommonWorkDatas
+    {
+        private static string root;
+
+        /// <summary>
+        /// 用户数据根目录：环境变量 QUOTE_USERDATA_ROOT，缺省为用户目录下的 .dalnotia；测试时指向临时目录。
+        /// </summary>
+        public static string Root
+        {
+            get => root ?? (root = Environment.GetEnvironmentVariable("QUOTE_USERDATA_ROOT")
+                ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".dalnotia"));
+            set => root = value;
+        }
+    }
+
+    /// <summary>
+    /// 生成不重复的缺省名称：前缀加序号（如 报价模板1、报价模板2）。
+    /// </summary>
+    public class NameResolverBase
+    {
+        protected readonly List<string> names;
+        private readonly string prefix;
+
+        public NameResolverBase(string prefix) : this(prefix, new List<string>())
+        {
+        }
+
+        private NameResolverBase(string prefix, List<string> names)
+        {
+            this.prefix = prefix;
+            this.names = names;
+        }
+
+        /// <summary>记下已用名称</summary>
+        public void Cache(string name)
+        {
+            if (!string.IsNullOrEmpty(name) && !names.Contains(name))
+            {
+                names.Add(name);
+            }
+        }
+
+        public bool Contains(string name) => names.Contains(name);
+
+        /// <summary>下一个未用的“前缀+序号”</summary>
+        public string New()
+        {
+            return Base(prefix);
+        }
+
+        /// <summary>以 name 为基础的未用名称：name 未用则原样返回，否则加序号</summary>
+        public string Base(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                name = prefix;
+            }
+            if (name != prefix && !names.Contains(name))
+            {
+                return name;
+            }
+            for (int i = 1; ; i++)
+            {
+                var candidate = name + i;
+                if (!names.Contains(candidate))
+                {
+                    return candidate;
+                }
+            }
+        }
+
+        /// <summary>新建或复制时用的子范围：带着已用名称的副本，改动不回写</summary>
+        public NameResolverBase CreateSubScope4NewOrCopy()
+        {
+            return new NameResolverBase(prefix, new List<string>(names));
+        }
+    }
+}

@@ -1,0 +1,159 @@
+// Stand-in for the terminal's BriviVik.Common: XML serializer over files, the user-data folders and the board helper constants.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using BriviVik.Modules.Model;
+using tbnative;
+
+namespace BriviVik.Common
+{
+    public static class Serializer
+    {
+        public static T XmlDeserializerFromFile<T>(this string filePath)
+        {
+            if (!File.Exists(filePath))
+            {
+                return default(T);
+            }
+            using (var reader = new StreamReader(filePath, true))
+            {
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            }
+        }
+
+        public static void XmlSerializerToFile<T>(this T obj, string filePath)
+        {
+            XmlSerializerToFile(obj, filePath, Encoding.UTF8);
+        }
+
+        public static void XmlSerializerToFile<T>(this T obj, string filePath, Encoding encoding)
+        {
+            var dir = Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(dir))
+            {
+                Directory.CreateDirectory(dir);
+            }
+            using (var writer = new StreamWriter(filePath, false, encoding))
+            {
+                new XmlSerializer(obj.GetType()).Serialize(writer, obj);
+            }
+        }
+
+        public static string XmlSerializer<T>(T obj)
+        {
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(obj.GetType()).Serialize(writer, obj);
+                return writer.ToString();
+            }
+        }
+
+        public static T XmlDeserializer<T>(string xml)
+        {
+            if (string.IsNullOrEmpty(xml))
+            {
+                return default(T);
+            }
+            using (var reader = new StringReader(xml))
+            {
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            }
+        }
+    }
+
+    public static class SystemConfig
+    {
+        /// <summary>用户设置目录（用户数据根下的 Settings）</summary>
+        public static string TBUserSettingsFile => Path.Combine(Base.CommonWorkDatas.Root, "Settings");
+    }
+
+    /// <summary>
+    /// 行情源的板块树：一级为市场，二级为交易所，三级为品种（期权为标的，股票、指数为分类）。
+    /// </summary>
+    public static class QuotesTypeHelper
+    {
+        public const string DefaultCustomQuoteID = "CustomQuote_Default";
+
+        private static readonly Dictionary<QuotesType, List<QuotesType>> children = new Dictionary<QuotesType, List<QuotesType>>();
+        private static readonly Dictionary<QuotesType, List<NativeCodeProperty>> contracts = new Dictionary<QuotesType, List<NativeCodeProperty>>();
+        private static List<QuotesType> firstStep;
+
+        private static readonly string[] marketIds = { "期货:F", "期权:O", "股票:S", "指数:I" };
+
+        private static void EnsureTree()
+        {
+            if (firstStep != null)
+            {
+                return;
+            }
+            var list = new List<QuotesType>();
+            foreach (var market in marketIds.Select(x => x.Split(':')))
+            {
+                var level1 = new QuotesType { Title = market[0], NativeSecDataID = market[1], Type = market[1] == "S" ? EQuotesType.Stock : EQuotesType.Futures };
+                var inMarket = NativeQuoteSource.Contracts.Where(x => x.market == market[0]).ToList();
+                if (inMarket.Count == 0)
+                {
+                    continue;
+                }
+                list.Add(level1);
+                children[level1] = new List<QuotesType>();
+                contracts[level1] = inMarket;
+                foreach (var byExch in inMarket.GroupBy(x => x.codeId.exch))
+                {
+                    var level2 = new QuotesType { Title = byExch.Key, NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
+                    children[level1].Add(level2);
+                    children[level2] = new List<QuotesType>();
+                    contracts[level2] = byExch.ToList();
+                    foreach (var byVariety in byExch.GroupBy(x => x.variety))
+                    {
+                        var level3 = new QuotesType { Title = byVariety.Key, NativeSecDataID = level2.NativeSecDataID + "." + byVariety.Key, Type = level1.Type, ParentID = level2 };
+                        children[level2].Add(level3);
+                        children[level3] = new List<QuotesType>();
+                        contracts[level3] = byVariety.ToList();
+                    }
+                }
+            }
+            firstStep = list;
+        }
+
+        /// <summary>一级板块</summary>
+        public static List<QuotesType> GetAllFirstStepQuoteTypes()
+        {
+            EnsureTree();
+            return firstStep.ToList();
+        }
+
+        public static List<QuotesType> GetChildQuotesTypes(QuotesType type)
+        {
+            EnsureTree();
+            return children.TryGetValue(type, out var list) ? list.ToList() : new List<QuotesType>();
+        }
+
+        /// <summary>板块内的合约</summary>
+        public static List<NativeCodeID> GetCodeIDs(QuotesType type)
+        {
+            EnsureTree();
+            return contracts.TryGetValue(type, out var list) ? list.Select(x => x.codeId).ToList() : new List<NativeCodeID>();
+        }
+    }
+}
+
+namespace BriviVik.Common.Properties
+{
+    public static class Resource
+    {
+        public static string ErrorString => "错误";
+    }
+}
+
+namespace BriviVik.Common.Interface
+{
+    /// <summary>宿主识别的模块控件</summary>
+    public interface IUserControl
+    {
+    }
+}

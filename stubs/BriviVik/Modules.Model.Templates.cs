@@ -1,0 +1,56 @@
+// Stand-in for the terminal's BriviVik.Modules.Model.Templates: the template base, owners and the K-line template data and relations.
+using System;
+using System.Xml.Serialization;
+
+namespace BriviVik.Modules.Model.Templates
+{
+    public enum TemplateOwner
+    {
+        Default = 0,
+        System = 1,
+        Product = 2,
+        Group = 3,
+        User = 4,
+        Own = 5,
+        PersonalCode = 6,
+    }
+
+    /// <summary>模板公共部分：Id、名称、出处、版本与编辑号</summary>
+    public abstract class TemplateBase
+    {
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        public TemplateOwner Owner { get; set; }
+
+        public abstract string Type { get; set; }
+
+        /// <summary>内置模板的版本，形如 V3</summary>
+        public string Version { get; set; }
+
+        /// <summary>每次修改加一的编辑号</summary>
+        [XmlAttribute]
+        public long Edition { get; set; }
+
+        public bool Enable { get; set; } = true;
+
+        public void EditName(string name)
+        {
+            Name = name;
+            Edition++;
+        }
+    }
+
+    /// <summary>K线模板内容</summary>
+    public class KChartTemplateItemData
+    {
+        public KChartTemplateItemData()
+        {
+        }
+
+        public KChartTemplateItemData(KChartTemplateItemData source)
+        {
+        }
+    }
+}

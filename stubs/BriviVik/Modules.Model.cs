@@ -1,0 +1,138 @@
+// Stand-in for the terminal's BriviVik.Modules.Model: the board (QuotesType) tree node, its kinds, the third-level items and the ganged groups.
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using BriviVik.Modules.Model.Templates;
+
+namespace BriviVik.Modules.Model
+{
+    public enum EQuotesType
+    {
+        NORMAL,
+        Futures,
+        Stock,
+        Custom,
+        CustomQuotes,
+        InterestQuote,
+        tagPlateIndexQuote,
+        Strip,
+        Trend,
+        Division,
+    }
+
+    /// <summary>联动分组</summary>
+    public enum GroupID
+    {
+        None,
+        Group1,
+        Group2,
+        Group3,
+        Group4,
+    }
+
+    /// <summary>
+    /// 行情板块：以 ParentID 连成的树上的一个节点。根板块（无父、无原生及自定义 ID）为 Level0，
+    /// 其余按自顶向下的层次为 Level1、Level2、Level3。
+    /// </summary>
+    public class QuotesType
+    {
+        public EQuotesType Type { get; set; }
+
+        public string Title { get; set; }
+
+        /// <summary>行情源的板块 ID</summary>
+        public string NativeSecDataID { get; set; }
+
+        /// <summary>自定义板块 ID</summary>
+        public string CustomQuotesID { get; set; }
+
+        public string CustomGroup { get; set; }
+
+        public QuotesType ParentID { get; set; }
+
+        [XmlIgnore]
+        public string IndexCode { get; set; }
+
+        [XmlIgnore]
+        public string IndexGroup { get; set; }
+
+        [XmlIgnore]
+        public BoardLevel Level
+        {
+            get
+            {
+                if (ParentID == null)
+                {
+                    return IsRoot ? BoardLevel.Level0 : BoardLevel.Level1;
+                }
+                var parent = ParentID.Level;
+                return parent == BoardLevel.Level0 ? BoardLevel.Level1 : BoardLevel.Deeper(parent);
+            }
+        }
+
+        private bool IsRoot => string.IsNullOrEmpty(NativeSecDataID) && string.IsNullOrEmpty(CustomQuotesID) && Type == EQuotesType.NORMAL;
+
+        [XmlIgnore]
+        public string FullTitle => ParentID == null ? Title : ParentID.FullTitle + "_" + Title;
+
+        [XmlIgnore]
+        public string TitleWithParent => ParentID == null || ParentID.Level == BoardLevel.Level0 ? Title : ParentID.Title + "_" + Title;
+
+        public List<QuotesType> GetChildQuotesTypes() => BriviVik.Common.QuotesTypeHelper.GetChildQuotesTypes(this);
+
+        public static bool IsValidQuoteType(QuotesType type) => type != null;
+
+        private string Key => (!string.IsNullOrEmpty(NativeSecDataID) ? NativeSecDataID : !string.IsNullOrEmpty(CustomQuotesID) ? CustomQuotesID : Title) + "_" + Level.UniqueId;
+
+        public override bool Equals(object obj)
+        {
+            return obj is QuotesType other && other.Key == Key;
+        }
+
+        public override int GetHashCode() => Key.GetHashCode();
+
+        public override string ToString() => FullTitle;
+    }
+
+    /// <summary>三级板块标签</summary>
+    public class TypeItemEntity
+    {
+        public string ID { get; set; }
+
+        public string Name { get; set; }
+
+        public string Text { get; set; }
+
+        public bool IsVisible { get; set; } = true;
+    }
+}
+
+namespace BriviVik.Modules.Model.Templates
+{
+    /// <summary>板块层级，按 UniqueId 比较</summary>
+    public sealed class BoardLevel
+    {
+        public static readonly BoardLevel Null = new BoardLevel("LN", "无", -1);
+        public static readonly BoardLevel Level0 = new BoardLevel("L0", "全部", 0);
+        public static readonly BoardLevel Level1 = new BoardLevel("L1", "一级板块", 1);
+        public static readonly BoardLevel Level2 = new BoardLevel("L2", "二级板块", 2);
+        public static readonly BoardLevel Level3 = new BoardLevel("L3", "三级板块", 3);
+
+        private static readonly BoardLevel[] levels = { Level0, Level1, Level2, Level3 };
+
+        private readonly int depth;
+
+        private BoardLevel(string uniqueId, string name, int depth)
+        {
+            UniqueId = uniqueId;
+            Name = name;
+            this.depth = depth;
+        }
+
+        public string UniqueId { get; }
+
+        public string Name { get; }
+
+        internal static BoardLevel Deeper(BoardLevel level) => levels[Math.Min(level.depth + 1, levels.Length - 1)];
+    }
+}

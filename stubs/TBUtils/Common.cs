@@ -1,0 +1,46 @@
+// Stand-in for the terminal's TBUtils.Common helpers: message boxes on WinForms MessageBox and DPI scaling from the screen.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using tbnative;
+
+namespace TBUtils.Common
+{
+    public static class ClientMessage
+    {
+        /// <summary>Set by tests to collect messages instead of showing a box.</summary>
+        public static Action<string, string> Shown;
+
+        public static void ShowMessage(string title, ENotifyMsgType type, ENotifyMsgLevel level, string message)
+        {
+            if (Shown != null)
+            {
+                Shown(title, message);
+                return;
+            }
+            MessageBox.Show(message, title, MessageBoxButtons.OK, level >= ENotifyMsgLevel.NMLWarning ? MessageBoxIcon.Warning : MessageBoxIcon.Information);
+        }
+    }
+
+    public static class Win32Helper
+    {
+        private static readonly float scale = GetScale();
+
+        private static float GetScale()
+        {
+            try
+            {
+                using (var g = Graphics.FromHwnd(IntPtr.Zero))
+                {
+                    return g.DpiY / 96f;
+                }
+            }
+            catch (Exception)
+            {
+                return 1f;
+            }
+        }
+
+        public static int DpiH(int height) => (int)Math.Round(height * scale);
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the native market-data client's (tbnative) enums used by the module.
+using System;
+
+namespace tbnative
+{
+    [Flags]
+    public enum ENotifyMsgType
+    {
+        MsgType_ERROR = 1,
+        NMT_DefaultShow = 2,
+        NMT_DefaultBtnStyle = 4,
+        NMT_NeedNotShowBtn = 8,
+        CommonDialog = 16,
+        NMTMessageBox = 32,
+    }
+
+    public enum ENotifyMsgLevel
+    {
+        MsgLevel_Normal = 0,
+        NML_Info = 0,
+        NMLWarning = 1,
+        Serious = 2,
+        NMLFatal = 3,
+    }
+
+    public enum NativePlotType
+    {
+        INDEX_LINE,
+    }
+}

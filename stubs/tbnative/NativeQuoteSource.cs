@@ -1,0 +1,239 @@
+// Stand-in for the native market-data client (tbnative): an in-process quote source. Contracts come from Data/contracts.csv;
+// prices move on a timer in tick-size steps; subscribers get the changed ticks.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace tbnative
+{
+    public struct NativeCodeID
+    {
+        public long id;
+        public string code;
+        public string exch;
+        public int category;
+
+        public bool IsFutureContract() => category == NativeQuoteSource.CategoryFuture;
+
+        public bool IsStockContract() => category == NativeQuoteSource.CategoryStock;
+
+        public override string ToString() => code + "." + exch;
+    }
+
+    /// <summary>合约属性</summary>
+    public class NativeCodeProperty
+    {
+        public NativeCodeID codeId;
+        public string symbolName;
+        public string market;
+        public string variety;
+        public double priceTick;
+        public double multiplier;
+        public double preClose;
+        /// <summary>期权：标的代码、C/P、行权价、到期日</summary>
+        public string underlying;
+        public bool isCall;
+        public double strike;
+        public DateTime expireDate;
+    }
+
+    /// <summary>一笔深度行情快照</summary>
+    public class NativeTickDeepLevel
+    {
+        public long id { get; set; }
+        public double last;
+        public double open;
+        public double high;
+        public double low;
+        public double preClose;
+        public double ask0;
+        public double bid0;
+        public int askVol0;
+        public int bidVol0;
+        public long totalVol;
+        public int tickVol;
+        public double openInt;
+        public double preOpenInt;
+        public double turnover;
+        public DateTime time;
+    }
+
+    public static class NativeQuoteSource
+    {
+        public const int CategoryFuture = 1;
+        public const int CategoryOption = 2;
+        public const int CategoryStock = 3;
+        public const int CategoryIndex = 4;
+
+        private static readonly object sync = new object();
+        private static readonly Dictionary<long, NativeCodeProperty> properties = new Dictionary<long, NativeCodeProperty>();
+        private static readonly Dictionary<long, NativeTickDeepLevel> ticks = new Dictionary<long, NativeTickDeepLevel>();
+        private static readonly HashSet<long> subscribed = new HashSet<long>();
+        private static readonly Random random = new Random();
+        private static Timer timer;
+
+        /// <summary>订阅合约的行情变化</summary>
+        public static event Action<List<NativeTickDeepLevel>> TicksChanged;
+
+        static NativeQuoteSource()
+        {
+            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(NativeQuoteSource).Assembly.CodeBase).LocalPath), "Data", "contracts.csv");
+            long id = 1000;
+            foreach (var line in File.ReadAllLines(file))
+            {
+                if (line.Length == 0 || line[0] == '#')
+                {
+                    continue;
+                }
+                var f = line.Split(',');
+                var p = new NativeCodeProperty
+                {
+                    codeId = new NativeCodeID { id = ++id, code = f[0], exch = f[2], category = CategoryOf(f[3]) },
+                    symbolName = f[1],
+                    market = f[3],
+                    variety = f[4],
+                    priceTick = double.Parse(f[5], CultureInfo.InvariantCulture),
+                    multiplier = double.Parse(f[6], CultureInfo.InvariantCulture),
+                    preClose = double.Parse(f[7], CultureInfo.InvariantCulture),
+                };
+                if (p.codeId.category == CategoryOption)
+                {
+                    var o = f[4].Split('|');
+                    p.underlying = o[0];
+                    p.isCall = o[1] == "C";
+                    p.strike = double.Parse(o[2], CultureInfo.InvariantCulture);
+                    p.expireDate = DateTime.ParseExact(o[3], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    p.variety = o[0];
+                }
+                properties.Add(p.codeId.id, p);
+                ticks.Add(p.codeId.id, NewTick(p));
+            }
+        }
+
+        private static int CategoryOf(string market)
+        {
+            switch (market)
+            {
+                case "期货": return CategoryFuture;
+                case "期权": return CategoryOption;
+                case "股票": return CategoryStock;
+                default: return CategoryIndex;
+            }
+        }
+
+        private static NativeTickDeepLevel NewTick(NativeCodeProperty p)
+        {
+            var pre = p.preClose;
+            return new NativeTickDeepLevel
+            {
+                id = p.codeId.id,
+                last = pre,
+                open = pre,
+                high = pre,
+                low = pre,
+                preClose = pre,
+                ask0 = pre + p.priceTick,
+                bid0 = pre,
+                askVol0 = 10,
+                bidVol0 = 10,
+                openInt = p.codeId.category == CategoryFuture || p.codeId.category == CategoryOption ? 100000 : 0,
+                preOpenInt = p.codeId.category == CategoryFuture || p.codeId.category == CategoryOption ? 100000 : 0,
+                time = DateTime.Now,
+            };
+        }
+
+        public static IEnumerable<NativeCodeProperty> Contracts => properties.Values;
+
+        public static NativeCodeProperty GetProperty(long id)
+        {
+            properties.TryGetValue(id, out var p);
+            return p;
+        }
+
+        public static NativeCodeProperty FindProperty(string code, string exch = null)
+        {
+            return properties.Values.FirstOrDefault(x => string.Equals(x.codeId.code, code, StringComparison.OrdinalIgnoreCase)
+                && (exch == null || x.codeId.exch == exch));
+        }
+
+        /// <summary>当前快照的副本</summary>
+        public static NativeTickDeepLevel GetTick(long id)
+        {
+            lock (sync)
+            {
+                return ticks.TryGetValue(id, out var t) ? (NativeTickDeepLevel)t.MemberwiseCloneTick() : null;
+            }
+        }
+
+        private static NativeTickDeepLevel MemberwiseCloneTick(this NativeTickDeepLevel t)
+        {
+            return new NativeTickDeepLevel
+            {
+                id = t.id, last = t.last, open = t.open, high = t.high, low = t.low, preClose = t.preClose,
+                ask0 = t.ask0, bid0 = t.bid0, askVol0 = t.askVol0, bidVol0 = t.bidVol0, totalVol = t.totalVol,
+                tickVol = t.tickVol, openInt = t.openInt, preOpenInt = t.preOpenInt, turnover = t.turnover, time = t.time,
+            };
+        }
+
+        public static void Subscribe(IEnumerable<long> ids)
+        {
+            lock (sync)
+            {
+                subscribed.UnionWith(ids);
+                if (timer == null)
+                {
+                    timer = new Timer(_ => Step(), null, 1000, 1000);
+                }
+            }
+        }
+
+        public static void Unsubscribe(IEnumerable<long> ids)
+        {
+            lock (sync)
+            {
+                subscribed.ExceptWith(ids);
+            }
+        }
+
+        /// <summary>每个已订阅合约的价格按最小变动价位随机游走一步，并推送变化</summary>
+        public static void Step()
+        {
+            List<NativeTickDeepLevel> changed;
+            lock (sync)
+            {
+                changed = new List<NativeTickDeepLevel>();
+                foreach (var id in subscribed)
+                {
+                    var p = properties[id];
+                    var t = ticks[id];
+                    var steps = random.Next(-3, 4);
+                    var last = Math.Max(p.priceTick, Math.Round((t.last + steps * p.priceTick) / p.priceTick) * p.priceTick);
+                    var vol = random.Next(1, 50);
+                    t.last = last;
+                    t.high = Math.Max(t.high, last);
+                    t.low = Math.Min(t.low, last);
+                    t.bid0 = last;
+                    t.ask0 = last + p.priceTick;
+                    t.askVol0 = random.Next(1, 100);
+                    t.bidVol0 = random.Next(1, 100);
+                    t.tickVol = vol;
+                    t.totalVol += vol;
+                    t.turnover += vol * last * p.multiplier;
+                    if (t.preOpenInt > 0)
+                    {
+                        t.openInt += random.Next(-vol, vol + 1);
+                    }
+                    t.time = DateTime.Now;
+                    changed.Add(t.MemberwiseCloneTick());
+                }
+            }
+            if (changed.Count > 0)
+            {
+                TicksChanged?.Invoke(changed);
+            }
+        }
+    }
+}
