@@ -2,6 +2,7 @@ using System.Drawing;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using TBControls.TableControl;
+using BriviVik.Common;
 using BriviVik.Modules.Model;
 using TBUtils.Common;
 
@@ -98,7 +99,7 @@ namespace DalnoTia.Modules.Quote.Common
 		/// The TableControl variant puts the column font on cells rather than headers and sets its
 		/// own height properties.
 		/// </summary>
-		public static void SetFontSize(TableControl mainView, TBFontSize fsize)
+		public static void SetFontSize(this TableControl mainView, TBFontSize fsize)
 		{
 			float fontSize = 1;
 			int colHeight = 0;
@@ -146,7 +147,7 @@ namespace DalnoTia.Modules.Quote.Common
 			mainView.DataRowHeight = rowHeight;
 		}
 
-		public static void SetFontBold(TableControl mainView, bool isFontBold)
+		public static void SetFontBold(this TableControl mainView, bool isFontBold)
 		{
 			var font = mainView.Font;
 			var style = font.Style;

@@ -7,7 +7,6 @@ using BriviVik.Modules.Entities;
 using BriviVik.Common.Bll;
 using BriviVik.Common.Quote;
 using BriviVik.Common.Shortcut;
-using BriviVik.Common.SysGlobals;
 using BriviVik.Common.Theme;
 using BriviVik.Common.Theme.Wf.Paint;
 using BriviVik.Modules.Common;

@@ -104,7 +104,7 @@ namespace BriviVik.Common
                 contracts[level1] = inMarket;
                 foreach (var byExch in inMarket.GroupBy(x => x.codeId.exch))
                 {
-                    var level2 = new QuotesType { Title = byExch.Key, NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
+                    var level2 = new QuotesType { Title = byExch.Key.ToString(), NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
                     children[level1].Add(level2);
                     children[level2] = new List<QuotesType>();
                     contracts[level2] = byExch.ToList();

@@ -1,6 +1,7 @@
 // Stand-in for the terminal's BriviVik.Modules.Entities: contract properties and the tick entities built from the quote source's snapshots.
 using System;
 using System.Collections.Generic;
+using BriviVik.Modules.Common.Forms;
 using tbnative;
 
 namespace BriviVik.Modules.Entities
@@ -21,6 +22,24 @@ namespace BriviVik.Modules.Entities
         public string StrSymbolName => NativeCodeProperty.symbolName;
 
         public double PriceTick => NativeCodeProperty.priceTick;
+
+        /// <summary>每手股数（股票 100，其余 1）</summary>
+        public long HandShares => CodeID.category == NativeQuoteSource.CategoryStock ? 100 : 1;
+
+        /// <summary>指数类的 000 合约</summary>
+        public bool IsTB000 => CodeID.code.EndsWith("000");
+
+        /// <summary>期权标的代码</summary>
+        public string StrRelativeCode => NativeCodeProperty.underlying;
+
+        public string StrExpiredDate => NativeCodeProperty.expireDate == default(DateTime) ? string.Empty : NativeCodeProperty.expireDate.ToString("yyyy-MM-dd");
+
+        /// <summary>期权标的合约</summary>
+        public NativeCodeID? GetTargetCodeID()
+        {
+            var target = string.IsNullOrEmpty(NativeCodeProperty.underlying) ? null : NativeQuoteSource.FindProperty(NativeCodeProperty.underlying);
+            return target?.codeId;
+        }
     }
 
     /// <summary>一个合约的深度行情：快照与其派生值</summary>
@@ -35,10 +54,26 @@ namespace BriviVik.Modules.Entities
             this.tick = tick ?? throw new ArgumentNullException(nameof(tick));
         }
 
+        /// <summary>新快照：最新价变了就记下涨跌（闪烁），由界面定时复位</summary>
         public void SetTick(NativeTickDeepLevel newTick)
         {
-            LastPriceIsChanged = newTick.last != tick.last;
+            if (newTick.last > tick.last && tick.last != 0)
+            {
+                LastPriceIsChanged = PriceChangeStatus.Up;
+                NoChangeTimes = 0;
+            }
+            else if (newTick.last < tick.last)
+            {
+                LastPriceIsChanged = PriceChangeStatus.Down;
+                NoChangeTimes = 0;
+            }
             tick = newTick;
+        }
+
+        public void ResetLastPriceIsChanged()
+        {
+            LastPriceIsChanged = PriceChangeStatus.NoChanged;
+            NoChangeTimes = 0;
         }
 
         public ContractPropertyEntity GetContractProperty() => property;
@@ -47,15 +82,30 @@ namespace BriviVik.Modules.Entities
 
         public string Code => CodeID.code;
 
-        public string Exch => CodeID.exch;
+        public string Exch => CodeID.exch.ToString();
 
         public string StrSymbolName => property.StrSymbolName;
 
         public bool IsOption => CodeID.category == NativeQuoteSource.CategoryOption;
 
-        public bool LastPriceIsChanged { get; private set; }
+        public PriceChangeStatus LastPriceIsChanged { get; private set; }
+
+        /// <summary>闪烁后未再变动的刷新次数</summary>
+        public int NoChangeTimes { get; set; }
+
+        /// <summary>清盘（无成交的）合约</summary>
+        public bool Cleared => tick.totalVol == 0;
+
+        /// <summary>0 值也显示</summary>
+        public bool IsDisplayZero => false;
 
         public double Last => tick.last;
+
+        public double Open => tick.open;
+
+        public double High => tick.high;
+
+        public double Low => tick.low;
 
         public double Ask0 => tick.ask0;
 
@@ -67,15 +117,49 @@ namespace BriviVik.Modules.Entities
 
         public double PreClose => tick.preClose;
 
-        /// <summary>涨跌</summary>
-        public double FluctuationCSpread => tick.last - tick.preClose;
+        public double PreClosePrice => tick.preClose;
 
-        /// <summary>涨跌幅（%）</summary>
-        public double FluctuationC => tick.preClose == 0 ? 0 : (tick.last - tick.preClose) / tick.preClose * 100;
+        /// <summary>昨结算（此行情源以昨收为结算价）</summary>
+        public double PreSettlePrice => tick.preClose;
+
+        public double SettlePrice => 0;
+
+        public double TodayClose => 0;
+
+        /// <summary>涨停、跌停：昨结算上下 10%，按最小变动价位取整</summary>
+        public double UpperLimit => Math.Round(PreSettlePrice * 1.1 / property.PriceTick) * property.PriceTick;
+
+        public double LowerLimit => Math.Round(PreSettlePrice * 0.9 / property.PriceTick) * property.PriceTick;
+
+        /// <summary>涨跌（对昨收）</summary>
+        public double FluctuationC => tick.last - tick.preClose;
+
+        /// <summary>涨跌幅（对昨收，小数）</summary>
+        public double FluctuationCSpread => tick.preClose == 0 ? 0 : (tick.last - tick.preClose) / tick.preClose;
+
+        /// <summary>涨跌（对昨结算）</summary>
+        public double Fluctuation => tick.last - PreSettlePrice;
+
+        /// <summary>涨跌幅（对昨结算，小数）</summary>
+        public double FluctuationSpread => PreSettlePrice == 0 ? 0 : Fluctuation / PreSettlePrice;
+
+        /// <summary>均价：成交额 / (成交量 × 合约乘数)</summary>
+        public double AvgPrice => tick.totalVol == 0 ? 0 : tick.turnover / (tick.totalVol * property.NativeCodeProperty.multiplier);
+
+        /// <summary>振幅（小数）</summary>
+        public double StockAmplitude => tick.preClose == 0 ? 0 : (tick.high - tick.low) / tick.preClose;
+
+        /// <summary>委比（小数）</summary>
+        public double CommitteeThan => tick.bidVol0 + tick.askVol0 == 0 ? 0 : (double)(tick.bidVol0 - tick.askVol0) / (tick.bidVol0 + tick.askVol0);
 
         public long TotalVol => tick.totalVol;
 
         public int TickVol => tick.tickVol;
+
+        /// <summary>量比（无历史成交量时为 0）</summary>
+        public double QuantityRange => 0;
+
+        public double TotalVolRadio => 0;
 
         public double TurnOver => tick.turnover;
 
@@ -84,19 +168,82 @@ namespace BriviVik.Modules.Entities
         /// <summary>日增仓</summary>
         public double OpenIntChg => tick.openInt - tick.preOpenInt;
 
-        /// <summary>增仓比（%）</summary>
-        public double OpenIntChgRange => tick.preOpenInt == 0 ? 0 : OpenIntChg / tick.preOpenInt * 100;
+        /// <summary>增仓比（小数）</summary>
+        public double OpenIntChgRange => tick.preOpenInt == 0 ? 0 : OpenIntChg / tick.preOpenInt;
 
         /// <summary>沉淀资金</summary>
         public double OpenCapital => tick.openInt * tick.last * property.NativeCodeProperty.multiplier;
 
-        public DateTime Time => tick.time;
+        /// <summary>持仓相关（无持仓时为 0）</summary>
+        public double NetPosition => 0;
+
+        public double NetLever => 0;
+
+        public double NetLeverSort => 0;
+
+        public double NetMarketValue => 0;
+
+        public double TodayProfit => 0;
+
+        /// <summary>期权：内在价值、时间价值、隐含波动率与希腊值（无期权计算时为 0）</summary>
+        public double InnerValue => 0;
+
+        public double TimeValue => 0;
+
+        public double InnerVol => 0;
+
+        public double AbstractPrice => 0;
+
+        public double Delta => 0;
+
+        public double Gamma => 0;
+
+        public double Theta => 0;
+
+        public double Vega => 0;
+
+        public double Rho => 0;
+
+        public int ValidDays => IsOption ? Math.Max(0, (property.NativeCodeProperty.expireDate.Date - DateTime.Today).Days) : 0;
+
+        public string CustomField1 { get; set; }
+
+        public string CustomField2 { get; set; }
+
+        public string CustomField3 { get; set; }
+
+        /// <summary>快照时间（毫秒，自 1970-01-01）</summary>
+        public long Time => tick.time == default(DateTime) ? 0 : (long)(tick.time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+
+        public string StatusDesc => GetMarketStatus();
+
+        public string GetMarketStatus() => tick.totalVol > 0 ? "交易" : "未开盘";
     }
 
     /// <summary>表格的一行：行情与用户附加的标记、序号、自定义字段</summary>
     public class TickDeepLevelModel
     {
         public TickDeepLevelEntity TickEntity { get; set; }
+
+        /// <summary>显示序号（置顶、移动时调整）</summary>
+        public int Index { get; set; }
+
+        /// <summary>保存的排序序号</summary>
+        public int SortIndex { get; set; }
+
+        public string Mark { get; set; }
+
+        public string Remark { get; set; }
+
+        public string CustomField { get; set; }
+
+        public int CustomFieldFlag1 { get; set; }
+
+        public int CustomFieldFlag2 { get; set; }
+
+        public int CustomFieldFlag3 { get; set; }
+
+        public override string ToString() => TickEntity?.CodeID.ToString();
     }
 }
 

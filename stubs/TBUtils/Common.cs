@@ -44,3 +44,21 @@ namespace TBUtils.Common
         public static int DpiH(int height) => (int)Math.Round(height * scale);
     }
 }
+
+namespace TBUtils.Common
+{
+    [Flags]
+    public enum NativeMarketType
+    {
+        None = 0,
+        SHFE = 1,
+        DCE = 2,
+        CZCE = 4,
+        CFFEX = 8,
+        SH = 16,
+        SZ = 32,
+        HK = 64,
+        HK_FUTURES = 128,
+        CME = 256,
+    }
+}

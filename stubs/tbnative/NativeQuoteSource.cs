@@ -13,8 +13,8 @@ namespace tbnative
     {
         public long id;
         public string code;
-        public string exch;
-        public int category;
+        public NativeExchange exch;
+        public NativeCategory category;
 
         public bool IsFutureContract() => category == NativeQuoteSource.CategoryFuture;
 
@@ -38,6 +38,23 @@ namespace tbnative
         public bool isCall;
         public double strike;
         public DateTime expireDate;
+        /// <summary>期权属性（非期权为 null）</summary>
+        public NativeOptionProperty optionProperty;
+    }
+
+    public enum NativeOptionType
+    {
+        opTypeUnknown,
+        opTypeCall,
+        opTypePut,
+        callOption = opTypeCall,
+        putOption = opTypePut,
+    }
+
+    public class NativeOptionProperty
+    {
+        public NativeOptionType opType;
+        public double strikePrice;
     }
 
     /// <summary>一笔深度行情快照</summary>
@@ -63,10 +80,10 @@ namespace tbnative
 
     public static class NativeQuoteSource
     {
-        public const int CategoryFuture = 1;
-        public const int CategoryOption = 2;
-        public const int CategoryStock = 3;
-        public const int CategoryIndex = 4;
+        public const NativeCategory CategoryFuture = NativeCategory.Futures;
+        public const NativeCategory CategoryOption = NativeCategory.cat_option;
+        public const NativeCategory CategoryStock = NativeCategory.Stock;
+        public const NativeCategory CategoryIndex = NativeCategory.index;
 
         private static readonly object sync = new object();
         private static readonly Dictionary<long, NativeCodeProperty> properties = new Dictionary<long, NativeCodeProperty>();
@@ -91,7 +108,7 @@ namespace tbnative
                 var f = line.Split(',');
                 var p = new NativeCodeProperty
                 {
-                    codeId = new NativeCodeID { id = ++id, code = f[0], exch = f[2], category = CategoryOf(f[3]) },
+                    codeId = new NativeCodeID { id = ++id, code = f[0], exch = (NativeExchange)Enum.Parse(typeof(NativeExchange), f[2]), category = CategoryOf(f[3]) },
                     symbolName = f[1],
                     market = f[3],
                     variety = f[4],
@@ -107,13 +124,14 @@ namespace tbnative
                     p.strike = double.Parse(o[2], CultureInfo.InvariantCulture);
                     p.expireDate = DateTime.ParseExact(o[3], "yyyy-MM-dd", CultureInfo.InvariantCulture);
                     p.variety = o[0];
+                    p.optionProperty = new NativeOptionProperty { opType = p.isCall ? NativeOptionType.opTypeCall : NativeOptionType.opTypePut, strikePrice = p.strike };
                 }
                 properties.Add(p.codeId.id, p);
                 ticks.Add(p.codeId.id, NewTick(p));
             }
         }
 
-        private static int CategoryOf(string market)
+        private static NativeCategory CategoryOf(string market)
         {
             switch (market)
             {
@@ -156,7 +174,7 @@ namespace tbnative
         public static NativeCodeProperty FindProperty(string code, string exch = null)
         {
             return properties.Values.FirstOrDefault(x => string.Equals(x.codeId.code, code, StringComparison.OrdinalIgnoreCase)
-                && (exch == null || x.codeId.exch == exch));
+                && (exch == null || x.codeId.exch.ToString() == exch));
         }
 
         /// <summary>当前快照的副本</summary>

@@ -1,0 +1,139 @@
+// Stand-in for the terminal's TBPlus services: the signed-in account's privileges (read from Data/account.txt), the
+// broker kinds, the financial-data and quote-strategy data services with their change events.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using tbnative;
+using TBUtils.Common;
+
+namespace TBPlus.Modules.Interfaces
+{
+    public enum BrokerType
+    {
+        Future,
+        Options,
+        Spot,
+        HQYS,
+    }
+}
+
+namespace TBPlus.Services.Model.Authen
+{
+    public class PrivilegeQryResult
+    {
+        public NativeMarketType Value { get; set; }
+    }
+}
+
+namespace TBPlus.Services.Authen
+{
+    using TBPlus.Modules.Interfaces;
+    using TBPlus.Services.Model.Authen;
+
+    /// <summary>登录账户的权限：Data/account.txt 的 BrokerType、Modules、Markets</summary>
+    public class AuthenService
+    {
+        public static AuthenService Instance { get; } = new AuthenService();
+
+        private readonly Dictionary<string, string> values;
+
+        private AuthenService()
+        {
+            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(AuthenService).Assembly.CodeBase).LocalPath), "Data", "account.txt");
+            values = File.ReadAllLines(file).Where(x => x.Length > 0 && x[0] != '#' && x.Contains('='))
+                .Select(x => x.Split(new[] { '=' }, 2)).ToDictionary(x => x[0].Trim(), x => x[1].Trim());
+        }
+
+        private IEnumerable<string> List(string key) => values.TryGetValue(key, out var v) ? v.Split(',').Select(x => x.Trim()) : Enumerable.Empty<string>();
+
+        public BrokerType BrokerType => values.TryGetValue("BrokerType", out var v) && Enum.TryParse(v, out BrokerType t) ? t : BrokerType.Future;
+
+        /// <summary>账户是否可用该界面</summary>
+        public bool HasModulePrivilege(string moduleName) => List("Modules").Contains(moduleName);
+
+        /// <summary>账户有权限的行情市场</summary>
+        public PrivilegeQryResult QryUserPrivilege(NativePrivilegeType type)
+        {
+            var value = default(NativeMarketType);
+            foreach (var m in List("Markets"))
+            {
+                if (Enum.TryParse(m, out NativeMarketType t))
+                {
+                    value |= t;
+                }
+            }
+            return new PrivilegeQryResult { Value = value };
+        }
+    }
+}
+
+namespace TBPlus.Services
+{
+    /// <summary>股票财务数据与用户行业（板块代码表，存于用户设置目录）</summary>
+    public class FinanceInfoService
+    {
+        public static FinanceInfoService Instance { get; } = new FinanceInfoService();
+
+        private readonly HashSet<string> requested = new HashSet<string>();
+
+        public event EventHandler<ProgressChangedEventArgs> BasicDataChanged;
+
+        private static string IndustryFile(string name) => Path.Combine(BriviVik.Common.SystemConfig.TBUserSettingsFile, "UserIndustry", string.Concat(name.Split(Path.GetInvalidFileNameChars())) + ".txt");
+
+        public void ReqStockFinancialData(IEnumerable<string> codeExchList)
+        {
+            lock (requested)
+            {
+                requested.UnionWith(codeExchList);
+            }
+            BasicDataChanged?.Invoke(this, new ProgressChangedEventArgs(100, null));
+        }
+
+        public void CancelReqStockFinancialData(IEnumerable<string> codeExchList)
+        {
+            lock (requested)
+            {
+                requested.ExceptWith(codeExchList);
+            }
+        }
+
+        /// <summary>财务数据：换手率由成交股数与流通股本得出；此行情源无财务报表，其余为 0</summary>
+        public double GetStockFinancialDatas(string codeExch, string valueID, long volume, double last)
+        {
+            return 0;
+        }
+
+        public void WriteUserIndustry(string name, List<NativeCodeID> codes)
+        {
+            var file = IndustryFile(name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllLines(file, codes.Select(x => x.id.ToString()));
+        }
+
+        public List<NativeCodeID> ReadUserIndustry(string name)
+        {
+            var file = IndustryFile(name);
+            if (!File.Exists(file))
+            {
+                return null;
+            }
+            return File.ReadAllLines(file).Select(x => NativeQuoteSource.GetProperty(long.Parse(x))).Where(x => x != null).Select(x => x.codeId).ToList();
+        }
+    }
+
+    /// <summary>行情指标与策略报告的计算进度</summary>
+    public class QuoteStrategyDataService
+    {
+        public static QuoteStrategyDataService Instance { get; } = new QuoteStrategyDataService();
+
+        public event EventHandler<ProgressChangedEventArgs> IndexDataChanged;
+
+        public event EventHandler<ProgressChangedEventArgs> ReportDataChanged;
+
+        public void RefreshData(int progress, string note) => IndexDataChanged?.Invoke(this, new ProgressChangedEventArgs(progress, note));
+
+        public void RefreshReportData(int progress, string note) => ReportDataChanged?.Invoke(this, new ProgressChangedEventArgs(progress, note));
+    }
+}
