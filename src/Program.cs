@@ -2,12 +2,13 @@ using System;
 using System.ComponentModel.Composition.Hosting;
 using System.Windows.Forms;
 using BriviVik.Common;
+using DalnoTia.Modules.Quote.Services;
 using Microsoft.Practices.ServiceLocation;
 
 namespace DalnoTia.Modules.Quote
 {
     /// <summary>
-    /// 启动：MEF 容器（本模块与宿主替身）、服务定位器、宿主主窗口
+    /// 启动：MEF 容器（本模块与宿主替身）、服务定位器、模板服务、宿主主窗口
     /// </summary>
     public static class Program
     {
@@ -18,6 +19,9 @@ namespace DalnoTia.Modules.Quote
             var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(Program).Assembly), new AssemblyCatalog(typeof(AppHelper).Assembly));
             var container = new CompositionContainer(catalog);
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
+
+            SystemTemplateHelper.Init();
+            ServiceLoader.LoadLayoutServices().GetAwaiter().GetResult();
 
             AppHelper.CMainForm = new CMainForm();
             Application.Run(AppHelper.CMainForm);

@@ -3,3 +3,7 @@ namespace DevExpress.XtraGrid.Views.Base { internal static class NamespacePlaceh
 namespace BriviVik.Modules.Smart { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Entities.Option { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Base.SearchNamePatterns { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.Interfaces { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { } }
+namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Services { internal static class NamespacePlaceholder { } }

@@ -1,6 +1,5 @@
 using DevExpress.Mvvm;
 using DalnoTia.Modules.Quote.Messages;
-using DalnoTia.Modules.Quote.Services.Layouts.Model;
 using TBUtils;
 using DalnoTia.Modules.Quote.Model;
 using BriviVik.Modules.Model;

@@ -20,6 +20,53 @@ namespace BriviVik.Base
         }
     }
 
+    /// <summary>程序自带的资源（内置模板等）：程序目录下的 Resources</summary>
+    public static class PredefinedResources
+    {
+        public static string TemplateDir => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Templates");
+    }
+
+    /// <summary>工作区数据：用户数据根下的 Workspaces/工作区名</summary>
+    public static class WorkDatas
+    {
+        public static string GetWorkspaceRoot(string workspace) => Path.Combine(CommonWorkDatas.Root, "Workspaces", workspace ?? "Default");
+    }
+
+    public static class FileCommon
+    {
+        public static void EnsurePath(string dir) => Directory.CreateDirectory(dir);
+    }
+
+    public static class IOExtensions
+    {
+        /// <summary>确保目录存在，返回该目录</summary>
+        public static string EnsureDirectoryExists(this string dir)
+        {
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static void DirectoryCopy(string sourceDir, string targetDir, bool copySubDirs, bool overwrite)
+        {
+            Directory.CreateDirectory(targetDir);
+            foreach (var file in Directory.GetFiles(sourceDir))
+            {
+                var target = Path.Combine(targetDir, Path.GetFileName(file));
+                if (overwrite || !File.Exists(target))
+                {
+                    File.Copy(file, target, true);
+                }
+            }
+            if (copySubDirs)
+            {
+                foreach (var dir in Directory.GetDirectories(sourceDir))
+                {
+                    DirectoryCopy(dir, Path.Combine(targetDir, Path.GetFileName(dir)), true, overwrite);
+                }
+            }
+        }
+    }
+
     /// <summary>
     /// 生成不重复的缺省名称：前缀加序号（如 报价模板1、报价模板2）。
     /// </summary>

@@ -7,13 +7,14 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Model.Quote;
 using tbnative;
 
 namespace BriviVik.Common
 {
     public static class Serializer
     {
-        public static T XmlDeserializerFromFile<T>(this string filePath)
+        public static T XmlDeserializerFromFile<T>(string filePath)
         {
             if (!File.Exists(filePath))
             {
@@ -25,12 +26,12 @@ namespace BriviVik.Common
             }
         }
 
-        public static void XmlSerializerToFile<T>(this T obj, string filePath)
+        public static void XmlSerializerToFile<T>(T obj, string filePath)
         {
             XmlSerializerToFile(obj, filePath, Encoding.UTF8);
         }
 
-        public static void XmlSerializerToFile<T>(this T obj, string filePath, Encoding encoding)
+        public static void XmlSerializerToFile<T>(T obj, string filePath, Encoding encoding)
         {
             var dir = Path.GetDirectoryName(filePath);
             if (!string.IsNullOrEmpty(dir))
@@ -62,6 +63,56 @@ namespace BriviVik.Common
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
             }
+        }
+    }
+
+    public static class SerializerExtensions
+    {
+        public static T XmlDeserializerFromFile<T>(this string filePath) => Serializer.XmlDeserializerFromFile<T>(filePath);
+
+        public static void XmlSerializerToFile<T>(this T obj, string filePath) => Serializer.XmlSerializerToFile(obj, filePath);
+    }
+
+    public static class GuidExtensions
+    {
+        /// <summary>用作文件名的 Id</summary>
+        public static string ToPathString(this Guid id) => id.ToString("D");
+    }
+
+    public static class SysGlobals
+    {
+        /// <summary>自定义板块（用户数据根下 Settings/CustomQuotes.xml）</summary>
+        public static CustomQuoteList CustomQuoteList { get; } = CustomQuoteList.Load();
+    }
+
+    /// <summary>自定义板块分组的列表</summary>
+    public class CustomQuoteList : List<CustomQuoteGroup>
+    {
+        private static string FilePath => Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml");
+
+        internal static CustomQuoteList Load()
+        {
+            var list = new CustomQuoteList();
+            var saved = Serializer.XmlDeserializerFromFile<List<CustomQuoteGroup>>(FilePath);
+            if (saved != null)
+            {
+                list.AddRange(saved);
+            }
+            return list;
+        }
+
+        public void Save() => Serializer.XmlSerializerToFile(new List<CustomQuoteGroup>(this), FilePath);
+
+        public bool TryGet(string groupName, out CustomQuoteGroup group)
+        {
+            group = Find(x => x.Name == groupName);
+            return group != null;
+        }
+
+        public bool TryGetQuoteItem(string id, out CustomQuoteItem item)
+        {
+            item = this.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == id);
+            return item != null;
         }
     }
 
@@ -104,7 +155,7 @@ namespace BriviVik.Common
                 contracts[level1] = inMarket;
                 foreach (var byExch in inMarket.GroupBy(x => x.codeId.exch))
                 {
-                    var level2 = new QuotesType { Title = byExch.Key, NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
+                    var level2 = new QuotesType { Title = byExch.Key.ToString(), NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
                     children[level1].Add(level2);
                     children[level2] = new List<QuotesType>();
                     contracts[level2] = byExch.ToList();

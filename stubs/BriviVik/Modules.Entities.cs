@@ -47,11 +47,11 @@ namespace BriviVik.Modules.Entities
 
         public string Code => CodeID.code;
 
-        public string Exch => CodeID.exch;
+        public NativeExchange Exch => CodeID.exch;
 
         public string StrSymbolName => property.StrSymbolName;
 
-        public bool IsOption => CodeID.category == NativeQuoteSource.CategoryOption;
+        public bool IsOption => CodeID.category == NativeCategory.OPTIONS;
 
         public bool LastPriceIsChanged { get; private set; }
 

@@ -31,7 +31,7 @@ namespace BriviVik.Modules.Model
     }
 
     /// <summary>
-    /// 行情板块：以 ParentID 连成的树上的一个节点。根板块（无父、无原生及自定义 ID）为 Level0，
+    /// 行情板块：以 ParentID 连成的树上的一个节点。根板块（无父的普通板块）为 Level0，
     /// 其余按自顶向下的层次为 Level1、Level2、Level3。
     /// </summary>
     public class QuotesType
@@ -70,7 +70,8 @@ namespace BriviVik.Modules.Model
             }
         }
 
-        private bool IsRoot => string.IsNullOrEmpty(NativeSecDataID) && string.IsNullOrEmpty(CustomQuotesID) && Type == EQuotesType.NORMAL;
+        /// <summary>根板块：无父的普通板块（一级板块各有其市场类别）</summary>
+        private bool IsRoot => Type == EQuotesType.NORMAL;
 
         [XmlIgnore]
         public string FullTitle => ParentID == null ? Title : ParentID.FullTitle + "_" + Title;
@@ -92,6 +93,18 @@ namespace BriviVik.Modules.Model
         public override int GetHashCode() => Key.GetHashCode();
 
         public override string ToString() => FullTitle;
+    }
+
+    /// <summary>自定义板块：名称、所在分组与合约</summary>
+    public class CustomQuoteItem
+    {
+        public string ID { get; set; } = Guid.NewGuid().ToString();
+
+        public string Title { get; set; }
+
+        public string GroupName { get; set; }
+
+        public List<tbnative.NativeCodeID> CodeList { get; set; } = new List<tbnative.NativeCodeID>();
     }
 
     /// <summary>三级板块标签</summary>
@@ -134,5 +147,27 @@ namespace BriviVik.Modules.Model.Templates
         public string Name { get; }
 
         internal static BoardLevel Deeper(BoardLevel level) => levels[Math.Min(level.depth + 1, levels.Length - 1)];
+    }
+}
+
+namespace BriviVik.Modules.Model.Quote
+{
+    /// <summary>
+    /// 自定义板块分组
+    /// </summary>
+    public class CustomQuoteGroup
+    {
+        public CustomQuoteGroup()
+        {
+        }
+
+        public CustomQuoteGroup(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+
+        public List<CustomQuoteItem> CustomQuoteItems { get; set; } = new List<CustomQuoteItem>();
     }
 }

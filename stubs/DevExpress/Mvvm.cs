@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Linq.Expressions;
 
 namespace DevExpress.Mvvm
@@ -29,6 +30,46 @@ namespace DevExpress.Mvvm
             values[name] = value;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
             return true;
+        }
+    }
+}
+
+namespace DevExpress.Mvvm
+{
+    /// <summary>按消息类型与令牌分发的信使</summary>
+    public class Messenger
+    {
+        public static Messenger Default { get; } = new Messenger();
+
+        private readonly List<Tuple<object, object, Delegate>> handlers = new List<Tuple<object, object, Delegate>>();
+
+        public void Register<TMessage>(object recipient, object token, Action<TMessage> action)
+        {
+            lock (handlers)
+            {
+                handlers.Add(Tuple.Create(recipient, token, (Delegate)action));
+            }
+        }
+
+        public void Unregister<TMessage>(object recipient, object token)
+        {
+            lock (handlers)
+            {
+                handlers.RemoveAll(x => x.Item1 == recipient && Equals(x.Item2, token) && x.Item3 is Action<TMessage>);
+            }
+        }
+
+        public void Send<TMessage>(TMessage message, object token = null)
+        {
+            Action<TMessage>[] targets;
+            lock (handlers)
+            {
+                targets = handlers.Where(x => Equals(x.Item2, token)).Select(x => x.Item3).OfType<Action<TMessage>>().ToArray();
+            }
+            foreach (var action in targets)
+            {
+                action(message);
+            }
         }
     }
 }

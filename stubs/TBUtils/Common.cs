@@ -44,3 +44,17 @@ namespace TBUtils.Common
         public static int DpiH(int height) => (int)Math.Round(height * scale);
     }
 }
+
+namespace TBUtils.Common
+{
+    public static class FileHelper
+    {
+        public static void DeleteFile(string fileName)
+        {
+            if (System.IO.File.Exists(fileName))
+            {
+                System.IO.File.Delete(fileName);
+            }
+        }
+    }
+}

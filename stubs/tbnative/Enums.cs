@@ -28,3 +28,44 @@ namespace tbnative
         INDEX_LINE,
     }
 }
+
+namespace tbnative
+{
+    public enum NativeCategory
+    {
+        UnKnown,
+        NCG_UNDEFINED,
+        Futures,
+        OPTIONS,
+        FutureOption,
+        cat_option,
+        Stock,
+        index,
+        cmdtiy,
+        Spfc,
+        Foreign,
+        CustomIndices,
+        CustomFutureIndices,
+    }
+
+    public enum NativeExchange
+    {
+        UnKnown,
+        SHFE,
+        DCE,
+        CZCE,
+        CFFEX,
+        INE,
+        SSE,
+        SZSE,
+        otTBIndex,
+        otTBBlockIndex,
+    }
+
+    [Flags]
+    public enum NativeOptionExportType
+    {
+        None = 0,
+        CodeInvisibleSec = 1,
+    }
+}

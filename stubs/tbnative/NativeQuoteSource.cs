@@ -13,12 +13,12 @@ namespace tbnative
     {
         public long id;
         public string code;
-        public string exch;
-        public int category;
+        public NativeExchange exch;
+        public NativeCategory category;
 
-        public bool IsFutureContract() => category == NativeQuoteSource.CategoryFuture;
+        public bool IsFutureContract() => category == NativeCategory.Futures;
 
-        public bool IsStockContract() => category == NativeQuoteSource.CategoryStock;
+        public bool IsStockContract() => category == NativeCategory.Stock;
 
         public override string ToString() => code + "." + exch;
     }
@@ -63,11 +63,6 @@ namespace tbnative
 
     public static class NativeQuoteSource
     {
-        public const int CategoryFuture = 1;
-        public const int CategoryOption = 2;
-        public const int CategoryStock = 3;
-        public const int CategoryIndex = 4;
-
         private static readonly object sync = new object();
         private static readonly Dictionary<long, NativeCodeProperty> properties = new Dictionary<long, NativeCodeProperty>();
         private static readonly Dictionary<long, NativeTickDeepLevel> ticks = new Dictionary<long, NativeTickDeepLevel>();
@@ -91,7 +86,7 @@ namespace tbnative
                 var f = line.Split(',');
                 var p = new NativeCodeProperty
                 {
-                    codeId = new NativeCodeID { id = ++id, code = f[0], exch = f[2], category = CategoryOf(f[3]) },
+                    codeId = new NativeCodeID { id = ++id, code = f[0], exch = (NativeExchange)Enum.Parse(typeof(NativeExchange), f[2]), category = CategoryOf(f[3]) },
                     symbolName = f[1],
                     market = f[3],
                     variety = f[4],
@@ -99,7 +94,7 @@ namespace tbnative
                     multiplier = double.Parse(f[6], CultureInfo.InvariantCulture),
                     preClose = double.Parse(f[7], CultureInfo.InvariantCulture),
                 };
-                if (p.codeId.category == CategoryOption)
+                if (p.codeId.category == NativeCategory.OPTIONS)
                 {
                     var o = f[4].Split('|');
                     p.underlying = o[0];
@@ -113,14 +108,14 @@ namespace tbnative
             }
         }
 
-        private static int CategoryOf(string market)
+        private static NativeCategory CategoryOf(string market)
         {
             switch (market)
             {
-                case "期货": return CategoryFuture;
-                case "期权": return CategoryOption;
-                case "股票": return CategoryStock;
-                default: return CategoryIndex;
+                case "期货": return NativeCategory.Futures;
+                case "期权": return NativeCategory.OPTIONS;
+                case "股票": return NativeCategory.Stock;
+                default: return NativeCategory.index;
             }
         }
 
@@ -139,8 +134,8 @@ namespace tbnative
                 bid0 = pre,
                 askVol0 = 10,
                 bidVol0 = 10,
-                openInt = p.codeId.category == CategoryFuture || p.codeId.category == CategoryOption ? 100000 : 0,
-                preOpenInt = p.codeId.category == CategoryFuture || p.codeId.category == CategoryOption ? 100000 : 0,
+                openInt = p.codeId.category == NativeCategory.Futures || p.codeId.category == NativeCategory.OPTIONS ? 100000 : 0,
+                preOpenInt = p.codeId.category == NativeCategory.Futures || p.codeId.category == NativeCategory.OPTIONS ? 100000 : 0,
                 time = DateTime.Now,
             };
         }
@@ -156,7 +151,7 @@ namespace tbnative
         public static NativeCodeProperty FindProperty(string code, string exch = null)
         {
             return properties.Values.FirstOrDefault(x => string.Equals(x.codeId.code, code, StringComparison.OrdinalIgnoreCase)
-                && (exch == null || x.codeId.exch == exch));
+                && (exch == null || x.codeId.exch.ToString() == exch));
         }
 
         /// <summary>当前快照的副本</summary>

@@ -47,6 +47,11 @@ namespace BriviVik.Modules.Model.Quote
         public string TacticCode { get; set; }
 
         /// <summary>
+        /// 公式作者
+        /// </summary>
+        public string TacticAuth { get; set; }
+
+        /// <summary>
         /// v1.0 的变量名
         /// </summary>
         public List<string> VarNames { get; set; }
@@ -85,6 +90,31 @@ namespace BriviVik.Modules.Model.Quote
             if (source == null)
                 throw new ArgumentNullException(nameof(source));
             return Serializer.XmlDeserializer<QuotesIndexSettingGroup>(Serializer.XmlSerializer(source));
+        }
+    }
+}
+
+namespace BriviVik.Modules.Model.Quote
+{
+    /// <summary>
+    /// 多组指标，及其所在板块与插入位置
+    /// </summary>
+    public class QuotesIndexSettingCluster
+    {
+        public QuotesType QuotesType { get; set; }
+
+        /// <summary>
+        /// 指标列插在此字段之后（为空时加在尾部）
+        /// </summary>
+        public string AfterFileName { get; set; }
+
+        public List<QuotesIndexSettingGroup> Groups { get; set; } = new List<QuotesIndexSettingGroup>();
+
+        public static QuotesIndexSettingCluster CreateFullCopy(QuotesIndexSettingCluster source)
+        {
+            if (source == null)
+                throw new ArgumentNullException(nameof(source));
+            return Serializer.XmlDeserializer<QuotesIndexSettingCluster>(Serializer.XmlSerializer(source));
         }
     }
 }

@@ -1,0 +1,59 @@
+using System;
+
+namespace Quote.Tests
+{
+    /// <summary>
+    /// Runs a test body in a fresh AppDomain, so the module's singletons and static paths start anew
+    /// over the given (or a new temporary) user-data root. Bodies must not capture locals.
+    /// </summary>
+    public static class Isolated
+    {
+        public static void Run(Action body, string root = null)
+        {
+            var domain = AppDomain.CreateDomain("test-" + Guid.NewGuid().ToString("N"), null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(new Runner(body, root).Go);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Serializable]
+        private class Runner
+        {
+            private readonly Action body;
+            private readonly string root;
+
+            public Runner(Action body, string root)
+            {
+                this.body = body;
+                this.root = root;
+            }
+
+            public void Go()
+            {
+                try
+                {
+                    if (root != null)
+                    {
+                        BriviVik.Base.CommonWorkDatas.Root = root;
+                        body();
+                        return;
+                    }
+                    using (new TestRoot())
+                    {
+                        body();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Assertion exceptions cannot cross the domain boundary; their text can.
+                    throw new Exception(ex.ToString());
+                }
+            }
+        }
+    }
+}
