@@ -184,6 +184,25 @@ namespace BriviVik.Common
             return children.TryGetValue(type, out var list) ? list.ToList() : new List<QuotesType>();
         }
 
+        /// <summary>自定义板块：自定义 → 分组 → 板块</summary>
+        public static QuotesType GetCustomQuoteType(CustomQuoteItem item)
+        {
+            return new QuotesType
+            {
+                CustomGroup = item.GroupName,
+                Type = EQuotesType.Custom,
+                CustomQuotesID = item.ID,
+                Title = item.Title,
+                ParentID = new QuotesType
+                {
+                    Type = EQuotesType.Custom,
+                    Title = item.GroupName,
+                    CustomGroup = item.GroupName,
+                    ParentID = new QuotesType { Type = EQuotesType.Custom, Title = "自定义" },
+                },
+            };
+        }
+
         /// <summary>板块内的合约</summary>
         public static List<NativeCodeID> GetCodeIDs(QuotesType type)
         {
