@@ -20,6 +20,16 @@ namespace BriviVik.Modules.Model
         Division,
     }
 
+    /// <summary>字号：x0 最大，x4 最小</summary>
+    public enum TBFontSize
+    {
+        x0,
+        x1,
+        x2,
+        x3,
+        x4,
+    }
+
     /// <summary>联动分组</summary>
     public enum GroupID
     {
