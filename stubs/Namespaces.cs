@@ -150,3 +150,5 @@ namespace TBUtils.Common.TBChart { internal static class NamespacePlaceholder { 
 namespace TBUtils.Etf { internal static class NamespacePlaceholder { } }
 namespace TBUtils.Interface { internal static class NamespacePlaceholder { } }
 namespace TBUtils.Security { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { } }
+namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }

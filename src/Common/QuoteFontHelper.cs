@@ -2,7 +2,6 @@ using System.Drawing;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using TBControls.TableControl;
-using BriviVik.Common;
 using BriviVik.Modules.Model;
 using TBUtils.Common;
 

@@ -24,16 +24,6 @@ namespace BriviVik.Common
         TDXBlueTheme,
     }
 
-    /// <summary>字号：x0 最大，x4 最小</summary>
-    public enum TBFontSize
-    {
-        x0,
-        x1,
-        x2,
-        x3,
-        x4,
-    }
-
     public class SysQuoteSettings
     {
         public bool IsEnableReadBaseData { get; set; }
@@ -72,7 +62,7 @@ namespace BriviVik.Common
     }
 
     /// <summary>全局设置：存于用户设置目录的 SysSettings.xml</summary>
-    public static class SysGlobals
+    public static partial class SysGlobals
     {
         private static GlSysSettings settings;
         private static string loadedFrom;

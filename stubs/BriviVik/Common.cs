@@ -7,13 +7,14 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Model.Quote;
 using tbnative;
 
 namespace BriviVik.Common
 {
     public static class Serializer
     {
-        public static T XmlDeserializerFromFile<T>(this string filePath)
+        public static T XmlDeserializerFromFile<T>(string filePath)
         {
             if (!File.Exists(filePath))
             {
@@ -25,12 +26,12 @@ namespace BriviVik.Common
             }
         }
 
-        public static void XmlSerializerToFile<T>(this T obj, string filePath)
+        public static void XmlSerializerToFile<T>(T obj, string filePath)
         {
             XmlSerializerToFile(obj, filePath, Encoding.UTF8);
         }
 
-        public static void XmlSerializerToFile<T>(this T obj, string filePath, Encoding encoding)
+        public static void XmlSerializerToFile<T>(T obj, string filePath, Encoding encoding)
         {
             var dir = Path.GetDirectoryName(filePath);
             if (!string.IsNullOrEmpty(dir))
@@ -62,6 +63,56 @@ namespace BriviVik.Common
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
             }
+        }
+    }
+
+    public static class SerializerExtensions
+    {
+        public static T XmlDeserializerFromFile<T>(this string filePath) => Serializer.XmlDeserializerFromFile<T>(filePath);
+
+        public static void XmlSerializerToFile<T>(this T obj, string filePath) => Serializer.XmlSerializerToFile(obj, filePath);
+    }
+
+    public static class GuidExtensions
+    {
+        /// <summary>用作文件名的 Id</summary>
+        public static string ToPathString(this Guid id) => id.ToString("D");
+    }
+
+    public static partial class SysGlobals
+    {
+        /// <summary>自定义板块（用户数据根下 Settings/CustomQuotes.xml）</summary>
+        public static CustomQuoteList CustomQuoteList { get; } = CustomQuoteList.Load();
+    }
+
+    /// <summary>自定义板块分组的列表</summary>
+    public class CustomQuoteList : List<CustomQuoteGroup>
+    {
+        private static string FilePath => Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml");
+
+        internal static CustomQuoteList Load()
+        {
+            var list = new CustomQuoteList();
+            var saved = Serializer.XmlDeserializerFromFile<List<CustomQuoteGroup>>(FilePath);
+            if (saved != null)
+            {
+                list.AddRange(saved);
+            }
+            return list;
+        }
+
+        public void Save() => Serializer.XmlSerializerToFile(new List<CustomQuoteGroup>(this), FilePath);
+
+        public bool TryGet(string groupName, out CustomQuoteGroup group)
+        {
+            group = Find(x => x.Name == groupName);
+            return group != null;
+        }
+
+        public bool TryGetQuoteItem(string id, out CustomQuoteItem item)
+        {
+            item = this.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == id);
+            return item != null;
         }
     }
 
@@ -131,6 +182,25 @@ namespace BriviVik.Common
         {
             EnsureTree();
             return children.TryGetValue(type, out var list) ? list.ToList() : new List<QuotesType>();
+        }
+
+        /// <summary>自定义板块：自定义 → 分组 → 板块</summary>
+        public static QuotesType GetCustomQuoteType(CustomQuoteItem item)
+        {
+            return new QuotesType
+            {
+                CustomGroup = item.GroupName,
+                Type = EQuotesType.Custom,
+                CustomQuotesID = item.ID,
+                Title = item.Title,
+                ParentID = new QuotesType
+                {
+                    Type = EQuotesType.Custom,
+                    Title = item.GroupName,
+                    CustomGroup = item.GroupName,
+                    ParentID = new QuotesType { Type = EQuotesType.Custom, Title = "自定义" },
+                },
+            };
         }
 
         /// <summary>板块内的合约</summary>

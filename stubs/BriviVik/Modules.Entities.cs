@@ -24,7 +24,7 @@ namespace BriviVik.Modules.Entities
         public double PriceTick => NativeCodeProperty.priceTick;
 
         /// <summary>每手股数（股票 100，其余 1）</summary>
-        public long HandShares => CodeID.category == NativeQuoteSource.CategoryStock ? 100 : 1;
+        public long HandShares => CodeID.category == NativeCategory.Stock ? 100 : 1;
 
         /// <summary>指数类的 000 合约</summary>
         public bool IsTB000 => CodeID.code.EndsWith("000");
@@ -82,11 +82,11 @@ namespace BriviVik.Modules.Entities
 
         public string Code => CodeID.code;
 
-        public string Exch => CodeID.exch.ToString();
+        public NativeExchange Exch => CodeID.exch;
 
         public string StrSymbolName => property.StrSymbolName;
 
-        public bool IsOption => CodeID.category == NativeQuoteSource.CategoryOption;
+        public bool IsOption => CodeID.category == NativeCategory.OPTIONS;
 
         public PriceChangeStatus LastPriceIsChanged { get; private set; }
 

@@ -61,4 +61,15 @@ namespace TBUtils.Common
         HK_FUTURES = 128,
         CME = 256,
     }
+
+    public static class FileHelper
+    {
+        public static void DeleteFile(string fileName)
+        {
+            if (System.IO.File.Exists(fileName))
+            {
+                System.IO.File.Delete(fileName);
+            }
+        }
+    }
 }

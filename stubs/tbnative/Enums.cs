@@ -31,22 +31,21 @@ namespace tbnative
 
 namespace tbnative
 {
-    /// <summary>合约分类（同一分类的别名取同值）</summary>
     public enum NativeCategory
     {
-        UnKnown = 0,
-        NCG_UNDEFINED = 0,
-        Futures = 1,
-        cmdtiy = 1,
-        cat_option = 2,
-        OPTIONS = 2,
-        FutureOption = 2,
-        Stock = 3,
-        index = 4,
-        CustomIndices = 5,
-        CustomFutureIndices = 6,
-        Foreign = 7,
-        Spfc = 8,
+        UnKnown,
+        NCG_UNDEFINED,
+        Futures,
+        OPTIONS,
+        FutureOption,
+        cat_option,
+        Stock,
+        index,
+        cmdtiy,
+        Spfc,
+        Foreign,
+        CustomIndices,
+        CustomFutureIndices,
     }
 
     public enum NativeExchange
@@ -57,7 +56,6 @@ namespace tbnative
         CZCE,
         CFFEX,
         INE,
-        GFEX,
         SSE,
         SZSE,
         otTBIndex,
@@ -81,5 +79,12 @@ namespace tbnative
     {
         public int begin;
         public int end;
+    }
+
+    [Flags]
+    public enum NativeOptionExportType
+    {
+        None = 0,
+        CodeInvisibleSec = 1,
     }
 }

@@ -16,9 +16,9 @@ namespace tbnative
         public NativeExchange exch;
         public NativeCategory category;
 
-        public bool IsFutureContract() => category == NativeQuoteSource.CategoryFuture;
+        public bool IsFutureContract() => category == NativeCategory.Futures;
 
-        public bool IsStockContract() => category == NativeQuoteSource.CategoryStock;
+        public bool IsStockContract() => category == NativeCategory.Stock;
 
         public override string ToString() => code + "." + exch;
     }
@@ -80,11 +80,6 @@ namespace tbnative
 
     public static class NativeQuoteSource
     {
-        public const NativeCategory CategoryFuture = NativeCategory.Futures;
-        public const NativeCategory CategoryOption = NativeCategory.cat_option;
-        public const NativeCategory CategoryStock = NativeCategory.Stock;
-        public const NativeCategory CategoryIndex = NativeCategory.index;
-
         private static readonly object sync = new object();
         private static readonly Dictionary<long, NativeCodeProperty> properties = new Dictionary<long, NativeCodeProperty>();
         private static readonly Dictionary<long, NativeTickDeepLevel> ticks = new Dictionary<long, NativeTickDeepLevel>();
@@ -116,7 +111,7 @@ namespace tbnative
                     multiplier = double.Parse(f[6], CultureInfo.InvariantCulture),
                     preClose = double.Parse(f[7], CultureInfo.InvariantCulture),
                 };
-                if (p.codeId.category == CategoryOption)
+                if (p.codeId.category == NativeCategory.OPTIONS)
                 {
                     var o = f[4].Split('|');
                     p.underlying = o[0];
@@ -135,10 +130,10 @@ namespace tbnative
         {
             switch (market)
             {
-                case "期货": return CategoryFuture;
-                case "期权": return CategoryOption;
-                case "股票": return CategoryStock;
-                default: return CategoryIndex;
+                case "期货": return NativeCategory.Futures;
+                case "期权": return NativeCategory.OPTIONS;
+                case "股票": return NativeCategory.Stock;
+                default: return NativeCategory.index;
             }
         }
 
@@ -157,8 +152,8 @@ namespace tbnative
                 bid0 = pre,
                 askVol0 = 10,
                 bidVol0 = 10,
-                openInt = p.codeId.category == CategoryFuture || p.codeId.category == CategoryOption ? 100000 : 0,
-                preOpenInt = p.codeId.category == CategoryFuture || p.codeId.category == CategoryOption ? 100000 : 0,
+                openInt = p.codeId.category == NativeCategory.Futures || p.codeId.category == NativeCategory.OPTIONS ? 100000 : 0,
+                preOpenInt = p.codeId.category == NativeCategory.Futures || p.codeId.category == NativeCategory.OPTIONS ? 100000 : 0,
                 time = DateTime.Now,
             };
         }
