@@ -117,7 +117,6 @@ namespace TB.Quant.Model { internal static class NamespacePlaceholder { } }
 namespace TB.TradeChartResourceLib { internal static class NamespacePlaceholder { } }
 namespace TBAssit { internal static class NamespacePlaceholder { } }
 namespace TBAssit.Common { internal static class NamespacePlaceholder { } }
-namespace TBControl.Core { internal static class NamespacePlaceholder { } }
 namespace TBControls.Common { internal static class NamespacePlaceholder { } }
 namespace TBControls.Core { internal static class NamespacePlaceholder { } }
 namespace TBControls.Core.Forms { internal static class NamespacePlaceholder { } }
@@ -131,7 +130,6 @@ namespace TBControls.TableControl.UI { internal static class NamespacePlaceholde
 namespace TBControls.TableControl.Utils { internal static class NamespacePlaceholder { } }
 namespace TBLog { internal static class NamespacePlaceholder { } }
 namespace TBNative.API { internal static class NamespacePlaceholder { } }
-namespace TBNativeProxy { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Common { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Interfaces { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.Entities.Insert { internal static class NamespacePlaceholder { } }

@@ -1,6 +1,9 @@
 using System;
+using System.Windows.Forms;
 using System.Xml.Serialization;
 using DalnoTia.Modules.Quote.Services;
+using DalnoTia.Modules.Quote.ViewModel.SubItems;
+using TBControls.TableControl.Element;
 
 namespace DalnoTia.Modules.Quote.Model
 {
@@ -11,6 +14,25 @@ namespace DalnoTia.Modules.Quote.Model
     {
         public TemplateColumnItem()
         {
+        }
+
+        /// <summary>
+        /// 表格的一列当前的样子
+        /// </summary>
+        public TemplateColumnItem(string caption, string fieldName, EColumnSource source, int visibleIndex, HorzAlignment headerHAlign, EFixedStyle fixedStyle,
+            bool isVisible, int maxWidth, int width, bool allowBestFit, bool lockWidth, SortOrder sortOrder)
+        {
+            Caption = caption;
+            FieldName = fieldName;
+            Source = (ColumnSource)source;
+            this.visibleIndex = visibleIndex;
+            HeaderHAlign = headerHAlign;
+            FixedStyle = fixedStyle;
+            IsVisible = isVisible;
+            MaxWidth = maxWidth;
+            Width = width;
+            AllowBestFit = allowBestFit;
+            SortOrder = sortOrder;
         }
 
         /// <summary>
@@ -27,6 +49,12 @@ namespace DalnoTia.Modules.Quote.Model
             visibleIndex = source.visibleIndex;
             IsVisible = source.IsVisible;
             Width = source.Width;
+            HeaderHAlign = source.HeaderHAlign;
+            FixedStyle = source.FixedStyle;
+            MaxWidth = source.MaxWidth;
+            AllowBestFit = source.AllowBestFit;
+            AllowFilter = source.AllowFilter;
+            SortOrder = source.SortOrder;
         }
 
         /// <summary>
@@ -54,6 +82,18 @@ namespace DalnoTia.Modules.Quote.Model
         public bool IsVisible { get; set; } = true;
 
         public int Width { get; set; }
+
+        public HorzAlignment HeaderHAlign { get; set; }
+
+        public EFixedStyle FixedStyle { get; set; }
+
+        public int MaxWidth { get; set; }
+
+        public bool AllowBestFit { get; set; } = true;
+
+        public bool AllowFilter { get; set; }
+
+        public SortOrder SortOrder { get; set; }
 
         /// <summary>
         /// 指标列

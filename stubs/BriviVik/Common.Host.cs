@@ -278,17 +278,17 @@ namespace BriviVik.Common
             return value.ToString("0.##", CultureInfo.InvariantCulture);
         }
 
-        public static string GetExchangePlaceName(string exch)
+        public static string GetExchangePlaceName(NativeExchange exch)
         {
             switch (exch)
             {
-                case "SHFE": return "上期所";
-                case "DCE": return "大商所";
-                case "CZCE": return "郑商所";
-                case "CFFEX": return "中金所";
-                case "SSE": return "上交所";
-                case "SZSE": return "深交所";
-                default: return exch;
+                case NativeExchange.SHFE: return "上期所";
+                case NativeExchange.DCE: return "大商所";
+                case NativeExchange.CZCE: return "郑商所";
+                case NativeExchange.CFFEX: return "中金所";
+                case NativeExchange.SSE: return "上交所";
+                case NativeExchange.SZSE: return "深交所";
+                default: return exch.ToString();
             }
         }
 
@@ -385,6 +385,18 @@ namespace BriviVik.Modules.Common.Forms
         public static void ApplyColorSettings()
         {
             LoadColorSettings();
+        }
+    }
+}
+
+namespace BriviVik.Modules.Services.Option
+{
+    public static class ClientUtils
+    {
+        /// <summary>毫秒（自 1970-01-01）转本地时间</summary>
+        public static DateTime LongDateToDateTimeWithMS(long milliseconds)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(milliseconds).ToLocalTime();
         }
     }
 }

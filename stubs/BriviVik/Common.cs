@@ -129,6 +129,8 @@ namespace BriviVik.Common
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
+        public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
+
         private static readonly Dictionary<QuotesType, List<QuotesType>> children = new Dictionary<QuotesType, List<QuotesType>>();
         private static readonly Dictionary<QuotesType, List<NativeCodeProperty>> contracts = new Dictionary<QuotesType, List<NativeCodeProperty>>();
         private static List<QuotesType> firstStep;
@@ -225,5 +227,39 @@ namespace BriviVik.Common.Interface
     /// <summary>宿主识别的模块控件</summary>
     public interface IUserControl
     {
+    }
+}
+
+namespace BriviVik.Common.Interface
+{
+    /// <summary>合约标记位</summary>
+    public enum ECodeMarkID
+    {
+        [System.ComponentModel.Description("标记1")] Mark1 = 1,
+        [System.ComponentModel.Description("标记2")] Mark2,
+        [System.ComponentModel.Description("标记3")] Mark3,
+        [System.ComponentModel.Description("标记4")] Mark4,
+        [System.ComponentModel.Description("标记5")] Mark5,
+        [System.ComponentModel.Description("标记6")] Mark6,
+        [System.ComponentModel.Description("标记7")] Mark7,
+        [System.ComponentModel.Description("标记8")] Mark8,
+        [System.ComponentModel.Description("标记9")] Mark9,
+        [System.ComponentModel.Description("标记10")] Mark10,
+    }
+}
+
+namespace BriviVik.Modules.EntitiesEx
+{
+    public enum ECodeFilterTypeBase
+    {
+        None,
+    }
+
+    public enum 品种类型
+    {
+        期货,
+        期权,
+        股票,
+        指数,
     }
 }

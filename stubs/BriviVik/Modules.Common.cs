@@ -179,3 +179,54 @@ namespace BriviVik.Modules.Common.View.Common
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
     }
 }
+
+namespace BriviVik.Modules.Common.ViewModels
+{
+    using System.Windows.Input;
+
+    /// <summary>可联动的视图模型：所在联动分组及加入、取消分组的命令</summary>
+    public interface IGangedViewModel
+    {
+        IEnumerable<GroupID> GroupIds { get; }
+
+        ICommand SelectGroupCmd { get; }
+
+        ICommand CancelAllGroupCmd { get; }
+    }
+}
+
+namespace BriviVik.Modules.Common
+{
+    using BriviVik.Modules.Common.ViewModels;
+    using TBControls.ExtendToolBar;
+
+    public static class ClientHelper
+    {
+        /// <summary>联动按钮：点开列出各分组，勾选即加入或退出该分组</summary>
+        public static void InitGroupIDControl(DropDownBarItem item, IGangedViewModel viewModel)
+        {
+            item.ToolItem.Click += (s, e) =>
+            {
+                var menu = new ContextMenuStrip();
+                foreach (GroupID id in Enum.GetValues(typeof(GroupID)))
+                {
+                    if (id == GroupID.None)
+                    {
+                        continue;
+                    }
+                    var mi = new ToolStripMenuItem(id.ToString()) { Checked = viewModel.GroupIds.Contains(id), Tag = id };
+                    mi.Click += (o, a) => viewModel.SelectGroupCmd.Execute(((ToolStripMenuItem)o).Tag);
+                    menu.Items.Add(mi);
+                }
+                var cancel = new ToolStripMenuItem("取消联动");
+                cancel.Click += (o, a) => viewModel.CancelAllGroupCmd.Execute(null);
+                menu.Items.Add(cancel);
+                menu.Show(item.ToolItem.Owner, item.DropDownLocation);
+            };
+        }
+
+        public static void CleanupGangedGroupUC(DropDownBarItem item)
+        {
+        }
+    }
+}

@@ -284,3 +284,99 @@ namespace BriviVik.Modules.Services.Option
     {
     }
 }
+
+namespace BriviVik.Modules.Entities.Settings
+{
+    public enum EQuoteSubscribeType
+    {
+        Unknown,
+        Realtime,
+        Real = Realtime,
+        Date,
+        Session,
+        Period,
+        HistoricalDate,
+        HistoricalDay,
+    }
+
+    /// <summary>报价的时段：实时、某日（切片）或起止日期</summary>
+    public class QuoteDatePeriodSetting
+    {
+        public EQuoteSubscribeType QuoteSubscribeType { get; set; }
+
+        public DateTime SectionDate { get; set; }
+
+        public DateTime BeginDate { get; set; }
+
+        public DateTime EndDate { get; set; }
+
+        public string QuoteSubscribeTypeDesc
+        {
+            get
+            {
+                switch (QuoteSubscribeType)
+                {
+                    case EQuoteSubscribeType.Date:
+                    case EQuoteSubscribeType.Session:
+                        return "历史切片";
+                    case EQuoteSubscribeType.Period:
+                        return "阶段统计";
+                    default:
+                        return "实时行情";
+                }
+            }
+        }
+
+        /// <summary>工具条上显示的时段</summary>
+        public string GetQuoteDateInfo()
+        {
+            switch (QuoteSubscribeType)
+            {
+                case EQuoteSubscribeType.Date:
+                case EQuoteSubscribeType.Session:
+                    return SectionDate.ToString("yyyy-MM-dd");
+                case EQuoteSubscribeType.Period:
+                    return BeginDate.ToString("yyyy-MM-dd") + "~" + EndDate.ToString("yyyy-MM-dd");
+                default:
+                    return "阶段统计";
+            }
+        }
+
+        /// <summary>用于文件名的时段</summary>
+        public string GetQuoteDateInfoEx()
+        {
+            switch (QuoteSubscribeType)
+            {
+                case EQuoteSubscribeType.Date:
+                case EQuoteSubscribeType.Session:
+                    return SectionDate.ToString("yyyyMMdd");
+                case EQuoteSubscribeType.Period:
+                    return BeginDate.ToString("yyyyMMdd") + "-" + EndDate.ToString("yyyyMMdd");
+                default:
+                    return DateTime.Now.ToString("yyyyMMddHHmmss");
+            }
+        }
+    }
+
+    /// <summary>深度行情数据中心（历史回放用）</summary>
+    public interface IDepthQuoteDataCenter
+    {
+        QuoteDatePeriodSetting DatePeriodSetting { get; }
+
+        BriviVik.Modules.Services.Futures.IDepthQuoteDataStore DepthQuoteDataStore { get; }
+    }
+
+    /// <summary>行情客户端：按 SPI 订阅快照，设置历史时段</summary>
+    public interface IQuoteAgentClr
+    {
+        int registerSpi(BriviVik.Modules.Services.DepthQuoteService spi);
+
+        void unregisterSpi(int spiId);
+
+        void subscribeSnapshot(int spiId, List<NativeCodeID> codeIDs);
+
+        void unsubscribeSnapshot(int spiId, List<NativeCodeID> codeIDs);
+
+        void setHistoryPeriod(int spiId, bool isHistory, int offsetDay, NativeDatePeriod period);
+    }
+}

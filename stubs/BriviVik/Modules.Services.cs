@@ -20,9 +20,12 @@ namespace BriviVik.Modules.Services.Futures
     public interface IDepthQuoteDataStore
     {
         event EventHandler<DataDeepLevelDataArgs> DataDeepLevelDataChanged;
+
+        /// <summary>写入快照</summary>
+        void AddTickDeepLevel(IEnumerable<NativeTickDeepLevel> tickDeepLevels);
     }
 
-    public class DataManager
+    public partial class DataManager
     {
         public static DataManager Instance { get; } = new DataManager();
 
@@ -33,7 +36,7 @@ namespace BriviVik.Modules.Services.Futures
         public DataCenter DataCenter { get; } = new DataCenter();
     }
 
-    public class DataCenter
+    public partial class DataCenter
     {
         public ContractPropertyData ContractPropertyData { get; } = new ContractPropertyData();
 
@@ -61,6 +64,8 @@ namespace BriviVik.Modules.Services.Futures
         {
             NativeQuoteSource.TicksChanged += OnTicksChanged;
         }
+
+        public void AddTickDeepLevel(IEnumerable<NativeTickDeepLevel> tickDeepLevels) => OnTicksChanged(tickDeepLevels.ToList());
 
         private void OnTicksChanged(List<NativeTickDeepLevel> ticks)
         {
@@ -105,5 +110,137 @@ namespace BriviVik.Modules.Services.Futures
         public void SetTickCustomType(TickDeepLevelEntity entity)
         {
         }
+    }
+}
+
+namespace BriviVik.Modules.Services
+{
+    using BriviVik.Modules.Entities.Settings;
+
+    /// <summary>一个 SPI：收到的历史快照写进它的数据中心，并报告下载进度</summary>
+    public class DepthQuoteService
+    {
+        private readonly IDepthQuoteDataCenter dataCenter;
+
+        public DepthQuoteService(IDepthQuoteDataCenter dataCenter)
+        {
+            this.dataCenter = dataCenter;
+        }
+
+        public int SpiID { get; set; }
+
+        public Action<double> OnHistorySnapshotProgress { get; set; }
+
+        public bool Stopped { get; private set; }
+
+        public void Stop() => Stopped = true;
+
+        /// <summary>行情客户端推来的快照</summary>
+        public void OnSnapshots(List<NativeTickDeepLevel> ticks, double progress)
+        {
+            if (Stopped)
+            {
+                return;
+            }
+            dataCenter.DepthQuoteDataStore.AddTickDeepLevel(ticks);
+            OnHistorySnapshotProgress?.Invoke(progress);
+        }
+    }
+
+    /// <summary>进程内的行情客户端：历史快照由行情源按日期生成</summary>
+    public class QuoteAgentClr : IQuoteAgentClr
+    {
+        private readonly Dictionary<int, DepthQuoteService> spis = new Dictionary<int, DepthQuoteService>();
+        private readonly Dictionary<int, NativeDatePeriod?> periods = new Dictionary<int, NativeDatePeriod?>();
+        private int nextId;
+
+        public int registerSpi(DepthQuoteService spi)
+        {
+            lock (spis)
+            {
+                spis[++nextId] = spi;
+                return nextId;
+            }
+        }
+
+        public void unregisterSpi(int spiId)
+        {
+            lock (spis)
+            {
+                spis.Remove(spiId);
+                periods.Remove(spiId);
+            }
+        }
+
+        public void setHistoryPeriod(int spiId, bool isHistory, int offsetDay, NativeDatePeriod period)
+        {
+            lock (spis)
+            {
+                if (!isHistory)
+                {
+                    periods[spiId] = null;
+                    return;
+                }
+                if (period.begin == int.MaxValue)
+                {
+                    var today = int.Parse(DateTime.Today.ToString("yyyyMMdd"));
+                    period = new NativeDatePeriod { begin = today, end = today };
+                }
+                periods[spiId] = new NativeDatePeriod { begin = NativeQuoteSource.AddTradingDays(period.begin, offsetDay), end = NativeQuoteSource.AddTradingDays(period.end, offsetDay) };
+            }
+        }
+
+        public NativeDatePeriod? GetHistoryPeriod(int spiId)
+        {
+            lock (spis)
+            {
+                return periods.TryGetValue(spiId, out var p) ? p : null;
+            }
+        }
+
+        /// <summary>订阅即按时段生成快照，逐个推给 SPI（进度 0～1）</summary>
+        public void subscribeSnapshot(int spiId, List<NativeCodeID> codeIDs)
+        {
+            DepthQuoteService spi;
+            NativeDatePeriod? period;
+            lock (spis)
+            {
+                if (!spis.TryGetValue(spiId, out spi) || !periods.TryGetValue(spiId, out period) || period == null)
+                {
+                    return;
+                }
+            }
+            var ids = codeIDs.Select(x => x.id).Distinct().ToList();
+            var ticks = ids.Select(id => NativeQuoteSource.GetHistoryTick(id, period.Value.begin, period.Value.end)).Where(x => x != null).ToList();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < ticks.Count; i++)
+                {
+                    spi.OnSnapshots(new List<NativeTickDeepLevel> { ticks[i] }, (i + 1.0) / ticks.Count);
+                }
+                if (ticks.Count == 0)
+                {
+                    spi.OnSnapshots(new List<NativeTickDeepLevel>(), 1);
+                }
+            });
+        }
+
+        public void unsubscribeSnapshot(int spiId, List<NativeCodeID> codeIDs)
+        {
+        }
+    }
+}
+
+namespace BriviVik.Modules.Services.Futures
+{
+    public partial class DataManager
+    {
+        public BriviVik.Modules.Entities.Settings.IQuoteAgentClr MarketDataCenter { get; } = new BriviVik.Modules.Services.QuoteAgentClr();
+    }
+
+    public partial class DataCenter
+    {
+        /// <summary>窗口空闲多久后暂停刷新（毫秒）</summary>
+        public int WindowIdleTime { get; set; } = 60000;
     }
 }

@@ -137,3 +137,52 @@ namespace TBPlus.Services
         public void RefreshReportData(int progress, string note) => ReportDataChanged?.Invoke(this, new ProgressChangedEventArgs(progress, note));
     }
 }
+
+namespace TBPlus.Services.Model.GoodsProperty
+{
+    /// <summary>商品键：合约</summary>
+    public class GoodsKey
+    {
+        public GoodsKey()
+        {
+        }
+
+        public GoodsKey(NativeCodeID codeID)
+        {
+            nCodeID = codeID.id;
+        }
+
+        public long nCodeID { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.TradeUnit
+{
+    /// <summary>公式选股时的常用品种记录</summary>
+    public class QuoteMarkSymbolInfo
+    {
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.Insert
+{
+    using BriviVik.Modules.Common.UIHelpers.Skin;
+
+    public class InsertedEventArgs : EventArgs
+    {
+        public List<GoodsItem> InsertGoodsItems { get; set; } = new List<GoodsItem>();
+
+        public bool UseShift { get; set; }
+    }
+}
+
+namespace BriviVik.Modules.Common.UIHelpers.Skin
+{
+    using TBPlus.Services.Model.GoodsProperty;
+
+    /// <summary>键入选出的商品</summary>
+    public class GoodsItem
+    {
+        public GoodsKey CodeID { get; set; }
+    }
+}

@@ -42,6 +42,20 @@ namespace TBUtils.Common
         }
 
         public static int DpiH(int height) => (int)Math.Round(height * scale);
+
+        public static int DpiW(double width) => (int)Math.Round(width * scale);
+
+        public static int GetDpiAwareX(int x) => (int)Math.Round(x * scale);
+
+        public static int GetDpiAwareY(int y) => (int)Math.Round(y * scale);
+
+        public static Point DpiPt(Point p) => new Point(DpiW(p.X), DpiH(p.Y));
+
+        public static Point DpiPt(int x, int y) => new Point(DpiW(x), DpiH(y));
+
+        public static Size DpiSize(int width, int height) => new Size(DpiW(width), DpiH(height));
+
+        public static System.Windows.Forms.Padding DpiPadding(int left, int top, int right, int bottom) => new System.Windows.Forms.Padding(DpiW(left), DpiH(top), DpiW(right), DpiH(bottom));
     }
 }
 
@@ -70,6 +84,39 @@ namespace TBUtils.Common
             {
                 System.IO.File.Delete(fileName);
             }
+        }
+    }
+}
+
+namespace TBUtils.Common
+{
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Linq;
+
+    public static class NormalCommon
+    {
+        public static string AppFontFamily => System.Drawing.SystemFonts.DefaultFont.FontFamily.Name;
+
+        /// <summary>枚举的（值, 说明）列表</summary>
+        public static List<KeyValuePair<int, string>> ToList(Type enumType)
+        {
+            return Enum.GetValues(enumType).Cast<Enum>().Select(x => new KeyValuePair<int, string>(Convert.ToInt32(x), x.GetDesciption())).ToList();
+        }
+
+        /// <summary>枚举值的 Description 说明，无则为名称</summary>
+        public static string GetDesciption(this Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            var attr = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return attr?.Description ?? value.ToString();
+        }
+
+        public static int GetNDateFromDateTime(DateTime date) => date.Year * 10000 + date.Month * 100 + date.Day;
+
+        public static string UnixMillTimeToSecFormatString(long milliseconds)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(milliseconds).ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss");
         }
     }
 }

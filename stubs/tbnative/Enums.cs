@@ -12,6 +12,8 @@ namespace tbnative
         NMT_NeedNotShowBtn = 8,
         CommonDialog = 16,
         NMTMessageBox = 32,
+        MsgBox = NMTMessageBox,
+        OpenWin = NMT_DefaultShow,
     }
 
     public enum ENotifyMsgLevel
@@ -19,6 +21,8 @@ namespace tbnative
         MsgLevel_Normal = 0,
         NML_Info = 0,
         NMLWarning = 1,
+        Info = NML_Info,
+        Warning = NMLWarning,
         Serious = 2,
         NMLFatal = 3,
     }
@@ -86,5 +90,26 @@ namespace tbnative
     {
         None = 0,
         CodeInvisibleSec = 1,
+    }
+}
+
+namespace tbnative
+{
+    using BriviVik.Modules.Entities;
+    using BriviVik.Modules.Services.Futures;
+
+    public static class OptionHelper
+    {
+        /// <summary>期权标的的行情（非期权或无标的时为 null）</summary>
+        public static TickDeepLevelEntity GetOptionTargetTick(TickDeepLevelEntity tick)
+        {
+            var target = tick?.GetContractProperty()?.GetTargetCodeID();
+            return target == null ? null : DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(target.Value.id);
+        }
+    }
+
+    public static class CNativeEnumConvert
+    {
+        public static string ConvertToName(NativeExchange exch) => exch.ToString();
     }
 }

@@ -211,6 +211,61 @@ namespace tbnative
             }
         }
 
+        /// <summary>yyyyMMdd 日期前后移动若干个交易日（跳过周末）</summary>
+        public static int AddTradingDays(int date, int offset)
+        {
+            var d = DateTime.ParseExact(date.ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            var step = Math.Sign(offset);
+            for (int n = Math.Abs(offset); n > 0;)
+            {
+                d = d.AddDays(step);
+                if (d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday)
+                {
+                    n--;
+                }
+            }
+            return int.Parse(d.ToString("yyyyMMdd"));
+        }
+
+        /// <summary>某日收盘价：由合约与日期确定，昨收上下 5% 以内，按最小变动价位取整</summary>
+        private static double DayClose(NativeCodeProperty p, DateTime day)
+        {
+            var seed = (int)((p.codeId.id * 397) ^ day.ToBinary().GetHashCode());
+            var r = new Random(seed).NextDouble() - 0.5;
+            return Math.Max(p.priceTick, Math.Round(p.preClose * (1 + r / 10) / p.priceTick) * p.priceTick);
+        }
+
+        /// <summary>起止日期（yyyyMMdd）之间的历史快照：开盘为前一日收盘，高低为区间内收盘的高低，量为各日之和</summary>
+        public static NativeTickDeepLevel GetHistoryTick(long id, int begin, int end)
+        {
+            var p = GetProperty(id);
+            if (p == null)
+            {
+                return null;
+            }
+            var first = DateTime.ParseExact(begin.ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            var last = DateTime.ParseExact(Math.Max(begin, end).ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            var pre = DayClose(p, DateTime.ParseExact(AddTradingDays(begin, -1).ToString(), "yyyyMMdd", CultureInfo.InvariantCulture));
+            var tick = new NativeTickDeepLevel { id = id, preClose = pre, open = pre, high = pre, low = pre, last = pre, time = last.AddHours(15) };
+            for (var d = first; d <= last; d = d.AddDays(1))
+            {
+                if (d.DayOfWeek == DayOfWeek.Saturday || d.DayOfWeek == DayOfWeek.Sunday)
+                {
+                    continue;
+                }
+                var close = DayClose(p, d);
+                var vol = new Random((int)id ^ d.DayOfYear).Next(1000, 100000);
+                tick.last = close;
+                tick.high = Math.Max(tick.high, close);
+                tick.low = Math.Min(tick.low, close);
+                tick.totalVol += vol;
+                tick.turnover += vol * close * p.multiplier;
+            }
+            tick.bid0 = tick.last;
+            tick.ask0 = tick.last + p.priceTick;
+            return tick;
+        }
+
         /// <summary>每个已订阅合约的价格按最小变动价位随机游走一步，并推送变化</summary>
         public static void Step()
         {
