@@ -405,7 +405,14 @@ namespace DalnoTia.Modules.Quote.ViewModel
         /// <summary>阶段统计：起止日期之间的行情</summary>
         public void SetHistoryPeriod(DateTime begin, DateTime end, int offsetDay, EQuoteSubscribeType subscribeType)
         {
-            historyQuoteDataManager.CurrentSubscriber?.SetHistoryPeriod(begin, end, offsetDay, subscribeType);
+            var subscriber = historyQuoteDataManager.CurrentSubscriber;
+            if (subscriber == null)
+            {
+                return;
+            }
+            subscriber.SetHistoryPeriod(begin, end, offsetDay, subscribeType);
+            DatePeriodSetting.BeginDate = ShiftDate(begin, offsetDay);
+            DatePeriodSetting.EndDate = ShiftDate(end, offsetDay);
             LoadTickList();
         }
 
@@ -417,8 +424,17 @@ namespace DalnoTia.Modules.Quote.ViewModel
             {
                 return;
             }
-            subscriber.SetHistoryDate(date == DateTime.MinValue ? DateTime.Today : date, offsetDay);
+            date = date == DateTime.MinValue ? DateTime.Today : date;
+            subscriber.SetHistoryDate(date, offsetDay);
+            DatePeriodSetting.SectionDate = ShiftDate(date, offsetDay);
             LoadTickList();
+        }
+
+        /// <summary>前后移动若干个交易日</summary>
+        private static DateTime ShiftDate(DateTime date, int offsetDay)
+        {
+            var day = NativeQuoteSource.AddTradingDays(date.Year * 10000 + date.Month * 100 + date.Day, offsetDay);
+            return new DateTime(day / 10000, day / 100 % 100, day % 100);
         }
 
         public void ClearHistoryPeriod()
