@@ -94,6 +94,15 @@ namespace BriviVik.Base
             }
         }
 
+        /// <summary>记下多个已用名称</summary>
+        public void Cache(IEnumerable<string> names)
+        {
+            foreach (var name in names)
+            {
+                Cache(name);
+            }
+        }
+
         public bool Contains(string name) => names.Contains(name);
 
         /// <summary>下一个未用的“前缀+序号”</summary>

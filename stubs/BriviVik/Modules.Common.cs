@@ -25,6 +25,20 @@ namespace BriviVik.Modules.Common.ViewModels
             IsCleaned = true;
         }
     }
+
+    /// <summary>数据范围设置的视图模型</summary>
+    public class DataRangeSettingViewModel
+    {
+        public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; private set; }
+
+        public TBPlus.Modules.Entities.TradeUnit.KChartGoodsDataSetting KChartGoodsDataSetting { get; private set; }
+
+        public void Init(TBPlus.Modules.Entities.TradeUnit.DataRangeSetting dataRangeSetting, TBPlus.Modules.Entities.TradeUnit.KChartGoodsDataSetting kChartGoodsDataSetting)
+        {
+            DataRangeSetting = dataRangeSetting;
+            KChartGoodsDataSetting = kChartGoodsDataSetting;
+        }
+    }
 }
 
 namespace BriviVik.Modules.Common.Model

@@ -1,5 +1,6 @@
 // Stand-in for the terminal's formula/strategy engine (BriviVik.Modules.KChart.Services, TBPlus tactic services): a plain
-// stand-in that keys formulas by author and code, and writes/reads the signed export file as a plain XML container.
+// stand-in that serves the formulas of the tbnative formula table keyed by author and code, with their settings and parameters,
+// and writes/reads the signed export file as a plain XML container.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -24,23 +25,79 @@ namespace tbnative
 
 namespace BriviVik.Modules.Model.Quote
 {
-    /// <summary>公式</summary>
+    /// <summary>公式：公式表中的一个公式（作者、代码、名称）及其原生公式</summary>
     public class CFuncModel
     {
-        public CNativeStrategyKey NativeStrategyKey { get; set; }
+        public CFuncModel()
+        {
+        }
+
+        public CFuncModel(CNativeStrategy strategy)
+        {
+            nativeStrategy = strategy;
+            Code = strategy.Code;
+            Author = strategy.Author;
+            Name = strategy.Name;
+        }
+
+        public string Code { get; set; }
+
+        public string Author { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>向前引用的K线根数</summary>
+        public int MaxBarBack { get; set; }
+
+        [System.Xml.Serialization.XmlIgnore]
+        public CNativeStrategyKey NativeStrategyKey => new CNativeStrategyKey { Author = Author, Code = Code };
+
+        private CNativeStrategy nativeStrategy;
+
+        /// <summary>原生公式（公式表中有此作者与代码的公式才有）</summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public CNativeStrategy NativeStrategy => nativeStrategy ?? (nativeStrategy = CNativeStrategy.All().FirstOrDefault(x => x.Code == Code && x.Author == Author));
+
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsCompile => NativeStrategy != null;
     }
 }
 
 namespace TBPlus.Modules.Entities.Tactic
 {
+    /// <summary>公式设置：公式与其参数</summary>
     public class CTacticSetting
     {
+        public CTacticSetting()
+        {
+        }
+
         public CTacticSetting(CFuncModel master, bool isDefault)
         {
             Master = master;
+            Parameters = master.NativeStrategy?.Params.Select(x => new CTacticParam { Code = x.name, Value = x.value }).ToList() ?? new List<CTacticParam>();
         }
 
-        public CFuncModel Master { get; }
+        public CFuncModel Master { get; set; }
+
+        public List<CTacticParam> Parameters { get; set; } = new List<CTacticParam>();
+    }
+
+    /// <summary>公式参数：名称与值</summary>
+    public class CTacticParam
+    {
+        public string Code { get; set; }
+
+        public double Value { get; set; }
+
+        public NativeStrategyParam ConvertToDPR() => new NativeStrategyParam { name = Code, value = Value };
+
+        public bool EqualTypeAndCode(CTacticParam other) => other != null && other.Code == Code;
+
+        public void CopyData(CTacticParam other)
+        {
+            Value = other.Value;
+        }
     }
 }
 
@@ -49,19 +106,30 @@ namespace TBPlus.Modules.Interfaces.Tactic
     public interface ITacticManagerService
     {
         CFuncModel GetStrategy(string code, bool includeSystem, string author);
+
+        string GetFormulaDllPath(CFuncModel formula);
+
+        IEnumerable<CFuncModel> GetAllStrategies();
     }
 }
 
 namespace BriviVik.Modules.KChart.Services
 {
-    /// <summary>公式管理：按作者与代码取公式</summary>
+    /// <summary>公式管理：公式表（tbnative 公式表文件）中的公式，按作者与代码取</summary>
     [Export(typeof(ITacticManagerService))]
     public class TacticManagerService : ITacticManagerService
     {
+        /// <summary>作者为空时不限作者；不含系统公式时跳过作者为 System 的公式；没有时返回 null</summary>
         public CFuncModel GetStrategy(string code, bool includeSystem, string author)
         {
-            return string.IsNullOrEmpty(code) ? null : new CFuncModel { NativeStrategyKey = new CNativeStrategyKey { Author = author ?? string.Empty, Code = code } };
+            return GetAllStrategies().FirstOrDefault(x => x.Code == code
+                && (string.IsNullOrEmpty(author) || x.Author == author)
+                && (includeSystem || x.Author != "System"));
         }
+
+        public string GetFormulaDllPath(CFuncModel formula) => CNativeStrategy.CatalogueFile;
+
+        public IEnumerable<CFuncModel> GetAllStrategies() => CNativeStrategy.All().Select(x => new CFuncModel(x));
     }
 
     public class CNativeStrategyKeyComparer : IEqualityComparer<CNativeStrategyKey>

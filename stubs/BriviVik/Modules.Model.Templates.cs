@@ -1,6 +1,10 @@
 // Stand-in for the terminal's BriviVik.Modules.Model.Templates: the template base, owners and the K-line template data and relations.
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
+using BriviVik.Common;
+using TBPlus.Modules.Entities.Tactic;
+using TBPlus.Modules.Entities.TradeUnit;
 
 namespace BriviVik.Modules.Model.Templates
 {
@@ -46,15 +50,26 @@ namespace BriviVik.Modules.Model.Templates
         }
     }
 
-    /// <summary>K线模板内容</summary>
-    public class KChartTemplateItemData
+    /// <summary>K线模板内容：公式设置、数据范围与K线数据设置</summary>
+    public class KChartTemplateItemData : IKChartDataRangeSetting
     {
         public KChartTemplateItemData()
         {
         }
 
+        /// <summary>深复制</summary>
         public KChartTemplateItemData(KChartTemplateItemData source)
         {
+            var copy = Serializer.XmlDeserializer<KChartTemplateItemData>(Serializer.XmlSerializer(source));
+            TacticSettings = copy.TacticSettings;
+            DataRangeSetting = copy.DataRangeSetting;
+            KChartGoodsDataSetting = copy.KChartGoodsDataSetting;
         }
+
+        public List<CTacticSetting> TacticSettings { get; set; } = new List<CTacticSetting>();
+
+        public DataRangeSetting DataRangeSetting { get; set; }
+
+        public KChartGoodsDataSetting KChartGoodsDataSetting { get; set; }
     }
 }

@@ -8,18 +8,23 @@ using System.Linq;
 
 namespace Microsoft.Practices.ServiceLocation
 {
+    /// <summary>服务定位器接口（同 CommonServiceLocator 的接口）</summary>
+    public interface IServiceLocator : CommonServiceLocator.IServiceLocator
+    {
+    }
+
     public static class ServiceLocator
     {
-        public static CommonServiceLocator.IServiceLocator Current => CommonServiceLocator.ServiceLocator.Current;
+        public static IServiceLocator Current => (IServiceLocator)CommonServiceLocator.ServiceLocator.Current;
 
-        public static void SetLocatorProvider(Func<CommonServiceLocator.IServiceLocator> provider)
+        public static void SetLocatorProvider(Func<IServiceLocator> provider)
         {
             CommonServiceLocator.ServiceLocator.SetLocatorProvider(() => provider());
         }
     }
 
     /// <summary>服务定位器：从 MEF 容器取导出</summary>
-    public class MefServiceLocator : CommonServiceLocator.ServiceLocatorImplBase
+    public class MefServiceLocator : CommonServiceLocator.ServiceLocatorImplBase, IServiceLocator
     {
         private readonly CompositionContainer container;
 

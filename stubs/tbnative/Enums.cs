@@ -25,7 +25,17 @@ namespace tbnative
 
     public enum NativePlotType
     {
+        NativePlotType_Number,
+        NativePlotType_String,
         INDEX_LINE,
+    }
+
+    /// <summary>公式执行的加载阶段</summary>
+    public enum NativeLoadStatus
+    {
+        LS_Load,
+        LS_Calc,
+        LS_Finish,
     }
 }
 

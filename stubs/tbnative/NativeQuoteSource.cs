@@ -230,5 +230,45 @@ namespace tbnative
                 TicksChanged?.Invoke(changed);
             }
         }
+
+        #region 历史K线
+
+        /// <summary>
+        /// 日线：往日 count-1 根（以合约编号为种子从昨收向前随机游走，同一合约每次相同）加当日一根（当前快照）。
+        /// </summary>
+        public static List<NativeBar> GetHistoryBars(long id, int count)
+        {
+            var p = GetProperty(id);
+            var t = GetTick(id);
+            var bars = new List<NativeBar>();
+            if (p == null || count <= 0)
+            {
+                return bars;
+            }
+            var random = new Random((int)id);
+            var close = p.preClose;
+            for (int i = 1; i < count; i++)
+            {
+                var open = Math.Max(p.priceTick, Math.Round(close * (1 + (random.NextDouble() - 0.5) * 0.03) / p.priceTick) * p.priceTick);
+                var spread = Math.Abs(open - close) + random.Next(0, 5) * p.priceTick;
+                bars.Insert(0, new NativeBar { date = DateTime.Today.AddDays(-i), open = open, close = close, high = Math.Max(open, close) + spread / 2, low = Math.Max(p.priceTick, Math.Min(open, close) - spread / 2), volume = random.Next(1000, 100000) });
+                close = open;
+            }
+            bars.Add(new NativeBar { date = DateTime.Today, open = t.open, high = t.high, low = t.low, close = t.last, volume = t.totalVol });
+            return bars;
+        }
+
+        #endregion
+    }
+
+    /// <summary>一根K线</summary>
+    public class NativeBar
+    {
+        public DateTime date;
+        public double open;
+        public double high;
+        public double low;
+        public double close;
+        public long volume;
     }
 }

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using BriviVik.Common;
+using System.Xml.Serialization;
 using BriviVik.Modules.Model.Entities;
+using TBPlus.Modules.Entities.Tactic;
+using TBPlus.Modules.Entities.TradeUnit;
 
 namespace BriviVik.Modules.Model.Quote
 {
@@ -14,6 +17,16 @@ namespace BriviVik.Modules.Model.Quote
         /// 配置版本：v1.0 用 VarNames，v2.0 用 Vars
         /// </summary>
         public string Version { get; set; } = "v2.0";
+
+        /// <summary>
+        /// 叠加执行：多个品种放在同一次公式执行中
+        /// </summary>
+        public bool UseOverlay { get; set; }
+
+        /// <summary>
+        /// 叠加执行时每次执行的品种数
+        /// </summary>
+        public int OverGoodsCount { get; set; } = 50;
     }
 
     /// <summary>
@@ -57,13 +70,47 @@ namespace BriviVik.Modules.Model.Quote
         public List<string> VarNames { get; set; }
 
         public List<FormulaVarItem> Vars { get; set; } = new List<FormulaVarItem>();
+
+        /// <summary>
+        /// 公式参数（为空时用公式的缺省参数）
+        /// </summary>
+        public List<CTacticParam> Parameters { get; set; }
+
+        /// <summary>
+        /// 保存前排序用的序号
+        /// </summary>
+        [XmlIgnore]
+        public int Seq { get; set; }
+    }
+
+    /// <summary>
+    /// 公式的一个输出，供勾选
+    /// </summary>
+    public class FormulaVarName
+    {
+        public string VarName { get; set; }
+
+        public tbnative.NativePlotType ValueType { get; set; }
+
+        public EPlotValueFormat Format { get; set; }
+
+        public bool IsChecked { get; set; }
+
+        public FormulaVarItem ConvertTo()
+        {
+            return new FormulaVarItem(VarName, ValueType, Format);
+        }
     }
 
     /// <summary>
     /// 板块的指标设置
     /// </summary>
-    public class QuotesIndexSetting
+    public class QuotesIndexSetting : IKChartDataRangeSetting
     {
+        public DataRangeSetting DataRangeSetting { get; set; }
+
+        public KChartGoodsDataSetting KChartGoodsDataSetting { get; set; }
+
         public QuoteIndexConfig IndexConfig { get; set; } = new QuoteIndexConfig();
 
         public QuotesType QuotesType { get; set; }
