@@ -7,3 +7,5 @@ namespace BriviVik.Modules.Interfaces { internal static class NamespacePlacehold
 namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { } }
 namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Services { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Services.Model.Tactic { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Common.ViewModels { internal static class NamespacePlaceholder { } }

@@ -55,14 +55,14 @@ namespace DalnoTia.Modules.Quote.Model
         }
 
         /// <summary>
-        /// 每组每个公式的每个变量一列；模板有多组时列名带组名
+        /// 每组每个公式的每个变量一列（字段名 IndexData.组Id|公式作者|公式名|指标名）；模板有多组时列名带组名
         /// </summary>
         public List<TemplateColumnItem> Convert(int templateGroupCount)
         {
             return Setting.Groups
                 .SelectMany(g => g.IndexSetting.TacticIndexs.SelectMany(t => t.Vars.Select(v => new TemplateColumnItem
                 {
-                    FieldName = IndexSnapshot.Compose(g.Id, t.TacticAuth, t.TacticCode, v.Name),
+                    FieldName = "IndexData." + IndexSnapshot.Compose(g.Id, t.TacticAuth, t.TacticCode, v.Name),
                     Caption = templateGroupCount > 1 ? g.Name + "." + v.Name : v.Name,
                     Source = ColumnSource.IndexQuote,
                 })))

@@ -7,6 +7,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Entities;
 using BriviVik.Modules.Model.Quote;
 using tbnative;
 
@@ -208,6 +209,24 @@ namespace BriviVik.Common
         {
             EnsureTree();
             return contracts.TryGetValue(type, out var list) ? list.Select(x => x.codeId).ToList() : new List<NativeCodeID>();
+        }
+    }
+}
+
+namespace BriviVik.Common
+{
+    /// <summary>按板块取行情实体</summary>
+    public static class QuotesTypeDatas
+    {
+        /// <summary>
+        /// item 为空时取 type 板块的合约；否则取 type 之下 ID 为 item.ID 的子板块的，或 ID 为 item.ID 的自定义板块的。
+        /// </summary>
+        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, TypeItemEntity item, object x3 = null)
+        {
+            var board = item == null ? type : type?.GetChildQuotesTypes().FirstOrDefault(x => x.NativeSecDataID == item.ID);
+            var codeIds = board != null ? QuotesTypeHelper.GetCodeIDs(board)
+                : SysGlobals.CustomQuoteList.TryGetQuoteItem(item.ID, out var custom) ? custom.CodeList : new List<NativeCodeID>();
+            return codeIds.Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
         }
     }
 }

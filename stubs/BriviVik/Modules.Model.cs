@@ -230,3 +230,18 @@ namespace BriviVik.Modules.Model.Quote
         void ImportQuoteItem(CustomQuoteItem custBoard, bool overrideOnGoods);
     }
 }
+
+namespace BriviVik.Modules.Model.Quote
+{
+    /// <summary>
+    /// 指标定时刷新设置：是否启用、周期（毫秒）与要刷新的板块
+    /// </summary>
+    public class QuoteIndexRefreshSetting
+    {
+        public bool Enabled { get; set; }
+
+        public double Period { get; set; }
+
+        public List<QuotesType> EnabledSectors { get; set; } = new List<QuotesType>();
+    }
+}

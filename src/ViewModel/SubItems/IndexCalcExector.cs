@@ -220,7 +220,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
             FormulaIndexCalculator calculator = new FormulaIndexCalculator(
                 IndexSettingGroup.Id,
                 title,
-                (ExecMode)(IndexSettingGroup.IndexSetting.IndexConfig.UseOverlay ? (int)ExecMode.UseOverlay : (int)ExecMode.NotUseOverlay),
+                (ExecMode)(IndexSettingGroup.IndexSetting.IndexConfig.UseOverlay ? (int)ExecMode.Overlay : (int)ExecMode.Batch),
                 IndexSettingGroup.IndexSetting.IndexConfig.OverGoodsCount,
                 goodsList.ToArray(),
                 stockFormularModelList,
