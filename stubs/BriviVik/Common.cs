@@ -69,6 +69,9 @@ namespace BriviVik.Common
     {
         /// <summary>用户设置目录（用户数据根下的 Settings）</summary>
         public static string TBUserSettingsFile => Path.Combine(Base.CommonWorkDatas.Root, "Settings");
+
+        /// <summary>表格布局目录（用户数据根下的 Layout）</summary>
+        public static string UserLayoutFilePath => Path.Combine(Base.CommonWorkDatas.Root, "Layout");
     }
 
     /// <summary>
@@ -77,6 +80,9 @@ namespace BriviVik.Common
     public static class QuotesTypeHelper
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
+
+        /// <summary>期权市场的板块 ID</summary>
+        public const string OptionSecDataID = "O";
 
         private static readonly Dictionary<QuotesType, List<QuotesType>> children = new Dictionary<QuotesType, List<QuotesType>>();
         private static readonly Dictionary<QuotesType, List<NativeCodeProperty>> contracts = new Dictionary<QuotesType, List<NativeCodeProperty>>();
@@ -155,5 +161,155 @@ namespace BriviVik.Common.Interface
     /// <summary>宿主识别的模块控件</summary>
     public interface IUserControl
     {
+    }
+}
+
+namespace BriviVik.Common
+{
+    using System.Drawing;
+    using BriviVik.Modules.Entities;
+    using BriviVik.Modules.Entities.Option;
+    using tbnative.FutureBiz;
+
+    /// <summary>行情显示的格式与颜色</summary>
+    public static class CommonHelper
+    {
+        private static readonly Color Up = Color.FromArgb(255, 60, 60);
+        private static readonly Color Down = Color.FromArgb(0, 200, 0);
+        private static readonly Color Flat = Color.FromArgb(220, 220, 220);
+
+        /// <summary>按合约最小变动价位的小数位格式化；showSign 时正数带 +</summary>
+        public static string FormatNumberString(double? value, NativeCodeID? codeId, bool showSign = false)
+        {
+            if (value == null || double.IsNaN(value.Value))
+            {
+                return string.Empty;
+            }
+            var tick = codeId.HasValue ? NativeQuoteSource.GetProperty(codeId.Value.id)?.priceTick ?? 0.01 : 0.01;
+            var digits = Math.Max(0, (int)Math.Ceiling(-Math.Log10(tick) - 1e-9));
+            var text = value.Value.ToString("F" + digits);
+            return showSign && value.Value > 0 ? "+" + text : text;
+        }
+
+        /// <summary>0 与空显示为空串</summary>
+        public static object NumericToEmptyString(double? value, bool thousands = false)
+        {
+            return value == null || value.Value == 0 ? string.Empty : value.Value.ToString(thousands ? "N0" : "G");
+        }
+
+        /// <summary>成交量、额：万、亿为单位</summary>
+        public static string TurnOverFormatString(double? value, bool isEmptyZero = false)
+        {
+            if (value == null || isEmptyZero && value.Value == 0)
+            {
+                return string.Empty;
+            }
+            var v = value.Value;
+            return Math.Abs(v) >= 1e8 ? (v / 1e8).ToString("F2") + "亿" : Math.Abs(v) >= 1e4 ? (v / 1e4).ToString("F2") + "万" : v.ToString("F0");
+        }
+
+        public static string OpenIntChgRangeToEmptyString(double value) => value == 0 ? string.Empty : value.ToString("F2") + "%";
+
+        /// <summary>正红、负绿、零为常色</summary>
+        public static Color DataToColor(double value, bool x = false) => value > 0 ? Up : value < 0 ? Down : Flat;
+
+        public static Color DataToColor(Direct direct) => direct == Direct.Buy ? Up : Down;
+
+        /// <summary>价格与昨收比较的颜色</summary>
+        public static Color TickToColor(double price, TickDeepLevelEntity tick, bool x3 = false, bool x4 = false, bool x5 = false)
+        {
+            return tick == null ? Flat : DataToColor(price - tick.PreClose);
+        }
+
+        public static string GetDirectText(Direct direct) => direct == Direct.Buy ? "买" : "卖";
+
+        public static string GetPriceTypeString(PlaceOrderPriceType type)
+        {
+            switch (type)
+            {
+                case PlaceOrderPriceType.BidPrice: return "买价";
+                case PlaceOrderPriceType.AskPrice: return "卖价";
+                case PlaceOrderPriceType.LastPrice: return "最新价";
+                case PlaceOrderPriceType.SpecifyPrice: return "指定价";
+                default: return "对手价";
+            }
+        }
+
+        public static string GetFontSizeText(Enum size)
+        {
+            var names = new[] { "特大", "大", "中", "小", "特小" };
+            var i = Convert.ToInt32(size);
+            return i >= 0 && i < names.Length ? names[i] : size.ToString();
+        }
+
+        /// <summary>两段 XML 不同（忽略空白）时为 true</summary>
+        public static bool CompareXmlString(string a, string b)
+        {
+            string Norm(string s) => string.IsNullOrEmpty(s) ? string.Empty : System.Xml.Linq.XDocument.Parse(s).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+            return Norm(a) != Norm(b);
+        }
+
+        /// <summary>合约代码串（逗号分隔）与其标的代码串</summary>
+        public static void GetCodeStr(List<NativeCodeID> codeIds, ref string showName, ref string targetCode)
+        {
+            if (codeIds == null)
+            {
+                return;
+            }
+            showName = string.Join(",", codeIds.Select(c => c.code));
+            targetCode = string.Join(",", codeIds.Select(c => NativeQuoteSource.GetProperty(c.id)?.underlying).Where(x => x != null).Distinct());
+        }
+    }
+
+    /// <summary>按板块取行情实体</summary>
+    public static class QuotesTypeDatas
+    {
+        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, object x2, object x3)
+        {
+            return QuotesTypeHelper.GetCodeIDs(type).Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
+        }
+    }
+}
+
+namespace BriviVik.Common.CustomQuote
+{
+    /// <summary>自定义板块：用户数据根下 Settings/CustomQuotes.xml，每组一个 ID、名称与合约代码</summary>
+    public static class CustomQuoteHelper
+    {
+        public class CustomQuoteGroup
+        {
+            public string ID { get; set; }
+
+            public string Title { get; set; }
+
+            public List<string> Codes { get; set; } = new List<string>();
+        }
+
+        private static string FilePath => Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml");
+
+        public static List<CustomQuoteGroup> Load()
+        {
+            return FilePath.XmlDeserializerFromFile<List<CustomQuoteGroup>>()
+                ?? new List<CustomQuoteGroup> { new CustomQuoteGroup { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = "自选" } };
+        }
+
+        /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
+        public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)
+        {
+            var groups = Load();
+            var group = groups.FirstOrDefault(g => g.ID == customQuotesID);
+            if (group == null)
+            {
+                return;
+            }
+            foreach (var c in codeIds)
+            {
+                if (!group.Codes.Contains(c.code))
+                {
+                    group.Codes.Add(c.code);
+                }
+            }
+            groups.XmlSerializerToFile(FilePath);
+        }
     }
 }

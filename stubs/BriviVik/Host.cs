@@ -1,10 +1,16 @@
 // Stand-in for the terminal's host shell: the main window that keeps pages as tabs, and IModuleService opening a control
 // in a window or a modal dialog.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using BriviVik.Common.Interface;
+using BriviVik.Modules.Common.View.Common;
+using BriviVik.Modules.Entities;
+using tbnative;
 
 namespace BriviVik.Common.Interface
 {
@@ -43,6 +49,29 @@ namespace BriviVik.Common.Interface
         DialogResult DialogUserControl(Control control, FormOptions options);
 
         void ShowUserControl(Control control, FormOptions options);
+
+        void ShowCompositionCalcForm(Control owner, List<NativeCodeID> codeIds);
+
+        Form ShowConfirmPlaceOrder(object viewModel, PlaceOrderPane pane, out IConfirmPlaceOrder confirmControl);
+
+        DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds);
+    }
+
+    /// <summary>下单确认面板</summary>
+    public interface IConfirmPlaceOrder
+    {
+    }
+
+    /// <summary>参与工作区保存与恢复的模块</summary>
+    public interface IWorkspacePart
+    {
+        bool WorkspaceIsChanged { get; }
+
+        string GetWorkspaceSetting(string workspaceName);
+
+        void LoadWorkspaceSetting(string settingsXml);
+
+        void SaveWorkspaceSetting(string workspaceName);
     }
 }
 
@@ -144,6 +173,46 @@ namespace BriviVik.Common
             }
         }
 
+        /// <summary>宿主登记的组合计算器：由合约建出计算器控件</summary>
+        public static Func<List<NativeCodeID>, Control> CompositionCalcFactory;
+
+        public void ShowCompositionCalcForm(Control owner, List<NativeCodeID> codeIds)
+        {
+            var calc = CompositionCalcFactory?.Invoke(codeIds);
+            if (calc != null)
+            {
+                ShowUserControl(calc, new FormOptions("组合计算") { FormSize = new Size(1200, 500), Owner = owner?.FindForm() });
+            }
+        }
+
+        /// <summary>合约树（期权板块，可勾选）：确定后给出勾选板块的合约</summary>
+        public DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds)
+        {
+            var view = new QuotesTypesView(true, true, null, QuotesTypeHelper.OptionSecDataID, null, false, true, true) { Text = "合约树" };
+            var result = DialogUserControl(view, new FormOptions(view.Text) { FormSize = view.Size, Owner = owner?.FindForm() });
+            if (result == DialogResult.OK)
+            {
+                codeIds = view.CheckedQuotesTypes.SelectMany(QuotesTypeHelper.GetCodeIDs).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>下单确认窗口：列出视图模型的 RspPlaceOrderList，确认时执行其 SendPlaceOrderCmd</summary>
+        public Form ShowConfirmPlaceOrder(object viewModel, PlaceOrderPane pane, out IConfirmPlaceOrder confirmControl)
+        {
+            var view = new ConfirmPlaceOrderView(viewModel);
+            confirmControl = view;
+            var form = CreateForm(view, new FormOptions("确认下单") { FormSize = new Size(620, 320) });
+            form.Shown += (s, e) =>
+            {
+                if (DialogHandler != null)
+                {
+                    form.DialogResult = DialogHandler(form);
+                }
+            };
+            return form;
+        }
+
         public void ShowUserControl(Control control, FormOptions options)
         {
             var form = CreateForm(control, options);
@@ -155,6 +224,35 @@ namespace BriviVik.Common
             {
                 form.Show(options.Owner);
             }
+        }
+    }
+}
+
+namespace BriviVik.Common
+{
+    /// <summary>下单确认面板：委托列表、账户信息、确认与取消按钮（按属性名绑到视图模型）</summary>
+    public class ConfirmPlaceOrderView : UserControl, IConfirmPlaceOrder
+    {
+        public ConfirmPlaceOrderView(object viewModel)
+        {
+            var props = TypeDescriptor.GetProperties(viewModel);
+            var grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AutoGenerateColumns = false, RowHeadersVisible = false };
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "TradeId", HeaderText = "账户" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "Code", HeaderText = "合约" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "ShowPlacePrice", HeaderText = "价格" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "Quantity", HeaderText = "数量" });
+            grid.DataSource = props["RspPlaceOrderList"]?.GetValue(viewModel);
+            var info = new Label { Dock = DockStyle.Top, Height = 24, Text = props["SelectedTradeInfo"]?.GetValue(viewModel) as string };
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
+            var cancel = new Button { Text = "取消", DialogResult = DialogResult.Cancel };
+            var ok = new Button { Text = "确认下单", Name = "btnConfirm" };
+            ok.Click += (s, e) => (props["SendPlaceOrderCmd"]?.GetValue(viewModel) as System.Windows.Input.ICommand)?.Execute(null);
+            cancel.Click += (s, e) => ParentForm.DialogResult = DialogResult.Cancel;
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            Controls.Add(grid);
+            Controls.Add(info);
+            Controls.Add(buttons);
         }
     }
 }

@@ -25,6 +25,16 @@ namespace BriviVik.Modules.Common.ViewModels
             IsCleaned = true;
         }
     }
+
+    /// <summary>可接收联动消息的视图模型</summary>
+    public class BaseGangedViewModel : ViewModelCore
+    {
+        public List<BaseGangedViewModel> SubGangedViewModelList { get; } = new List<BaseGangedViewModel>();
+
+        public virtual void ReceiveGangedMsg(tbnative.FutureBiz.GangedMsg gangedMsg)
+        {
+        }
+    }
 }
 
 namespace BriviVik.Modules.Common.Model
@@ -53,6 +63,21 @@ namespace BriviVik.Modules.Common.View.Common
         private readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, ShowNodeToolTips = true };
         private readonly bool leafOnly;
         private bool loaded;
+
+        private readonly string nativeRootId;
+        private readonly bool showNative = true;
+        private readonly bool showCustom;
+
+        /// <summary>
+        /// 可只列某个一级板块（nativeRootId，如期权 O）之下的板块；showNative 为 false 时不列行情源板块；showCustom 时列出自定义板块。
+        /// </summary>
+        public QuotesTypesView(bool leafOnly, bool checkable, bool? showNative, string nativeRootId, string customRootId, bool showCustom, bool x7, bool x8)
+            : this(leafOnly, checkable)
+        {
+            this.showNative = showNative ?? true;
+            this.nativeRootId = nativeRootId;
+            this.showCustom = showCustom;
+        }
 
         public QuotesTypesView(bool leafOnly, bool checkable)
         {
@@ -90,7 +115,16 @@ namespace BriviVik.Modules.Common.View.Common
                 return;
             }
             loaded = true;
-            foreach (var type in QuotesTypeHelper.GetAllFirstStepQuoteTypes())
+            if (showCustom)
+            {
+                var root = new TreeNode("自定义") { Tag = new QuotesType { Title = "自定义", Type = EQuotesType.CustomQuotes } };
+                foreach (var g in BriviVik.Common.CustomQuote.CustomQuoteHelper.Load())
+                {
+                    root.Nodes.Add(new TreeNode(g.Title) { Tag = new QuotesType { Title = g.Title, CustomQuotesID = g.ID, Type = EQuotesType.CustomQuotes, ParentID = (QuotesType)root.Tag } });
+                }
+                tree.Nodes.Add(root);
+            }
+            foreach (var type in QuotesTypeHelper.GetAllFirstStepQuoteTypes().Where(t => showNative && (nativeRootId == null || t.NativeSecDataID == nativeRootId)))
             {
                 var node = CreateNode(type);
                 if (node != null)
@@ -177,5 +211,142 @@ namespace BriviVik.Modules.Common.View.Common
         }
 
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
+    }
+}
+
+namespace BriviVik.Modules.Common
+{
+    using System.Drawing;
+    using BriviVik.Common.Interface;
+    using BriviVik.Modules.Entities;
+    using Microsoft.Practices.ServiceLocation;
+    using tbnative;
+
+    /// <summary>插入商品（键盘精灵）的一项</summary>
+    public class InsertGoodsItem
+    {
+        public InsertGoodsCode CodeID { get; set; }
+    }
+
+    public class InsertGoodsCode
+    {
+        public InsertNativeCode nCodeID { get; set; }
+    }
+
+    public class InsertNativeCode
+    {
+        public NativeCodeID CodeID { get; set; }
+
+        public NativeCodeID GetCodeID() => CodeID;
+    }
+
+    /// <summary>键盘精灵：按代码或名称查合约，选中后交给插入回调</summary>
+    public class InsertGoodsView : UserControl
+    {
+        private readonly TextBox input = new TextBox { Dock = DockStyle.Top, Name = "input" };
+        private readonly ListBox list = new ListBox { Dock = DockStyle.Fill, Name = "list" };
+        private readonly bool optionOnly;
+
+        public InsertGoodsView(string text, bool optionOnly)
+        {
+            this.optionOnly = optionOnly;
+            Size = new Size(300, 360);
+            Controls.Add(list);
+            Controls.Add(input);
+            input.TextChanged += (s, e) => Search();
+            input.KeyDown += (s, e) =>
+            {
+                if (e.KeyCode == Keys.Enter && list.Items.Count > 0)
+                {
+                    list.SelectedIndex = Math.Max(0, list.SelectedIndex);
+                    ParentForm.DialogResult = DialogResult.OK;
+                }
+            };
+            list.DoubleClick += (s, e) => ParentForm.DialogResult = DialogResult.OK;
+            input.Text = text;
+            Search();
+        }
+
+        private void Search()
+        {
+            var key = input.Text.Trim();
+            list.Items.Clear();
+            foreach (var p in NativeQuoteSource.Contracts.Where(p => (!optionOnly || p.codeId.category == NativeQuoteSource.CategoryOption)
+                && (key.Length == 0 || p.codeId.code.StartsWith(key, StringComparison.OrdinalIgnoreCase) || p.symbolName.Contains(key))).Take(50))
+            {
+                list.Items.Add(new Tuple<string, NativeCodeID>(p.codeId.code + "  " + p.symbolName, p.codeId));
+            }
+            list.DisplayMember = "Item1";
+        }
+
+        public NativeCodeID? Selected => (list.SelectedItem as Tuple<string, NativeCodeID>)?.Item2;
+    }
+
+    public static class ClientHelper
+    {
+        private static List<InsertGoodsItem> ShowInsertGoods(string text, bool optionOnly)
+        {
+            var view = new InsertGoodsView(text, optionOnly);
+            var ok = ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(view, new FormOptions("键盘精灵") { FormSize = view.Size, PressEscKeyToClose = true }) == DialogResult.OK;
+            return ok && view.Selected.HasValue ? new List<InsertGoodsItem> { new InsertGoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
+        }
+
+        private static bool IsSearchKey(Keys key) => key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key >= Keys.NumPad0 && key <= Keys.NumPad9;
+
+        private static string KeyText(Keys key) => key >= Keys.NumPad0 && key <= Keys.NumPad9 ? ((char)('0' + key - Keys.NumPad0)).ToString() : ((char)key).ToString().ToLowerInvariant();
+
+        /// <summary>按下字母或数字时打开键盘精灵；返回是否处理了按键</summary>
+        public static bool ShowInsertGoodsTactic(KeyEventArgs e, TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x4, bool x5, bool x6)
+        {
+            if (e.Modifiers != Keys.None || !IsSearchKey(e.KeyCode))
+            {
+                return false;
+            }
+            var items = ShowInsertGoods(KeyText(e.KeyCode), false);
+            if (items != null)
+            {
+                inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items });
+            }
+            return true;
+        }
+
+        public static void ShowInsertGoodsTactic(TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x3, bool x4, bool x5)
+        {
+            var items = ShowInsertGoods(string.Empty, false);
+            if (items != null)
+            {
+                inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items });
+            }
+        }
+
+        public static void ShowInsertGoodsTactic(Keys key, ZenleTec.Modules.Entities.Insert.ESearchType type, EventHandler<ZenleTec.Modules.Interfaces.Insert.InsertedEventArgs> inserted)
+        {
+            if (IsSearchKey(key))
+            {
+                var items = ShowInsertGoods(KeyText(key), true);
+                if (items != null)
+                {
+                    inserted(null, new ZenleTec.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items });
+                }
+            }
+        }
+
+        public static void ShowInsertGoodsTactic(ZenleTec.Modules.Entities.Insert.ESearchType type, EventHandler<ZenleTec.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x3)
+        {
+            var items = ShowInsertGoods(string.Empty, type == ZenleTec.Modules.Entities.Insert.ESearchType.Option);
+            if (items != null)
+            {
+                inserted(null, new ZenleTec.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items });
+            }
+        }
+    }
+
+    public static class FormHelper
+    {
+        /// <summary>在宿主窗口中打开模块控件</summary>
+        public static void ShowForm(BriviVik.Common.ModuleItemInfo item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9, bool x10)
+        {
+            ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(item?.ModuleTitle ?? control.Text) { FormSize = new Size(900, 560), Owner = owner });
+        }
     }
 }

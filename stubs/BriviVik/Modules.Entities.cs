@@ -1,6 +1,7 @@
 // Stand-in for the terminal's BriviVik.Modules.Entities: contract properties and the tick entities built from the quote source's snapshots.
 using System;
 using System.Collections.Generic;
+using BriviVik.Modules.Common.Forms;
 using tbnative;
 
 namespace BriviVik.Modules.Entities
@@ -21,6 +22,18 @@ namespace BriviVik.Modules.Entities
         public string StrSymbolName => NativeCodeProperty.symbolName;
 
         public double PriceTick => NativeCodeProperty.priceTick;
+
+        /// <summary>合约乘数</summary>
+        public double NContractUnit => NativeCodeProperty.multiplier;
+
+        /// <summary>每点价值（乘数已含在 NContractUnit 中）</summary>
+        public double FBigPointValue => 1;
+
+        /// <summary>期权到期日</summary>
+        public DateTime ExpiredDate => NativeCodeProperty.expireDate;
+
+        /// <summary>期权的标的合约</summary>
+        public NativeCodeID GetTargetCodeID() => NativeQuoteSource.FindProperty(NativeCodeProperty.underlying)?.codeId ?? CodeID;
     }
 
     /// <summary>一个合约的深度行情：快照与其派生值</summary>
@@ -37,7 +50,8 @@ namespace BriviVik.Modules.Entities
 
         public void SetTick(NativeTickDeepLevel newTick)
         {
-            LastPriceIsChanged = newTick.last != tick.last;
+            LastPriceIsChanged = newTick.last > tick.last ? PriceChangeStatus.Increase
+                : newTick.last < tick.last ? PriceChangeStatus.Decrease : LastPriceIsChanged;
             tick = newTick;
         }
 
@@ -53,7 +67,20 @@ namespace BriviVik.Modules.Entities
 
         public bool IsOption => CodeID.category == NativeQuoteSource.CategoryOption;
 
-        public bool LastPriceIsChanged { get; private set; }
+        /// <summary>最新价的变动（闪烁用，复位后为 None）</summary>
+        public PriceChangeStatus LastPriceIsChanged { get; private set; }
+
+        public void ResetLastPriceIsChanged() => LastPriceIsChanged = PriceChangeStatus.None;
+
+        /// <summary>今结算：收盘前为最新价</summary>
+        public double SettlePrice => tick.last;
+
+        public string StrExpiredDate => IsOption ? property.ExpiredDate.ToString("yyyy-MM-dd") : string.Empty;
+
+        /// <summary>期权标的的名称</summary>
+        public string GetTargetName() => IsOption ? NativeQuoteSource.GetProperty(property.GetTargetCodeID().id)?.symbolName : string.Empty;
+
+        public TickDeepLevelEntity GetOptionTargetTick() => OptionHelper.GetOptionTargetTick(this);
 
         public double Last => tick.last;
 
@@ -68,10 +95,10 @@ namespace BriviVik.Modules.Entities
         public double PreClose => tick.preClose;
 
         /// <summary>涨跌</summary>
-        public double FluctuationCSpread => tick.last - tick.preClose;
+        public double FluctuationC => tick.last - tick.preClose;
 
-        /// <summary>涨跌幅（%）</summary>
-        public double FluctuationC => tick.preClose == 0 ? 0 : (tick.last - tick.preClose) / tick.preClose * 100;
+        /// <summary>涨跌幅（比值，0.0123 即 1.23%）</summary>
+        public double FluctuationCSpread => tick.preClose == 0 ? 0 : (tick.last - tick.preClose) / tick.preClose;
 
         public long TotalVol => tick.totalVol;
 
@@ -119,21 +146,5 @@ namespace BriviVik.Modules.Entities.Quote
         public string FormattedContracts { get; set; }
 
         public List<ConstituentWeightItem> ConstituentWeightItems { get; } = new List<ConstituentWeightItem>();
-    }
-}
-
-namespace BriviVik.Modules.Entities
-{
-    /// <summary>组合单的一条腿</summary>
-    public class CompositionOrderEntity
-    {
-    }
-}
-
-namespace BriviVik.Modules.Services.Option
-{
-    /// <summary>组合到期损益的计算点</summary>
-    public class CreatePointsMultiProfitLoss
-    {
     }
 }

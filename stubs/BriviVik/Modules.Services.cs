@@ -31,6 +31,9 @@ namespace BriviVik.Modules.Services.Futures
         }
 
         public DataCenter DataCenter { get; } = new DataCenter();
+
+        /// <summary>交易中心</summary>
+        public tbnative.FutureBiz.TradeCenter TradeCenterClr { get; } = new tbnative.FutureBiz.TradeCenter();
     }
 
     public class DataCenter
@@ -38,6 +41,21 @@ namespace BriviVik.Modules.Services.Futures
         public ContractPropertyData ContractPropertyData { get; } = new ContractPropertyData();
 
         public MarketDataDeepLevelData MarketDataDeepLevelData { get; } = new MarketDataDeepLevelData();
+
+        public TradeAccountData TradeAccountData { get; } = new TradeAccountData();
+    }
+
+    /// <summary>登录的交易账户：读自 Data/accounts.csv（账号,经纪商,可用）</summary>
+    public class TradeAccountData
+    {
+        public event EventHandler<tbnative.FutureBiz.TradeAccountArgs> TradeAccountDataChanged;
+
+        public List<TradeAccountEntity> GetTradeAccountList()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(new Uri(typeof(TradeAccountData).Assembly.CodeBase).LocalPath), "Data", "accounts.csv");
+            return System.IO.File.ReadAllLines(file).Where(l => l.Length > 0 && l[0] != '#').Select(l => l.Split(','))
+                .Select(f => new TradeAccountEntity { TradeId = f[0], Broker = f[1], IsEnabled = f[2] == "1" }).ToList();
+        }
     }
 
     public class ContractPropertyData

@@ -32,3 +32,42 @@ namespace DevExpress.Mvvm
         }
     }
 }
+
+namespace DevExpress.Mvvm
+{
+    /// <summary>执行一个动作的命令</summary>
+    public class DelegateCommand : System.Windows.Input.ICommand
+    {
+        private readonly Action execute;
+
+        public DelegateCommand(Action execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => execute();
+
+        public void Execute() => execute();
+    }
+
+    /// <summary>带参数的命令</summary>
+    public class DelegateCommand<T> : System.Windows.Input.ICommand
+    {
+        private readonly Action<T> execute;
+
+        public DelegateCommand(Action<T> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => execute((T)parameter);
+    }
+}

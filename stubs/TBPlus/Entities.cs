@@ -1,4 +1,8 @@
-// Stand-in for the terminal's TBPlus entities: the pattern (mode) items of the strategy creator.
+// Stand-in for the terminal's TBPlus entities: the pattern (mode) items of the strategy creator, the insert-goods search
+// types and results, and the indicator (tactic) settings.
+using System;
+using System.Collections.Generic;
+
 namespace TBPlus.Modules.Entities.StrategyCreator
 {
     public class CPatternItem
@@ -6,5 +10,48 @@ namespace TBPlus.Modules.Entities.StrategyCreator
         public string StrategyName { get; set; }
 
         public string StrategyDesc { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.Entities.Insert
+{
+    [Flags]
+    public enum ESearchType
+    {
+        StkContract = 1,
+        PlexContract = 2,
+        SpecialShow = 4,
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.Insert
+{
+    public class InsertedEventArgs : EventArgs
+    {
+        public List<BriviVik.Modules.Common.InsertGoodsItem> InsertGoodsItems { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.Entities.Tactic
+{
+    public class TacticParameter
+    {
+        public string Name { get; set; }
+
+        public string Value { get; set; }
+    }
+
+    /// <summary>指标设置：指标代码与参数</summary>
+    public class CTacticSetting
+    {
+        public CTacticSetting(string code, List<TacticParameter> parameters)
+        {
+            Code = code;
+            Parameters = parameters;
+        }
+
+        public string Code { get; }
+
+        public List<TacticParameter> Parameters { get; }
     }
 }

@@ -42,5 +42,21 @@ namespace TBUtils.Common
         }
 
         public static int DpiH(int height) => (int)Math.Round(height * scale);
+
+        public static float ScaleX => scale;
+
+        public static float ScaleY => scale;
+
+        public static int GetDpiAwareY(int y) => DpiH(y);
+
+        public static Size DpiSize(int width, int height) => new Size((int)Math.Round(width * scale), DpiH(height));
+
+        public static Rectangle DpiRect(int x, int y, int width, int height) => new Rectangle((int)Math.Round(x * scale), DpiH(y), (int)Math.Round(width * scale), DpiH(height));
+    }
+
+    public static class NormalCommon
+    {
+        /// <summary>界面字体</summary>
+        public static FontFamily AppFontFamily => SystemFonts.DefaultFont.FontFamily;
     }
 }

@@ -12,6 +12,7 @@ namespace tbnative
         NMT_NeedNotShowBtn = 8,
         CommonDialog = 16,
         NMTMessageBox = 32,
+        NMTDialog = 64,
     }
 
     public enum ENotifyMsgLevel

@@ -105,7 +105,8 @@ namespace tbnative
                     p.underlying = o[0];
                     p.isCall = o[1] == "C";
                     p.strike = double.Parse(o[2], CultureInfo.InvariantCulture);
-                    p.expireDate = DateTime.ParseExact(o[3], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                    p.expireDate = o[3][0] == '+' ? DateTime.Today.AddDays(int.Parse(o[3].Substring(1)))
+                        : DateTime.ParseExact(o[3], "yyyy-MM-dd", CultureInfo.InvariantCulture);
                     p.variety = o[0];
                 }
                 properties.Add(p.codeId.id, p);

@@ -1,0 +1,22 @@
+// Stand-in for ZenleTec's insert-goods (keyboard search) search types and result arguments.
+using System;
+using System.Collections.Generic;
+using BriviVik.Modules.Common;
+
+namespace ZenleTec.Modules.Entities.Insert
+{
+    [Flags]
+    public enum ESearchType
+    {
+        Futures = 1,
+        Option = 2,
+    }
+}
+
+namespace ZenleTec.Modules.Interfaces.Insert
+{
+    public class InsertedEventArgs : EventArgs
+    {
+        public List<InsertGoodsItem> InsertGoodsItems { get; set; }
+    }
+}
