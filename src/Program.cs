@@ -19,7 +19,16 @@ namespace DalnoTia.Modules.Quote
             var container = new CompositionContainer(catalog);
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
 
+            ModuleService.CompositionCalcFactory = codeIds =>
+            {
+                var calc = new View.Option.CompositionCalc();
+                calc.AddData(codeIds);
+                return calc;
+            };
+
             AppHelper.CMainForm = new CMainForm();
+            AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
+            AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
             Application.Run(AppHelper.CMainForm);
         }
     }

@@ -298,12 +298,17 @@ namespace BriviVik.Modules.Common
 
 namespace BriviVik.Modules.Common.DevExpressEx
 {
-    /// <summary>带按内容调列宽的表格视图</summary>
+    /// <summary>终端的表格视图</summary>
     public class GridViewEx : GridView
     {
-        public void BestFitColumnContentWidth()
+    }
+
+    public static class GridViewExtensions
+    {
+        /// <summary>按内容调列宽</summary>
+        public static void BestFitColumnContentWidth(this GridView view)
         {
-            BestFitColumns();
+            view.BestFitColumns();
         }
     }
 
