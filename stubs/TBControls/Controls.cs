@@ -13,6 +13,9 @@ namespace TBControls
         {
             DoubleBuffered = true;
         }
+
+        /// <summary>不自动调整大小时，首选大小就是设定的大小（表格布局的自动行按它排）</summary>
+        public override Size GetPreferredSize(Size proposedSize) => AutoSize ? base.GetPreferredSize(proposedSize) : Size;
     }
 
     /// <summary>竖排的标签条：画出所连 TabControl 的页名，点击切页</summary>

@@ -56,6 +56,13 @@ namespace DalnoTia.Modules.Quote.View.SubItems
             {
                 numDays.Maximum = Math.Max(viewModel.MaxValidDays, 0);
             }
+            foreach (var control in new Control[] { numDays, numVolatility, chkNoExpire })
+            {
+                foreach (Binding binding in control.DataBindings)
+                {
+                    binding.ReadValue();
+                }
+            }
         }
 
         public void SetTheme(ThemeType themeType)
