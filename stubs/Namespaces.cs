@@ -23,3 +23,5 @@ namespace TBPlus.Services.Model.GoodsProperty { internal static class NamespaceP
 namespace TB.Controls.TableControl { internal static class NamespacePlaceholder { } }
 namespace TBControl { internal static class NamespacePlaceholder { } }
 namespace TBAssit { internal static class NamespacePlaceholder { } }
+namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Services { internal static class NamespacePlaceholder { } }

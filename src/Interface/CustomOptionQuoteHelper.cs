@@ -32,7 +32,7 @@ namespace DalnoTia.Modules.Quote.Interface
         public static NativeCodeProperty GetCall(NativeCodeID codeId)
         {
             var p = NativeQuoteSource.GetProperty(codeId.id);
-            if (p == null || p.codeId.category != NativeQuoteSource.CategoryOption)
+            if (p == null || p.codeId.category != NativeCategory.OPTIONS)
             {
                 return null;
             }

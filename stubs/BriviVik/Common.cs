@@ -7,13 +7,14 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Model.Quote;
 using tbnative;
 
 namespace BriviVik.Common
 {
     public static class Serializer
     {
-        public static T XmlDeserializerFromFile<T>(this string filePath)
+        public static T XmlDeserializerFromFile<T>(string filePath)
         {
             if (!File.Exists(filePath))
             {
@@ -25,12 +26,12 @@ namespace BriviVik.Common
             }
         }
 
-        public static void XmlSerializerToFile<T>(this T obj, string filePath)
+        public static void XmlSerializerToFile<T>(T obj, string filePath)
         {
             XmlSerializerToFile(obj, filePath, Encoding.UTF8);
         }
 
-        public static void XmlSerializerToFile<T>(this T obj, string filePath, Encoding encoding)
+        public static void XmlSerializerToFile<T>(T obj, string filePath, Encoding encoding)
         {
             var dir = Path.GetDirectoryName(filePath);
             if (!string.IsNullOrEmpty(dir))
@@ -62,6 +63,101 @@ namespace BriviVik.Common
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
             }
+        }
+    }
+
+    public static class SerializerExtensions
+    {
+        public static T XmlDeserializerFromFile<T>(this string filePath) => Serializer.XmlDeserializerFromFile<T>(filePath);
+
+        public static void XmlSerializerToFile<T>(this T obj, string filePath) => Serializer.XmlSerializerToFile(obj, filePath);
+    }
+
+    public static class GuidExtensions
+    {
+        /// <summary>用作文件名的 Id</summary>
+        public static string ToPathString(this Guid id) => id.ToString("D");
+    }
+
+    public static class SysGlobals
+    {
+        private static string loadedRoot;
+        private static GlSysSettings settings;
+
+        /// <summary>自定义板块（用户数据根下 Settings/CustomQuotes.xml）</summary>
+        public static CustomQuoteList CustomQuoteList { get; } = CustomQuoteList.Load();
+
+        private static string QuoteSettingsFile => Path.Combine(SystemConfig.TBUserSettingsFile, "SysQuoteSettings.xml");
+
+        /// <summary>全局设置（用户数据根改变时重读）</summary>
+        public static GlSysSettings GlSysSettings
+        {
+            get
+            {
+                if (settings == null || loadedRoot != Base.CommonWorkDatas.Root)
+                {
+                    loadedRoot = Base.CommonWorkDatas.Root;
+                    settings = new GlSysSettings { SysQuoteSettings = Serializer.XmlDeserializerFromFile<SysQuoteSettings>(QuoteSettingsFile) ?? new SysQuoteSettings() };
+                }
+                return settings;
+            }
+        }
+
+        public static void SaveSysQuoteSettings()
+        {
+            Serializer.XmlSerializerToFile(GlSysSettings.SysQuoteSettings, QuoteSettingsFile);
+        }
+    }
+
+    public class SysFacadeSettings
+    {
+        public ThemeType SysThemeType { get; set; } = ThemeType.Black;
+    }
+
+    public class SysQuoteSettings
+    {
+        /// <summary>T 型报价的字号</summary>
+        public TBFontSize FQSelectedSizeTypeT { get; set; } = TBFontSize.x2;
+
+        /// <summary>T 型报价是否加粗</summary>
+        public bool FQFontIsBoldT { get; set; }
+    }
+
+    public class GlSysSettings
+    {
+        public SysFacadeSettings SysFacadeSettings { get; set; } = new SysFacadeSettings();
+
+        public SysQuoteSettings SysQuoteSettings { get; set; } = new SysQuoteSettings();
+    }
+
+    /// <summary>自定义板块分组的列表</summary>
+    public class CustomQuoteList : List<CustomQuoteGroup>
+    {
+        private static string FilePath => Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml");
+
+        internal static CustomQuoteList Load()
+        {
+            var list = new CustomQuoteList();
+            var saved = Serializer.XmlDeserializerFromFile<List<CustomQuoteGroup>>(FilePath);
+            if (saved != null)
+            {
+                list.AddRange(saved);
+            }
+            return list;
+        }
+
+        public void Save() => Serializer.XmlSerializerToFile(new List<CustomQuoteGroup>(this), FilePath);
+
+        public bool TryGet(string groupName, out CustomQuoteGroup group)
+        {
+            group = Find(x => x.Name == groupName);
+            return group != null;
+        }
+
+        public bool TryGetQuoteItem(string id, out CustomQuoteItem item)
+        {
+            item = this.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == id);
+            return item != null;
         }
     }
 
@@ -110,7 +206,7 @@ namespace BriviVik.Common
                 contracts[level1] = inMarket;
                 foreach (var byExch in inMarket.GroupBy(x => x.codeId.exch))
                 {
-                    var level2 = new QuotesType { Title = byExch.Key, NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
+                    var level2 = new QuotesType { Title = byExch.Key.ToString(), NativeSecDataID = market[1] + "." + byExch.Key, Type = level1.Type, ParentID = level1 };
                     children[level1].Add(level2);
                     children[level2] = new List<QuotesType>();
                     contracts[level2] = byExch.ToList();
@@ -137,6 +233,25 @@ namespace BriviVik.Common
         {
             EnsureTree();
             return children.TryGetValue(type, out var list) ? list.ToList() : new List<QuotesType>();
+        }
+
+        /// <summary>自定义板块：自定义 → 分组 → 板块</summary>
+        public static QuotesType GetCustomQuoteType(CustomQuoteItem item)
+        {
+            return new QuotesType
+            {
+                CustomGroup = item.GroupName,
+                Type = EQuotesType.Custom,
+                CustomQuotesID = item.ID,
+                Title = item.Title,
+                ParentID = new QuotesType
+                {
+                    Type = EQuotesType.Custom,
+                    Title = item.GroupName,
+                    CustomGroup = item.GroupName,
+                    ParentID = new QuotesType { Type = EQuotesType.Custom, Title = "自定义" },
+                },
+            };
         }
 
         /// <summary>板块内的合约</summary>
@@ -273,43 +388,20 @@ namespace BriviVik.Common
 
 namespace BriviVik.Common.CustomQuote
 {
-    /// <summary>自定义板块：用户数据根下 Settings/CustomQuotes.xml，每组一个 ID、名称与合约代码</summary>
     public static class CustomQuoteHelper
     {
-        public class CustomQuoteGroup
-        {
-            public string ID { get; set; }
-
-            public string Title { get; set; }
-
-            public List<string> Codes { get; set; } = new List<string>();
-        }
-
-        private static string FilePath => Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml");
-
-        public static List<CustomQuoteGroup> Load()
-        {
-            return FilePath.XmlDeserializerFromFile<List<CustomQuoteGroup>>()
-                ?? new List<CustomQuoteGroup> { new CustomQuoteGroup { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = "自选" } };
-        }
-
         /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
         public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)
         {
-            var groups = Load();
-            var group = groups.FirstOrDefault(g => g.ID == customQuotesID);
-            if (group == null)
+            if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuotesID, out var item))
             {
                 return;
             }
-            foreach (var c in codeIds)
+            foreach (var c in codeIds.Where(c => !item.CodeList.Any(x => x.id == c.id)))
             {
-                if (!group.Codes.Contains(c.code))
-                {
-                    group.Codes.Add(c.code);
-                }
+                item.CodeList.Add(c);
             }
-            groups.XmlSerializerToFile(FilePath);
+            SysGlobals.CustomQuoteList.Save();
         }
     }
 }

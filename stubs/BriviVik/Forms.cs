@@ -324,7 +324,7 @@ namespace BriviVik.Modules.Common.DevExpressEx
     {
         public string Category { get; set; }
 
-        public string Exchange { get; set; }
+        public NativeExchange Exchange { get; set; }
 
         public override string ToString() => Category;
     }

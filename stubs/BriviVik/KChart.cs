@@ -93,7 +93,13 @@ namespace BriviVik.Modules.KChart.Views.Chart
 
         public CTacticSetting GetTacticSettingByCode(string code)
         {
-            return knownIndicators.Contains(code) ? new CTacticSetting(code, new List<TacticParameter> { new TacticParameter { Name = "Show" } }) : null;
+            if (!knownIndicators.Contains(code))
+            {
+                return null;
+            }
+            var setting = new CTacticSetting(new BriviVik.Modules.Model.Quote.CFuncModel { NativeStrategyKey = new CNativeStrategyKey { Code = code } }, true);
+            setting.Parameters.Add(new TacticParameter { Name = "Show" });
+            return setting;
         }
 
         public bool InsertStrategyesByCode(string code)
@@ -108,7 +114,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
 
         public void InsertStrategyes(List<CTacticSetting> settings)
         {
-            indicators.AddRange(settings.Select(s => s.Code));
+            indicators.AddRange(settings.Select(s => s.Master.NativeStrategyKey.Code));
             Invalidate();
         }
 

@@ -118,7 +118,7 @@ namespace BriviVik.Modules.Common.View.Common
             if (showCustom)
             {
                 var root = new TreeNode("自定义") { Tag = new QuotesType { Title = "自定义", Type = EQuotesType.CustomQuotes } };
-                foreach (var g in BriviVik.Common.CustomQuote.CustomQuoteHelper.Load())
+                foreach (var g in SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems))
                 {
                     root.Nodes.Add(new TreeNode(g.Title) { Tag = new QuotesType { Title = g.Title, CustomQuotesID = g.ID, Type = EQuotesType.CustomQuotes, ParentID = (QuotesType)root.Tag } });
                 }
@@ -271,7 +271,7 @@ namespace BriviVik.Modules.Common
         {
             var key = input.Text.Trim();
             list.Items.Clear();
-            foreach (var p in NativeQuoteSource.Contracts.Where(p => (!optionOnly || p.codeId.category == NativeQuoteSource.CategoryOption)
+            foreach (var p in NativeQuoteSource.Contracts.Where(p => (!optionOnly || p.codeId.category == NativeCategory.OPTIONS)
                 && (key.Length == 0 || p.codeId.code.StartsWith(key, StringComparison.OrdinalIgnoreCase) || p.symbolName.Contains(key))).Take(50))
             {
                 list.Items.Add(new Tuple<string, NativeCodeID>(p.codeId.code + "  " + p.symbolName, p.codeId));

@@ -61,11 +61,11 @@ namespace BriviVik.Modules.Entities
 
         public string Code => CodeID.code;
 
-        public string Exch => CodeID.exch;
+        public NativeExchange Exch => CodeID.exch;
 
         public string StrSymbolName => property.StrSymbolName;
 
-        public bool IsOption => CodeID.category == NativeQuoteSource.CategoryOption;
+        public bool IsOption => CodeID.category == NativeCategory.OPTIONS;
 
         /// <summary>最新价的变动（闪烁用，复位后为 None）</summary>
         public PriceChangeStatus LastPriceIsChanged { get; private set; }

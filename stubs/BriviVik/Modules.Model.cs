@@ -1,4 +1,4 @@
-// Stand-in for the terminal's BriviVik.Modules.Model: the board (QuotesType) tree node, its kinds, the third-level items and the ganged groups.
+// Stand-in for the terminal's BriviVik.Modules.Model: the board (QuotesType) tree node, its kinds, the third-level items, the ganged groups, the custom boards and the board export/import contracts that the host's dialogs call.
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
@@ -20,6 +20,16 @@ namespace BriviVik.Modules.Model
         Division,
     }
 
+    /// <summary>字号：x0 最大，x4 最小</summary>
+    public enum TBFontSize
+    {
+        x0,
+        x1,
+        x2,
+        x3,
+        x4,
+    }
+
     /// <summary>联动分组</summary>
     public enum GroupID
     {
@@ -31,7 +41,7 @@ namespace BriviVik.Modules.Model
     }
 
     /// <summary>
-    /// 行情板块：以 ParentID 连成的树上的一个节点。根板块（无父、无原生及自定义 ID）为 Level0，
+    /// 行情板块：以 ParentID 连成的树上的一个节点。根板块（无父的普通板块）为 Level0，
     /// 其余按自顶向下的层次为 Level1、Level2、Level3。
     /// </summary>
     public class QuotesType
@@ -70,7 +80,8 @@ namespace BriviVik.Modules.Model
             }
         }
 
-        private bool IsRoot => string.IsNullOrEmpty(NativeSecDataID) && string.IsNullOrEmpty(CustomQuotesID) && Type == EQuotesType.NORMAL;
+        /// <summary>根板块：无父的普通板块（一级板块各有其市场类别）</summary>
+        private bool IsRoot => Type == EQuotesType.NORMAL;
 
         [XmlIgnore]
         public string FullTitle => ParentID == null ? Title : ParentID.FullTitle + "_" + Title;
@@ -92,6 +103,18 @@ namespace BriviVik.Modules.Model
         public override int GetHashCode() => Key.GetHashCode();
 
         public override string ToString() => FullTitle;
+    }
+
+    /// <summary>自定义板块：名称、所在分组与合约</summary>
+    public class CustomQuoteItem
+    {
+        public string ID { get; set; } = Guid.NewGuid().ToString();
+
+        public string Title { get; set; }
+
+        public string GroupName { get; set; }
+
+        public List<tbnative.NativeCodeID> CodeList { get; set; } = new List<tbnative.NativeCodeID>();
     }
 
     /// <summary>三级板块标签</summary>
@@ -134,5 +157,76 @@ namespace BriviVik.Modules.Model.Templates
         public string Name { get; }
 
         internal static BoardLevel Deeper(BoardLevel level) => levels[Math.Min(level.depth + 1, levels.Length - 1)];
+    }
+}
+
+namespace BriviVik.Modules.Model.Quote
+{
+    /// <summary>
+    /// 自定义板块分组
+    /// </summary>
+    public class CustomQuoteGroup
+    {
+        public CustomQuoteGroup()
+        {
+        }
+
+        public CustomQuoteGroup(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+
+        public List<CustomQuoteItem> CustomQuoteItems { get; set; } = new List<CustomQuoteItem>();
+    }
+
+    /// <summary>
+    /// 行情板块导出设置
+    /// </summary>
+    public class QuoteBoardExportOption
+    {
+        /// <summary>
+        /// 签名文件的备注，导入时据此识别行情板块文件
+        /// </summary>
+        public static readonly string QSTID = "QuoteBoard.qst";
+
+        public List<QuotesType> CheckedQuotesTypeList { get; set; } = new List<QuotesType>();
+
+        public string FileName { get; set; }
+
+        public bool EnableExportTemplate { get; set; }
+
+        public bool EnableExportTactics { get; set; }
+
+        public bool CodeInvisible { get; set; }
+    }
+
+    /// <summary>
+    /// 行情板块导入设置
+    /// </summary>
+    public class QuoteBoardImportOption
+    {
+        /// <summary>
+        /// 每个导入文件中的板块 XML
+        /// </summary>
+        public List<string> BoardContentList { get; set; } = new List<string>();
+
+        /// <summary>
+        /// 同名板块：覆盖合约（否则追加）
+        /// </summary>
+        public bool OverrideOnGoods { get; set; }
+    }
+
+    public interface IQuoteBoardExportService
+    {
+        void Export(QuoteBoardExportOption quoteBoardExportSetting);
+    }
+
+    public interface IQuoteBoardImportService
+    {
+        void Import(QuoteBoardImportOption quoteBoardImportOption, out List<string> msgList);
+
+        void ImportQuoteItem(CustomQuoteItem custBoard, bool overrideOnGoods);
     }
 }

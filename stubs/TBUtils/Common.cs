@@ -60,3 +60,17 @@ namespace TBUtils.Common
         public static FontFamily AppFontFamily => SystemFonts.DefaultFont.FontFamily;
     }
 }
+
+namespace TBUtils.Common
+{
+    public static class FileHelper
+    {
+        public static void DeleteFile(string fileName)
+        {
+            if (System.IO.File.Exists(fileName))
+            {
+                System.IO.File.Delete(fileName);
+            }
+        }
+    }
+}

@@ -76,7 +76,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
 
         public TickDeepLevelEntity SelectedTickEntity { get; private set; }
 
-        private static IEnumerable<NativeCodeProperty> Options => NativeQuoteSource.Contracts.Where(p => p.codeId.category == NativeQuoteSource.CategoryOption);
+        private static IEnumerable<NativeCodeProperty> Options => NativeQuoteSource.Contracts.Where(p => p.codeId.category == NativeCategory.OPTIONS);
 
         public ContractCategory SelectedCategory
         {
