@@ -23,7 +23,16 @@ namespace DalnoTia.Modules.Quote
             SystemTemplateHelper.Init();
             ServiceLoader.LoadLayoutServices().GetAwaiter().GetResult();
 
+            ModuleService.CompositionCalcFactory = codeIds =>
+            {
+                var calc = new View.Option.CompositionCalc();
+                calc.AddData(codeIds);
+                return calc;
+            };
+
             AppHelper.CMainForm = new CMainForm();
+            AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
+            AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
             Application.Run(AppHelper.CMainForm);
         }
     }

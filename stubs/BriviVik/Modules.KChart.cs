@@ -3,6 +3,7 @@
 // and writes/reads the signed export file as a plain XML container.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
@@ -75,26 +76,28 @@ namespace TBPlus.Modules.Entities.Tactic
         public CTacticSetting(CFuncModel master, bool isDefault)
         {
             Master = master;
-            Parameters = master.NativeStrategy?.Params.Select(x => new CTacticParam { Code = x.name, Value = x.value }).ToList() ?? new List<CTacticParam>();
+            Parameters = master.NativeStrategy?.Params.Select(x => new TacticParameter { Name = x.name, Value = x.value.ToString(CultureInfo.InvariantCulture) }).ToList() ?? new List<TacticParameter>();
         }
 
         public CFuncModel Master { get; set; }
 
-        public List<CTacticParam> Parameters { get; set; } = new List<CTacticParam>();
+        /// <summary>指标参数</summary>
+        public List<TacticParameter> Parameters { get; set; } = new List<TacticParameter>();
     }
 
     /// <summary>公式参数：名称与值</summary>
-    public class CTacticParam
+    public class TacticParameter
     {
-        public string Code { get; set; }
+        public string Name { get; set; }
 
-        public double Value { get; set; }
+        public string Value { get; set; }
 
-        public NativeStrategyParam ConvertToDPR() => new NativeStrategyParam { name = Code, value = Value };
+        /// <summary>数值参数（不是数的值为 0）</summary>
+        public NativeStrategyParam ConvertToDPR() => new NativeStrategyParam { name = Name, value = double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0 };
 
-        public bool EqualTypeAndCode(CTacticParam other) => other != null && other.Code == Code;
+        public bool EqualTypeAndCode(TacticParameter other) => other != null && other.Name == Name;
 
-        public void CopyData(CTacticParam other)
+        public void CopyData(TacticParameter other)
         {
             Value = other.Value;
         }

@@ -74,7 +74,7 @@ namespace BriviVik.Modules.Model.Quote
         /// <summary>
         /// 公式参数（为空时用公式的缺省参数）
         /// </summary>
-        public List<CTacticParam> Parameters { get; set; }
+        public List<TacticParameter> Parameters { get; set; }
 
         /// <summary>
         /// 保存前排序用的序号
