@@ -91,23 +91,4 @@ namespace DalnoTia.Modules.Quote.Interface
     public interface ITableColumnCompare<T> : IComparer<T>
     {
     }
-
-    /// <summary>
-    /// 期权T型报价的自定义合约
-    /// </summary>
-    public static class CustomOptionQuoteHelper
-    {
-        private static string FilePath => System.IO.Path.Combine(BriviVik.Common.SystemConfig.TBUserSettingsFile, "CustomOptionQuotes.txt");
-
-        /// <summary>
-        /// 把期权合约加入T型报价的自定义列表（已有的不重复）
-        /// </summary>
-        public static void AddCustomOptionQuote(List<tbnative.NativeCodeID> codeIDs)
-        {
-            var ids = System.IO.File.Exists(FilePath) ? System.IO.File.ReadAllLines(FilePath).ToList() : new List<string>();
-            ids.AddRange(codeIDs.Select(x => x.id.ToString()).Where(x => !ids.Contains(x)));
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(FilePath));
-            System.IO.File.WriteAllLines(FilePath, ids);
-        }
-    }
 }

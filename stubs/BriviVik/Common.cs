@@ -7,6 +7,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Entities;
 using BriviVik.Modules.Model.Quote;
 using tbnative;
 
@@ -81,8 +82,53 @@ namespace BriviVik.Common
 
     public static partial class SysGlobals
     {
+        private static string loadedRoot;
+        private static GlSysSettings settings;
+
         /// <summary>自定义板块（用户数据根下 Settings/CustomQuotes.xml）</summary>
         public static CustomQuoteList CustomQuoteList { get; } = CustomQuoteList.Load();
+
+        private static string QuoteSettingsFile => Path.Combine(SystemConfig.TBUserSettingsFile, "SysQuoteSettings.xml");
+
+        /// <summary>全局设置（用户数据根改变时重读）</summary>
+        public static GlSysSettings GlSysSettings
+        {
+            get
+            {
+                if (settings == null || loadedRoot != Base.CommonWorkDatas.Root)
+                {
+                    loadedRoot = Base.CommonWorkDatas.Root;
+                    settings = new GlSysSettings { SysQuoteSettings = Serializer.XmlDeserializerFromFile<SysQuoteSettings>(QuoteSettingsFile) ?? new SysQuoteSettings() };
+                }
+                return settings;
+            }
+        }
+
+        public static void SaveSysQuoteSettings()
+        {
+            Serializer.XmlSerializerToFile(GlSysSettings.SysQuoteSettings, QuoteSettingsFile);
+        }
+    }
+
+    public partial class SysFacadeSettings
+    {
+        public ThemeType SysThemeType { get; set; } = ThemeType.Black;
+    }
+
+    public partial class SysQuoteSettings
+    {
+        /// <summary>T 型报价的字号</summary>
+        public TBFontSize FQSelectedSizeTypeT { get; set; } = TBFontSize.x2;
+
+        /// <summary>T 型报价是否加粗</summary>
+        public bool FQFontIsBoldT { get; set; }
+    }
+
+    public partial class GlSysSettings
+    {
+        public SysFacadeSettings SysFacadeSettings { get; set; } = new SysFacadeSettings();
+
+        public SysQuoteSettings SysQuoteSettings { get; set; } = new SysQuoteSettings();
     }
 
     /// <summary>自定义板块分组的列表</summary>
@@ -120,6 +166,9 @@ namespace BriviVik.Common
     {
         /// <summary>用户设置目录（用户数据根下的 Settings）</summary>
         public static string TBUserSettingsFile => Path.Combine(Base.CommonWorkDatas.Root, "Settings");
+
+        /// <summary>表格布局目录（用户数据根下的 Layout）</summary>
+        public static string UserLayoutFilePath => Path.Combine(Base.CommonWorkDatas.Root, "Layout");
     }
 
     /// <summary>
@@ -130,6 +179,8 @@ namespace BriviVik.Common
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
         public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
+        /// <summary>期权市场的板块 ID</summary>
+        public const string OptionSecDataID = "O";
 
         private static readonly Dictionary<QuotesType, List<QuotesType>> children = new Dictionary<QuotesType, List<QuotesType>>();
         private static readonly Dictionary<QuotesType, List<NativeCodeProperty>> contracts = new Dictionary<QuotesType, List<NativeCodeProperty>>();
@@ -214,6 +265,24 @@ namespace BriviVik.Common
     }
 }
 
+namespace BriviVik.Common
+{
+    /// <summary>按板块取行情实体</summary>
+    public static class QuotesTypeDatas
+    {
+        /// <summary>
+        /// item 为空时取 type 板块的合约；否则取 type 之下 ID 为 item.ID 的子板块的，或 ID 为 item.ID 的自定义板块的。
+        /// </summary>
+        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, TypeItemEntity item, object x3 = null)
+        {
+            var board = item == null ? type : type?.GetChildQuotesTypes().FirstOrDefault(x => x.NativeSecDataID == item.ID);
+            var codeIds = board != null ? QuotesTypeHelper.GetCodeIDs(board)
+                : SysGlobals.CustomQuoteList.TryGetQuoteItem(item.ID, out var custom) ? custom.CodeList : new List<NativeCodeID>();
+            return codeIds.Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
+        }
+    }
+}
+
 namespace BriviVik.Common.Properties
 {
     public static class Resource
@@ -261,5 +330,139 @@ namespace BriviVik.Modules.EntitiesEx
         期权,
         股票,
         指数,
+    }
+}
+
+namespace BriviVik.Common
+{
+    using System.Drawing;
+    using BriviVik.Modules.Entities;
+    using BriviVik.Modules.Entities.Option;
+    using tbnative.FutureBiz;
+
+    /// <summary>行情显示的格式与颜色，指标定时刷新设置</summary>
+    public static partial class CommonHelper
+    {
+        public const string DefaultCustomQuoteID = QuotesTypeHelper.DefaultCustomQuoteID;
+
+        private static string QuotesIndexRefreshSettingFile => Path.Combine(SystemConfig.TBUserSettingsFile, "QuotesIndexRefreshSetting.xml");
+
+        /// <summary>指标定时刷新设置（用户设置目录下的文件）；没有保存过时为 null</summary>
+        public static QuoteIndexRefreshSetting LoadQuotesIndexRefreshSetting()
+        {
+            return File.Exists(QuotesIndexRefreshSettingFile) ? Serializer.XmlDeserializerFromFile<QuoteIndexRefreshSetting>(QuotesIndexRefreshSettingFile) : null;
+        }
+
+        public static void SaveQuotesIndexRefreshSetting(QuoteIndexRefreshSetting setting)
+        {
+            Directory.CreateDirectory(SystemConfig.TBUserSettingsFile);
+            Serializer.XmlSerializerToFile(setting, QuotesIndexRefreshSettingFile);
+        }
+
+        private static readonly Color Up = Color.FromArgb(255, 60, 60);
+        private static readonly Color Down = Color.FromArgb(0, 200, 0);
+        private static readonly Color Flat = Color.FromArgb(220, 220, 220);
+
+        /// <summary>按合约最小变动价位的小数位格式化；showSign 时正数带 +</summary>
+        public static string FormatNumberString(double? value, NativeCodeID? codeId, bool showSign = false)
+        {
+            if (value == null || double.IsNaN(value.Value))
+            {
+                return string.Empty;
+            }
+            var tick = codeId.HasValue ? NativeQuoteSource.GetProperty(codeId.Value.id)?.priceTick ?? 0.01 : 0.01;
+            var digits = Math.Max(0, (int)Math.Ceiling(-Math.Log10(tick) - 1e-9));
+            var text = value.Value.ToString("F" + digits);
+            return showSign && value.Value > 0 ? "+" + text : text;
+        }
+
+        /// <summary>0 与空显示为空串</summary>
+        public static object NumericToEmptyString(double? value, bool thousands = false)
+        {
+            return value == null || value.Value == 0 ? string.Empty : value.Value.ToString(thousands ? "N0" : "G");
+        }
+
+        /// <summary>成交量、额：万、亿为单位</summary>
+        public static string TurnOverFormatString(double? value, bool isEmptyZero = false)
+        {
+            if (value == null || isEmptyZero && value.Value == 0)
+            {
+                return string.Empty;
+            }
+            var v = value.Value;
+            return Math.Abs(v) >= 1e8 ? (v / 1e8).ToString("F2") + "亿" : Math.Abs(v) >= 1e4 ? (v / 1e4).ToString("F2") + "万" : v.ToString("F0");
+        }
+
+        public static string OpenIntChgRangeToEmptyString(double value) => value == 0 ? string.Empty : value.ToString("F2") + "%";
+
+        /// <summary>正红、负绿、零为常色</summary>
+        public static Color DataToColor(double value, bool x = false) => value > 0 ? Up : value < 0 ? Down : Flat;
+
+        public static Color DataToColor(Direct direct) => direct == Direct.Buy ? Up : Down;
+
+        /// <summary>价格与昨收比较的颜色</summary>
+        public static Color TickToColor(double price, TickDeepLevelEntity tick, bool x3 = false, bool x4 = false, bool x5 = false)
+        {
+            return tick == null ? Flat : DataToColor(price - tick.PreClose);
+        }
+
+        public static string GetDirectText(Direct direct) => direct == Direct.Buy ? "买" : "卖";
+
+        public static string GetPriceTypeString(PlaceOrderPriceType type)
+        {
+            switch (type)
+            {
+                case PlaceOrderPriceType.BidPrice: return "买价";
+                case PlaceOrderPriceType.AskPrice: return "卖价";
+                case PlaceOrderPriceType.LastPrice: return "最新价";
+                case PlaceOrderPriceType.SpecifyPrice: return "指定价";
+                default: return "对手价";
+            }
+        }
+
+        public static string GetFontSizeText(Enum size)
+        {
+            var names = new[] { "特大", "大", "中", "小", "特小" };
+            var i = Convert.ToInt32(size);
+            return i >= 0 && i < names.Length ? names[i] : size.ToString();
+        }
+
+        /// <summary>两段 XML 不同（忽略空白）时为 true</summary>
+        public static bool CompareXmlString(string a, string b)
+        {
+            string Norm(string s) => string.IsNullOrEmpty(s) ? string.Empty : System.Xml.Linq.XDocument.Parse(s).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+            return Norm(a) != Norm(b);
+        }
+
+        /// <summary>合约代码串（逗号分隔）与其标的代码串</summary>
+        public static void GetCodeStr(List<NativeCodeID> codeIds, ref string showName, ref string targetCode)
+        {
+            if (codeIds == null)
+            {
+                return;
+            }
+            showName = string.Join(",", codeIds.Select(c => c.code));
+            targetCode = string.Join(",", codeIds.Select(c => NativeQuoteSource.GetProperty(c.id)?.underlying).Where(x => x != null).Distinct());
+        }
+    }
+}
+
+namespace BriviVik.Common.CustomQuote
+{
+    public static class CustomQuoteHelper
+    {
+        /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
+        public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)
+        {
+            if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuotesID, out var item))
+            {
+                return;
+            }
+            foreach (var c in codeIds.Where(c => !item.CodeList.Any(x => x.id == c.id)))
+            {
+                item.CodeList.Add(c);
+            }
+            SysGlobals.CustomQuoteList.Save();
+        }
     }
 }

@@ -1,13 +1,17 @@
 // Stand-in for the terminal's host shell: the main window that keeps pages as tabs, and IModuleService opening a control
 // in a window or a modal dialog.
-using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using System.Linq;
+using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using System;
 using BriviVik.Common.Interface;
+using BriviVik.Modules.Common.View.Common;
+using BriviVik.Modules.Entities;
 using TBControls.ExtendToolBar;
+using tbnative;
 
 namespace BriviVik.Common.Interface
 {
@@ -46,6 +50,29 @@ namespace BriviVik.Common.Interface
         DialogResult DialogUserControl(Control control, FormOptions options);
 
         void ShowUserControl(Control control, FormOptions options);
+
+        void ShowCompositionCalcForm(Control owner, List<NativeCodeID> codeIds);
+
+        Form ShowConfirmPlaceOrder(object viewModel, PlaceOrderPane pane, out IConfirmPlaceOrder confirmControl);
+
+        DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds);
+    }
+
+    /// <summary>下单确认面板</summary>
+    public interface IConfirmPlaceOrder
+    {
+    }
+
+    /// <summary>参与工作区保存与恢复的模块</summary>
+    public interface IWorkspacePart
+    {
+        bool WorkspaceIsChanged { get; }
+
+        string GetWorkspaceSetting(string workspaceName);
+
+        void LoadWorkspaceSetting(string settingsXml);
+
+        void SaveWorkspaceSetting(string workspaceName);
     }
 }
 
@@ -147,6 +174,46 @@ namespace BriviVik.Common
             }
         }
 
+        /// <summary>宿主登记的组合计算器：由合约建出计算器控件</summary>
+        public static Func<List<NativeCodeID>, Control> CompositionCalcFactory;
+
+        public void ShowCompositionCalcForm(Control owner, List<NativeCodeID> codeIds)
+        {
+            var calc = CompositionCalcFactory?.Invoke(codeIds);
+            if (calc != null)
+            {
+                ShowUserControl(calc, new FormOptions("组合计算") { FormSize = new Size(1200, 500), Owner = owner?.FindForm() });
+            }
+        }
+
+        /// <summary>合约树（期权板块，可勾选）：确定后给出勾选板块的合约</summary>
+        public DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds)
+        {
+            var view = new QuotesTypesView(true, true, null, QuotesTypeHelper.OptionSecDataID, null, false, true, true) { Text = "合约树" };
+            var result = DialogUserControl(view, new FormOptions(view.Text) { FormSize = view.Size, Owner = owner?.FindForm() });
+            if (result == DialogResult.OK)
+            {
+                codeIds = view.CheckedQuotesTypes.SelectMany(QuotesTypeHelper.GetCodeIDs).ToList();
+            }
+            return result;
+        }
+
+        /// <summary>下单确认窗口：列出视图模型的 RspPlaceOrderList，确认时执行其 SendPlaceOrderCmd</summary>
+        public Form ShowConfirmPlaceOrder(object viewModel, PlaceOrderPane pane, out IConfirmPlaceOrder confirmControl)
+        {
+            var view = new ConfirmPlaceOrderView(viewModel);
+            confirmControl = view;
+            var form = CreateForm(view, new FormOptions("确认下单") { FormSize = new Size(620, 320) });
+            form.Shown += (s, e) =>
+            {
+                if (DialogHandler != null)
+                {
+                    form.DialogResult = DialogHandler(form);
+                }
+            };
+            return form;
+        }
+
         public void ShowUserControl(Control control, FormOptions options)
         {
             var form = CreateForm(control, options);
@@ -162,11 +229,52 @@ namespace BriviVik.Common
     }
 }
 
+namespace BriviVik.Common
+{
+    /// <summary>下单确认面板：委托列表、账户信息、确认与取消按钮（按属性名绑到视图模型）</summary>
+    public class ConfirmPlaceOrderView : UserControl, IConfirmPlaceOrder
+    {
+        public ConfirmPlaceOrderView(object viewModel)
+        {
+            var props = TypeDescriptor.GetProperties(viewModel);
+            var grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AutoGenerateColumns = false, RowHeadersVisible = false };
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "TradeId", HeaderText = "账户" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "Code", HeaderText = "合约" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "ShowPlacePrice", HeaderText = "价格" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "Quantity", HeaderText = "数量" });
+            grid.DataSource = props["RspPlaceOrderList"]?.GetValue(viewModel);
+            var info = new Label { Dock = DockStyle.Top, Height = 24, Text = props["SelectedTradeInfo"]?.GetValue(viewModel) as string };
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
+            var cancel = new Button { Text = "取消", DialogResult = DialogResult.Cancel };
+            var ok = new Button { Text = "确认下单", Name = "btnConfirm" };
+            ok.Click += (s, e) => (props["SendPlaceOrderCmd"]?.GetValue(viewModel) as System.Windows.Input.ICommand)?.Execute(null);
+            cancel.Click += (s, e) => ParentForm.DialogResult = DialogResult.Cancel;
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            Controls.Add(grid);
+            Controls.Add(info);
+            Controls.Add(buttons);
+        }
+    }
+}
+
 namespace BriviVik.Modules.Model
 {
-    /// <summary>宿主的模块项：标题、参数与工作区设置</summary>
+    /// <summary>宿主的模块项：名称、标题、参数与工作区设置</summary>
     public class ModuleItem
     {
+        public ModuleItem()
+        {
+        }
+
+        public ModuleItem(string moduleName, string moduleTitle)
+        {
+            ModuleName = moduleName;
+            ModuleTitle = moduleTitle;
+        }
+
+        public string ModuleName { get; set; }
+
         public string ModuleTitle { get; set; }
 
         public string Parameters { get; set; }
@@ -179,18 +287,6 @@ namespace BriviVik.Modules.Model
 
 namespace BriviVik.Common.Interface
 {
-    /// <summary>参与工作区保存与恢复的模块</summary>
-    public interface IWorkspacePart
-    {
-        bool WorkspaceIsChanged { get; }
-
-        string GetWorkspaceSetting(string workspaceName);
-
-        void LoadWorkspaceSetting(string settingsXml);
-
-        void SaveWorkspaceSetting(string workspaceName);
-    }
-
     /// <summary>按序号创建控件（多K线）</summary>
     public interface IControlFactory
     {
@@ -262,33 +358,18 @@ namespace BriviVik.Modules.Common.Forms
     /// <summary>
     /// 宿主页的基类：模块项、工作区、主题、最大化、窗体按键转发（最外层的页收到窗体的按键后交给 OnFormKeyDown 等）。
     /// </summary>
-    public class BaseUserControl : UserControl
+    public partial class BaseUserControl
     {
         private bool isMaximize;
         private Form hookedForm;
 
         public event EventHandler IsMaximizeChanged;
 
-        public ModuleItem ModuleItemInfo { get; set; } = new ModuleItem();
-
         public object ViewModel { get; set; }
-
-        public string WorkspaceName { get; set; }
-
-        public bool WorkspaceIsLoaded { get; set; }
 
         public string Title { get; set; }
 
-        public bool UseThemeChanged { get; set; }
-
-        public bool IsCleared { get; private set; }
-
-        public Form Form => FindForm();
-
-        /// <summary>在宿主主窗口的页中</summary>
-        public bool InPage => FindForm() is CMainForm;
-
-        public ModuleDocument Document => InPage ? new ModuleDocument(this) : null;
+        public ModuleDocument Document => FindForm() == null ? null : new ModuleDocument(this);
 
         /// <summary>最外层的页控件</summary>
         public BaseUserControl OutermostBaseUC
@@ -322,21 +403,7 @@ namespace BriviVik.Modules.Common.Forms
         /// <summary>权限检查：账户须有进入行情的权限</summary>
         public bool CheckPrivilege() => TBPlus.Services.Authen.AuthenService.Instance.HasModulePrivilege(GetType().Name);
 
-        public virtual void Cleanup()
-        {
-            IsCleared = true;
-            if (hookedForm != null)
-            {
-                hookedForm.KeyPress -= Form_KeyPress;
-                hookedForm.KeyUp -= Form_KeyUp;
-            }
-        }
-
         public virtual void OnActived(EventArgs e)
-        {
-        }
-
-        public virtual void SetTheme(ThemeType themeType)
         {
         }
 
@@ -423,6 +490,16 @@ namespace BriviVik.Modules.Common.Forms
             BeginInvoke((Action)HookForm);
         }
 
+        private void UnhookForm()
+        {
+            if (hookedForm != null)
+            {
+                hookedForm.KeyPress -= Form_KeyPress;
+                hookedForm.KeyUp -= Form_KeyUp;
+                hookedForm = null;
+            }
+        }
+
         /// <summary>最外层页接收所在窗体的按键</summary>
         private void HookForm()
         {
@@ -469,47 +546,6 @@ namespace BriviVik.Modules.Common.Forms
                 }
             }
             return base.ProcessCmdKey(ref msg, keyData);
-        }
-    }
-
-    public enum PriceChangeStatus
-    {
-        NoChanged,
-        Up,
-        Down,
-    }
-
-    /// <summary>快照订阅：每个订阅 id 一组合约，再次订阅替换之前的</summary>
-    public static class SubscribeHelper
-    {
-        private static readonly Dictionary<int, List<long>> subscriptions = new Dictionary<int, List<long>>();
-
-        public static void SubscribeMarketData(List<tbnative.NativeCodeID> codeIds, int id)
-        {
-            var ids = codeIds.Select(x => x.id).Distinct().ToList();
-            lock (subscriptions)
-            {
-                UnSubscribeQuote(id);
-                subscriptions[id] = ids;
-                foreach (var i in ids)
-                {
-                    BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(i);
-                }
-                tbnative.NativeQuoteSource.Subscribe(ids);
-            }
-        }
-
-        public static void UnSubscribeQuote(int id)
-        {
-            lock (subscriptions)
-            {
-                if (subscriptions.TryGetValue(id, out var ids))
-                {
-                    subscriptions.Remove(id);
-                    var stillUsed = new HashSet<long>(subscriptions.Values.SelectMany(x => x));
-                    tbnative.NativeQuoteSource.Unsubscribe(ids.Where(x => !stillUsed.Contains(x)));
-                }
-            }
         }
     }
 

@@ -34,12 +34,17 @@ namespace BriviVik.Modules.Entities
 
         public string StrExpiredDate => NativeCodeProperty.expireDate == default(DateTime) ? string.Empty : NativeCodeProperty.expireDate.ToString("yyyy-MM-dd");
 
-        /// <summary>期权标的合约</summary>
-        public NativeCodeID? GetTargetCodeID()
-        {
-            var target = string.IsNullOrEmpty(NativeCodeProperty.underlying) ? null : NativeQuoteSource.FindProperty(NativeCodeProperty.underlying);
-            return target?.codeId;
-        }
+        /// <summary>合约乘数</summary>
+        public double NContractUnit => NativeCodeProperty.multiplier;
+
+        /// <summary>每点价值（乘数已含在 NContractUnit 中）</summary>
+        public double FBigPointValue => 1;
+
+        /// <summary>期权到期日</summary>
+        public DateTime ExpiredDate => NativeCodeProperty.expireDate;
+
+        /// <summary>期权的标的合约</summary>
+        public NativeCodeID GetTargetCodeID() => NativeQuoteSource.FindProperty(NativeCodeProperty.underlying)?.codeId ?? CodeID;
     }
 
     /// <summary>一个合约的深度行情：快照与其派生值</summary>
@@ -57,14 +62,11 @@ namespace BriviVik.Modules.Entities
         /// <summary>新快照：最新价变了就记下涨跌（闪烁），由界面定时复位</summary>
         public void SetTick(NativeTickDeepLevel newTick)
         {
-            if (newTick.last > tick.last && tick.last != 0)
+            var changed = newTick.last > tick.last ? PriceChangeStatus.Increase
+                : newTick.last < tick.last ? PriceChangeStatus.Decrease : PriceChangeStatus.None;
+            if (changed != PriceChangeStatus.None)
             {
-                LastPriceIsChanged = PriceChangeStatus.Up;
-                NoChangeTimes = 0;
-            }
-            else if (newTick.last < tick.last)
-            {
-                LastPriceIsChanged = PriceChangeStatus.Down;
+                LastPriceIsChanged = changed;
                 NoChangeTimes = 0;
             }
             tick = newTick;
@@ -72,7 +74,7 @@ namespace BriviVik.Modules.Entities
 
         public void ResetLastPriceIsChanged()
         {
-            LastPriceIsChanged = PriceChangeStatus.NoChanged;
+            LastPriceIsChanged = PriceChangeStatus.None;
             NoChangeTimes = 0;
         }
 
@@ -99,6 +101,16 @@ namespace BriviVik.Modules.Entities
         /// <summary>0 值也显示</summary>
         public bool IsDisplayZero => false;
 
+        /// <summary>今结算：收盘前为最新价</summary>
+        public double SettlePrice => tick.last;
+
+        public string StrExpiredDate => IsOption ? property.ExpiredDate.ToString("yyyy-MM-dd") : string.Empty;
+
+        /// <summary>期权标的的名称</summary>
+        public string GetTargetName() => IsOption ? NativeQuoteSource.GetProperty(property.GetTargetCodeID().id)?.symbolName : string.Empty;
+
+        public TickDeepLevelEntity GetOptionTargetTick() => OptionHelper.GetOptionTargetTick(this);
+
         public double Last => tick.last;
 
         public double Open => tick.open;
@@ -122,20 +134,12 @@ namespace BriviVik.Modules.Entities
         /// <summary>昨结算（此行情源以昨收为结算价）</summary>
         public double PreSettlePrice => tick.preClose;
 
-        public double SettlePrice => 0;
-
         public double TodayClose => 0;
 
         /// <summary>涨停、跌停：昨结算上下 10%，按最小变动价位取整</summary>
         public double UpperLimit => Math.Round(PreSettlePrice * 1.1 / property.PriceTick) * property.PriceTick;
 
         public double LowerLimit => Math.Round(PreSettlePrice * 0.9 / property.PriceTick) * property.PriceTick;
-
-        /// <summary>涨跌（对昨收）</summary>
-        public double FluctuationC => tick.last - tick.preClose;
-
-        /// <summary>涨跌幅（对昨收，小数）</summary>
-        public double FluctuationCSpread => tick.preClose == 0 ? 0 : (tick.last - tick.preClose) / tick.preClose;
 
         /// <summary>涨跌（对昨结算）</summary>
         public double Fluctuation => tick.last - PreSettlePrice;
@@ -151,6 +155,12 @@ namespace BriviVik.Modules.Entities
 
         /// <summary>委比（小数）</summary>
         public double CommitteeThan => tick.bidVol0 + tick.askVol0 == 0 ? 0 : (double)(tick.bidVol0 - tick.askVol0) / (tick.bidVol0 + tick.askVol0);
+
+        /// <summary>涨跌</summary>
+        public double FluctuationC => tick.last - tick.preClose;
+
+        /// <summary>涨跌幅（比值，0.0123 即 1.23%）</summary>
+        public double FluctuationCSpread => tick.preClose == 0 ? 0 : (tick.last - tick.preClose) / tick.preClose;
 
         public long TotalVol => tick.totalVol;
 
@@ -168,8 +178,9 @@ namespace BriviVik.Modules.Entities
         /// <summary>日增仓</summary>
         public double OpenIntChg => tick.openInt - tick.preOpenInt;
 
-        /// <summary>增仓比（小数）</summary>
-        public double OpenIntChgRange => tick.preOpenInt == 0 ? 0 : OpenIntChg / tick.preOpenInt;
+        /// <summary>增仓比（%）</summary>
+        public double OpenIntChgRange => tick.preOpenInt == 0 ? 0 : OpenIntChg / tick.preOpenInt * 100;
+
 
         /// <summary>沉淀资金</summary>
         public double OpenCapital => tick.openInt * tick.last * property.NativeCodeProperty.multiplier;
@@ -212,8 +223,8 @@ namespace BriviVik.Modules.Entities
 
         public string CustomField3 { get; set; }
 
-        /// <summary>快照时间（毫秒，自 1970-01-01）</summary>
-        public long Time => tick.time == default(DateTime) ? 0 : (long)(tick.time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+        /// <summary>快照时间（yyyyMMddHHmmssfff 形式的长整数，无快照时为 0）</summary>
+        public long Time => tick.time == default(DateTime) ? 0 : long.Parse(tick.time.ToString("yyyyMMddHHmmssfff"));
 
         public string StatusDesc => GetMarketStatus();
 
@@ -269,21 +280,7 @@ namespace BriviVik.Modules.Entities.Quote
     }
 }
 
-namespace BriviVik.Modules.Entities
-{
-    /// <summary>组合单的一条腿</summary>
-    public class CompositionOrderEntity
-    {
-    }
-}
 
-namespace BriviVik.Modules.Services.Option
-{
-    /// <summary>组合到期损益的计算点</summary>
-    public class CreatePointsMultiProfitLoss
-    {
-    }
-}
 
 namespace BriviVik.Modules.Entities.Settings
 {

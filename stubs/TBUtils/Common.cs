@@ -47,34 +47,31 @@ namespace TBUtils.Common
 
         public static int GetDpiAwareX(int x) => (int)Math.Round(x * scale);
 
-        public static int GetDpiAwareY(int y) => (int)Math.Round(y * scale);
-
         public static Point DpiPt(Point p) => new Point(DpiW(p.X), DpiH(p.Y));
 
         public static Point DpiPt(int x, int y) => new Point(DpiW(x), DpiH(y));
 
-        public static Size DpiSize(int width, int height) => new Size(DpiW(width), DpiH(height));
-
         public static System.Windows.Forms.Padding DpiPadding(int left, int top, int right, int bottom) => new System.Windows.Forms.Padding(DpiW(left), DpiH(top), DpiW(right), DpiH(bottom));
+        public static float ScaleX => scale;
+
+        public static float ScaleY => scale;
+
+        public static int GetDpiAwareY(int y) => DpiH(y);
+
+        public static Size DpiSize(int width, int height) => new Size((int)Math.Round(width * scale), DpiH(height));
+
+        public static Rectangle DpiRect(int x, int y, int width, int height) => new Rectangle((int)Math.Round(x * scale), DpiH(y), (int)Math.Round(width * scale), DpiH(height));
+    }
+
+    public static partial class NormalCommon
+    {
+        /// <summary>界面字体</summary>
+        public static FontFamily AppFontFamily => SystemFonts.DefaultFont.FontFamily;
     }
 }
 
 namespace TBUtils.Common
 {
-    [Flags]
-    public enum NativeMarketType
-    {
-        None = 0,
-        SHFE = 1,
-        DCE = 2,
-        CZCE = 4,
-        CFFEX = 8,
-        SH = 16,
-        SZ = 32,
-        HK = 64,
-        HK_FUTURES = 128,
-        CME = 256,
-    }
 
     public static class FileHelper
     {
@@ -94,10 +91,8 @@ namespace TBUtils.Common
     using System.ComponentModel;
     using System.Linq;
 
-    public static class NormalCommon
+    public static partial class NormalCommon
     {
-        public static string AppFontFamily => System.Drawing.SystemFonts.DefaultFont.FontFamily.Name;
-
         /// <summary>枚举的（值, 说明）列表</summary>
         public static List<KeyValuePair<int, string>> ToList(Type enumType)
         {

@@ -14,6 +14,7 @@ namespace tbnative
         NMTMessageBox = 32,
         MsgBox = NMTMessageBox,
         OpenWin = NMT_DefaultShow,
+        NMTDialog = 64,
     }
 
     public enum ENotifyMsgLevel
@@ -29,7 +30,17 @@ namespace tbnative
 
     public enum NativePlotType
     {
+        NativePlotType_Number,
+        NativePlotType_String,
         INDEX_LINE,
+    }
+
+    /// <summary>公式执行的加载阶段</summary>
+    public enum NativeLoadStatus
+    {
+        LS_Load,
+        LS_Calc,
+        LS_Finish,
     }
 }
 
@@ -90,26 +101,5 @@ namespace tbnative
     {
         None = 0,
         CodeInvisibleSec = 1,
-    }
-}
-
-namespace tbnative
-{
-    using BriviVik.Modules.Entities;
-    using BriviVik.Modules.Services.Futures;
-
-    public static class OptionHelper
-    {
-        /// <summary>期权标的的行情（非期权或无标的时为 null）</summary>
-        public static TickDeepLevelEntity GetOptionTargetTick(TickDeepLevelEntity tick)
-        {
-            var target = tick?.GetContractProperty()?.GetTargetCodeID();
-            return target == null ? null : DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(target.Value.id);
-        }
-    }
-
-    public static class CNativeEnumConvert
-    {
-        public static string ConvertToName(NativeExchange exch) => exch.ToString();
     }
 }

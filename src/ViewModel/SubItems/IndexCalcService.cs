@@ -1,111 +1,95 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
+using BriviVik.Modules.Model.Quote;
 using BriviVik.Modules.Model;
+using DalnoTia.Modules.Quote.Model;
+using DalnoTia.Modules.Quote.Services.Layouts;
 using TBPlus.Services;
 
 namespace DalnoTia.Modules.Quote.ViewModel.SubItems
 {
     /// <summary>
-    /// 指标计算的一个结果值
+    /// 行情表格的指标计算：按板块手动开始、停止，按设置定时刷新。同一工作区的表格共用计算结果与计算任务。
     /// </summary>
-    public interface IIndexValue : IComparable
+    public sealed class IndexCalcService : IDisposable
     {
-    }
+        private static readonly ConcurrentDictionary<string, QuotesTypeIndexCalcResultDictionary> resultDics = new ConcurrentDictionary<string, QuotesTypeIndexCalcResultDictionary>();
+        private static readonly ConcurrentDictionary<string, WorkerCollection> workerCollections = new ConcurrentDictionary<string, WorkerCollection>();
 
-    /// <summary>
-    /// 列的固定方式
-    /// </summary>
-    public enum EFixedStyle
-    {
-        None,
-        Left,
-        Right,
-    }
-
-    /// <summary>
-    /// 各板块各合约的指标计算结果
-    /// </summary>
-    public class QuotesTypeIndexCalcResultDictionary
-    {
-        private readonly ConcurrentDictionary<Tuple<QuotesType, long, string>, IIndexValue> results = new ConcurrentDictionary<Tuple<QuotesType, long, string>, IIndexValue>();
-
-        /// <summary>
-        /// 读一个板块内某合约某指标的结果，未计算时为 null
-        /// </summary>
-        public IIndexValue ReadCalcResult(QuotesType quotesType, long codeId, string indexId)
-        {
-            return results.TryGetValue(Tuple.Create(quotesType, codeId, indexId), out var value) ? value : null;
-        }
-    }
-
-    /// <summary>
-    /// 报价页的指标计算：当前板块、手动启停与计算结果
-    /// </summary>
-    public class IndexCalcService : IDisposable
-    {
-        private readonly string workspaceName;
-        private readonly QuoteStrategyDataService dataService;
-        private readonly HashSet<QuotesType> running = new HashSet<QuotesType>();
-        private QuotesType activeType;
+        private readonly IndexAutoRefreshWorker refreshWorker;
+        private readonly WorkerCollection workers;
 
         public IndexCalcService(string workspaceName, QuoteStrategyDataService dataService)
         {
-            this.workspaceName = workspaceName;
-            this.dataService = dataService;
+            IndexCalcResultDic = ResultsOf(workspaceName);
+            workers = WorkersOf(workspaceName);
+            refreshWorker = new IndexAutoRefreshWorker(workspaceName);
         }
 
-        public QuotesTypeIndexCalcResultDictionary IndexCalcResultDic { get; } = new QuotesTypeIndexCalcResultDictionary();
+        /// <summary>
+        /// 工作区的指标计算结果
+        /// </summary>
+        public QuotesTypeIndexCalcResultDictionary IndexCalcResultDic { get; }
 
         /// <summary>
-        /// 切到板块：之后的计算针对它
+        /// 工作区共用的计算结果
+        /// </summary>
+        public static QuotesTypeIndexCalcResultDictionary ResultsOf(string workspaceName) => resultDics.GetOrAdd(workspaceName ?? string.Empty, x => new QuotesTypeIndexCalcResultDictionary());
+
+        /// <summary>
+        /// 工作区共用的计算任务
+        /// </summary>
+        public static WorkerCollection WorkersOf(string workspaceName) => workerCollections.GetOrAdd(workspaceName ?? string.Empty, x => new WorkerCollection());
+
+        /// <summary>
+        /// 板块的指标分组：系统模板的与用户添加的
+        /// </summary>
+        internal static IEnumerable<QuotesIndexSettingGroup> GroupsOf(QuotesType quotesType) =>
+            LayoutService.Instance.GetTemplate(quotesType).Groups.Concat(LayoutService.Instance.Get(quotesType).IndexGroups).ToList();
+
+        /// <summary>
+        /// 板块显示时：有指标列就计算一次
         /// </summary>
         public void Active(QuotesType quotesType)
         {
-            activeType = quotesType;
-        }
-
-        public bool TestRunning(QuotesType quotesType)
-        {
-            lock (running)
+            if (quotesType != null && LayoutService.Instance.HaveTacticIndex(quotesType))
             {
-                return quotesType != null && running.Contains(quotesType);
+                ManualStart(quotesType);
             }
-        }
-
-        /// <summary>
-        /// 当前板块是否在计算
-        /// </summary>
-        public bool CheckRunning(out QuotesType quotesType)
-        {
-            quotesType = activeType;
-            return TestRunning(activeType);
         }
 
         public void ManualStart(QuotesType quotesType)
         {
-            lock (running)
-            {
-                running.Add(quotesType);
-            }
-            dataService.RefreshData(0, "指标计算");
+            refreshWorker.Begin(quotesType);
         }
 
+        /// <summary>
+        /// 停止板块正在进行的计算，并取消其尚未开始的分组
+        /// </summary>
         public void ManualStop(QuotesType quotesType)
         {
-            lock (running)
+            foreach (var group in GroupsOf(quotesType))
             {
-                running.Remove(quotesType);
+                workers.Remove(IndexWorkerIdentityExtensions.Convert(quotesType, group));
             }
-            dataService.RefreshData(100, string.Empty);
+            refreshWorker.Stop(quotesType);
+        }
+
+        public bool TestRunning(QuotesType quotesType)
+        {
+            return refreshWorker.TestRunning(quotesType);
+        }
+
+        public bool CheckRunning(out QuotesType quotesType)
+        {
+            return workers.CheckRunning(out quotesType);
         }
 
         public void Dispose()
         {
-            lock (running)
-            {
-                running.Clear();
-            }
+            refreshWorker.Dispose();
         }
     }
 }
