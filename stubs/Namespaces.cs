@@ -7,3 +7,4 @@ namespace BriviVik.Modules.Interfaces { internal static class NamespacePlacehold
 namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { } }
 namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Services { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Collections { internal static class NamespacePlaceholder { } }

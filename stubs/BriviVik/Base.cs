@@ -102,25 +102,21 @@ namespace BriviVik.Base
             return Base(prefix);
         }
 
-        /// <summary>以 name 为基础的未用名称：name 未用则原样返回，否则加序号</summary>
+        /// <summary>以 name 为基础的未用名称：name 未用则原样返回，否则加序号；取出的名称记为已用</summary>
         public string Base(string name)
         {
             if (string.IsNullOrEmpty(name))
             {
                 name = prefix;
             }
-            if (name != prefix && !names.Contains(name))
+            var candidate = name;
+            for (int i = 1; candidate == prefix || names.Contains(candidate); i++)
             {
-                return name;
+                candidate = name + i;
             }
-            for (int i = 1; ; i++)
-            {
-                var candidate = name + i;
-                if (!names.Contains(candidate))
-                {
-                    return candidate;
-                }
-            }
+            // 取出的名称记入本范围，下次新建或复制不再给出
+            names.Add(candidate);
+            return candidate;
         }
 
         /// <summary>新建或复制时用的子范围：带着已用名称的副本，改动不回写</summary>

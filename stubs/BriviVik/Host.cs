@@ -15,6 +15,13 @@ namespace BriviVik.Common.Interface
             Title = title;
         }
 
+        public FormOptions(string title, Size formSize, bool showDialog, IWin32Window owner) : this(title)
+        {
+            FormSize = formSize;
+            ShowDialog = showDialog;
+            Owner = owner;
+        }
+
         public string Title { get; }
 
         public bool ShowDialog { get; set; }

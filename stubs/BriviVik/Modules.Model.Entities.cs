@@ -4,5 +4,6 @@ namespace BriviVik.Modules.Model.Entities
     public enum EPlotValueFormat
     {
         FIXDOT2,
+        FIXED2,
     }
 }

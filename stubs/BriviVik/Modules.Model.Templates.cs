@@ -15,17 +15,17 @@ namespace BriviVik.Modules.Model.Templates
         PersonalCode = 6,
     }
 
-    /// <summary>带 Id 的数据</summary>
+    /// <summary>带 Id 与名称的数据</summary>
     public abstract class DataBase
     {
         public Guid Id { get; set; }
+
+        public string Name { get; set; }
     }
 
     /// <summary>模板公共部分：名称、出处、版本与编辑号</summary>
     public abstract class TemplateBase : DataBase
     {
-        public string Name { get; set; }
-
         public TemplateOwner Owner { get; set; }
 
         public abstract string Type { get; set; }

@@ -13,6 +13,12 @@ namespace System.ComponentModel
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        /// <summary>值改变时赋值并通知；未变时返回 false</summary>
+        protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty(ref storage, value, null, propertyName);
+        }
+
         /// <summary>值改变时赋值、执行 changedCallback 并通知；未变时返回 false</summary>
         protected bool SetProperty<T>(ref T storage, T value, Action changedCallback, [CallerMemberName] string propertyName = null)
         {

@@ -17,7 +17,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                 var row = dgv.Rows[e.RowIndex];
                 var model = row.DataBoundItem as TemplateViewItemBase<T>;
                 // Rows bound to other item types, or without a bound item, are left untouched.
-                if (model != null && model.Owner == TemplateOwner.Default)
+                if (model != null && model.Owner == TemplateOwner.System)
                 {
                     row.ReadOnly = true;
                 }

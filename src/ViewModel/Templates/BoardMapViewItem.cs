@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using BriviVik.Modules.Model;
 using BriviVik.Modules.Model.Templates;
@@ -222,18 +223,16 @@ namespace DalnoTia.Modules.Quote.ViewModel.Templates
         {
             bool toSave = false;
 
-            // A Null or absent own template is turned into a null id by TryGetIdOrNull, so
+            // A Null or absent own template is turned into Guid.Empty by TryGetIdOrNull, so
             // clearing a template also counts as a change.
-            Guid? newSysTmplId = SystemTemplateItem.TryGetIdOrNull(SysTmplViewInfo.OwnSystemTemplate);
-            // Lifted Guid? comparison: null against a set id counts as different, null against
-            // null as equal.
+            Guid newSysTmplId = SystemTemplateItem.TryGetIdOrNull(SysTmplViewInfo.OwnSystemTemplate);
             if (newSysTmplId != Data.SystemTemplateId)
             {
                 Data.SystemTemplateId = newSysTmplId;
                 toSave = true;
             }
 
-            Guid? newKChartTmplId = KChartTemplateItem.TryGetIdOrNull(KChartTmplViewInfo.OwnSystemTemplate);
+            Guid newKChartTmplId = KChartTemplateItem.TryGetIdOrNull(KChartTmplViewInfo.OwnSystemTemplate);
             if (newKChartTmplId != Data.KChartTemplateId)
             {
                 Data.KChartTemplateId = newKChartTmplId;

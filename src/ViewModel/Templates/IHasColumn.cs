@@ -16,7 +16,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Templates
     /// <summary>
     /// 可勾选应用的视图项
     /// </summary>
-    public interface ICanApply
+    public interface ICanApply : IHasColumn
     {
         bool Applied { get; set; }
 

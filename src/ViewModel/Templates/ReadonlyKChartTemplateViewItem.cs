@@ -9,6 +9,9 @@ namespace DalnoTia.Modules.Quote.ViewModel.Templates
     {
         public ReadonlyKChartTemplateViewItem(Model.KChartTemplateItem data) : base(data) { }
 
+        /// <summary>只读项不参与保存</summary>
+        protected override bool SaveChangeCore() { return false; }
+
         /// <summary>
         /// Setting this raises change notice only for SeqDesc, since that label is built from it;
         /// ItemSeq itself raises none.

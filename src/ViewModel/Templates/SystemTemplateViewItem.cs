@@ -8,6 +8,7 @@ using BriviVik.Collections;
 using BriviVik.Modules.Model.Quote;
 using tbnative;
 using BriviVik.Modules.Entities;
+using BriviVik.Modules.Model.Entities;
 
 namespace DalnoTia.Modules.Quote.ViewModel.Templates
 {

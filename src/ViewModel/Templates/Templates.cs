@@ -75,6 +75,11 @@ namespace DalnoTia.Modules.Quote.ViewModel.Templates {
         }
 
         /// <summary>
+        /// 新建模板：数据只带名称，记为 Add
+        /// </summary>
+        protected TemplateViewItemBase(string name) : this(TemplateOp.Add, new T { Name = name }, name) { }
+
+        /// <summary>
         /// ！！！有种特色，这个构造器还要用于创建Nul
         /// </summary>
         /// <param name="data"></param>
