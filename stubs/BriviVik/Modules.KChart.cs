@@ -41,6 +41,16 @@ namespace TBPlus.Modules.Entities.Tactic
         }
 
         public CFuncModel Master { get; }
+
+        /// <summary>指标参数</summary>
+        public List<TacticParameter> Parameters { get; } = new List<TacticParameter>();
+    }
+
+    public class TacticParameter
+    {
+        public string Name { get; set; }
+
+        public string Value { get; set; }
     }
 }
 
