@@ -9,5 +9,7 @@ namespace DalnoTia.Modules.Quote.Services
         SYSTEM_TEMPLATE_ID,
         KCHART_TEMPLATE_ID,
         Quote = SYSTEM_TEMPLATE_ID,
+        SystemTemplate = SYSTEM_TEMPLATE_ID,
+        KChartTemplate = KCHART_TEMPLATE_ID,
     }
 }

@@ -398,10 +398,10 @@ namespace DalnoTia.Modules.Quote.Services
 
                 // ToArray takes a snapshot first, so removing from maps does not change the
                 // sequence being enumerated.
-                maps
+                var removedMaps = maps
                     .Where(x => removedHash.Contains(x.SystemTemplateId))
-                    .ToArray()
-                    .ForEach(x =>
+                    .ToArray();
+                removedMaps.ForEach(x =>
                     {
                         maps.Remove(x);
                     });
@@ -411,6 +411,8 @@ namespace DalnoTia.Modules.Quote.Services
                 tmpl.Maps = maps;
                 tmpl.Edition++;
                 storage.AddOrEdit(tmpl);
+                // The boards that lost their link now resolve to a parent's template.
+                RaiseMapChanged(new SystemBoardMapChangeMessage(Enumerable.Empty<MapRelationItem>(), removedMaps, Enumerable.Empty<MapRelationItem>()));
                 Log.Logger.Info(LogHeader + "处理报价模板服务保存事件结束");
             }
             catch(Exception ex)

@@ -535,9 +535,7 @@ namespace DalnoTia.Modules.Quote.View
                         var ret = XtraMessageBox.Show(string.Format("报价模板关联修改即时生效，确定修改报价模板{0}", ownTmpl ? "?" : "为其父板块的模板？"), BriviVik.Common.Constant.ApplicationContant.AppCaption, System.Windows.Forms.MessageBoxButtons.OKCancel);
                         if (ret != System.Windows.Forms.DialogResult.OK) return;
 
-                        mapService.BeginEdit()
-                            .SafeAddByTemplateType(currentBoard, tmpl.Id, ESearchMapWithTemplateType.SystemTemplate)
-                            .EndEdit();
+                        mapService.UpdateRelation(currentBoard, tmpl.Id);
 
                         // The new association takes effect at once, so the grid is rebuilt from
                         // the newly linked template.
@@ -625,9 +623,7 @@ namespace DalnoTia.Modules.Quote.View
                         var ret = XtraMessageBox.Show(string.Format("K线模板关联修改即时生效，确定修改K线模板{0}", ownTmpl ? "?" : "为其父板块的模板？"), BriviVik.Common.Constant.ApplicationContant.AppCaption, System.Windows.Forms.MessageBoxButtons.OKCancel);
                         if (ret != System.Windows.Forms.DialogResult.OK) return;
 
-                        mapService.BeginEdit()
-                            .SafeAddByTemplateType(currentBoard, tmpl.Id, ESearchMapWithTemplateType.KChartTemplate)
-                            .EndEdit();
+                        mapService.UpdateKChartRelation(currentBoard, tmpl.Id);
                     }
                 };
                 applySubButton.DropDownItems.Add(item);

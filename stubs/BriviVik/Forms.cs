@@ -221,7 +221,7 @@ namespace BriviVik.Modules.Common
     {
         private static GridView View(GridControl grid) => grid.MainView;
 
-        public static void InitGridControl(GridControl grid, bool useLayout, string layoutFile = "", string extra = "", bool x5 = false, bool x6 = false, BarManager barManager = null, Action restoreTheme = null)
+        public static void InitGridControl(GridControl grid, bool useLayout = false, string layoutFile = "", string extra = "", bool x5 = false, bool x6 = false, BarManager barManager = null, Action restoreTheme = null)
         {
             var tag = new GridControlTag { Tag = barManager, LayoutFile = layoutFile, Extra = extra };
             tag.DefaultLayout = View(grid).Columns.Select(c => Tuple.Create(c, c.Visible, c.VisibleIndex, c.Width)).ToList();

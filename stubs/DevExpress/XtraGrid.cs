@@ -192,6 +192,12 @@ namespace DevExpress.Data
     }
 
     public delegate void CustomSummaryEventHandler(object sender, CustomSummaryEventArgs e);
+
+    public class SelectionChangedEventArgs : EventArgs
+    {
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 }
 
 namespace DevExpress.XtraGrid
@@ -707,9 +713,22 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool AutoPopulateColumns { get; set; } = true;
     }
 
+    public enum GridMultiSelectMode
+    {
+        RowSelect,
+    }
+
+    /// <summary>主从表：不支持，只记下设置</summary>
+    public class GridOptionsDetail
+    {
+        public bool EnableMasterViewMode { get; set; }
+    }
+
     public class GridOptionsSelection
     {
         public bool MultiSelect { get; set; }
+        /// <summary>只支持整行选择</summary>
+        public GridMultiSelectMode MultiSelectMode { get; set; }
         public bool EnableAppearanceHideSelection { get; set; } = true;
         public bool EnableAppearanceFocusedCell { get; set; } = true;
     }
@@ -807,6 +826,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public GridOptionsSelection OptionsSelection { get; } = new GridOptionsSelection();
 
+        public GridOptionsDetail OptionsDetail { get; } = new GridOptionsDetail();
+
         public GridOptionsFind OptionsFind { get; } = new GridOptionsFind();
 
         public BorderStyles BorderStyle { get; set; }
@@ -828,6 +849,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event CellValueChangedEventHandler CellValueChanging;
         public event CellValueChangedEventHandler CellValueChanged;
         public event FocusedRowChangedEventHandler FocusedRowChanged;
+        public event DevExpress.Data.SelectionChangedEventHandler SelectionChanged;
         public event CustomSummaryEventHandler CustomSummaryCalculate;
         public event EventHandler ShownEditor;
         public event MouseEventHandler MouseDown;
@@ -872,6 +894,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 }
                 MakeRowVisible(handle);
                 FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, handle));
+                RaiseSelectionChanged();
                 Invalidate();
             }
         }
@@ -1015,19 +1038,24 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (rowHandle >= 0 && rowHandle < order.Count)
             {
                 selected.Add(rowHandle);
+                RaiseSelectionChanged();
                 Invalidate();
             }
         }
 
+        private void RaiseSelectionChanged() => SelectionChanged?.Invoke(this, new DevExpress.Data.SelectionChangedEventArgs());
+
         public void SelectAll()
         {
             selected.UnionWith(Enumerable.Range(0, order.Count));
+            RaiseSelectionChanged();
             Invalidate();
         }
 
         public void ClearSelection()
         {
             selected.Clear();
+            RaiseSelectionChanged();
             Invalidate();
         }
 
@@ -1327,6 +1355,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                     focusedColumn = hit.Column;
                 }
                 FocusedRowHandle = hit.RowHandle;
+                RaiseSelectionChanged();
                 Invalidate();
             }
             MouseDown?.Invoke(this, e);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DalnoTia.Modules.Quote.ViewModel.Future;
 using BriviVik.Modules.Common;
+using BriviVik.Modules.Common.Forms;
 
 
 namespace DalnoTia.Modules.Quote.View.Future

@@ -15,8 +15,8 @@ namespace DalnoTia.Modules.Quote.View.Future
     /// </summary>
     public class KChartTemplateMgrView2 : UserControl
     {
-        private readonly DataGridView gvTemplates = NewGrid(false);
-        private readonly DataGridView gvRelations = NewGrid(true);
+        private readonly DataGridView gvTemplates = NewGrid("gvTemplates", false);
+        private readonly DataGridView gvRelations = NewGrid("gvRelations", true);
 
         public KChartTemplateMgrViewModel ViewModel { get; }
 
@@ -41,8 +41,14 @@ namespace DalnoTia.Modules.Quote.View.Future
             split.Panel2.Controls.Add(NewButtons(("添加关联", OnAddRelation), ("删除关联", OnRemoveRelation)));
             Controls.Add(split);
 
-            gvTemplates.SelectionChanged += (s, e) => RefreshRelations();
-            gvTemplates.HandleCreated += (s, e) =>
+            gvTemplates.SelectionChanged += (s, e) =>
+            {
+                if (!Disposing)
+                {
+                    RefreshRelations();
+                }
+            };
+            Load += (s, e) =>
             {
                 var selected = ViewModel.Items.FirstOrDefault(x => x.Id == selectId);
                 if (selected != null)
@@ -54,10 +60,11 @@ namespace DalnoTia.Modules.Quote.View.Future
             this.SaveWhenOk("K线模板设置", ViewModel.Save);
         }
 
-        internal static DataGridView NewGrid(bool readOnly)
+        internal static DataGridView NewGrid(string name, bool readOnly)
         {
             return new DataGridView
             {
+                Name = name,
                 Dock = DockStyle.Fill,
                 ReadOnly = readOnly,
                 AllowUserToAddRows = false,

@@ -14,6 +14,7 @@ namespace DalnoTia.Modules.Quote.View.Future
     {
         private readonly DataGridView gvBoards = new DataGridView
         {
+            Name = "gvBoards",
             Dock = DockStyle.Fill,
             ReadOnly = true,
             AllowUserToAddRows = false,
@@ -55,7 +56,13 @@ namespace DalnoTia.Modules.Quote.View.Future
             Controls.Add(gvBoards);
             Controls.Add(bottom);
 
-            gvBoards.SelectionChanged += (s, e) => ShowCurrent();
+            gvBoards.SelectionChanged += (s, e) =>
+            {
+                if (!Disposing)
+                {
+                    ShowCurrent();
+                }
+            };
             cbSystemTemplate.SelectedIndexChanged += (s, e) =>
             {
                 if (!updating && CurrentItem != null && cbSystemTemplate.SelectedIndex >= 0)
@@ -72,7 +79,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                     RefreshRows();
                 }
             };
-            gvBoards.HandleCreated += (s, e) =>
+            Load += (s, e) =>
             {
                 int index = ViewModel.Items.IndexOf(ViewModel.SelectedItem);
                 if (index >= 0)

@@ -14,10 +14,10 @@ namespace DalnoTia.Modules.Quote.View.Future
     /// </summary>
     public class SystemTemplateMgrView : UserControl
     {
-        private readonly DataGridView gvTemplates = KChartTemplateMgrView2.NewGrid(false);
-        private readonly DataGridView gvPredefined = KChartTemplateMgrView2.NewGrid(false);
-        private readonly DataGridView gvApplied = KChartTemplateMgrView2.NewGrid(false);
-        private readonly DataGridView gvGroups = KChartTemplateMgrView2.NewGrid(false);
+        private readonly DataGridView gvTemplates = KChartTemplateMgrView2.NewGrid("gvTemplates", false);
+        private readonly DataGridView gvPredefined = KChartTemplateMgrView2.NewGrid("gvPredefined", false);
+        private readonly DataGridView gvApplied = KChartTemplateMgrView2.NewGrid("gvApplied", false);
+        private readonly DataGridView gvGroups = KChartTemplateMgrView2.NewGrid("gvGroups", false);
 
         public SystemTemplateMgrViewModel ViewModel { get; }
 
@@ -61,7 +61,13 @@ namespace DalnoTia.Modules.Quote.View.Future
             Controls.Add(right);
             Controls.Add(left);
 
-            gvTemplates.SelectionChanged += (s, e) => ShowCurrent();
+            gvTemplates.SelectionChanged += (s, e) =>
+            {
+                if (!Disposing)
+                {
+                    ShowCurrent();
+                }
+            };
             gvApplied.CellValueChanged += (s, e) =>
             {
                 if (Current != null && e.RowIndex >= 0)
@@ -69,7 +75,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                     Current.ChangedApplied(Current.AppliedColumns[e.RowIndex]);
                 }
             };
-            gvTemplates.HandleCreated += (s, e) =>
+            Load += (s, e) =>
             {
                 var selected = ViewModel.Items.FirstOrDefault(x => x.Id == selectId);
                 if (selected != null)
