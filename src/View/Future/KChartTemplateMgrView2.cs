@@ -3,7 +3,9 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Controls;
+using BriviVik.Modules.Model.Templates;
 using DalnoTia.Modules.Quote.Model;
+using DalnoTia.Modules.Quote.Services.Layouts;
 using DalnoTia.Modules.Quote.ViewModel.Future;
 using DalnoTia.Modules.Quote.ViewModel.Templates;
 using TBUtils.Common;
@@ -30,15 +32,16 @@ namespace DalnoTia.Modules.Quote.View.Future
             gvTemplates.Columns.Add(new DataGridViewTextBoxColumn { Name = "colOwner", HeaderText = "类型", DataPropertyName = nameof(KChartTemplateViewItem.Owner), ReadOnly = true });
             gvTemplates.DataSource = ViewModel.Items;
             gvTemplates.SetRowToReadonlyIfSYSTemplate<KChartTemplateItem>();
+            ShowOwnerDescription(gvTemplates, 1);
             gvRelations.Columns.Add("colCategory", "品种大类");
             gvRelations.Columns.Add("colExchange", "交易所");
             gvRelations.Columns.Add("colClassify", "品种分类");
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 360 };
-            split.Panel1.Controls.Add(gvTemplates);
-            split.Panel1.Controls.Add(NewButtons(("新建", OnAdd), ("复制", OnCopy), ("删除", OnRemove)));
-            split.Panel2.Controls.Add(gvRelations);
-            split.Panel2.Controls.Add(NewButtons(("添加关联", OnAddRelation), ("删除关联", OnRemoveRelation)));
+            var split = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 1 };
+            split.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
+            split.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
+            split.Controls.Add(WithButtons(gvTemplates, ("新建", OnAdd), ("复制", OnCopy), ("删除", OnRemove)), 0, 0);
+            split.Controls.Add(WithButtons(gvRelations, ("添加关联", OnAddRelation), ("删除关联", OnRemoveRelation)), 1, 0);
             Controls.Add(split);
 
             gvTemplates.SelectionChanged += (s, e) =>
@@ -73,6 +76,32 @@ namespace DalnoTia.Modules.Quote.View.Future
                 MultiSelect = false,
                 RowHeadersVisible = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
+            };
+        }
+
+        /// <summary>
+        /// 表格在上，按钮排在下方
+        /// </summary>
+        internal static Control WithButtons(DataGridView grid, params (string Text, Action Click)[] buttons)
+        {
+            var panel = new Panel { Dock = DockStyle.Fill };
+            panel.Controls.Add(grid);
+            panel.Controls.Add(NewButtons(buttons));
+            return panel;
+        }
+
+        /// <summary>
+        /// 模板的出处列显示中文说明
+        /// </summary>
+        internal static void ShowOwnerDescription(DataGridView grid, int ownerColumn)
+        {
+            grid.CellFormatting += (s, e) =>
+            {
+                if (e.ColumnIndex == ownerColumn && e.Value is TemplateOwner owner)
+                {
+                    e.Value = SystemLayoutGenUtil.GetOwnerDescription(owner);
+                    e.FormattingApplied = true;
+                }
             };
         }
 

@@ -41,23 +41,24 @@ namespace DalnoTia.Modules.Quote.View.Future
             gvTemplates.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "类型", DataPropertyName = nameof(SystemTemplateViewItem.Owner), ReadOnly = true });
             gvTemplates.DataSource = ViewModel.Items;
             gvTemplates.SetRowToReadonlyIfSYSTemplate<SystemTemplateItem>();
+            KChartTemplateMgrView2.ShowOwnerDescription(gvTemplates, 1);
             gvPredefined.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "应用", DataPropertyName = nameof(PredefinedColumn.Applied), FillWeight = 30 });
             gvPredefined.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "行情列", DataPropertyName = nameof(PredefinedColumn.Name), ReadOnly = true });
             gvApplied.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "应用列（标题可改）", DataPropertyName = nameof(AppliedColumn.Name) });
             gvGroups.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "应用", DataPropertyName = nameof(QuoteIndexGroupItem.Applied), FillWeight = 30 });
             gvGroups.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "指标组 / 公式 / 输出", DataPropertyName = nameof(QuoteIndexGroupItem.Desc), ReadOnly = true });
 
-            var left = new Panel { Dock = DockStyle.Left, Width = 260 };
-            left.Controls.Add(gvTemplates);
-            left.Controls.Add(KChartTemplateMgrView2.NewButtons(("新建", OnAdd), ("复制", OnCopy), ("删除", OnRemove)));
+            var left = KChartTemplateMgrView2.WithButtons(gvTemplates, ("新建", OnAdd), ("复制", OnCopy), ("删除", OnRemove));
+            left.Dock = DockStyle.Left;
+            left.Width = 260;
             var right = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 3, RowCount = 1 };
             for (int i = 0; i < 3; i++)
             {
                 right.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 33.3F));
             }
             right.Controls.Add(gvPredefined, 0, 0);
-            right.Controls.Add(WithButtons(gvApplied, ("上移", OnMoveUp), ("下移", OnMoveDown), ("移除", OnUnapply)), 1, 0);
-            right.Controls.Add(WithButtons(gvGroups, ("添加分组", OnAddGroup), ("删除分组", OnRemoveGroup)), 2, 0);
+            right.Controls.Add(KChartTemplateMgrView2.WithButtons(gvApplied, ("上移", OnMoveUp), ("下移", OnMoveDown), ("移除", OnUnapply)), 1, 0);
+            right.Controls.Add(KChartTemplateMgrView2.WithButtons(gvGroups, ("添加分组", OnAddGroup), ("删除分组", OnRemoveGroup)), 2, 0);
             Controls.Add(right);
             Controls.Add(left);
 
@@ -85,14 +86,6 @@ namespace DalnoTia.Modules.Quote.View.Future
                 ShowCurrent();
             };
             this.SaveWhenOk("报价模板设置", ViewModel.Save);
-        }
-
-        private static Control WithButtons(DataGridView grid, params (string Text, Action Click)[] buttons)
-        {
-            var panel = new Panel { Dock = DockStyle.Fill };
-            panel.Controls.Add(grid);
-            panel.Controls.Add(KChartTemplateMgrView2.NewButtons(buttons));
-            return panel;
         }
 
         private SystemTemplateViewItem Current => gvTemplates.CurrentRow?.DataBoundItem as SystemTemplateViewItem;
