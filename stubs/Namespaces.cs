@@ -26,3 +26,5 @@ namespace TBAssit { internal static class NamespacePlaceholder { } }
 namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Services { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Collections { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Services.Model.Tactic { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Common.ViewModels { internal static class NamespacePlaceholder { } }

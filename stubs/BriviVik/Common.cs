@@ -7,6 +7,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Entities;
 using BriviVik.Modules.Model.Quote;
 using tbnative;
 
@@ -263,6 +264,24 @@ namespace BriviVik.Common
     }
 }
 
+namespace BriviVik.Common
+{
+    /// <summary>按板块取行情实体</summary>
+    public static class QuotesTypeDatas
+    {
+        /// <summary>
+        /// item 为空时取 type 板块的合约；否则取 type 之下 ID 为 item.ID 的子板块的，或 ID 为 item.ID 的自定义板块的。
+        /// </summary>
+        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, TypeItemEntity item, object x3 = null)
+        {
+            var board = item == null ? type : type?.GetChildQuotesTypes().FirstOrDefault(x => x.NativeSecDataID == item.ID);
+            var codeIds = board != null ? QuotesTypeHelper.GetCodeIDs(board)
+                : SysGlobals.CustomQuoteList.TryGetQuoteItem(item.ID, out var custom) ? custom.CodeList : new List<NativeCodeID>();
+            return codeIds.Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
+        }
+    }
+}
+
 namespace BriviVik.Common.Properties
 {
     public static class Resource
@@ -286,9 +305,25 @@ namespace BriviVik.Common
     using BriviVik.Modules.Entities.Option;
     using tbnative.FutureBiz;
 
-    /// <summary>行情显示的格式与颜色</summary>
+    /// <summary>行情显示的格式与颜色，指标定时刷新设置</summary>
     public static class CommonHelper
     {
+        public const string DefaultCustomQuoteID = QuotesTypeHelper.DefaultCustomQuoteID;
+
+        private static string QuotesIndexRefreshSettingFile => Path.Combine(SystemConfig.TBUserSettingsFile, "QuotesIndexRefreshSetting.xml");
+
+        /// <summary>指标定时刷新设置（用户设置目录下的文件）；没有保存过时为 null</summary>
+        public static QuoteIndexRefreshSetting LoadQuotesIndexRefreshSetting()
+        {
+            return File.Exists(QuotesIndexRefreshSettingFile) ? Serializer.XmlDeserializerFromFile<QuoteIndexRefreshSetting>(QuotesIndexRefreshSettingFile) : null;
+        }
+
+        public static void SaveQuotesIndexRefreshSetting(QuoteIndexRefreshSetting setting)
+        {
+            Directory.CreateDirectory(SystemConfig.TBUserSettingsFile);
+            Serializer.XmlSerializerToFile(setting, QuotesIndexRefreshSettingFile);
+        }
+
         private static readonly Color Up = Color.FromArgb(255, 60, 60);
         private static readonly Color Down = Color.FromArgb(0, 200, 0);
         private static readonly Color Flat = Color.FromArgb(220, 220, 220);
@@ -373,15 +408,6 @@ namespace BriviVik.Common
             }
             showName = string.Join(",", codeIds.Select(c => c.code));
             targetCode = string.Join(",", codeIds.Select(c => NativeQuoteSource.GetProperty(c.id)?.underlying).Where(x => x != null).Distinct());
-        }
-    }
-
-    /// <summary>按板块取行情实体</summary>
-    public static class QuotesTypeDatas
-    {
-        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, object x2, object x3)
-        {
-            return QuotesTypeHelper.GetCodeIDs(type).Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
         }
     }
 }

@@ -97,7 +97,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
             {
                 return null;
             }
-            var setting = new CTacticSetting(new BriviVik.Modules.Model.Quote.CFuncModel { NativeStrategyKey = new CNativeStrategyKey { Code = code } }, true);
+            var setting = new CTacticSetting(new BriviVik.Modules.Model.Quote.CFuncModel { Code = code }, true);
             setting.Parameters.Add(new TacticParameter { Name = "Show" });
             return setting;
         }

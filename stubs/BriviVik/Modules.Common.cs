@@ -26,6 +26,20 @@ namespace BriviVik.Modules.Common.ViewModels
         }
     }
 
+    /// <summary>数据范围设置的视图模型</summary>
+    public class DataRangeSettingViewModel
+    {
+        public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; private set; }
+
+        public TBPlus.Modules.Entities.TradeUnit.KChartGoodsDataSetting KChartGoodsDataSetting { get; private set; }
+
+        public void Init(TBPlus.Modules.Entities.TradeUnit.DataRangeSetting dataRangeSetting, TBPlus.Modules.Entities.TradeUnit.KChartGoodsDataSetting kChartGoodsDataSetting)
+        {
+            DataRangeSetting = dataRangeSetting;
+            KChartGoodsDataSetting = kChartGoodsDataSetting;
+        }
+    }
+
     /// <summary>可接收联动消息的视图模型</summary>
     public class BaseGangedViewModel : ViewModelCore
     {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,6 +15,7 @@ using DalnoTia.Modules.Quote.View.Future;
 using DalnoTia.Modules.Quote.ViewModel.Future;
 using DalnoTia.Modules.Quote.ViewModel.Templates;
 using DevExpress.XtraGrid.Views.Grid;
+using Microsoft.Practices.ServiceLocation;
 using tbnative;
 using Xunit;
 using static Quote.Tests.TemplateServiceTests;
@@ -22,6 +24,14 @@ namespace Quote.Tests
 {
     public class TemplateManagerTests
     {
+        /// <summary>As the start does: templates, layouts and the service locator over MEF.</summary>
+        internal static void Start()
+        {
+            Load();
+            var container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(LayoutService).Assembly), new AssemblyCatalog(typeof(ModuleService).Assembly)));
+            ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
+        }
+
         internal static IEnumerable<T> All<T>(Control root) where T : Control =>
             root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
 
@@ -50,7 +60,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var rebar = Board("F.SHFE.rb");
                 ModuleService.DialogHandler = f =>
                 {
@@ -79,7 +89,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var messages = CollectMessages();
                 ModuleService.DialogHandler = f =>
                 {
@@ -107,7 +117,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 KChartTemplateSaveMessage received = null;
                 KChartTemplateService.Instance.KChartTemplateSaved += (s, e) => received = e;
                 ModuleService.DialogHandler = f =>
@@ -133,7 +143,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var system = KChartTemplateService.Instance.GetAllTemplates().Single();
                 ModuleService.DialogHandler = f =>
                 {
@@ -172,7 +182,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 SystemTemplateSaveMessage received = null;
                 DevExpress.Mvvm.Messenger.Default.Register<SystemTemplateSaveMessage>(typeof(TemplateManagerTests), null, m => received = m);
                 ModuleService.DialogHandler = f =>
@@ -213,7 +223,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var messages = CollectMessages();
                 var before = Saved("System", FuturesTemplate, ".st");
                 ModuleService.DialogHandler = f =>
@@ -251,7 +261,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var messages = CollectMessages();
                 ModuleService.DialogHandler = f =>
                 {
@@ -282,7 +292,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var rebar = Board("F.SHFE.rb");
                 var futures = SystemTemplateService.Instance.GetTemplate(FuturesTemplate);
                 var quote = new SystemTemplateItem(futures, "临时报价");
@@ -323,7 +333,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                Load();
+                Start();
                 var rebar = Board("F.SHFE.rb");
                 SystemBoardMapService.Instance.UpdateRelation(rebar, StockTemplate);
                 Assert.Equal(StockTemplate, LayoutService.Instance.GetTemplate(rebar).Id);
