@@ -344,5 +344,35 @@ namespace Quote.Tests
                 Assert.DoesNotContain(SystemBoardMapService.Instance.GetAllMapRelations(), x => x.Board.Equals(rebar));
             });
         }
+
+        [Fact]
+        public void Asking_a_template_name_refuses_a_taken_name_and_accepts_a_new_one()
+        {
+            Isolated.Run(() =>
+            {
+                Start();
+                var messages = CollectMessages();
+                var view = new DalnoTia.Modules.Quote.View.SubItems.AskTemplateNameUC();
+                view.ViewModel.Init("期货报价");
+                ModuleService.DialogHandler = f =>
+                {
+                    var text = All<TextBox>(f).Single();
+                    Assert.Equal("期货报价1", text.Text);
+                    text.Text = "股票报价";
+                    Click(f, "确定(&O)");
+                    Assert.Equal(DialogResult.None, f.DialogResult);
+                    text.Text = "我的模板";
+                    Click(f, "确定(&O)");
+                    return f.DialogResult;
+                };
+
+                var result = ServiceLocator.Current.GetInstance<BriviVik.Common.Interface.IModuleService>()
+                    .DialogUserControl(view, new BriviVik.Common.Interface.FormOptions("设定模板名称", view.Size, true, null));
+
+                Assert.Equal(DialogResult.OK, result);
+                Assert.Equal("我的模板", view.ViewModel.TemplateName);
+                Assert.Equal("模板名称 `股票报价` 已存在，不可重复", messages.Single());
+            });
+        }
     }
 }

@@ -1,5 +1,5 @@
-// TEMPORARY (branch issue6 only): IndexGroupViewModel needs QuoteFormulaIndexViewModel, which is not in the build yet;
-// this file goes when it is.
+// TEMPORARY: IndexGroupViewModel.cs stays out of the build until QuoteFormulaIndexViewModel (issue 7) is in; these two
+// placeholders let TemplateManagerExtensions.ShowIndexConfigDialog compile. Delete this file when they come in.
 namespace DalnoTia.Modules.Quote.ViewModel.SubItems
 {
     public class IndexGroupViewModel
