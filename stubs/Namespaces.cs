@@ -163,5 +163,6 @@ namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { 
 namespace TB.Controls.TableControl { internal static class NamespacePlaceholder { } }
 namespace TBControl { internal static class NamespacePlaceholder { } }
 namespace TBControls.Native.Library.FileDefine { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Collections { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Services.Model.Tactic { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Common.ViewModels { internal static class NamespacePlaceholder { } }
