@@ -30,7 +30,10 @@ namespace DalnoTia.Modules.Quote
                 return calc;
             };
 
+            CMainForm.ModuleFactories[ModuleItemConstant.FormQuotePage.ModuleName] = () => new View.Group.Quotes();
+            CMainForm.ModuleFactories[ModuleItemConstant.Quotes.ModuleName] = () => new View.Group.Quotes();
             AppHelper.CMainForm = new CMainForm();
+            AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
             Application.Run(AppHelper.CMainForm);

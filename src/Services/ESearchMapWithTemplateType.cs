@@ -11,5 +11,6 @@ namespace DalnoTia.Modules.Quote.Services
         Quote = SYSTEM_TEMPLATE_ID,
         SystemTemplate = SYSTEM_TEMPLATE_ID,
         KChartTemplate = KCHART_TEMPLATE_ID,
+        KChart = KCHART_TEMPLATE_ID,
     }
 }

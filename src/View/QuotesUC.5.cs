@@ -269,7 +269,7 @@ namespace DalnoTia.Modules.Quote.View
         private void ReqStockFinancialData(IEnumerable<NativeCodeID> codeIDs, bool isCancel = false)
         {
             // For empty input, no list is built and the service is not called.
-            if (codeIDs.IsEmpty())
+            if (codeIDs.IsNullOrEmpty())
             {
                 return;
             }

@@ -396,7 +396,7 @@ namespace DalnoTia.Modules.Quote.View
             {
                 ColumnName = colName,
                 FieldName = fieldName,
-                Source = columnSource,
+                Source = (EColumnSource)columnSource,
                 ColumnIndex = visibleIndex,
                 ColumnWidth = width,
                 MaxColumnWidth = maxWidth,

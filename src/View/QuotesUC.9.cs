@@ -282,6 +282,15 @@ namespace DalnoTia.Modules.Quote.View
                 return worker.TestRunning(type);
             }
 
+            /// <summary>开始或停止轮询（菜单关闭时停止）</summary>
+            public void SystemTimerSwitch(bool isOn)
+            {
+                if (!disposedValue)
+                {
+                    timer.Enabled = isOn;
+                }
+            }
+
             private void ResetButtonCaption()
             {
                 if (button == null)

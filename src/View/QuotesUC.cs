@@ -151,7 +151,7 @@ namespace DalnoTia.Modules.Quote.View
             // relocated to match it before the table is made visible again.
             if (!currCodeID.Equals(chartUC.CurCodeID))
             {
-                LocateToCode(chartUC.CurCodeID);
+                LocateToCode(chartUC.CurCodeID, mainView.TopRowIndex);
             }
             ShowQuotesView();
         }
@@ -302,14 +302,14 @@ namespace DalnoTia.Modules.Quote.View
             }
             switch (((CustomRowCellEventArgs)e).Column.FieldName) {
                 case "TickEntity.Last":
-                    SetForeColorWhenLastChanged(tde, e);
+                    DrawPriceChangedBorder(tde, (CustomDrawCellEventArgs)e);
                     break;
                 case "TickEntity.StrSymbolName":
-                    SetForeColorWhenSymbolNameChanged(tde, e);
+                    DrawMainContractMark(tde, (CustomDrawCellEventArgs)e);
                     break;
             }
 
-            SetValueChangeBackgroundColor(tde, e);
+            DrawRowFlagLine((CustomDrawCellEventArgs)e);
         }
 
         public bool ShowRightToolBar

@@ -108,7 +108,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
         /// <summary>当前三级板块</summary>
         public QuotesType ThirdQuotesType { get; private set; }
 
-        public IEnumerable<TypeItemEntity> CategoryItemList => categoryItemList;
+        public IReadOnlyList<TypeItemEntity> CategoryItemList => categoryItemList;
 
         /// <summary>三级板块栏的显示顺序：选中项在溢出区时把它排到最前</summary>
         public List<TypeItemEntity> SortedCategoryItemList { get; private set; } = new List<TypeItemEntity>();

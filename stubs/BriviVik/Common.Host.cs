@@ -126,3 +126,12 @@ namespace BriviVik.Common
         }
     }
 }
+
+namespace BriviVik.Common.Constant
+{
+    public static class ApplicationContant
+    {
+        /// <summary>终端名称（提示框标题）</summary>
+        public const string AppCaption = "行情报价";
+    }
+}

@@ -231,11 +231,22 @@ namespace BriviVik.Common
             return firstStep.ToList();
         }
 
+        /// <summary>子板块；自定义一级板块之下为分组，分组之下为自定义板块</summary>
         public static List<QuotesType> GetChildQuotesTypes(QuotesType type)
         {
             EnsureTree();
+            if (type.Type == EQuotesType.Custom && string.IsNullOrEmpty(type.CustomQuotesID))
+            {
+                return type.ParentID == null ? SysGlobals.CustomQuoteList.Select(g => GetCustomGroupType(g.Name)).ToList()
+                    : SysGlobals.CustomQuoteList.TryGet(type.Title, out var group) ? group.CustomQuoteItems.Select(GetCustomQuoteType).ToList() : new List<QuotesType>();
+            }
             return children.TryGetValue(type, out var list) ? list.ToList() : new List<QuotesType>();
         }
+
+        /// <summary>自定义板块的一级板块</summary>
+        public static QuotesType CustomRootType { get; } = new QuotesType { Type = EQuotesType.Custom, Title = "自定义" };
+
+        private static QuotesType GetCustomGroupType(string groupName) => new QuotesType { Type = EQuotesType.Custom, Title = groupName, CustomGroup = groupName, ParentID = CustomRootType };
 
         /// <summary>自定义板块：自定义 → 分组 → 板块</summary>
         public static QuotesType GetCustomQuoteType(CustomQuoteItem item)
@@ -246,20 +257,67 @@ namespace BriviVik.Common
                 Type = EQuotesType.Custom,
                 CustomQuotesID = item.ID,
                 Title = item.Title,
-                ParentID = new QuotesType
-                {
-                    Type = EQuotesType.Custom,
-                    Title = item.GroupName,
-                    CustomGroup = item.GroupName,
-                    ParentID = new QuotesType { Type = EQuotesType.Custom, Title = "自定义" },
-                },
+                ParentID = GetCustomGroupType(item.GroupName),
             };
         }
 
-        /// <summary>板块内的合约</summary>
+        /// <summary>ID 为 id 的自定义板块（没有时为 null）</summary>
+        public static QuotesType GetCustomQuoteType(string id) => id != null && SysGlobals.CustomQuoteList.TryGetQuoteItem(id, out var item) ? GetCustomQuoteType(item) : null;
+
+        /// <summary>一级板块；null 时为全部（有自定义板块时含自定义），否则为所给板块所在的一级板块</summary>
+        public static List<QuotesType> GetQuotesFirstStepTypes(List<QuotesType> quotesTypes)
+        {
+            if (quotesTypes == null)
+            {
+                return GetAllFirstStepQuoteTypes().Concat(SysGlobals.CustomQuoteList.Count > 0 ? new[] { CustomRootType } : new QuotesType[0]).ToList();
+            }
+            return quotesTypes.Where(x => x != null).Select(x =>
+            {
+                while (x.ParentID != null && x.ParentID.Level != BriviVik.Modules.Model.Templates.BoardLevel.Level0)
+                {
+                    x = x.ParentID;
+                }
+                return x;
+            }).Distinct().ToList();
+        }
+
+        /// <summary>全部二级板块</summary>
+        public static List<QuotesType> GetAllLevel2QuotesTypes() => GetAllFirstStepQuoteTypes().SelectMany(GetChildQuotesTypes).ToList();
+
+        /// <summary>把自定义分组加进板块列表</summary>
+        public static void AddCustomQuoteTypeList(ref List<QuotesType> quotesTypes)
+        {
+            var list = quotesTypes = quotesTypes ?? new List<QuotesType>();
+            list.AddRange(GetChildQuotesTypes(CustomRootType).Where(g => !list.Contains(g)).ToList());
+        }
+
+        /// <summary>保存的板块换成当前板块树中的板块；已不存在的去掉</summary>
+        public static List<QuotesType> UpdateQuotesTypeInfo(List<QuotesType> quotesTypes)
+        {
+            if (quotesTypes == null)
+            {
+                return null;
+            }
+            IEnumerable<QuotesType> Tree(QuotesType t) => new[] { t }.Concat(GetChildQuotesTypes(t).SelectMany(Tree));
+            var all = GetAllFirstStepQuoteTypes().Concat(new[] { CustomRootType }).SelectMany(Tree).ToList();
+            return quotesTypes.Select(t => all.FirstOrDefault(x => x.Equals(t))).Where(x => x != null).ToList();
+        }
+
+        /// <summary>板块标题：自定义板块为其名称</summary>
+        public static string GetQuotesTitle(QuotesType quotesType, string customQuoteID)
+        {
+            return customQuoteID != null && SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuoteID, out var item) ? item.Title : quotesType?.TitleWithParent;
+        }
+
+        /// <summary>板块内的合约（自定义分组为其各板块的合约）</summary>
         public static List<NativeCodeID> GetCodeIDs(QuotesType type)
         {
             EnsureTree();
+            if (type.Type == EQuotesType.Custom)
+            {
+                var boards = string.IsNullOrEmpty(type.CustomQuotesID) ? GetChildQuotesTypes(type) : new List<QuotesType> { type };
+                return boards.SelectMany(t => SysGlobals.CustomQuoteList.TryGetQuoteItem(t.CustomQuotesID, out var item) ? item.CodeList : new List<NativeCodeID>()).Distinct().ToList();
+            }
             return contracts.TryGetValue(type, out var list) ? list.Select(x => x.codeId).ToList() : new List<NativeCodeID>();
         }
     }
@@ -396,12 +454,12 @@ namespace BriviVik.Common
         public static string OpenIntChgRangeToEmptyString(double value) => value == 0 ? string.Empty : value.ToString("F2") + "%";
 
         /// <summary>正红、负绿、零为常色</summary>
-        public static Color DataToColor(double value, bool x = false) => value > 0 ? Up : value < 0 ? Down : Flat;
+        public static Color DataToColor(double value, bool isFluctuationC = false) => value > 0 ? Up : value < 0 ? Down : Flat;
 
         public static Color DataToColor(Direct direct) => direct == Direct.Buy ? Up : Down;
 
         /// <summary>价格与昨收比较的颜色</summary>
-        public static Color TickToColor(double price, TickDeepLevelEntity tick, bool x3 = false, bool x4 = false, bool x5 = false)
+        public static Color TickToColor(double price, TickDeepLevelEntity tick, bool isFluctuationC = false, bool isSpread = false, bool isByPreClosePrice = false)
         {
             return tick == null ? Flat : DataToColor(price - tick.PreClose);
         }
@@ -449,20 +507,49 @@ namespace BriviVik.Common
 
 namespace BriviVik.Common.CustomQuote
 {
+    /// <summary>定时读取基础数据：开始或停止</summary>
+    public enum EStartStatus
+    {
+        Start,
+        Stop,
+    }
+
     public static class CustomQuoteHelper
     {
-        /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
-        public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)
+        /// <summary>把合约加进自定义板块（已有的不重复加；resetExistItems 时先清空），并通知各报价刷新</summary>
+        public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool resetExistItems, bool addToLastGroupVisited, NativeCodeID x5 = default(NativeCodeID))
         {
             if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuotesID, out var item))
             {
                 return;
+            }
+            if (resetExistItems)
+            {
+                item.CodeList.Clear();
             }
             foreach (var c in codeIds.Where(c => !item.CodeList.Any(x => x.id == c.id)))
             {
                 item.CodeList.Add(c);
             }
             SysGlobals.CustomQuoteList.Save();
+            DevExpress.Mvvm.Messenger.Default.Send(item, TBUtils.Common.MessageIDs.RefreshCustomQuote);
         }
+
+        public static void AddToCustomQuoteGroup(string customQuotesID, List<NativeCodeID> codeIds, bool resetExistItems, bool addToLastGroupVisited, bool x5)
+        {
+            AddToCustomQuoteGroupEx(customQuotesID, codeIds, resetExistItems, addToLastGroupVisited);
+        }
+
+        /// <summary>菜单中的自定义板块分组（不含 ignoreIDs 的板块；空分组不列）</summary>
+        public static List<CustomQuoteGroup> GetMenuCustomQuoteGroupList(List<string> ignoreIDs)
+        {
+            return SysGlobals.CustomQuoteList.Select(g => new CustomQuoteGroup(g.Name) { CustomQuoteItems = g.CustomQuoteItems.Where(x => !ignoreIDs.Contains(x.ID)).ToList() })
+                .Where(g => g.CustomQuoteItems.Count > 0).ToList();
+        }
+
+        public static void ForceSaveCustomQuote() => SysGlobals.CustomQuoteList.Save();
+
+        /// <summary>通知各报价重载自定义板块</summary>
+        public static void RefreshCustomQuote() => DevExpress.Mvvm.Messenger.Default.Send<CustomQuoteItem>(null, TBUtils.Common.MessageIDs.RefreshCustomQuote);
     }
 }

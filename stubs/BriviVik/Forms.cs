@@ -198,6 +198,12 @@ namespace BriviVik.Modules.Common.Forms
     /// </summary>
     public partial class BaseUserControl : UserControl
     {
+        /// <summary>页控件铺满所在的容器</summary>
+        public BaseUserControl()
+        {
+            Dock = DockStyle.Fill;
+        }
+
         public ModuleItem ModuleItemInfo { get; set; }
 
         public string WorkspaceName { get; set; }
@@ -276,6 +282,12 @@ namespace BriviVik.Modules.Common
     public static class DevWfHelper
     {
         private static GridView View(GridControl grid) => grid.MainView;
+
+        /// <summary>可勾选的菜单项</summary>
+        public static ToolStripMenuItem CreateBarCheckMenuItem(string caption, bool isChecked, object tag = null, int groupIndex = 0)
+        {
+            return new ToolStripMenuItem(caption) { Checked = isChecked, Tag = tag };
+        }
 
         public static void InitGridControl(GridControl grid, bool useLayout = false, string layoutFile = "", string extra = "", bool x5 = false, bool x6 = false, BarManager barManager = null, Action restoreTheme = null)
         {

@@ -10,6 +10,7 @@ using System;
 using BriviVik.Common.Interface;
 using BriviVik.Modules.Common.View.Common;
 using BriviVik.Modules.Entities;
+using BriviVik.Modules.Model;
 using TBControls.ExtendToolBar;
 using tbnative;
 
@@ -22,7 +23,7 @@ namespace BriviVik.Common.Interface
             Title = title;
         }
 
-        public FormOptions(string title, Size formSize, bool showDialog, IWin32Window owner) : this(title)
+        public FormOptions(string title, Size formSize, bool showDialog = true, IWin32Window owner = null) : this(title)
         {
             FormSize = formSize;
             ShowDialog = showDialog;
@@ -63,6 +64,34 @@ namespace BriviVik.Common.Interface
         Form ShowConfirmPlaceOrder(object viewModel, PlaceOrderPane pane, out IConfirmPlaceOrder confirmControl);
 
         DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds);
+
+        void ShowDocument(Control content, string title, object viewModel, BriviVik.Modules.Model.ModuleItem moduleItem);
+
+        void SaveWorkspace(Form form, bool x2);
+
+        List<T> GetModuleList<T>(string workspaceName) where T : Control;
+
+        TBPlus.Services.Model.Authen.PrivilegeQryResult QryPermissionAndPrompt(NativePrivilegeType type);
+
+        void ShowQuotesMarks(List<long> codeIds);
+
+        void ShowQuotesMarksClear(List<long> codeIds);
+
+        void ShowCalculator(Control owner, NativeCodeID codeId);
+
+        void ShowAccountPosition(List<NativeCodeID> codeIds);
+
+        void ShowPlaceOrder(Form owner, NativeCodeID codeId, bool x3);
+
+        void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId);
+
+        void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId);
+
+        void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> codeIds, List<TBUtils.Common.NativeTradeAccountID> accounts, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item, bool x5);
+
+        void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds);
+
+        void ShowMultiKLine(BriviVik.Modules.Model.ModuleItem moduleItem, IControlFactory factory, int count, int startIndex, int pageMax);
     }
 
     /// <summary>下单确认面板</summary>
@@ -90,12 +119,127 @@ namespace BriviVik.Common
     {
         private readonly TabControl pages = new TabControl { Dock = DockStyle.Fill };
 
+        private Form waitForm;
+
         public CMainForm()
         {
             Text = "行情报价";
             Size = new Size(1280, 760);
             StartPosition = FormStartPosition.CenterScreen;
             Controls.Add(pages);
+            ModuleFactories[ModuleItemConstant.CustomPage.ModuleName] = () => new TableLayoutPanel { RowCount = 1 };
+            DevExpress.Mvvm.Messenger.Default.Register<ModuleItem>(this, TBUtils.Common.MessageIDs.AddModulePane, AddModulePane);
+            FormClosing += (s, e) =>
+            {
+                if (PageControls.OfType<IWorkspacePart>().Any(x => x.WorkspaceIsChanged))
+                {
+                    SaveWorkspace(this, false);
+                }
+            };
+        }
+
+        /// <summary>模块名 → 建出模块控件（启动时登记）</summary>
+        public static Dictionary<string, Func<Control>> ModuleFactories { get; } = new Dictionary<string, Func<Control>>();
+
+        /// <summary>各页（及自定义页中各窗格）的模块控件</summary>
+        public IEnumerable<Control> PageControls => pages.TabPages.Cast<TabPage>().SelectMany(p => p.Controls.Cast<Control>())
+            .SelectMany(c => c is TableLayoutPanel panel ? panel.Controls.Cast<Control>() : new[] { c });
+
+        /// <summary>页面布局锁定</summary>
+        public bool IsLocked { get; private set; }
+
+        public Form CurrentPageForm => this;
+
+        public void SwithLockStatus(bool isLocked) => IsLocked = isLocked;
+
+        /// <summary>工作区文件：用户数据根下 Workspace\模块名.xml</summary>
+        private static string WorkspaceFile(ModuleItem item) => System.IO.Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "Workspace", item.ModuleName + ".xml");
+
+        /// <summary>按模块项建控件；带着设置的模块项交给控件，否则载入保存过的工作区设置</summary>
+        private Control CreateModule(ModuleItem item)
+        {
+            if (!ModuleFactories.TryGetValue(item.ModuleName, out var factory))
+            {
+                return null;
+            }
+            var control = factory();
+            if (control is BriviVik.Modules.Common.Forms.BaseUserControl module && module.ModuleItemInfo != null)
+            {
+                if (item.SettingsXml != null)
+                {
+                    module.ModuleItemInfo = item;
+                }
+                else if (System.IO.File.Exists(WorkspaceFile(module.ModuleItemInfo)))
+                {
+                    module.ModuleItemInfo.SettingsXml = System.IO.File.ReadAllText(WorkspaceFile(module.ModuleItemInfo));
+                }
+            }
+            return control;
+        }
+
+        /// <summary>打开模块页（已打开时切到该页）</summary>
+        public void OpenPage(ModuleItem item, bool isMessageBoxEnabled = true, bool isSwitchLockStatus = false)
+        {
+            var page = pages.TabPages.Cast<TabPage>().FirstOrDefault(x => Equals(x.Tag, item.ModuleName));
+            if (page != null)
+            {
+                pages.SelectedTab = page;
+                return;
+            }
+            var control = CreateModule(item);
+            if (control == null)
+            {
+                if (isMessageBoxEnabled)
+                {
+                    MessageBox.Show(this, "没有模块：" + item.ModuleTitle, "提示");
+                }
+                return;
+            }
+            OpenPage(control, item.ModuleTitle);
+            pages.SelectedTab.Tag = item.ModuleName;
+        }
+
+        /// <summary>在当前页（自定义页）加一个模块窗格</summary>
+        private void AddModulePane(ModuleItem item)
+        {
+            var panel = pages.SelectedTab?.Controls.OfType<TableLayoutPanel>().FirstOrDefault();
+            var control = panel == null ? null : CreateModule(item);
+            if (control == null)
+            {
+                return;
+            }
+            panel.ColumnCount = panel.Controls.Count + 1;
+            panel.ColumnStyles.Clear();
+            for (int i = 0; i < panel.ColumnCount; i++)
+            {
+                panel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / panel.ColumnCount));
+            }
+            control.Dock = DockStyle.Fill;
+            panel.Controls.Add(control, panel.ColumnCount - 1, 0);
+        }
+
+        /// <summary>保存窗体中各模块的工作区设置</summary>
+        public void SaveWorkspace(Form form, bool x2)
+        {
+            foreach (var module in PageControls.OfType<BriviVik.Modules.Common.Forms.BaseUserControl>().Where(x => x is IWorkspacePart && x.ModuleItemInfo != null && x.FindForm() == form))
+            {
+                ((IWorkspacePart)module).SaveWorkspaceSetting(module.WorkspaceName);
+                var file = WorkspaceFile(module.ModuleItemInfo);
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                System.IO.File.WriteAllText(file, module.ModuleItemInfo.SettingsXml ?? string.Empty);
+            }
+        }
+
+        public void ShowWaitForm(bool x1)
+        {
+            waitForm = new Form { Text = "请稍候", Size = new Size(240, 80), StartPosition = FormStartPosition.CenterParent, ControlBox = false, ShowInTaskbar = false };
+            waitForm.Show(this);
+        }
+
+        public void CloseWaitForm(bool x1)
+        {
+            waitForm?.Close();
+            waitForm = null;
         }
 
         /// <summary>加一页（或切到已有的同名页）</summary>
@@ -120,6 +264,24 @@ namespace BriviVik.Common
     public static class AppHelper
     {
         public static CMainForm CMainForm { get; set; }
+
+        public static Form MainForm => CMainForm;
+
+        /// <summary>本终端是否为 TBSmart 版（账户设置的 Edition）</summary>
+        public static bool IsTBSmart => TBPlus.Services.Authen.AuthenService.Instance.Edition == "TBSmart";
+
+        public static BriviVik.Services.Authen.BrokerInfo BrokerInfo => BriviVik.Services.Authen.ImageConsts.BrokerInfo;
+
+        public static TBNativeAPI TBNativeAPI { get; } = new TBNativeAPI();
+
+        /// <summary>以合约名称作窗口名</summary>
+        public static string GetFormName(List<TBPlus.Services.Model.GoodsProperty.GoodsKey> codeIds) => string.Join(",", codeIds.Select(x => TBNativeAPI.GetCodeName(x.nCodeID)));
+    }
+
+    /// <summary>行情客户端的合约信息</summary>
+    public class TBNativeAPI
+    {
+        public string GetCodeName(NativeCodeID codeId) => NativeQuoteSource.GetProperty(codeId.id)?.symbolName ?? codeId.code;
     }
 
     /// <summary>打开控件的窗口与对话框</summary>
@@ -219,6 +381,102 @@ namespace BriviVik.Common
                 }
             };
             return form;
+        }
+
+        public void ShowDocument(Control content, string title, object viewModel, BriviVik.Modules.Model.ModuleItem moduleItem)
+        {
+            AppHelper.CMainForm.OpenPage(content, moduleItem?.ModuleTitle ?? title);
+        }
+
+        public void SaveWorkspace(Form form, bool x2) => AppHelper.CMainForm?.SaveWorkspace(form, x2);
+
+        public List<T> GetModuleList<T>(string workspaceName) where T : Control => AppHelper.CMainForm?.PageControls.OfType<T>().ToList() ?? new List<T>();
+
+        /// <summary>查权限；没有时提示</summary>
+        public TBPlus.Services.Model.Authen.PrivilegeQryResult QryPermissionAndPrompt(NativePrivilegeType type)
+        {
+            var result = new TBPlus.Services.Model.Authen.PrivilegeQryResult { Enable = TBPlus.Services.Authen.AuthenService.Instance.HasRight(type) };
+            if (!result.Enable)
+            {
+                TBUtils.Common.ClientMessage.ShowMessage("提示", ENotifyMsgType.MsgBox, ENotifyMsgLevel.Warning, "当前账户没有此功能的权限。");
+            }
+            return result;
+        }
+
+        /// <summary>批量标记：选标记位并填内容</summary>
+        public void ShowQuotesMarks(List<long> codeIds)
+        {
+            var view = new UserControl { Size = new Size(320, 110) };
+            var slot = new NumericUpDown { Minimum = 1, Maximum = 10, Value = 1, Location = new Point(12, 12), Name = "slot" };
+            var text = new TextBox { Text = "*", Location = new Point(12, 44), Width = 290, Name = "text" };
+            var ok = new Button { Text = "确定", DialogResult = DialogResult.OK, Location = new Point(226, 76) };
+            ok.Click += (s, e) => view.ParentForm.DialogResult = DialogResult.OK;
+            view.Controls.AddRange(new Control[] { slot, text, ok });
+            if (DialogUserControl(view, new FormOptions($"标记（{codeIds.Count} 个合约）") { FormSize = view.Size, PressEscKeyToClose = true }) == DialogResult.OK)
+            {
+                codeIds.ForEach(id => TBControls.Core.CodeCommentManager.SetMark(id, (int)slot.Value, text.Text));
+            }
+        }
+
+        /// <summary>清除合约的全部标记</summary>
+        public void ShowQuotesMarksClear(List<long> codeIds)
+        {
+            codeIds.ForEach(id => Enumerable.Range(1, 10).ToList().ForEach(i => TBControls.Core.CodeCommentManager.SetMark(id, i, string.Empty)));
+        }
+
+        /// <summary>宿主的交易与分析窗口：列出所开的合约及其最新价</summary>
+        private void ShowHostWindow(IWin32Window owner, string title, IEnumerable<NativeCodeID> codeIds)
+        {
+            var list = new ListView { View = System.Windows.Forms.View.Details, FullRowSelect = true, Name = "codes" };
+            list.Columns.Add("代码", 90);
+            list.Columns.Add("名称", 120);
+            list.Columns.Add("最新价", 90);
+            foreach (var c in codeIds ?? Enumerable.Empty<NativeCodeID>())
+            {
+                var tick = NativeQuoteSource.GetTick(c.id);
+                list.Items.Add(new ListViewItem(new[] { c.code, NativeQuoteSource.GetProperty(c.id)?.symbolName, tick?.last.ToString() }));
+            }
+            var form = CreateForm(list, new FormOptions(title) { FormSize = new Size(340, 240) });
+            form.Show(owner);
+        }
+
+        public void ShowCalculator(Control owner, NativeCodeID codeId) => ShowHostWindow(owner?.FindForm(), "头寸计算器", new[] { codeId });
+
+        public void ShowAccountPosition(List<NativeCodeID> codeIds) => ShowHostWindow(AppHelper.MainForm, "持仓", codeIds);
+
+        public void ShowPlaceOrder(Form owner, NativeCodeID codeId, bool x3) => ShowHostWindow(owner, "下单", new[] { codeId });
+
+        public void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId) => ShowHostWindow(owner, "普通下单", new[] { codeId });
+
+        public void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId) => ShowHostWindow(owner, "调仓下单", new[] { codeId });
+
+        public void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> codeIds, List<TBUtils.Common.NativeTradeAccountID> accounts, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item, bool x5)
+        {
+            ShowHostWindow(owner?.FindForm(), "模式运行 - " + item?.StrategyName, codeIds);
+        }
+
+        public void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds) => ShowHostWindow(owner?.FindForm(), "批量下单", codeIds);
+
+        /// <summary>多K线：从 startIndex 起 pageMax 个图排成网格</summary>
+        public void ShowMultiKLine(BriviVik.Modules.Model.ModuleItem moduleItem, IControlFactory factory, int count, int startIndex, int pageMax)
+        {
+            var columns = (int)Math.Ceiling(Math.Sqrt(pageMax));
+            var grid = new TableLayoutPanel { ColumnCount = columns, RowCount = (pageMax + columns - 1) / columns };
+            for (int i = 0; i < pageMax; i++)
+            {
+                var chart = factory.Create(startIndex + i);
+                chart.Dock = DockStyle.Fill;
+                grid.Controls.Add(chart);
+            }
+            for (int i = 0; i < grid.ColumnCount; i++)
+            {
+                grid.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / grid.ColumnCount));
+            }
+            for (int i = 0; i < grid.RowCount; i++)
+            {
+                grid.RowStyles.Add(new RowStyle(SizeType.Percent, 100f / grid.RowCount));
+            }
+            ShowUserControl(grid, new FormOptions($"{moduleItem?.ModuleTitle}（{pageMax}/{count}）") { FormSize = new Size(1000, 700), Owner = AppHelper.MainForm });
         }
 
         public void ShowUserControl(Control control, FormOptions options)
@@ -396,6 +654,24 @@ namespace BriviVik.Modules.Common.Forms
         }
 
         public bool IsVisible => Visible && IsHandleCreated && (FindForm()?.Visible ?? false);
+
+        /// <summary>找出各层子控件中的 T</summary>
+        public void GetChildControls<T>(ref List<T> found) where T : Control
+        {
+            var list = found;
+            void Collect(Control parent)
+            {
+                foreach (Control c in parent.Controls)
+                {
+                    if (c is T t)
+                    {
+                        list.Add(t);
+                    }
+                    Collect(c);
+                }
+            }
+            Collect(this);
+        }
 
         public bool IsMaximize
         {
@@ -583,5 +859,38 @@ namespace BriviVik.Modules.Common.Forms
             }
             return item;
         }
+    }
+}
+
+namespace BriviVik.Services.Authen
+{
+    using TBPlus.Services.Authen;
+
+    /// <summary>登录账户的经纪商信息（账户设置）</summary>
+    public class BrokerInfo
+    {
+        public TBPlus.Modules.Interfaces.BrokerType Type => AuthenService.Instance.BrokerType;
+
+        /// <summary>智能选股版</summary>
+        public bool IsSmartStk() => AuthenService.Instance.IsOn("SmartStk");
+
+        /// <summary>经纪商关闭了通用功能</summary>
+        public bool BrokerCommFuncDisabled() => AuthenService.Instance.IsOn("CommFuncDisabled");
+    }
+
+    public static class ImageConsts
+    {
+        public static BrokerInfo BrokerInfo { get; } = new BrokerInfo();
+    }
+}
+
+namespace TBUtils.Common
+{
+    /// <summary>宿主消息的令牌</summary>
+    public static class MessageIDs
+    {
+        public const string AddModulePane = "AddModulePane";
+
+        public const string RefreshCustomQuote = "RefreshCustomQuote";
     }
 }

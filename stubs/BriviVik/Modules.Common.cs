@@ -288,7 +288,7 @@ namespace BriviVik.Modules.Common
     using tbnative;
 
     /// <summary>插入商品（键盘精灵）的一项</summary>
-    public class InsertGoodsItem
+    public class GoodsItem
     {
         public InsertGoodsCode CodeID { get; set; }
     }
@@ -349,11 +349,11 @@ namespace BriviVik.Modules.Common
 
     public static partial class ClientHelper
     {
-        private static List<InsertGoodsItem> ShowInsertGoods(string text, bool optionOnly)
+        private static List<GoodsItem> ShowInsertGoods(string text, bool optionOnly)
         {
             var view = new InsertGoodsView(text, optionOnly);
             var ok = ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(view, new FormOptions("键盘精灵") { FormSize = view.Size, PressEscKeyToClose = true }) == DialogResult.OK;
-            return ok && view.Selected.HasValue ? new List<InsertGoodsItem> { new InsertGoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
+            return ok && view.Selected.HasValue ? new List<GoodsItem> { new GoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
         }
 
         private static bool IsSearchKey(Keys key) => key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key >= Keys.NumPad0 && key <= Keys.NumPad9;
@@ -373,6 +373,34 @@ namespace BriviVik.Modules.Common
                 inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items });
             }
             return true;
+        }
+
+        /// <summary>键入字母或数字时打开键盘精灵；返回是否处理了按键</summary>
+        public static bool ShowInsertGoodsTactic(KeyPressEventArgs e, TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x4, bool x5, bool x6)
+        {
+            if (!char.IsLetterOrDigit(e.KeyChar))
+            {
+                return false;
+            }
+            var items = ShowInsertGoods(e.KeyChar.ToString(), false);
+            if (items != null)
+            {
+                inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items, UseShift = (Control.ModifierKeys & Keys.Shift) != 0 });
+            }
+            return true;
+        }
+
+        /// <summary>选文件：导入时打开，导出时保存；取消时为空串</summary>
+        public static string GetFileDialogFileName(string fileName, string defaultExt, string filter, ExportType type, string title = null)
+        {
+            using (FileDialog dialog = type == ExportType.XML ? (FileDialog)new SaveFileDialog() : new OpenFileDialog())
+            {
+                dialog.FileName = fileName ?? string.Empty;
+                dialog.DefaultExt = defaultExt;
+                dialog.Filter = filter;
+                dialog.Title = title ?? string.Empty;
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : string.Empty;
+            }
         }
 
         public static void ShowInsertGoodsTactic(TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x3, bool x4, bool x5)
@@ -406,12 +434,117 @@ namespace BriviVik.Modules.Common
         }
     }
 
+    /// <summary>文件对话框的用途</summary>
+    public enum ExportType
+    {
+        None,
+        ImportFile,
+        XML,
+    }
+
     public static class FormHelper
     {
+        /// <summary>放着控件的窗口（showInTaskbar 为 false 时不在任务栏）</summary>
+        public static Form CreateUserControlForm(Control control, Form owner, bool x3)
+        {
+            var form = new Form { Text = control.Text, ClientSize = control.Size, StartPosition = FormStartPosition.CenterParent, Owner = owner };
+            control.Dock = DockStyle.Fill;
+            form.Controls.Add(control);
+            return form;
+        }
+
+        /// <summary>以对话框打开控件</summary>
+        public static DialogResult DialogUserControl(Control control, Form owner)
+        {
+            return ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(control, new FormOptions(control.Text) { FormSize = control.Size, Owner = owner, ShowDialog = true });
+        }
+
         /// <summary>在宿主窗口中打开模块控件</summary>
         public static void ShowForm(BriviVik.Modules.Model.ModuleItem item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9, bool x10)
         {
             ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(item?.ModuleTitle ?? control.Text) { FormSize = new Size(900, 560), Owner = owner });
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common.Dialog
+{
+    public enum DialogActions
+    {
+        DialogOk,
+        DialogOkCancel,
+    }
+
+    public enum DialogBoxResult
+    {
+        OK,
+        Cancel,
+    }
+
+    /// <summary>提示框（HTML 标记去掉后显示）</summary>
+    public static class DialogManager
+    {
+        public static DialogBoxResult DialogResult(string message, string title, DialogActions actions)
+        {
+            var text = System.Text.RegularExpressions.Regex.Replace(message.Replace("<br/>", Environment.NewLine), "<[^>]+>", string.Empty);
+            var buttons = actions == DialogActions.DialogOkCancel ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK;
+            return MessageBox.Show(text, title, buttons) == System.Windows.Forms.DialogResult.OK ? DialogBoxResult.OK : DialogBoxResult.Cancel;
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common.UIHelpers.Skin
+{
+    public enum ToastNotificationType
+    {
+        NotificationSignalMagenta,
+    }
+}
+
+namespace BriviVik.Modules.Common.Services
+{
+    using System.Linq;
+    using tbnative;
+    using TBPlus.Modules.Entities.Tactic;
+    using TBPlus.Services.Model.GoodsProperty;
+
+    /// <summary>策略报告：按合约的日线执行各公式，记下各输出在最后一根K线上的值</summary>
+    public class JobService
+    {
+        public static JobService Instance { get; } = new JobService();
+
+        /// <summary>已生成的报告：合约、公式|输出 → 值</summary>
+        public List<Tuple<GoodsKey, Dictionary<string, object>>> Reports { get; } = new List<Tuple<GoodsKey, Dictionary<string, object>>>();
+
+        /// <summary>生成一个合约的报告；返回出错信息，成功时为空串</summary>
+        public string FirstPhaseMakeReport(GoodsKey key, bool x2, List<CTacticSetting> tactics, ref int makingIndex)
+        {
+            var codeId = key.ConvertToCodeID();
+            if (NativeQuoteSource.GetHistoryBars(codeId.id, 1).Count == 0)
+            {
+                return "没有" + key.Goods + "的行情数据";
+            }
+            var valid = tactics.Where(t => t.Master?.NativeStrategy != null).ToList();
+            var report = new Dictionary<string, object>();
+            using (var exec = new TBNativeStrategyExecute(null))
+            {
+                exec.InsertInstrument(new NativeDataRange { CodeID = codeId, BarCount = 250 }, null);
+                valid.ForEach(t => exec.InsertStrategy(new NativeStrategyInfo { name = t.Master.Code, author = t.Master.Author, @params = t.Parameters.Select(p => p.ConvertToDPR()).ToList() }));
+                exec.ExecuteAllStrategy();
+                foreach (var t in valid)
+                {
+                    foreach (var plot in t.Master.NativeStrategy.GetPlotInfo())
+                    {
+                        report[t.Master.Code + "|" + plot.strName] = (object)exec.GetPlotStringValue(0, t.Master.Code, plot.strName) ?? exec.GetPlotNumericValue(0, t.Master.Code, plot.strName);
+                    }
+                }
+            }
+            lock (Reports)
+            {
+                Reports.Add(Tuple.Create(key, report));
+            }
+            makingIndex++;
+            return string.Empty;
         }
     }
 }

@@ -7,7 +7,7 @@ using tbnative;
 
 namespace BriviVik.Modules.KChart.Views.Chart
 {
-    public class ChartInstance
+    public class ChartInstance : Control
     {
         public bool IsMaximize { get; private set; }
 

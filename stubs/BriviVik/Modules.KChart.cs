@@ -81,6 +81,9 @@ namespace TBPlus.Modules.Entities.Tactic
 
         public CFuncModel Master { get; set; }
 
+        [System.Xml.Serialization.XmlIgnore]
+        public string StrategyName => Master?.Name;
+
         /// <summary>指标参数</summary>
         public List<TacticParameter> Parameters { get; set; } = new List<TacticParameter>();
     }

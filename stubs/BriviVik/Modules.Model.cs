@@ -18,6 +18,7 @@ namespace BriviVik.Modules.Model
         Strip,
         Trend,
         Division,
+        CustomConfig,
     }
 
     /// <summary>字号：x0 最大，x4 最小</summary>
@@ -91,6 +92,9 @@ namespace BriviVik.Modules.Model
 
         public List<QuotesType> GetChildQuotesTypes() => BriviVik.Common.QuotesTypeHelper.GetChildQuotesTypes(this);
 
+        /// <summary>交易所板块的行情市场（其余板块为 null）</summary>
+        public TBUtils.Common.NativeMarketType? GetNativeMarketType() => Enum.TryParse(Title, out TBUtils.Common.NativeMarketType t) ? t : (TBUtils.Common.NativeMarketType?)null;
+
         public static bool IsValidQuoteType(QuotesType type) => type != null;
 
         private string Key => (!string.IsNullOrEmpty(NativeSecDataID) ? NativeSecDataID : !string.IsNullOrEmpty(CustomQuotesID) ? CustomQuotesID : Title) + "_" + Level.UniqueId;
@@ -115,6 +119,10 @@ namespace BriviVik.Modules.Model
         public string GroupName { get; set; }
 
         public List<tbnative.NativeCodeID> CodeList { get; set; } = new List<tbnative.NativeCodeID>();
+
+        /// <summary>刚新建的板块</summary>
+        [XmlIgnore]
+        public bool IsAddNew { get; set; }
     }
 
     /// <summary>三级板块标签</summary>

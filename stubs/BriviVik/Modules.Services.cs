@@ -69,6 +69,9 @@ namespace BriviVik.Modules.Services.Futures
             var p = NativeQuoteSource.GetProperty(id);
             return p == null ? null : new ContractPropertyEntity(p);
         }
+
+        /// <summary>键盘精灵所选项的合约</summary>
+        public NativeCodeID GetCodeID(BriviVik.Modules.Common.InsertNativeCode code) => code.GetCodeID();
     }
 
     /// <summary>深度行情数据：订阅的合约在行情源推送时更新并通知</summary>
@@ -260,5 +263,45 @@ namespace BriviVik.Modules.Services.Futures
     {
         /// <summary>窗口空闲多久后暂停刷新（毫秒）</summary>
         public int WindowIdleTime { get; set; } = 60000;
+    }
+}
+
+namespace BriviVik.Modules.Services.Quote
+{
+    /// <summary>行情数据源的提示：通知写入日志，出错信息以提示框显示</summary>
+    public class QuotesDataSource
+    {
+        public static QuotesDataSource Instance { get; } = new QuotesDataSource();
+
+        public void ShowToastNotification(string content, int x2, BriviVik.Modules.Common.UIHelpers.Skin.ToastNotificationType type, object x4, bool x5)
+        {
+            TBUtils.Log.Logger.Info(content);
+        }
+
+        public SmartErrorMessage SmartError(string error) => new SmartErrorMessage(error);
+    }
+
+    public class SmartErrorMessage
+    {
+        private readonly string error;
+
+        public SmartErrorMessage(string error)
+        {
+            this.error = error;
+        }
+
+        public void TacticMessage(string title) => TBUtils.Common.ClientMessage.ShowMessage(title, ENotifyMsgType.MsgBox, ENotifyMsgLevel.Warning, error);
+    }
+}
+
+namespace TBPlus.Services.GoodsProperty
+{
+    /// <summary>合约的品种分类</summary>
+    public class GoodsPropertyService
+    {
+        public static GoodsPropertyService Instance { get; } = new GoodsPropertyService();
+
+        /// <summary>合约所属品种（行情源的品种列）</summary>
+        public string GetCodeCategoryOrClassifyID(NativeCodeID codeId) => NativeQuoteSource.GetProperty(codeId.id)?.variety;
     }
 }

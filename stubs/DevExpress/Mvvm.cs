@@ -109,3 +109,11 @@ namespace DevExpress.Mvvm
         }
     }
 }
+
+namespace DevExpress.Mvvm
+{
+    public static class MessengerExtensions
+    {
+        public static void Send<TMessage>(this Messenger messenger, TMessage message, object token) => messenger.Send(message, token);
+    }
+}

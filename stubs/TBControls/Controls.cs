@@ -99,3 +99,72 @@ namespace TBControls.Common
         }
     }
 }
+
+namespace TBControls.Core
+{
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+
+    /// <summary>合约备注：每个合约 10 个标记位（1～10），存于用户设置目录的 CodeMarks.txt</summary>
+    public class CodeComment
+    {
+        internal readonly string[] Marks = new string[11];
+
+        /// <summary>备注：第一个有内容的标记</summary>
+        public string Remark => Marks.FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? string.Empty;
+
+        public string GetMarksDetails() => string.Join(" ", Enumerable.Range(1, 10).Where(i => !string.IsNullOrEmpty(Marks[i])).Select(i => $"标记{i}:{Marks[i]}"));
+    }
+
+    public static class CodeCommentManager
+    {
+        private static Dictionary<long, CodeComment> comments;
+        private static string loadedFrom;
+
+        private static string FilePath => Path.Combine(BriviVik.Common.SystemConfig.TBUserSettingsFile, "CodeMarks.txt");
+
+        private static Dictionary<long, CodeComment> Comments
+        {
+            get
+            {
+                if (comments == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
+                    comments = new Dictionary<long, CodeComment>();
+                    foreach (var parts in File.Exists(FilePath) ? File.ReadAllLines(FilePath).Select(x => x.Split('\t')) : Enumerable.Empty<string[]>())
+                    {
+                        var comment = comments[long.Parse(parts[0])] = new CodeComment();
+                        for (int i = 1; i < parts.Length && i <= 10; i++)
+                        {
+                            comment.Marks[i] = parts[i].Length == 0 ? null : parts[i];
+                        }
+                    }
+                }
+                return comments;
+            }
+        }
+
+        /// <summary>合约的备注（没有标记时为 null）</summary>
+        public static CodeComment GetCodeComment(long codeId) => Comments.TryGetValue(codeId, out var c) && c.Remark.Length > 0 ? c : null;
+
+        /// <summary>第 index 个标记（1～10）的内容</summary>
+        public static string GetMark(long codeId, int index) => Comments.TryGetValue(codeId, out var c) && index > 0 && index <= 10 ? c.Marks[index] ?? string.Empty : string.Empty;
+
+        /// <summary>设置第 index 个标记（1～10）的内容，空串为清除</summary>
+        public static void SetMark(long codeId, int index, string content)
+        {
+            if (index < 1 || index > 10)
+            {
+                return;
+            }
+            if (!Comments.TryGetValue(codeId, out var c))
+            {
+                Comments[codeId] = c = new CodeComment();
+            }
+            c.Marks[index] = string.IsNullOrEmpty(content) ? null : content;
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            File.WriteAllLines(FilePath, Comments.Select(x => x.Key + "\t" + string.Join("\t", x.Value.Marks.Skip(1).Select(m => m ?? string.Empty))));
+        }
+    }
+}

@@ -620,12 +620,12 @@ namespace TBControls.TableControl
         }
 
         /// <summary>数据源（IList）；源内容增减后下次访问时同步行数</summary>
-        public IList DataSource
+        public object DataSource
         {
             get => dataSource;
             set
             {
-                dataSource = value;
+                dataSource = value as IList;
                 ResetRows();
                 if (sortedColumns.Count > 0)
                 {
@@ -717,7 +717,8 @@ namespace TBControls.TableControl
             rebuilding = true;
             try
             {
-                if (grid.RowCount != rows.Count)
+                // 没有列时不能设行数（列建好后再设）
+                if (grid.ColumnCount > 0 && grid.RowCount != rows.Count)
                 {
                     grid.RowCount = rows.Count;
                 }
@@ -989,6 +990,7 @@ namespace TBControls.TableControl
             {
                 rebuilding = false;
             }
+            ApplyRowCount();
         }
 
         internal void OnColumnSortOrderChanged(TableColumn column)
@@ -1025,7 +1027,7 @@ namespace TBControls.TableControl
                     {
                         continue;
                     }
-                    var width = gc.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true) + addWidth;
+                    var width = PreferredWidth(gc) + addWidth;
                     gc.Width = c.MaxColumnWidth > 0 ? Math.Min(width, c.MaxColumnWidth) : width;
                 }
             }
@@ -1036,6 +1038,14 @@ namespace TBControls.TableControl
         }
 
         public void BestFitColumns() => BestFitAllColumns(0);
+
+        /// <summary>列头与各行显示文本中最宽者的宽度</summary>
+        private int PreferredWidth(DataGridViewColumn gc)
+        {
+            var font = ((TableColumn)gc.Tag).AppearanceCell.Font ?? Appearances.Row.Font;
+            return Enumerable.Range(0, RowCount).Select(r => TextRenderer.MeasureText(GetDisplayText(r, gc.Index) ?? string.Empty, font).Width)
+                .Concat(new[] { TextRenderer.MeasureText(gc.HeaderText, grid.ColumnHeadersDefaultCellStyle.Font ?? font).Width }).Max() + 12;
+        }
 
         public void BestFitColumns(bool onlyVisibleRows, bool onlyWider) => BestFitAllColumns(0);
 
@@ -1050,7 +1060,7 @@ namespace TBControls.TableControl
                 {
                     continue;
                 }
-                var width = gc.GetPreferredWidth(DataGridViewAutoSizeColumnMode.DisplayedCells, true);
+                var width = PreferredWidth(gc);
                 if (c.MaxColumnWidth > 0)
                 {
                     width = Math.Min(width, c.MaxColumnWidth);

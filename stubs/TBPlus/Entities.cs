@@ -110,6 +110,11 @@ namespace TBPlus.Modules.Entities.Insert
         StkContract = 1,
         PlexContract = 2,
         SpecialShow = 4,
+        Futures = 8,
+        Stock = 16,
+        Foreign = 32,
+        Bonds = 64,
+        CustomIndexGoods = 128,
     }
 }
 
@@ -117,6 +122,49 @@ namespace TBPlus.Modules.Interfaces.Insert
 {
     public class InsertedEventArgs : EventArgs
     {
-        public List<BriviVik.Modules.Common.InsertGoodsItem> InsertGoodsItems { get; set; }
+        public List<BriviVik.Modules.Common.GoodsItem> InsertGoodsItems { get; set; }
+
+        /// <summary>选中时按着 Shift</summary>
+        public bool UseShift { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.StrategyCreator
+{
+    /// <summary>模式的信号显示类别</summary>
+    public enum NativeRuleVisualType
+    {
+        RuleFirst,
+        NB_AND_PB,
+    }
+
+    public enum NativeRuleStyleType
+    {
+        NB_RULE_ALL_TYPE,
+    }
+}
+
+namespace BriviVik.Services
+{
+    using System.ComponentModel.Composition;
+    using System.Linq;
+    using tbnative;
+    using TBPlus.Modules.Entities.StrategyCreator;
+    using TBPlus.Modules.Interfaces.StrategyCreator;
+
+    public interface IPatternCreatorService
+    {
+        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6);
+    }
+
+    /// <summary>模式：公式表中输出文字信号的公式</summary>
+    [Export(typeof(IPatternCreatorService))]
+    public class PatternCreatorService : IPatternCreatorService
+    {
+        public List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6)
+        {
+            return CNativeStrategy.All().Where(x => x.GetPlotInfo().Any(p => p.ePlotType == NativePlotType.NativePlotType_String))
+                .Select(x => new CPatternItem { StrategyName = x.Name, StrategyDesc = x.Code }).ToList();
+        }
     }
 }

@@ -28,6 +28,8 @@ namespace TBPlus.Services.Model.GoodsProperty
 
         /// <summary>行情源中的合约编号；没有此合约时为空编号</summary>
         public NativeCodeID ConvertToCodeID() => NativeQuoteSource.FindProperty(Goods ?? string.Empty, Exchange.ToString())?.codeId ?? default(NativeCodeID);
+
+        public NativeCodeID nCodeID => ConvertToCodeID();
     }
 }
 

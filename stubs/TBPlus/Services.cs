@@ -24,6 +24,8 @@ namespace TBPlus.Services.Model.Authen
     public class PrivilegeQryResult
     {
         public NativeMarketType Value { get; set; }
+
+        public bool Enable { get; set; }
     }
 }
 
@@ -49,6 +51,15 @@ namespace TBPlus.Services.Authen
         private IEnumerable<string> List(string key) => values.TryGetValue(key, out var v) ? v.Split(',').Select(x => x.Trim()) : Enumerable.Empty<string>();
 
         public BrokerType BrokerType => values.TryGetValue("BrokerType", out var v) && Enum.TryParse(v, out BrokerType t) ? t : BrokerType.Future;
+
+        /// <summary>终端版本（TBSmart 等）</summary>
+        public string Edition => values.TryGetValue("Edition", out var v) ? v : string.Empty;
+
+        /// <summary>账户是否有该项功能权限</summary>
+        public bool HasRight(NativePrivilegeType type) => List("Rights").Contains(type.ToString());
+
+        /// <summary>账户设置中为 true 的开关</summary>
+        public bool IsOn(string key) => values.TryGetValue(key, out var v) && v == "true";
 
         /// <summary>账户是否可用该界面</summary>
         public bool HasModulePrivilege(string moduleName) => List("Modules").Contains(moduleName);

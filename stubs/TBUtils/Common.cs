@@ -82,6 +82,20 @@ namespace TBUtils.Common
                 System.IO.File.Delete(fileName);
             }
         }
+
+        /// <summary>写文本文件（UTF-8 带 BOM）；返回出错信息，成功时为空串</summary>
+        public static string WriteStringToFile(string content, string fileName)
+        {
+            try
+            {
+                System.IO.File.WriteAllText(fileName, content, new System.Text.UTF8Encoding(true));
+                return string.Empty;
+            }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
+            {
+                return ex.Message;
+            }
+        }
     }
 }
 

@@ -17,6 +17,6 @@ namespace ZenleTec.Modules.Interfaces.Insert
 {
     public class InsertedEventArgs : EventArgs
     {
-        public List<InsertGoodsItem> InsertGoodsItems { get; set; }
+        public List<GoodsItem> InsertGoodsItems { get; set; }
     }
 }
