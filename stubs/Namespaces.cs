@@ -67,7 +67,6 @@ namespace BriviVik.Modules.Services.Quote { internal static class NamespacePlace
 namespace BriviVik.Modules.Services.Quotes { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Smart.Entities { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Smart.Tactic { internal static class NamespacePlaceholder { } }
-namespace BriviVik.Modules.Smart.Views.Setting.QuoteSettings { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit.Entity { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit.Model { internal static class NamespacePlaceholder { } }
