@@ -1,5 +1,5 @@
-// Stand-in for the terminal's custom-board export and import dialogs (BriviVik.Common.CustomQuote): plain WinForms that
-// call the module's board export and import services through the service locator.
+// Stand-in for the terminal's custom-board dialogs (BriviVik.Common.CustomQuote): the custom-board manager and the export and
+// import dialogs, plain WinForms; export and import call the module's board services through the service locator.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,7 @@ using BriviVik.Modules.KChart.Services;
 using BriviVik.Modules.Model;
 using BriviVik.Modules.Model.Quote;
 using Microsoft.Practices.ServiceLocation;
+using tbnative;
 
 namespace BriviVik.Common.CustomQuote
 {
@@ -174,6 +175,207 @@ namespace BriviVik.Common.CustomQuote
         public void CloseDocument()
         {
             content = null;
+        }
+    }
+
+    /// <summary>自定义板块管理：分组、分组下的板块与板块中的合约；确定时保存，取消时重读</summary>
+    public class CustomQuotes : UserControl
+    {
+        private readonly ListBox groups = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+        private readonly ListBox items = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+        private readonly ListBox codes = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false, SelectionMode = SelectionMode.MultiExtended };
+        private readonly TextBox txtName = new TextBox { Width = 160 };
+
+        public CustomQuotes(bool showButtons)
+        {
+            Size = new System.Drawing.Size(1000, 480);
+            var table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 3, RowCount = 2 };
+            for (var i = 0; i < 3; i++)
+            {
+                table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 33.3f));
+            }
+            table.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
+            table.RowStyles.Add(new RowStyle(SizeType.Absolute, 36));
+            table.Controls.Add(Box("分组", groups), 0, 0);
+            table.Controls.Add(Box("板块", items), 1, 0);
+            table.Controls.Add(Box("合约", codes), 2, 0);
+            table.Controls.Add(Buttons(("新建分组", AddGroup), ("删除分组", DeleteGroup)), 0, 1);
+            table.Controls.Add(Buttons(("新建板块", AddItem), ("删除板块", DeleteItem)), 1, 1);
+            table.Controls.Add(Buttons(("添加合约", AddCode), ("删除合约", DeleteCode)), 2, 1);
+            var bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36 };
+            bottom.Controls.Add(new Label { Text = "名称/代码", AutoSize = true, Margin = new Padding(3, 8, 3, 3) });
+            bottom.Controls.Add(txtName);
+            if (showButtons)
+            {
+                bottom.Controls.Add(Buttons(("确定", () => Close(DialogResult.OK)), ("取消", () => Close(DialogResult.Cancel))));
+            }
+            Controls.Add(table);
+            Controls.Add(bottom);
+            groups.SelectedIndexChanged += (s, e) => ShowItems();
+            items.SelectedIndexChanged += (s, e) => ShowCodes();
+            groups.Items.AddRange(SysGlobals.CustomQuoteList.Select(x => x.Name).ToArray());
+            if (groups.Items.Count > 0)
+            {
+                groups.SelectedIndex = 0;
+            }
+        }
+
+        /// <summary>打开时选中的分组（GroupName 为分组名）</summary>
+        public CustomQuoteItem SelectedCustomQuote
+        {
+            set => groups.SelectedItem = value?.GroupName;
+        }
+
+        /// <summary>名称框：新建分组、板块的名称，或要添加的合约代码（逗号分隔）</summary>
+        public string InputText { get => txtName.Text; set => txtName.Text = value; }
+
+        private CustomQuoteGroup CurrentGroup => SysGlobals.CustomQuoteList.Find(x => x.Name == (string)groups.SelectedItem);
+
+        private CustomQuoteItem CurrentItem => CurrentGroup?.CustomQuoteItems.ElementAtOrDefault(items.SelectedIndex);
+
+        private static Control Box(string title, Control content)
+        {
+            var box = new GroupBox { Text = title, Dock = DockStyle.Fill };
+            box.Controls.Add(content);
+            return box;
+        }
+
+        private static Control Buttons(params (string Text, Action Click)[] buttons)
+        {
+            var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
+            foreach (var b in buttons)
+            {
+                var button = new Button { Text = b.Text };
+                button.Click += (s, e) => b.Click();
+                panel.Controls.Add(button);
+            }
+            return panel;
+        }
+
+        private void ShowItems()
+        {
+            items.Items.Clear();
+            items.Items.AddRange(CurrentGroup?.CustomQuoteItems.Select(x => x.Title).ToArray() ?? new object[0]);
+            if (items.Items.Count > 0)
+            {
+                items.SelectedIndex = 0;
+            }
+            ShowCodes();
+        }
+
+        private void ShowCodes()
+        {
+            codes.Items.Clear();
+            codes.Items.AddRange(CurrentItem?.CodeList.Select(x => (object)(x.code + " " + NativeQuoteSource.GetProperty(x.id)?.symbolName)).ToArray() ?? new object[0]);
+        }
+
+        private string TakeName()
+        {
+            var name = txtName.Text.Trim();
+            if (name.Length == 0)
+            {
+                MessageBox.Show("请先输入名称", "自定义板块");
+            }
+            return name.Length == 0 ? null : name;
+        }
+
+        public void AddGroup()
+        {
+            var name = TakeName();
+            if (name == null || SysGlobals.CustomQuoteList.TryGet(name, out _))
+            {
+                return;
+            }
+            SysGlobals.CustomQuoteList.Add(new CustomQuoteGroup(name));
+            groups.SelectedIndex = groups.Items.Add(name);
+        }
+
+        public void DeleteGroup()
+        {
+            if (CurrentGroup != null)
+            {
+                SysGlobals.CustomQuoteList.Remove(CurrentGroup);
+                groups.Items.Remove(groups.SelectedItem);
+                ShowItems();
+            }
+        }
+
+        public void AddItem()
+        {
+            var name = TakeName();
+            if (name == null || CurrentGroup == null || CurrentGroup.CustomQuoteItems.Any(x => x.Title == name))
+            {
+                return;
+            }
+            CurrentGroup.CustomQuoteItems.Add(new CustomQuoteItem { Title = name, GroupName = CurrentGroup.Name });
+            ShowItems();
+            items.SelectedIndex = items.Items.Count - 1;
+        }
+
+        public void DeleteItem()
+        {
+            if (CurrentItem != null)
+            {
+                CurrentGroup.CustomQuoteItems.Remove(CurrentItem);
+                ShowItems();
+            }
+        }
+
+        /// <summary>按代码（逗号分隔）把行情源中的合约加入当前板块；找不到的代码提示</summary>
+        public void AddCode()
+        {
+            if (CurrentItem == null)
+            {
+                return;
+            }
+            var missing = new List<string>();
+            foreach (var code in txtName.Text.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var property = NativeQuoteSource.FindProperty(code);
+                if (property == null)
+                {
+                    missing.Add(code);
+                }
+                else if (!CurrentItem.CodeList.Any(x => x.id == property.codeId.id))
+                {
+                    CurrentItem.CodeList.Add(property.codeId);
+                }
+            }
+            ShowCodes();
+            if (missing.Count > 0)
+            {
+                MessageBox.Show("找不到合约：" + string.Join(",", missing), "自定义板块");
+            }
+        }
+
+        public void DeleteCode()
+        {
+            if (CurrentItem != null)
+            {
+                foreach (var index in codes.SelectedIndices.Cast<int>().OrderByDescending(x => x))
+                {
+                    CurrentItem.CodeList.RemoveAt(index);
+                }
+                ShowCodes();
+            }
+        }
+
+        /// <summary>确定时保存；取消时丢弃改动，重读保存的板块</summary>
+        private void Close(DialogResult result)
+        {
+            if (result == DialogResult.OK)
+            {
+                SysGlobals.CustomQuoteList.Save();
+            }
+            else
+            {
+                SysGlobals.CustomQuoteList.Clear();
+                SysGlobals.CustomQuoteList.AddRange(CustomQuoteList.Load());
+            }
+            if (ParentForm != null)
+            {
+                ParentForm.DialogResult = result;
+            }
         }
     }
 }
