@@ -50,7 +50,7 @@ namespace DalnoTia.Modules.Quote.View.SubItems
         }
 
         /// <summary>行情源的各级板块与自定义板块</summary>
-        private static IEnumerable<QuotesType> AllBoards()
+        internal static IEnumerable<QuotesType> AllBoards()
         {
             IEnumerable<QuotesType> Walk(QuotesType type) => new[] { type }.Concat(type.GetChildQuotesTypes().SelectMany(Walk));
             return QuotesTypeHelper.GetAllFirstStepQuoteTypes().SelectMany(Walk)
