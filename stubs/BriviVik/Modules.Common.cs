@@ -226,6 +226,18 @@ namespace BriviVik.Modules.Common.View.Common
 
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
     }
+
+    /// <summary>合约树（商品选择）：勾选品种板块，给出其中的合约</summary>
+    public class ContractTree : QuotesTypesView
+    {
+        public ContractTree(bool showCustom)
+            : base(true, true, null, null, null, showCustom, true, true)
+        {
+        }
+
+        /// <summary>勾选板块中的合约（不重复）</summary>
+        public List<tbnative.NativeCodeID> CheckedCodeIDList => CheckedQuotesTypes.SelectMany(QuotesTypeHelper.GetCodeIDs).GroupBy(x => x.id).Select(x => x.First()).ToList();
+    }
 }
 
 namespace BriviVik.Modules.Common.ViewModels
