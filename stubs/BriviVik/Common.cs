@@ -182,6 +182,31 @@ namespace BriviVik.Common
         /// <summary>期权市场的板块 ID</summary>
         public const string OptionSecDataID = "O";
 
+        /// <summary>股票市场的板块 ID</summary>
+        public const string StockSecDataID = "S";
+
+        /// <summary>由板块（连同其上级）建出可勾选的树，根为“全部”</summary>
+        public static System.Windows.Forms.TreeNode CreateQuotesTypeTree(bool x1, List<QuotesType> types)
+        {
+            var root = new System.Windows.Forms.TreeNode("全部");
+            var nodes = new Dictionary<QuotesType, System.Windows.Forms.TreeNode>();
+            System.Windows.Forms.TreeNode NodeOf(QuotesType type)
+            {
+                if (type == null || type.Level == BriviVik.Modules.Model.Templates.BoardLevel.Level0)
+                {
+                    return root;
+                }
+                if (!nodes.TryGetValue(type, out var node))
+                {
+                    nodes[type] = node = new System.Windows.Forms.TreeNode(type.Title) { Tag = type };
+                    NodeOf(type.ParentID).Nodes.Add(node);
+                }
+                return node;
+            }
+            types.ForEach(x => NodeOf(x));
+            return root;
+        }
+
         private static readonly Dictionary<QuotesType, List<QuotesType>> children = new Dictionary<QuotesType, List<QuotesType>>();
         private static readonly Dictionary<QuotesType, List<NativeCodeProperty>> contracts = new Dictionary<QuotesType, List<NativeCodeProperty>>();
         private static List<QuotesType> firstStep;
@@ -262,11 +287,35 @@ namespace BriviVik.Common
             EnsureTree();
             return contracts.TryGetValue(type, out var list) ? list.Select(x => x.codeId).ToList() : new List<NativeCodeID>();
         }
+
+        /// <summary>各合约所属的板块（行情源各级板块与自定义板块）；progress 报 0～100</summary>
+        public static List<CodeIDQuotesTypes> GetQuotesTypesByCodeIDs(List<NativeCodeID> codeIds, Action<int> progress)
+        {
+            EnsureTree();
+            var custom = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).ToList();
+            var result = new List<CodeIDQuotesTypes>();
+            foreach (var codeId in codeIds)
+            {
+                var types = contracts.Where(x => x.Value.Any(p => p.codeId.id == codeId.id)).Select(x => x.Key)
+                    .Concat(custom.Where(x => x.CodeList.Any(c => c.id == codeId.id)).Select(GetCustomQuoteType)).ToList();
+                result.Add(new CodeIDQuotesTypes { CodeID = codeId, QuotesTypes = types });
+                progress?.Invoke(result.Count * 100 / codeIds.Count);
+            }
+            return result;
+        }
     }
 }
 
 namespace BriviVik.Common
 {
+    /// <summary>合约与其所属的板块</summary>
+    public class CodeIDQuotesTypes
+    {
+        public NativeCodeID CodeID { get; set; }
+
+        public List<QuotesType> QuotesTypes { get; set; }
+    }
+
     /// <summary>按板块取行情实体</summary>
     public static class QuotesTypeDatas
     {
@@ -451,12 +500,31 @@ namespace BriviVik.Common.CustomQuote
 {
     public static class CustomQuoteHelper
     {
+        /// <summary>“添加到自定义板块”的子菜单：每个分组下列出其板块，点选时交给 onClick</summary>
+        public static void LoadCustomQuoteMenuItem(System.Windows.Forms.ToolStripMenuItem menu, Action<CustomQuoteItem> onClick, object x3)
+        {
+            menu.DropDownItems.Clear();
+            foreach (var group in SysGlobals.CustomQuoteList)
+            {
+                var groupItem = new System.Windows.Forms.ToolStripMenuItem(group.Name);
+                foreach (var item in group.CustomQuoteItems)
+                {
+                    groupItem.DropDownItems.Add(item.Title).Click += (s, e) => onClick(item);
+                }
+                menu.DropDownItems.Add(groupItem);
+            }
+        }
+
         /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
-        public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)
+        public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool resetExistItems, bool addToLastGroupVisited, NativeCodeID x5 = default(NativeCodeID))
         {
             if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuotesID, out var item))
             {
                 return;
+            }
+            if (resetExistItems)
+            {
+                item.CodeList.Clear();
             }
             foreach (var c in codeIds.Where(c => !item.CodeList.Any(x => x.id == c.id)))
             {

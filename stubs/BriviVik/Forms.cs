@@ -56,6 +56,7 @@ namespace BriviVik.Common
         public static string Prompt => "提示";
 
         public static Image RSpread => Blank;
+        public static Image right_b_16 => Blank;
         public static Image maximize_16 => Blank;
         public static Image restore_16 => Blank;
         public static Image nav_icon_batch_order_16 => Blank;

@@ -56,6 +56,10 @@ namespace BriviVik.Common.Interface
         Form ShowConfirmPlaceOrder(object viewModel, PlaceOrderPane pane, out IConfirmPlaceOrder confirmControl);
 
         DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds);
+
+        void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
+
+        void ShowQuotesMarks(List<long> codeIds);
     }
 
     /// <summary>下单确认面板</summary>
@@ -213,6 +217,30 @@ namespace BriviVik.Common
             };
             return form;
         }
+
+        /// <summary>所属板块：列出合约所在的各级板块与自定义板块</summary>
+        public void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound)
+        {
+            var codeIdValue = NativeQuoteSource.GetProperty(codeId)?.codeId;
+            var types = codeIdValue == null ? new List<Modules.Model.QuotesType>()
+                : QuotesTypeHelper.GetQuotesTypesByCodeIDs(new List<NativeCodeID> { codeIdValue.Value }, null)[0].QuotesTypes;
+            if (types.Count == 0 && closeWhenNotFound)
+            {
+                return;
+            }
+            var list = new ListBox { Name = "types", Size = new Size(320, 360) };
+            list.Items.AddRange(types.Select(x => (object)x.FullTitle).ToArray());
+            DialogUserControl(list, new FormOptions("所属板块 " + codeIdValue?.code) { FormSize = list.Size, PressEscKeyToClose = true });
+        }
+
+        /// <summary>批量标记：给合约设第 1 个标记</summary>
+        public void ShowQuotesMarks(List<long> codeIds)
+        {
+            codeIds.ForEach(id => CodeMarkWriter?.Invoke(id, 1, "*"));
+        }
+
+        /// <summary>宿主登记的合约标记写入（合约, 标记位 1～10, 内容；空为清除）</summary>
+        public static Action<long, int, string> CodeMarkWriter;
 
         public void ShowUserControl(Control control, FormOptions options)
         {

@@ -427,3 +427,48 @@ namespace BriviVik.Modules.Common
         }
     }
 }
+
+namespace BriviVik.Modules.Common.Common
+{
+    using System.Windows.Forms;
+
+    public static class TreeNodeHelper
+    {
+        /// <summary>勾选传给下级；上级在下级全勾时勾上，否则取消</summary>
+        public static void CheckTreeNode(TreeNode node)
+        {
+            void Down(TreeNode n)
+            {
+                foreach (TreeNode c in n.Nodes)
+                {
+                    c.Checked = n.Checked;
+                    Down(c);
+                }
+            }
+            Down(node);
+            for (var p = node.Parent; p != null; p = p.Parent)
+            {
+                p.Checked = p.Nodes.Cast<TreeNode>().All(x => x.Checked);
+            }
+        }
+
+        /// <summary>勾选节点的 Tag（onlyLeaf 时只取叶子）</summary>
+        public static List<object> GetCheckNodesData(TreeNode root, bool onlyLeaf)
+        {
+            var result = new List<object>();
+            void Walk(TreeNode n)
+            {
+                if (n.Checked && n.Tag != null && (!onlyLeaf || n.Nodes.Count == 0))
+                {
+                    result.Add(n.Tag);
+                }
+                foreach (TreeNode c in n.Nodes)
+                {
+                    Walk(c);
+                }
+            }
+            Walk(root);
+            return result;
+        }
+    }
+}

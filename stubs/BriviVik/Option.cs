@@ -20,6 +20,9 @@ namespace tbnative
         {
             return DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(codeID.id);
         }
+
+        /// <summary>合约名称（行情源）</summary>
+        public static string GetCodeIDSymbolName(this NativeCodeID codeID) => NativeQuoteSource.GetProperty(codeID.id)?.symbolName ?? codeID.code;
     }
 
     /// <summary>

@@ -262,6 +262,29 @@ namespace DevExpress.XtraEditors.Repository
 namespace DevExpress.XtraEditors
 {
     /// <summary>表格里的日期编辑控件</summary>
+    /// <summary>进度条：EditValue 为 0～100 的进度</summary>
+    public class ProgressBarControl : ProgressBar
+    {
+        public RepositoryItemProgressBar Properties { get; } = new RepositoryItemProgressBar();
+
+        public object EditValue
+        {
+            get => Value;
+            set => Value = Math.Max(Minimum, Math.Min(Maximum, Convert.ToInt32(value)));
+        }
+    }
+
+    public class RepositoryItemProgressBar : System.ComponentModel.ISupportInitialize
+    {
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+    }
+
     public class DateEdit : DateTimePicker
     {
         public DateEdit(RepositoryItemDateEdit properties)

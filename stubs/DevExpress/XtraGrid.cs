@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -374,6 +375,21 @@ namespace DevExpress.XtraGrid
             mainView?.OnMouseDown(e);
         }
 
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            mainView?.OnMouseUp(e);
+        }
+
+        /// <summary>成批改动期间不重画</summary>
+        public void BeginUpdate() => SuspendLayout();
+
+        public void EndUpdate()
+        {
+            ResumeLayout();
+            mainView?.RefreshData();
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
@@ -432,6 +448,12 @@ namespace DevExpress.XtraGrid.Columns
         public string FieldName { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>列值的类型（PopulateColumns 由数据源得出）</summary>
+        public Type ColumnType { get; set; } = typeof(object);
+
+        /// <summary>固定在左或右（此表格只记下，不分区绘制）</summary>
+        public FixedStyle Fixed { get; set; }
 
         public int Width { get; set; } = 75;
 
@@ -542,6 +564,13 @@ namespace DevExpress.XtraGrid.Columns
 
 namespace DevExpress.XtraGrid.Views.Base
 {
+    public enum FixedStyle
+    {
+        None,
+        Left,
+        Right,
+    }
+
     public enum ShowButtonModeEnum
     {
         Default,
@@ -736,6 +765,35 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public delegate void RowCellStyleEventHandler(object sender, RowCellStyleEventArgs e);
 
+    public class IndicatorObjectInfoArgs
+    {
+        public bool IsRowIndicator { get; set; }
+
+        public string DisplayText { get; set; }
+    }
+
+    public class RowIndicatorCustomDrawEventArgs : EventArgs
+    {
+        public int RowHandle { get; set; }
+
+        public IndicatorObjectInfoArgs Info { get; set; }
+    }
+
+    public delegate void RowIndicatorCustomDrawEventHandler(object sender, RowIndicatorCustomDrawEventArgs e);
+
+    public class RowCellClickEventArgs : EventArgs
+    {
+        public MouseButtons Button { get; set; }
+
+        public int Clicks { get; set; }
+
+        public GridColumn Column { get; set; }
+
+        public int RowHandle { get; set; }
+    }
+
+    public delegate void RowCellClickEventHandler(object sender, RowCellClickEventArgs e);
+
     public class ColumnHeaderCustomDrawEventArgs : EventArgs
     {
         public GridColumn Column { get; set; }
@@ -778,6 +836,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class GridView : BaseView
     {
         private readonly List<int> order = new List<int>();
+        private int rowCount;
         private readonly HashSet<int> selected = new HashSet<int>();
         private int focusedRowHandle = int.MinValue;
         private int topRowIndex;
@@ -833,7 +892,32 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event MouseEventHandler MouseDown;
         public event KeyEventHandler KeyDown;
 
-        private IList List => GridControl?.DataSource as IList;
+        public event EventHandler RowCountChanged;
+        public event RowIndicatorCustomDrawEventHandler CustomDrawRowIndicator;
+        public event RowCellClickEventHandler RowCellClick;
+        public event MouseEventHandler MouseUp;
+
+        /// <summary>行号列的宽度（OptionsView.ShowIndicator 时画在最左）</summary>
+        public int IndicatorWidth { get; set; } = 20;
+
+        public int BestFitMaxRowCount { get => OptionsView.BestFitMaxRowCount; set => OptionsView.BestFitMaxRowCount = value; }
+
+        private IList List => GridControl?.DataSource is IListSource source ? source.GetList() : GridControl?.DataSource as IList;
+
+        /// <summary>按数据源建列：DataTable 的列或行类型的属性</summary>
+        public void PopulateColumns()
+        {
+            Columns.Clear();
+            var list = List;
+            var properties = list is ITypedList typed ? typed.GetItemProperties(null) : list != null && list.Count > 0 ? TypeDescriptor.GetProperties(list[0]) : null;
+            foreach (PropertyDescriptor p in properties ?? new PropertyDescriptorCollection(null))
+            {
+                Columns.Add(new GridColumn { FieldName = p.Name, Caption = p.DisplayName, ColumnType = p.PropertyType, Visible = true });
+            }
+        }
+
+        /// <summary>DataTable 数据源的行</summary>
+        public DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as DataRowView)?.Row;
 
         public int RowCount => order.Count;
 
@@ -920,6 +1004,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             {
                 return null;
             }
+            if (row is DataRowView view)
+            {
+                return view.Row.Table.Columns.Contains(path) && view[path] != DBNull.Value ? view[path] : null;
+            }
             foreach (var name in path.Split('.'))
             {
                 var p = row.GetType().GetProperty(name);
@@ -977,6 +1065,11 @@ namespace DevExpress.XtraGrid.Views.Grid
                     rows = sorted;
                 }
                 order.AddRange(rows);
+            }
+            if (order.Count != rowCount)
+            {
+                rowCount = order.Count;
+                RowCountChanged?.Invoke(this, EventArgs.Empty);
             }
             selected.RemoveWhere(h => h >= order.Count);
             if (order.Count == 0)
@@ -1142,9 +1235,11 @@ namespace DevExpress.XtraGrid.Views.Grid
             return e.DisplayText;
         }
 
+        private int IndicatorOffset => OptionsView.ShowIndicator && (CustomDrawRowIndicator != null) ? IndicatorWidth : 0;
+
         private IEnumerable<Tuple<GridColumn, Rectangle>> ColumnBounds(int y, int height)
         {
-            var x = 0;
+            var x = IndicatorOffset;
             foreach (var c in VisibleColumns)
             {
                 yield return Tuple.Create(c, new Rectangle(x, y, c.Width, height));
@@ -1172,6 +1267,12 @@ namespace DevExpress.XtraGrid.Views.Grid
                     {
                         DrawCell(cache, h, cb.Item1, cb.Item2);
                     }
+                }
+                if (IndicatorOffset > 0)
+                {
+                    var indicator = new RowIndicatorCustomDrawEventArgs { RowHandle = h, Info = new IndicatorObjectInfoArgs { IsRowIndicator = true } };
+                    CustomDrawRowIndicator(this, indicator);
+                    TextRenderer.DrawText(g, indicator.Info.DisplayText, Appearance.Row.Font, new Rectangle(0, y, IndicatorWidth, RowPixelHeight), Color.Gray, TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
                 }
             }
             if (OptionsView.ShowFooter)
@@ -1258,7 +1359,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridHitInfo CalcHitInfo(Point pt)
         {
             var hit = new GridHitInfo();
-            var x = 0;
+            var x = IndicatorOffset;
             foreach (var c in VisibleColumns)
             {
                 if (pt.X >= x && pt.X < x + c.Width)
@@ -1330,11 +1431,17 @@ namespace DevExpress.XtraGrid.Views.Grid
                 Invalidate();
             }
             MouseDown?.Invoke(this, e);
+            if (hit.InRow)
+            {
+                RowCellClick?.Invoke(this, new RowCellClickEventArgs { Button = e.Button, Clicks = e.Clicks, Column = hit.Column, RowHandle = hit.RowHandle });
+            }
             if (hit.InRow && e.Button == MouseButtons.Left && GetRow(hit.RowHandle) != null)
             {
                 ShowEditor(hit.RowHandle, hit.Column);
             }
         }
+
+        internal void OnMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
 
         internal void OnKeyDown(KeyEventArgs e)
         {

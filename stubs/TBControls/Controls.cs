@@ -18,6 +18,15 @@ namespace TBControls
         public override Size GetPreferredSize(Size proposedSize) => AutoSize ? base.GetPreferredSize(proposedSize) : Size;
     }
 
+    /// <summary>树控件（勾选时不闪烁的双缓冲树）</summary>
+    public class TreeViewEx : TreeView
+    {
+        public TreeViewEx()
+        {
+            DoubleBuffered = true;
+        }
+    }
+
     /// <summary>竖排的标签条：画出所连 TabControl 的页名，点击切页</summary>
     public class TabLabel : Control
     {

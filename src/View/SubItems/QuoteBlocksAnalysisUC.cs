@@ -16,6 +16,7 @@ using BriviVik.Common.CustomQuote;
 using BriviVik.Common.Quote;
 using BriviVik.Modules.Common;
 using BriviVik.Modules.Common.Common;
+using BriviVik.Modules.Common.Forms;
 using BriviVik.Modules.Model;
 using DalnoTia.Modules.Quote.ViewModel.SubItems;
 

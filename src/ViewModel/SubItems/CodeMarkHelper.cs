@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 using BriviVik.Common;
 
 namespace DalnoTia.Modules.Quote.ViewModel.SubItems
@@ -90,6 +92,24 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
                 return string.Empty;
             }
             return index > 0 && index <= 10 ? slots[index] ?? string.Empty : string.Empty;
+        }
+
+        /// <summary>
+        /// Ctrl+数字（含小键盘）给合约设第 n 个标记，Alt+数字清除（0 为第 10 个）；处理了按键时为 true
+        /// </summary>
+        public static bool SetMarkOnKeyDown(IEnumerable<long> codeIds, KeyEventArgs e)
+        {
+            var isDigit = (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9) || (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9);
+            if (!isDigit || (e.Modifiers != Keys.Control && e.Modifiers != Keys.Alt))
+            {
+                return false;
+            }
+            int markValue = Math.Min(Math.Abs(e.KeyCode - Keys.D0), Math.Abs(e.KeyCode - Keys.NumPad0));
+            foreach (var codeId in codeIds)
+            {
+                SetCodeMarkContent(codeId, markValue == 0 ? 10 : markValue, e.Modifiers == Keys.Alt ? "" : "*");
+            }
+            return true;
         }
 
         /// <summary>
