@@ -157,7 +157,6 @@ namespace BriviVik.Common.Controls { internal static class NamespacePlaceholder 
 namespace BriviVik.Common.Helpers { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Entities.Template { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Entities.KChart { internal static class NamespacePlaceholder { } }
-namespace TBPlus.Modules.Entities.Sys { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { } }
 namespace TB.Controls.TableControl { internal static class NamespacePlaceholder { } }
 namespace TBControl { internal static class NamespacePlaceholder { } }
@@ -170,7 +169,6 @@ namespace TBPlus.Modules.Rpt { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.Entities.Rpt { internal static class NamespacePlaceholder { } }
 namespace ZenleTec.Services { internal static class NamespacePlaceholder { } }
 namespace ZenleTec.Modules.Entities.StockUnit { internal static class NamespacePlaceholder { } }
-namespace TBPlus.Modules.Interfaces.Sys { internal static class NamespacePlaceholder { } }
 namespace DalnoTia.Modules.Quote.View.Template { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit.ViewModels.User { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Common.View { internal static class NamespacePlaceholder { } }

@@ -59,7 +59,16 @@ namespace BriviVik.Common.Interface
 
         void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
 
+        void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, eTradeQuoteType quoteType);
+
         void ShowQuotesMarks(List<long> codeIds);
+    }
+
+    /// <summary>交易单元在 K 线页的显示方式</summary>
+    public enum eTradeQuoteType
+    {
+        KLine,
+        KLineAndSummary,
     }
 
     /// <summary>下单确认面板</summary>
@@ -216,6 +225,14 @@ namespace BriviVik.Common
                 }
             };
             return form;
+        }
+
+        /// <summary>K线页：交易单元的选中合约在宿主主窗口开一页 K 线图</summary>
+        public void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, eTradeQuoteType quoteType)
+        {
+            var goods = unit.Goods.FirstOrDefault(x => x.Selected) ?? unit.Goods.FirstOrDefault();
+            var chart = new BriviVik.Modules.KChart.Views.Chart.SuperChart(true, goods?.GoodsSetting.DataRangeSetting.DataRange.GoodsKey.ConvertToCodeID() ?? default(NativeCodeID), null) { Dock = DockStyle.Fill };
+            AppHelper.CMainForm?.OpenPage(chart, unit.UnitName);
         }
 
         /// <summary>所属板块：列出合约所在的各级板块与自定义板块</summary>

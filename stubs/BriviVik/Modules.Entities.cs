@@ -13,6 +13,11 @@ namespace BriviVik.Modules.Entities
             NativeCodeProperty = property ?? throw new ArgumentNullException(nameof(property));
         }
 
+        public ContractPropertyEntity(NativeCodeID codeId)
+            : this(NativeQuoteSource.GetProperty(codeId.id))
+        {
+        }
+
         public NativeCodeProperty NativeCodeProperty { get; }
 
         public NativeCodeID CodeID => NativeCodeProperty.codeId;

@@ -15,6 +15,11 @@ namespace DevExpress.Mvvm
 
         private static string NameOf<T>(Expression<Func<T>> expression) => ((MemberExpression)expression.Body).Member.Name;
 
+        protected void RaisePropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         protected T GetProperty<T>(Expression<Func<T>> expression)
         {
             return values.TryGetValue(NameOf(expression), out var value) ? (T)value : default(T);
@@ -36,6 +41,23 @@ namespace DevExpress.Mvvm
 
 namespace DevExpress.Mvvm
 {
+    /// <summary>文档页的拥有者（宿主的文档管理）</summary>
+    public interface IDocumentOwner
+    {
+    }
+
+    /// <summary>宿主文档页的内容：标题与关闭通知</summary>
+    public interface IDocumentContent
+    {
+        IDocumentOwner DocumentOwner { get; set; }
+
+        object Title { get; }
+
+        void OnClose(System.ComponentModel.CancelEventArgs e);
+
+        void OnDestroy();
+    }
+
     /// <summary>执行一个动作的命令</summary>
     public class DelegateCommand : System.Windows.Input.ICommand
     {

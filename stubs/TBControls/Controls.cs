@@ -18,6 +18,11 @@ namespace TBControls
         public override Size GetPreferredSize(Size proposedSize) => AutoSize ? base.GetPreferredSize(proposedSize) : Size;
     }
 
+    /// <summary>终端的视图模型基类</summary>
+    public abstract class TBViewModel : DevExpress.Mvvm.BindableBase
+    {
+    }
+
     /// <summary>树控件（勾选时不闪烁的双缓冲树）</summary>
     public class TreeViewEx : TreeView
     {

@@ -59,6 +59,29 @@ namespace TBPlus.Modules.Entities.TradeUnit
         }
     }
 
+    /// <summary>交易单元：分组、名称与其中的合约</summary>
+    public class TradeUnitModel
+    {
+        public string GroupName { get; set; }
+
+        public string UnitName { get; set; }
+
+        public List<TradeGoodsModel> Goods { get; } = new List<TradeGoodsModel>();
+    }
+
+    /// <summary>交易单元中的合约</summary>
+    public class TradeGoodsModel
+    {
+        public TradeGoodsModel(GoodsSettingModel setting)
+        {
+            GoodsSetting = setting;
+        }
+
+        public GoodsSettingModel GoodsSetting { get; }
+
+        public bool Selected { get; set; }
+    }
+
     /// <summary>数据范围：合约与日线根数</summary>
     public class DataRange
     {
@@ -88,6 +111,13 @@ namespace TBPlus.Modules.Entities.TradeUnit
         public GoodsSettingModel(GoodsKey key)
         {
             DataRangeSetting = new DataRangeSetting { DataRange = new DataRange { GoodsKey = key } };
+        }
+
+        /// <summary>复制另一份设置的合约与名称</summary>
+        public GoodsSettingModel(GoodsSettingModel other)
+            : this(other.DataRangeSetting.DataRange.GoodsKey)
+        {
+            GoodsName = other.GoodsName;
         }
 
         public string GoodsCode => DataRangeSetting.DataRange.GoodsKey.Goods;
