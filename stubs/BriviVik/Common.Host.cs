@@ -50,6 +50,9 @@ namespace BriviVik.Common
     {
         public static int CurrentPageCode { get; set; }
 
+        /// <summary>自定义字段分类设置（CommonHelper.LoadQuotesCustomFieldSettings 读入）</summary>
+        public static List<QuotesCustomFieldSetting> QuotesCustomFieldSettings { get; set; }
+
         /// <summary>定时读基础数据的计时器</summary>
         public static System.Windows.Forms.Timer RefreshBaseDataTimer { get; } = new System.Windows.Forms.Timer { Interval = 60000 };
     }
@@ -112,6 +115,43 @@ namespace BriviVik.Common
                 case NativeExchange.SSE: return "上交所";
                 case NativeExchange.SZSE: return "深交所";
                 default: return exch.ToString();
+            }
+        }
+
+        private static string QuotesCustomFieldSettingsFile => Path.Combine(SystemConfig.TBUserSettingsFile, "QuotesCustomFieldSettings.xml");
+
+        public static void LoadQuotesCustomFieldSettings()
+        {
+            SysGlobals.QuotesCustomFieldSettings = Serializer.XmlDeserializerFromFile<List<QuotesCustomFieldSetting>>(QuotesCustomFieldSettingsFile) ?? new List<QuotesCustomFieldSetting>();
+        }
+
+        public static void SaveQuotesCustomFieldSettings(List<QuotesCustomFieldSetting> settings)
+        {
+            SysGlobals.QuotesCustomFieldSettings = settings;
+            settings.XmlSerializerToFile(QuotesCustomFieldSettingsFile);
+        }
+
+        public static void DeleteQuotesCustomFieldSettings()
+        {
+            File.Delete(QuotesCustomFieldSettingsFile);
+        }
+
+        /// <summary>按分类设置给各合约的 CustomField1～3 填上所在二级板块的名称（不在任何所选板块中的清空）</summary>
+        public static void ApplyAllQuotesCustomFieldSetting(bool x1)
+        {
+            var data = BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData;
+            foreach (var property in NativeQuoteSource.Contracts)
+            {
+                var tick = data.GetTickEntity(property.codeId.id);
+                if (tick == null)
+                {
+                    continue;
+                }
+                string Field(int field) => SysGlobals.QuotesCustomFieldSettings.Where(x => x.QuoteField == field).SelectMany(x => x.SecondQuoteTypes)
+                    .FirstOrDefault(t => QuotesTypeHelper.GetCodeIDs(t).Any(c => c.id == property.codeId.id))?.Title;
+                tick.CustomField1 = Field(1);
+                tick.CustomField2 = Field(2);
+                tick.CustomField3 = Field(3);
             }
         }
 

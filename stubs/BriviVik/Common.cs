@@ -182,6 +182,9 @@ namespace BriviVik.Common
         /// <summary>期权市场的板块 ID</summary>
         public const string OptionSecDataID = "O";
 
+        /// <summary>一级板块（行情源）</summary>
+        public static List<QuotesType> GetSeverQuoteTypeList(object x1, bool x2) => GetAllFirstStepQuoteTypes();
+
         /// <summary>股票市场的板块 ID</summary>
         public const string StockSecDataID = "S";
 

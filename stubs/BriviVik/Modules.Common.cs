@@ -53,6 +53,24 @@ namespace BriviVik.Modules.Common.ViewModels
 
 namespace BriviVik.Modules.Common.Model
 {
+    /// <summary>自定义字段分类（CustomField1～3）</summary>
+    public class QuoteFieldName
+    {
+        private static readonly string[] Names = { "分类一", "分类二", "分类三" };
+
+        public int FieldID { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsEdit { get; set; }
+
+        public static string GetFieldName(int fieldId) => fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
+
+        public static List<QuoteFieldName> GetQuoteFieldNameList() => Enumerable.Range(1, Names.Length).Select(i => new QuoteFieldName { FieldID = i, Name = GetFieldName(i) }).ToList();
+
+        public override string ToString() => Name;
+    }
+
     public abstract class LayoutBase
     {
         [System.Xml.Serialization.XmlAttribute]
@@ -83,14 +101,15 @@ namespace BriviVik.Modules.Common.View.Common
         private readonly bool showCustom;
 
         /// <summary>
-        /// 可只列某个一级板块（nativeRootId，如期权 O）之下的板块；showNative 为 false 时不列行情源板块；showCustom 时列出自定义板块。
+        /// 可只列某个一级板块（hglNativeSecDataID，如期权 O）之下的板块。参数名照调用方；各调用方的用法是：第二个参数为真时可勾选，
+        /// callBackType 为 false 时不列行情源板块，showNativeQuotes 为真时列出自定义板块。
         /// </summary>
-        public QuotesTypesView(bool leafOnly, bool checkable, bool? showNative, string nativeRootId, string customRootId, bool showCustom, bool x7, bool x8)
-            : this(leafOnly, checkable)
+        public QuotesTypesView(bool leafOnly, bool showCustomType, bool? callBackType, string hglNativeSecDataID, string excludedQuotesType, bool showNativeQuotes, bool showNolatinQuotes, bool showNocalcQuotes)
+            : this(leafOnly, showCustomType)
         {
-            this.showNative = showNative ?? true;
-            this.nativeRootId = nativeRootId;
-            this.showCustom = showCustom;
+            this.showNative = callBackType ?? true;
+            this.nativeRootId = hglNativeSecDataID;
+            this.showCustom = showNativeQuotes;
         }
 
         public QuotesTypesView(bool leafOnly, bool checkable)

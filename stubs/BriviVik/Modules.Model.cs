@@ -93,6 +93,8 @@ namespace BriviVik.Modules.Model
 
         public static bool IsValidQuoteType(QuotesType type) => type != null;
 
+        public object Clone() => MemberwiseClone();
+
         private string Key => (!string.IsNullOrEmpty(NativeSecDataID) ? NativeSecDataID : !string.IsNullOrEmpty(CustomQuotesID) ? CustomQuotesID : Title) + "_" + Level.UniqueId;
 
         public override bool Equals(object obj)
@@ -243,5 +245,31 @@ namespace BriviVik.Modules.Model.Quote
         public double Period { get; set; }
 
         public List<QuotesType> EnabledSectors { get; set; } = new List<QuotesType>();
+    }
+}
+
+namespace BriviVik.Modules.Model
+{
+    /// <summary>自定义字段分类：某个分类字段下，一个一级板块所选的二级板块</summary>
+    public class QuotesCustomFieldSetting : ICloneable
+    {
+        public QuotesCustomFieldSetting()
+        {
+        }
+
+        public QuotesCustomFieldSetting(int quoteField, QuotesType firstQuotesType)
+        {
+            QuoteField = quoteField;
+            FirstQuotesType = firstQuotesType;
+        }
+
+        /// <summary>分类字段（1～3，即 CustomField1～3）</summary>
+        public int QuoteField { get; set; }
+
+        public QuotesType FirstQuotesType { get; set; }
+
+        public List<QuotesType> SecondQuoteTypes { get; set; } = new List<QuotesType>();
+
+        public object Clone() => new QuotesCustomFieldSetting(QuoteField, FirstQuotesType) { SecondQuoteTypes = new List<QuotesType>(SecondQuoteTypes) };
     }
 }
