@@ -92,6 +92,18 @@ namespace BriviVik.Common.Interface
         void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds);
 
         void ShowMultiKLine(BriviVik.Modules.Model.ModuleItem moduleItem, IControlFactory factory, int count, int startIndex, int pageMax);
+
+        void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
+
+        void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, eTradeQuoteType quoteType);
+
+    }
+
+    /// <summary>交易单元在 K 线页的显示方式</summary>
+    public enum eTradeQuoteType
+    {
+        KLine,
+        KLineAndSummary,
     }
 
     /// <summary>下单确认面板</summary>
@@ -478,6 +490,30 @@ namespace BriviVik.Common
             }
             ShowUserControl(grid, new FormOptions($"{moduleItem?.ModuleTitle}（{pageMax}/{count}）") { FormSize = new Size(1000, 700), Owner = AppHelper.MainForm });
         }
+
+        /// <summary>K线页：交易单元的选中合约在宿主主窗口开一页 K 线图</summary>
+        public void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, eTradeQuoteType quoteType)
+        {
+            var goods = unit.Goods.FirstOrDefault(x => x.Selected) ?? unit.Goods.FirstOrDefault();
+            var chart = new BriviVik.Modules.KChart.Views.Chart.SuperChart(true, goods?.GoodsSetting.DataRangeSetting.DataRange.GoodsKey.ConvertToCodeID() ?? default(NativeCodeID), null) { Dock = DockStyle.Fill };
+            AppHelper.CMainForm?.OpenPage(chart, unit.UnitName);
+        }
+
+        /// <summary>所属板块：列出合约所在的各级板块与自定义板块</summary>
+        public void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound)
+        {
+            var codeIdValue = NativeQuoteSource.GetProperty(codeId)?.codeId;
+            var types = codeIdValue == null ? new List<Modules.Model.QuotesType>()
+                : QuotesTypeHelper.GetQuotesTypesByCodeIDs(new List<NativeCodeID> { codeIdValue.Value }, null)[0].QuotesTypes;
+            if (types.Count == 0 && closeWhenNotFound)
+            {
+                return;
+            }
+            var list = new ListBox { Name = "types", Size = new Size(320, 360) };
+            list.Items.AddRange(types.Select(x => (object)x.FullTitle).ToArray());
+            DialogUserControl(list, new FormOptions("所属板块 " + codeIdValue?.code) { FormSize = list.Size, PressEscKeyToClose = true });
+        }
+
 
         public void ShowUserControl(Control control, FormOptions options)
         {

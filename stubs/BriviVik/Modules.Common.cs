@@ -53,6 +53,24 @@ namespace BriviVik.Modules.Common.ViewModels
 
 namespace BriviVik.Modules.Common.Model
 {
+    /// <summary>自定义字段分类（CustomField1～3）</summary>
+    public class QuoteFieldName
+    {
+        private static readonly string[] Names = { "分类一", "分类二", "分类三" };
+
+        public int FieldID { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsEdit { get; set; }
+
+        public static string GetFieldName(int fieldId) => fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
+
+        public static List<QuoteFieldName> GetQuoteFieldNameList() => Enumerable.Range(1, Names.Length).Select(i => new QuoteFieldName { FieldID = i, Name = GetFieldName(i) }).ToList();
+
+        public override string ToString() => Name;
+    }
+
     public abstract class LayoutBase
     {
         [System.Xml.Serialization.XmlAttribute]
@@ -83,14 +101,15 @@ namespace BriviVik.Modules.Common.View.Common
         private readonly bool showCustom;
 
         /// <summary>
-        /// 可只列某个一级板块（nativeRootId，如期权 O）之下的板块；showNative 为 false 时不列行情源板块；showCustom 时列出自定义板块。
+        /// 可只列某个一级板块（hglNativeSecDataID，如期权 O）之下的板块。参数名照调用方；各调用方的用法是：第二个参数为真时可勾选，
+        /// callBackType 为 false 时不列行情源板块，showNativeQuotes 为真时列出自定义板块。
         /// </summary>
-        public QuotesTypesView(bool leafOnly, bool checkable, bool? showNative, string nativeRootId, string customRootId, bool showCustom, bool x7, bool x8)
-            : this(leafOnly, checkable)
+        public QuotesTypesView(bool leafOnly, bool showCustomType, bool? callBackType, string hglNativeSecDataID, string excludedQuotesType, bool showNativeQuotes, bool showNolatinQuotes, bool showNocalcQuotes)
+            : this(leafOnly, showCustomType)
         {
-            this.showNative = showNative ?? true;
-            this.nativeRootId = nativeRootId;
-            this.showCustom = showCustom;
+            this.showNative = callBackType ?? true;
+            this.nativeRootId = hglNativeSecDataID;
+            this.showCustom = showNativeQuotes;
         }
 
         public QuotesTypesView(bool leafOnly, bool checkable)
@@ -225,6 +244,18 @@ namespace BriviVik.Modules.Common.View.Common
         }
 
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
+    }
+
+    /// <summary>合约树（商品选择）：勾选品种板块，给出其中的合约</summary>
+    public class ContractTree : QuotesTypesView
+    {
+        public ContractTree(bool showCustom)
+            : base(true, true, null, null, null, showCustom, true, true)
+        {
+        }
+
+        /// <summary>勾选板块中的合约（不重复）</summary>
+        public List<tbnative.NativeCodeID> CheckedCodeIDList => CheckedQuotesTypes.SelectMany(QuotesTypeHelper.GetCodeIDs).GroupBy(x => x.id).Select(x => x.First()).ToList();
     }
 }
 
@@ -545,6 +576,51 @@ namespace BriviVik.Modules.Common.Services
             }
             makingIndex++;
             return string.Empty;
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common.Common
+{
+    using System.Windows.Forms;
+
+    public static class TreeNodeHelper
+    {
+        /// <summary>勾选传给下级；上级在下级全勾时勾上，否则取消</summary>
+        public static void CheckTreeNode(TreeNode node)
+        {
+            void Down(TreeNode n)
+            {
+                foreach (TreeNode c in n.Nodes)
+                {
+                    c.Checked = n.Checked;
+                    Down(c);
+                }
+            }
+            Down(node);
+            for (var p = node.Parent; p != null; p = p.Parent)
+            {
+                p.Checked = p.Nodes.Cast<TreeNode>().All(x => x.Checked);
+            }
+        }
+
+        /// <summary>勾选节点的 Tag（onlyLeaf 时只取叶子）</summary>
+        public static List<object> GetCheckNodesData(TreeNode root, bool onlyLeaf)
+        {
+            var result = new List<object>();
+            void Walk(TreeNode n)
+            {
+                if (n.Checked && n.Tag != null && (!onlyLeaf || n.Nodes.Count == 0))
+                {
+                    result.Add(n.Tag);
+                }
+                foreach (TreeNode c in n.Nodes)
+                {
+                    Walk(c);
+                }
+            }
+            Walk(root);
+            return result;
         }
     }
 }

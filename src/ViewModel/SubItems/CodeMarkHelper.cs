@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
 using TBControls.Core;
 
 namespace DalnoTia.Modules.Quote.ViewModel.SubItems
@@ -21,6 +24,24 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
         public static string GetCodeIDMark(long codeId, int index)
         {
             return index == 0 ? CodeCommentManager.GetCodeComment(codeId)?.Remark ?? string.Empty : CodeCommentManager.GetMark(codeId, index);
+        }
+
+        /// <summary>
+        /// Ctrl+数字（含小键盘）给合约设第 n 个标记，Alt+数字清除（0 为第 10 个）；处理了按键时为 true
+        /// </summary>
+        public static bool SetMarkOnKeyDown(IEnumerable<long> codeIds, KeyEventArgs e)
+        {
+            var isDigit = (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9) || (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9);
+            if (!isDigit || (e.Modifiers != Keys.Control && e.Modifiers != Keys.Alt))
+            {
+                return false;
+            }
+            int markValue = Math.Min(Math.Abs(e.KeyCode - Keys.D0), Math.Abs(e.KeyCode - Keys.NumPad0));
+            foreach (var codeId in codeIds)
+            {
+                SetCodeMarkContent(codeId, markValue == 0 ? 10 : markValue, e.Modifiers == Keys.Alt ? "" : "*");
+            }
+            return true;
         }
 
         /// <summary>
