@@ -36,6 +36,8 @@ namespace DalnoTia.Modules.Quote
             AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
+            // 回到第一页（行情页）
+            AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             Application.Run(AppHelper.CMainForm);
         }
     }

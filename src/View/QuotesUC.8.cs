@@ -297,6 +297,7 @@ namespace DalnoTia.Modules.Quote.View
                     ToolStripButton button = new ToolStripButton(item.Name);
                     button.CheckOnClick = true;
                     button.Tag = item;
+                    button.Click += (o, e) => CheckTypeEntityItem(item, true);
                     tsThirdBlocks.Items.Add(button);
                 }
             }

@@ -233,7 +233,7 @@ namespace Quote.Tests
                     Click(view, "删除");
                     Click(view, "移除");
                     Assert.Contains(system, view.ViewModel.Items);
-                    Assert.Equal(17, system.AppliedColumns.Count);
+                    Assert.Equal(18, system.AppliedColumns.Count);
                     Assert.True(new[] { "gvPredefined", "gvApplied", "gvGroups" }.All(x => Named<DataGridView>(view, x).ReadOnly));
                     system.CacheName = "改名";
                     return Ok(f);
