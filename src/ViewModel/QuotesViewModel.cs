@@ -213,7 +213,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
                 var sortIndex = sorted.TryGetValue(codeId.id, out var index) ? index : ++next;
                 models.Add(new TickDeepLevelModel { TickEntity = entity, SortIndex = sortIndex, Index = sortIndex });
             }
-            view.BingDataSource(models, InitCodeID, TopRowIndex);
+            view.BingDataSource(models.OrderBy(x => x.SortIndex).ToList(), InitCodeID, TopRowIndex);
         }
 
         #endregion

@@ -39,9 +39,19 @@ namespace BriviVik.Common
             {
                 Directory.CreateDirectory(dir);
             }
-            using (var writer = new StreamWriter(filePath, false, encoding))
+            // 先写临时文件再换上，读者不会读到写了一半的文件
+            var temp = filePath + ".tmp";
+            using (var writer = new StreamWriter(temp, false, encoding))
             {
                 new XmlSerializer(obj.GetType()).Serialize(writer, obj);
+            }
+            if (File.Exists(filePath))
+            {
+                File.Replace(temp, filePath, null);
+            }
+            else
+            {
+                File.Move(temp, filePath);
             }
         }
 

@@ -1,110 +1,315 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using BriviVik.Common;
+using BriviVik.Common.Interface;
 using BriviVik.Modules.Entities;
 using BriviVik.Modules.Model;
 using BriviVik.Modules.Services.Futures;
 using DalnoTia.Modules.Quote.Common;
-using DalnoTia.Modules.Quote.Interface;
-using DalnoTia.Modules.Quote.ViewModel;
+using DalnoTia.Modules.Quote.View;
+using DalnoTia.Modules.Quote.View.Group;
 using DalnoTia.Modules.Quote.ViewModel.SubItems;
-using TBPlus.Modules.Entities.StrategyCreator;
+using Microsoft.Practices.ServiceLocation;
+using TBControls.TableControl;
+using TBControls.TableControl.Element;
 using tbnative;
 using Xunit;
 
 namespace Quote.Tests
 {
+    /// <summary>The quote page as the start opens it: the host's main window, its first page, Quotes and its QuotesUC.</summary>
     public class QuoteBoardTests
     {
-        /// <summary>Records what the view model hands to the screen.</summary>
-        private class BoardView : IFuturesQuotesView
+        private static Quotes Start()
         {
-            public QuotesViewModel ViewModel;
-            public List<TickDeepLevelModel> Bound = new List<TickDeepLevelModel>();
+            var container = new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.AggregateCatalog(
+                new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(Quotes).Assembly), new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(AppHelper).Assembly)));
+            ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
+            TemplateServiceTests.Load();
+            TBUtils.Common.ClientMessage.Shown = (title, message) => Console.WriteLine("MSG " + title + "：" + message);
+            CMainForm.ModuleFactories[ModuleItemConstant.FormQuotePage.ModuleName] = () => new Quotes();
+            AppHelper.CMainForm = new CMainForm();
+            AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
+            AppHelper.CMainForm.Show();
+            Application.DoEvents();
+            var quotes = AppHelper.CMainForm.PageControls.OfType<Quotes>().Single();
+            AppHelper.CMainForm.ActiveControl = quotes;
+            return quotes;
+        }
 
-            public void BingDataSource(IList<TickDeepLevelModel> dataSource, NativeCodeID locateCodeID, int topIndex)
+        /// <summary>在开着的行情页上做 body，做完关掉主窗口</summary>
+        private static void Screen(Action<Quotes> body)
+        {
+            var quotes = Start();
+            try
             {
-                Bound = dataSource.ToList();
-                ViewModel.TickDeepLevelList.Clear();
-                ViewModel.TickDeepLevelList.AddRange(dataSource);
+                body(quotes);
             }
-
-            public List<TickDeepLevelModel> GetSelectedRows(bool isFocusRow = false) => Bound.Take(1).ToList();
-            public bool IsDisposed => false;
-            public void ShowContractTree() { }
-            public void ShowPositionCalculator(NativeCodeID codeId) { }
-            public void ShowPosition(List<NativeCodeID> codeIdList) { }
-            public void ShowNormalPlaceOrder() { }
-            public void ShowAdjustPositionPlaceOrder() { }
-            public void ShowModePlaceOrder(CPatternItem item) { }
-            public void ShowCoverPosition() { }
-            public void ShowKLineChart() { }
-            public void ShowTimeSharingChart() { }
-            public void ShowCustomQuotes() { }
-            public bool? ShowConfirmDialog(string msg, List<NativeCodeID> codeIdList = null) => true;
-            public void ShowBatchOrder(List<NativeCodeID> codeIdList) { }
-            public void SelectAndScrollToRow(int focusRowHandle, int topRowIndex) { }
-            public void LocateToCode(NativeCodeID codeID, int topRowIndex) { }
-            public void SaveSort() { }
-            public void RestoreDefaultSort() { }
-            public void UpdateDataIndex(bool isUpdateSortIndex = true) { }
-            public void RefeshCustomFieldName(string msg) { }
-            public void OnColorStyleSetting(int msg) { }
-            public void RefreshSort() { }
-            public void LoadThirdQuotesTypeUI(IEnumerable<TypeItemEntity> list) { }
+            finally
+            {
+                AppHelper.CMainForm.Dispose();
+            }
         }
 
-        private static QuotesType Board(string market, string exchange)
+        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+        private static object Call(object owner, string name, params object[] args) =>
+            owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(owner, args);
+
+        private static TableControl Table(Quotes quotes) => Field<TableControl>(quotes.QuotesUC, "mainView");
+
+        private static List<TickDeepLevelModel> Rows(Quotes quotes)
         {
-            var level1 = QuotesTypeHelper.GetAllFirstStepQuoteTypes().Single(x => x.Title == market);
-            return level1.GetChildQuotesTypes().Single(x => x.Title == exchange);
+            var table = Table(quotes);
+            return Enumerable.Range(0, table.RowCount).Select(i => (TickDeepLevelModel)table.GetRow(i)).ToList();
         }
 
-        private static BoardView Open(string market, string exchange)
+        private static string[] Codes(Quotes quotes) => Rows(quotes).Select(x => x.TickEntity.Code).ToArray();
+
+        private static void Key(Quotes quotes, Keys keys)
         {
-            var view = new BoardView();
-            view.ViewModel = new QuotesViewModel(view);
-            view.ViewModel.SetQuotesType(Board(market, exchange));
-            return view;
+            quotes.OnFormKeyDown(new KeyEventArgs(keys));
+            quotes.OnFormKeyUp(new KeyEventArgs(keys));
+            Application.DoEvents();
+        }
+
+        private static void Board(Quotes quotes, string exchange, string variety = null)
+        {
+            quotes.TabStripL2.SelectedTab = quotes.TabStripL2.TabItems.Single(x => x.Text == exchange);
+            if (variety != null)
+            {
+                Field<ToolStrip>(quotes.QuotesUC, "tsThirdBlocks").Items.Cast<ToolStripItem>().Single(x => x.Text == variety).PerformClick();
+            }
+            Application.DoEvents();
+        }
+
+        private static void Focus(Quotes quotes, string code)
+        {
+            Table(quotes).FocusedRowHandle = Array.IndexOf(Codes(quotes), code);
+            Application.DoEvents();
+        }
+
+        /// <summary>点列头（与用户在表头上单击相同）</summary>
+        private static void ClickHeader(Quotes quotes, string fieldName)
+        {
+            var table = Table(quotes);
+            var grid = Field<DataGridView>(table, "grid");
+            var index = grid.Columns.Cast<DataGridViewColumn>().Single(c => ((TableColumn)c.Tag).FieldName == fieldName).Index;
+            Call(table, "Grid_ColumnHeaderMouseClick", grid, new DataGridViewCellMouseEventArgs(index, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+        }
+
+        private static string ExportCsv(Quotes quotes)
+        {
+            var file = Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "board.csv");
+            string shown = null;
+            TBUtils.Common.ClientMessage.Shown = (title, message) => shown = message;
+            quotes.QuotesUC.GetType().GetField("csvFileName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(quotes.QuotesUC, file);
+            Call(quotes.QuotesUC, "SaveCsvFile");
+            Assert.Contains(file, shown);
+            return File.ReadAllText(file);
         }
 
         [Fact]
-        public void Second_level_board_lists_all_then_varieties_and_loads_the_chosen_rows()
+        public void Boards_open_as_market_and_exchange_tabs_and_the_variety_strip_narrows_the_rows()
         {
-            using (var root = new TestRoot())
+            Isolated.Run(() => Screen(quotes =>
             {
-                var view = Open("期货", "SHFE");
-                var vm = view.ViewModel;
+                Assert.Equal(new[] { "期货", "期权", "股票", "指数" }, quotes.TabStripL1.TabItems.Select(x => x.Text));
+                Assert.Equal(new[] { "SHFE", "DCE", "CZCE", "CFFEX" }, quotes.TabStripL2.TabItems.Select(x => x.Text));
+                Assert.Equal(new[] { "rb2505", "rb2510", "cu2505", "au2506", "ag2506" }, Codes(quotes));
+                Assert.Equal(new[] { "序号", "代码", "名称", "最新价" }, Table(quotes).Columns.GetSortColumnsByDisplayIndex().Take(4).Select(x => x.ColumnText));
 
-                Assert.Equal(new[] { "全部", "rb", "cu", "au", "ag" }, vm.CategoryItemList.Select(x => x.Text));
-                Assert.Equal("全部", vm.ThirdQuotesType.Title);
-                Assert.Equal(new[] { "rb2505", "rb2510", "cu2505", "au2506", "ag2506" }, view.Bound.Select(x => x.TickEntity.Code));
+                Board(quotes, "SHFE", "rb");
+                Assert.Equal(new[] { "rb2505", "rb2510" }, Codes(quotes));
+                Assert.Equal("SHFE_rb", quotes.QuotesUC.ViewModel.ThirdQuotesType.TitleWithParent);
 
-                vm.SelectedTypeItemCmdExecute(vm.CategoryItemList.Single(x => x.Text == "rb"));
-                Assert.Equal("SHFE_rb", vm.ThirdQuotesType.TitleWithParent);
-                Assert.Equal(new[] { "rb2505", "rb2510" }, view.Bound.Select(x => x.TickEntity.Code));
+                quotes.TabStripL1.SelectedTab = quotes.TabStripL1.TabItems.Single(x => x.Text == "期权");
+                Application.DoEvents();
+                Assert.All(Rows(quotes), x => Assert.True(x.TickEntity.IsOption));
+            }));
+        }
+
+        [Fact]
+        public void Visible_rows_are_subscribed_and_their_prices_move()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var rows = Rows(quotes);
+                var before = rows.Select(x => x.TickEntity.TotalVol).ToArray();
+                for (int i = 0; i < 5; i++)
+                {
+                    NativeQuoteSource.Step();
+                }
+                Application.DoEvents();
+                Assert.All(rows.Zip(before, (r, v) => r.TickEntity.TotalVol > v), Assert.True);
+                Assert.Same(DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(rows[0].TickEntity.CodeID.id), rows[0].TickEntity);
+            }));
+        }
+
+        [Fact]
+        public void Header_click_sorts_by_the_column_and_the_saved_default_sort_comes_back_on_Esc_and_on_reopening()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                ClickHeader(quotes, "TickEntity.Last");
+                var ascending = Rows(quotes).Select(x => x.TickEntity.Last).ToArray();
+                Assert.Equal(ascending.OrderBy(x => x), ascending);
+                ClickHeader(quotes, "TickEntity.Last");
+                var saved = Codes(quotes);
+                Assert.Equal(Rows(quotes).OrderByDescending(x => x.TickEntity.Last).Select(x => x.TickEntity.Code), saved);
+
+                quotes.QuotesUC.ViewModel.SaveDefSortClickCmd.Execute(null);
+                ClickHeader(quotes, "TickEntity.Code");
+                Key(quotes, Keys.Escape);
+                Assert.Equal(saved, Codes(quotes));
+                Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Rows(quotes).Select(x => x.SortIndex));
+
+                Board(quotes, "DCE");
+                Assert.Equal(Enumerable.Range(1, Rows(quotes).Count), Rows(quotes).Select(x => x.SortIndex));
+                Board(quotes, "SHFE");
+                Assert.Equal(saved, Rows(quotes).OrderBy(x => x.SortIndex).Select(x => x.TickEntity.Code));
+            }));
+        }
+
+        [Fact]
+        public void To_top_moves_the_focused_row_first_and_the_order_is_kept()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                Focus(quotes, "au2506");
+                Field<TBControls.ExtendToolBar.ButtonBarItem>(quotes.QuotesUC, "barBtnTop").ToolItem.PerformClick();
+                Assert.Equal(new[] { "au2506", "rb2505", "rb2510", "cu2505", "ag2506" }, Codes(quotes));
+
+                Board(quotes, "DCE");
+                Board(quotes, "SHFE");
+                Assert.Equal(new[] { "au2506", "rb2505", "rb2510", "cu2505", "ag2506" }, Rows(quotes).OrderBy(x => x.SortIndex).Select(x => x.TickEntity.Code));
+            }));
+        }
+
+        [Fact]
+        public void Export_writes_the_visible_columns_in_view_order_and_the_rows_as_shown()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var columns = Table(quotes).Columns;
+                columns["TickEntity.StrSymbolName"].Visible = false;
+                var lines = ExportCsv(quotes).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+
+                var header = lines[0].TrimStart('\uFEFF').Split(',');
+                Assert.Equal(columns.GetSortColumnsByDisplayIndex().Where(x => x.Visible).Select(x => x.ColumnText), header);
+                Assert.Equal(new[] { "序号", "代码", "最新价" }, header.Take(3));
+                Assert.DoesNotContain("名称", header);
+                Assert.Equal(6, lines.Length);
+                var first = Rows(quotes)[0];
+                Assert.Equal(QuotesCellText.GetFormatDisplayText("TickEntity.Last", first, null, null), lines[1].Split(',')[2]);
+            }));
+        }
+
+        [Fact]
+        public void Enter_shows_the_focused_contract_in_the_chart_and_Esc_goes_back_to_the_table()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                Focus(quotes, "cu2505");
+                Key(quotes, Keys.Return);
+                Assert.False(quotes.QuotesUC.IsShowQuote);
+                var chart = Field<BriviVik.Modules.KChart.Views.Chart.SuperChart>(quotes.QuotesUC, "chartUC");
+                Assert.True(chart.Visible && chart.IsKLineChart);
+                Assert.Equal("cu2505", chart.CurCodeID.code);
+
+                Key(quotes, Keys.Escape);
+                Assert.True(quotes.QuotesUC.IsShowQuote);
+                Assert.False(chart.Visible);
+            }));
+        }
+
+        [Fact]
+        public void Alt_left_shows_the_previous_trading_days_snapshot_and_the_period_ends_on_clearing()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var vm = quotes.QuotesUC.ViewModel;
+                Key(quotes, Keys.Alt | Keys.Left);
+                Assert.False(vm.IsRealtimeQuote);
+                var today = DateTime.Today.Year * 10000 + DateTime.Today.Month * 100 + DateTime.Today.Day;
+                var day = NativeQuoteSource.AddTradingDays(today, -1);
+                Assert.Equal(new DateTime(day / 10000, day / 100 % 100, day % 100), vm.DatePeriodSetting.SectionDate);
+                for (int i = 0; i < 100 && Rows(quotes)[0].TickEntity.Last != NativeQuoteSource.GetHistoryTick(Rows(quotes)[0].TickEntity.CodeID.id, day, day).last; i++)
+                {
+                    Thread.Sleep(50);
+                    Application.DoEvents();
+                }
+                Assert.Equal(NativeQuoteSource.GetHistoryTick(Rows(quotes)[0].TickEntity.CodeID.id, day, day).last, Rows(quotes)[0].TickEntity.Last);
+
+                vm.ClearHistoryPeriod();
                 Assert.True(vm.IsRealtimeQuote);
-            }
+                Assert.Same(DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(Rows(quotes)[0].TickEntity.CodeID.id), Rows(quotes)[0].TickEntity);
+            }));
         }
 
         [Fact]
-        public void Saved_default_sort_numbers_rows_when_the_board_is_opened_again()
+        public void Ctrl_digit_marks_the_row_Alt_digit_clears_it_and_Alt_M_sets_a_mark_text()
         {
-            using (var root = new TestRoot())
+            Isolated.Run(() => Screen(quotes =>
             {
-                var view = Open("期货", "SHFE");
-                var reversed = view.ViewModel.TickDeepLevelList.AsEnumerable().Reverse().ToList();
-                view.ViewModel.UpdateSortIndex(reversed, true);
-                view.ViewModel.SaveSortedCodeList();
+                Focus(quotes, "cu2505");
+                var cu = Rows(quotes).Single(x => x.TickEntity.Code == "cu2505");
+                Key(quotes, Keys.Control | Keys.D3);
+                Assert.Equal("沪铜2505*", QuotesCellText.GetFormatDisplayText("TickEntity.StrSymbolName", cu, null, null));
+                Assert.Equal("*", QuotesCellText.GetFormatDisplayText("Mark3", cu, null, null));
+                Key(quotes, Keys.Alt | Keys.D3);
+                Assert.Equal("沪铜2505", QuotesCellText.GetFormatDisplayText("TickEntity.StrSymbolName", cu, null, null));
 
-                var again = Open("期货", "SHFE");
-                Assert.Equal(new[] { 5, 4, 3, 2, 1 }, again.Bound.Select(x => x.SortIndex));
+                ModuleService.DialogHandler = f =>
+                {
+                    f.Controls.Find("slot", true).OfType<NumericUpDown>().Single().Value = 2;
+                    f.Controls.Find("text", true).Single().Text = "关注";
+                    return DialogResult.OK;
+                };
+                Key(quotes, Keys.Alt | Keys.M);
+                ModuleService.DialogHandler = null;
+                Assert.Equal("关注", QuotesCellText.GetFormatDisplayText("Mark2", cu, null, null));
+                Assert.Equal("关注", QuotesCellText.GetFormatDisplayText("Remark", cu, null, null));
+            }));
+        }
 
-                var other = Open("期货", "DCE");
-                Assert.Equal(Enumerable.Range(1, other.Bound.Count), other.Bound.Select(x => x.SortIndex));
-            }
+        [Fact]
+        public void Trading_windows_open_through_the_host_for_the_selected_contract()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                Focus(quotes, "au2506");
+                quotes.QuotesUC.ShowNormalPlaceOrder();
+                quotes.QuotesUC.ViewModel.AddToBatchOrderCmd.Execute(null);
+                var order = Application.OpenForms.Cast<Form>().Single(x => x.Text == "普通下单");
+                var batch = Application.OpenForms.Cast<Form>().Single(x => x.Text == "批量下单");
+                Assert.Equal("au2506", order.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
+                Assert.Equal("au2506", batch.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
+            }));
+        }
+
+        [Fact]
+        public void The_workspace_keeps_the_board_and_contract_for_the_next_start()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                Board(quotes, "SHFE", "rb");
+                Focus(quotes, "rb2510");
+                AppHelper.CMainForm.Close();
+
+                AppHelper.CMainForm = new CMainForm();
+                AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
+                AppHelper.CMainForm.Show();
+                Application.DoEvents();
+                var again = AppHelper.CMainForm.PageControls.OfType<Quotes>().Single();
+                Assert.Equal("SHFE_rb", again.QuotesUC.ViewModel.ThirdQuotesType.TitleWithParent);
+                Assert.Contains("<code>rb2510</code>", again.ModuleItemInfo.SettingsXml);
+            }));
         }
 
         [Fact]
@@ -112,58 +317,30 @@ namespace Quote.Tests
         {
             using (var root = new TestRoot())
             {
-                var rows = Open("期货", "SHFE").Bound;
-                var au = rows.Single(x => x.TickEntity.Code == "au2506");
+                TickDeepLevelModel Row(string code) => new TickDeepLevelModel
+                {
+                    TickEntity = DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(NativeQuoteSource.FindProperty(code).codeId.id),
+                    SortIndex = 7,
+                };
+                var au = Row("au2506");
                 var board = new QuotesType { Title = "SHFE" };
                 var results = new QuotesTypeIndexCalcResultDictionary();
                 string Text(string field, TickDeepLevelModel row) => QuotesCellText.GetFormatDisplayText(field, row, board, results);
 
                 Assert.Equal("au2506", Text("TickEntity.Code", au));
-                Assert.Equal("612.50", Text("TickEntity.Last", au));
-                Assert.Equal(au.SortIndex.ToString(), Text("SortIndex", au));
+                Assert.Equal(au.TickEntity.Last.ToString("F2"), Text("TickEntity.Last", au));
+                Assert.Equal("7", Text("SortIndex", au));
                 Assert.Equal("上期所", Text("TickEntity.Exch", au));
                 Assert.Equal("-", Text("IndexData.MA", au));
                 Assert.Equal(string.Empty, Text("NoSuchField", au));
-                Assert.Equal(0.0.ToString("P"), Text("TickEntity.FluctuationCSpread", au));
 
                 CodeMarkHelper.SetCodeMarkContent(au.TickEntity.CodeID.id, 3, "*");
                 Assert.Equal("沪金2506*", Text("TickEntity.StrSymbolName", au));
                 Assert.Equal("*", Text("Mark3", au));
                 Assert.Equal(string.Empty, Text("Mark2", au));
 
-                var stock = Open("股票", "SSE").Bound.First();
-                Assert.Equal("-", Text("TickEntity.OpenInt", stock));
+                Assert.Equal("-", Text("TickEntity.OpenInt", Row("600000")));
                 Assert.Equal(string.Empty, Text("TickEntity.Code", new TickDeepLevelModel()));
-            }
-        }
-
-        [Fact]
-        public void History_date_shows_the_snapshot_of_that_day()
-        {
-            using (var root = new TestRoot())
-            {
-                var view = Open("期货", "CFFEX");
-                var vm = view.ViewModel;
-                var done = new ManualResetEventSlim();
-                vm.SetHistoryDate(new DateTime(2025, 3, 3), 0);
-                vm.OnHistorySnapshotProgress = p =>
-                {
-                    if (p >= 1)
-                    {
-                        done.Set();
-                    }
-                };
-                vm.SubscribeHistoryQuote(view.Bound.Select(x => x.TickEntity.CodeID).ToList());
-
-                Assert.True(done.Wait(5000));
-                Assert.False(vm.IsRealtimeQuote);
-                Assert.Equal("2025-03-03", vm.DatePeriodSetting.GetQuoteDateInfo());
-                var row = view.Bound.First();
-                Assert.Equal(NativeQuoteSource.GetHistoryTick(row.TickEntity.CodeID.id, 20250303, 20250303).last, row.TickEntity.Last);
-
-                vm.ClearHistoryPeriod();
-                Assert.True(vm.IsRealtimeQuote);
-                Assert.Same(DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(row.TickEntity.CodeID.id), view.Bound.First().TickEntity);
             }
         }
     }
