@@ -24,6 +24,19 @@ namespace DalnoTia.Modules.Quote
             }
         }
 
+        /// <summary>第一个满足条件的元素的下标；没有时为 -1</summary>
+        public static int FindIndex<T>(this IList<T> source, Predicate<T> match)
+        {
+            for (int i = 0; i < source.Count; i++)
+            {
+                if (match(source[i]))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
         public static IEnumerable<T> Return<T>(T item)
         {
             yield return item;

@@ -30,6 +30,8 @@ namespace DalnoTia.Modules.Quote
                 return calc;
             };
 
+            ModuleService.CodeMarkWriter = ViewModel.SubItems.CodeMarkHelper.SetCodeMarkContent;
+
             AppHelper.CMainForm = new CMainForm();
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);

@@ -27,6 +27,8 @@ namespace BriviVik.Modules.Common.ViewModels
     }
 
     /// <summary>数据范围设置的视图模型</summary>
+    [System.ComponentModel.Composition.Export(typeof(DataRangeSettingViewModel))]
+    [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
     public class DataRangeSettingViewModel
     {
         public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; private set; }
@@ -246,6 +248,16 @@ namespace BriviVik.Modules.Common.View.Common
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
     }
 
+    /// <summary>板块选择（单选）：选中的板块为结果</summary>
+    public class QuotesBlocksUC : QuotesTypesView
+    {
+        public QuotesBlocksUC(bool leafOnly, bool showCustomType, bool? callBackType, string hglNativeSecDataID, string excludedQuotesType, bool showNativeQuotes, bool showNolatinQuotes, bool showNocalcQuotes)
+            : base(leafOnly, false, callBackType, hglNativeSecDataID, excludedQuotesType, showNativeQuotes, showNolatinQuotes, showNocalcQuotes)
+        {
+            Text = "选择板块";
+        }
+    }
+
     /// <summary>合约树（商品选择）：勾选品种板块，给出其中的合约</summary>
     public class ContractTree : QuotesTypesView
     {
@@ -378,6 +390,14 @@ namespace BriviVik.Modules.Common
         public NativeCodeID? Selected => (list.SelectedItem as Tuple<string, NativeCodeID>)?.Item2;
     }
 
+    /// <summary>文件对话框的用途</summary>
+    public enum ExportType
+    {
+        None,
+        XML,
+        ImportFile,
+    }
+
     public static partial class ClientHelper
     {
         private static List<InsertGoodsItem> ShowInsertGoods(string text, bool optionOnly)
@@ -385,6 +405,32 @@ namespace BriviVik.Modules.Common
             var view = new InsertGoodsView(text, optionOnly);
             var ok = ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(view, new FormOptions("键盘精灵") { FormSize = view.Size, PressEscKeyToClose = true }) == DialogResult.OK;
             return ok && view.Selected.HasValue ? new List<InsertGoodsItem> { new InsertGoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
+        }
+
+        /// <summary>选中的公式按缺省参数建出设置（已在 existing 中的代码也给出，由调用方替换）</summary>
+        public static List<TBPlus.Modules.Entities.Tactic.CTacticSetting> GetInsertDependedSettings(List<BriviVik.Modules.Model.Quote.CFuncModel> items, List<string> existing)
+        {
+            return items.Select(x => new TBPlus.Modules.Entities.Tactic.CTacticSetting(x, true)).ToList();
+        }
+
+        /// <summary>测试设置：代替文件对话框，给出文件名（取消为 null）</summary>
+        public static Func<string, string> FileNameHandler;
+
+        /// <summary>文件对话框：导出（XML）时为保存，其余为打开；取消时为 null</summary>
+        public static string GetFileDialogFileName(string defaultName, string ext, string filter, ExportType type, string title = null)
+        {
+            if (FileNameHandler != null)
+            {
+                return FileNameHandler(defaultName);
+            }
+            using (FileDialog dialog = type == ExportType.XML ? (FileDialog)new SaveFileDialog() : new OpenFileDialog())
+            {
+                dialog.FileName = defaultName ?? string.Empty;
+                dialog.DefaultExt = ext;
+                dialog.Filter = filter;
+                dialog.Title = title ?? string.Empty;
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+            }
         }
 
         private static bool IsSearchKey(Keys key) => key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key >= Keys.NumPad0 && key <= Keys.NumPad9;
@@ -408,6 +454,24 @@ namespace BriviVik.Modules.Common
 
         public static void ShowInsertGoodsTactic(TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x3, bool x4, bool x5)
         {
+            if (type == TBPlus.Modules.Entities.Insert.ESearchType.Tactics)
+            {
+                // 公式：从公式表中选（可多选）
+                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, Size = new Size(300, 300) };
+                formulas.Items.AddRange(tbnative.CNativeStrategy.All().Select(x => (object)new BriviVik.Modules.Model.Quote.CFuncModel(x)).ToArray());
+                formulas.Format += (s, e) => e.Value = ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Code + " " + ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Name;
+                var host = new UserControl { Size = formulas.Size };
+                var ok = new Button { Text = "确定", Dock = DockStyle.Bottom };
+                ok.Click += (s, e) => host.ParentForm.DialogResult = DialogResult.OK;
+                formulas.Dock = DockStyle.Fill;
+                host.Controls.Add(formulas);
+                host.Controls.Add(ok);
+                if (ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(host, new FormOptions("选择公式") { FormSize = host.Size, PressEscKeyToClose = true }) == DialogResult.OK)
+                {
+                    inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertTacticItems = formulas.CheckedItems.Cast<BriviVik.Modules.Model.Quote.CFuncModel>().ToList() });
+                }
+                return;
+            }
             var items = ShowInsertGoods(string.Empty, false);
             if (items != null)
             {

@@ -41,6 +41,17 @@ namespace DevExpress.Mvvm
 
 namespace DevExpress.Mvvm
 {
+    public abstract class ViewModelBase : BindableBase
+    {
+        protected void RaisePropertiesChanged(params string[] propertyNames)
+        {
+            foreach (var name in propertyNames)
+            {
+                RaisePropertyChanged(name);
+            }
+        }
+    }
+
     /// <summary>文档页的拥有者（宿主的文档管理）</summary>
     public interface IDocumentOwner
     {

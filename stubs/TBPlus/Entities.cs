@@ -108,6 +108,11 @@ namespace TBPlus.Modules.Entities.TradeUnit
     /// <summary>合约的设置：数据范围、K线数据与交易设置</summary>
     public class GoodsSettingModel
     {
+        public GoodsSettingModel()
+            : this(new GoodsKey())
+        {
+        }
+
         public GoodsSettingModel(GoodsKey key)
         {
             DataRangeSetting = new DataRangeSetting { DataRange = new DataRange { GoodsKey = key } };
@@ -124,9 +129,9 @@ namespace TBPlus.Modules.Entities.TradeUnit
 
         public string GoodsName { get; set; }
 
-        public DataRangeSetting DataRangeSetting { get; }
+        public DataRangeSetting DataRangeSetting { get; set; }
 
-        public KChartGoodsDataSetting KChartGoodsDataSetting { get; } = new KChartGoodsDataSetting();
+        public KChartGoodsDataSetting KChartGoodsDataSetting { get; set; } = new KChartGoodsDataSetting();
 
         public TradeSetting TradeSetting { get; } = new TradeSetting();
     }
@@ -140,6 +145,7 @@ namespace TBPlus.Modules.Entities.Insert
         StkContract = 1,
         PlexContract = 2,
         SpecialShow = 4,
+        Tactics = 8,
     }
 }
 
@@ -148,5 +154,8 @@ namespace TBPlus.Modules.Interfaces.Insert
     public class InsertedEventArgs : EventArgs
     {
         public List<BriviVik.Modules.Common.InsertGoodsItem> InsertGoodsItems { get; set; }
+
+        /// <summary>选中的公式</summary>
+        public List<BriviVik.Modules.Model.Quote.CFuncModel> InsertTacticItems { get; set; }
     }
 }

@@ -137,11 +137,3 @@ namespace TBPlus.Services
         public void RefreshReportData(int progress, string note) => ReportDataChanged?.Invoke(this, new ProgressChangedEventArgs(progress, note));
     }
 }
-
-namespace TBPlus.Modules.Interfaces.TradeUnit
-{
-    /// <summary>公式选股时的常用品种记录</summary>
-    public class QuoteMarkSymbolInfo
-    {
-    }
-}

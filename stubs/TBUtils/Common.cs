@@ -94,9 +94,9 @@ namespace TBUtils.Common
     public static partial class NormalCommon
     {
         /// <summary>枚举的（值, 说明）列表</summary>
-        public static List<KeyValuePair<int, string>> ToList(Type enumType)
+        public static List<KeyValuePair<Enum, string>> ToList(Type enumType)
         {
-            return Enum.GetValues(enumType).Cast<Enum>().Select(x => new KeyValuePair<int, string>(Convert.ToInt32(x), x.GetDesciption())).ToList();
+            return Enum.GetValues(enumType).Cast<Enum>().Select(x => new KeyValuePair<Enum, string>(x, x.GetDesciption())).ToList();
         }
 
         /// <summary>枚举值的 Description 说明，无则为名称</summary>
