@@ -15,6 +15,7 @@ namespace BriviVik.Common
 {
     public static class Serializer
     {
+        /// <summary>读 XML 文件；文件不在或不是此类型的内容时为 default</summary>
         public static T XmlDeserializerFromFile<T>(string filePath)
         {
             if (!File.Exists(filePath))
@@ -23,7 +24,14 @@ namespace BriviVik.Common
             }
             using (var reader = new StreamReader(filePath, true))
             {
-                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+                try
+                {
+                    return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+                }
+                catch (InvalidOperationException)
+                {
+                    return default(T);
+                }
             }
         }
 

@@ -274,7 +274,7 @@ namespace BriviVik.Common.CustomQuote
             var name = txtName.Text.Trim();
             if (name.Length == 0)
             {
-                MessageBox.Show("请先输入名称", "自定义板块");
+                TBUtils.Common.ClientMessage.ShowMessage("自定义板块", ENotifyMsgType.MsgBox, ENotifyMsgLevel.Warning, "请先输入名称");
             }
             return name.Length == 0 ? null : name;
         }
@@ -344,7 +344,7 @@ namespace BriviVik.Common.CustomQuote
             ShowCodes();
             if (missing.Count > 0)
             {
-                MessageBox.Show("找不到合约：" + string.Join(",", missing), "自定义板块");
+                TBUtils.Common.ClientMessage.ShowMessage("自定义板块", ENotifyMsgType.MsgBox, ENotifyMsgLevel.Warning, "找不到合约：" + string.Join(",", missing));
             }
         }
 

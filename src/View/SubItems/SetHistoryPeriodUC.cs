@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BriviVik.Modules.Entities.Settings;
+using tbnative;
+using TBUtils.Common;
 
 namespace DalnoTia.Modules.Quote.View.SubItems
 {
@@ -46,7 +48,7 @@ namespace DalnoTia.Modules.Quote.View.SubItems
         {
             if (rbPeriod.Checked && dtBegin.Value.Date > dtEnd.Value.Date)
             {
-                MessageBox.Show(this, "起始日期不能晚于结束日期", Text);
+                ClientMessage.ShowMessage(Text, ENotifyMsgType.MsgBox, ENotifyMsgLevel.Warning, "起始日期不能晚于结束日期");
                 return;
             }
             setting.QuoteSubscribeType = rbPeriod.Checked ? EQuoteSubscribeType.Period : rbDate.Checked ? EQuoteSubscribeType.Date : EQuoteSubscribeType.Realtime;
