@@ -30,6 +30,13 @@ namespace TBControls
         {
             DoubleBuffered = true;
         }
+
+        /// <summary>自绘文字时按缺省样式画</summary>
+        protected override void OnDrawNode(DrawTreeNodeEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawNode(e);
+        }
     }
 
     /// <summary>竖排的标签条：画出所连 TabControl 的页名，点击切页</summary>

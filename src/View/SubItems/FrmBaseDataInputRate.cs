@@ -21,9 +21,9 @@ namespace DalnoTia.Modules.Quote.View.SubItems
     /// </summary>
     public class FrmBaseDataInputRate : UserControl
     {
-        private readonly RadioButton rbStart = new RadioButton { Text = "开始", AutoSize = true, Location = new Point(8, 10) };
-        private readonly RadioButton rbStop = new RadioButton { Text = "停止", AutoSize = true, Location = new Point(70, 10) };
-        private readonly NumericUpDown numRate = new NumericUpDown { Minimum = 1, Maximum = 86400, Location = new Point(200, 8), Width = 80 };
+        private readonly RadioButton rbStart = new RadioButton { Text = "开始", Width = 64, Location = new Point(8, 8) };
+        private readonly RadioButton rbStop = new RadioButton { Text = "停止", Width = 64, Location = new Point(80, 8) };
+        private readonly NumericUpDown numRate = new NumericUpDown { Minimum = 1, Maximum = 86400, Location = new Point(230, 8), Width = 70 };
         private readonly QuotesTypesView quotesTypesView = new QuotesTypesView(false, true, null, null, null, true, true, true) { Dock = DockStyle.Fill };
 
         public FrmBaseDataInputRate(bool isEnable, int rate, List<BaseDataStatus> status)
@@ -34,7 +34,7 @@ namespace DalnoTia.Modules.Quote.View.SubItems
             var titles = new HashSet<string>((status ?? new List<BaseDataStatus>()).Select(x => x.TitleWithParent));
             quotesTypesView.CheckQuotesType(QuotesBlocksMerge.AllBoards().Where(x => titles.Contains(x.TitleWithParent)));
             var top = new Panel { Dock = DockStyle.Top, Height = 36 };
-            top.Controls.AddRange(new Control[] { rbStart, rbStop, new Label { Text = "间隔(秒)", AutoSize = true, Location = new Point(140, 12) }, numRate });
+            top.Controls.AddRange(new Control[] { rbStart, rbStop, new Label { Text = "间隔(秒)", AutoSize = true, Location = new Point(160, 12) }, numRate });
             Controls.Add(quotesTypesView);
             Controls.Add(top);
             Size = new Size(320, 500);

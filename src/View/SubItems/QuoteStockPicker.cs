@@ -50,6 +50,7 @@ namespace DalnoTia.Modules.Quote.View.SubItems
                 ("参数", ViewModel.TacticsSettingCmd.Execute), ("条件", ViewModel.SetConditionCmd.Execute), ("上移", ViewModel.MoveUpCmd.Execute),
                 ("下移", ViewModel.MoveDownCmd.Execute), ("导入", ViewModel.ImportTacticGroupCmd.Execute), ("导出", ViewModel.ExportTacticGroupCmd.Execute));
             tools.Dock = DockStyle.Top;
+            tools.WrapContents = true;
             var output = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 100 };
             output.Controls.AddRange(new Control[]
             {
