@@ -11,6 +11,7 @@ using BriviVik.Modules.Entities;
 using BriviVik.Modules.Entities.Settings;
 using BriviVik.Modules.Model;
 using BriviVik.Modules.Services.Futures;
+using BriviVik.Modules.Smart.Views.Setting.QuoteSettings;
 using TBPlus.Modules.Entities.StrategyCreator;
 using DalnoTia.Modules.Quote.Data;
 using DalnoTia.Modules.Quote.HistoryQuote;
@@ -66,6 +67,8 @@ namespace DalnoTia.Modules.Quote.ViewModel
                 }
             });
             CancelAllGroupCmd = new DelegateCommand(() => groupIds.Clear());
+            // 宿主的配色与字体设置改变时，页面重设字体与颜色
+            Messenger.Default.Register<int>(this, ColorFontSettingsUC.ColorStyleSettingToken, view.OnColorStyleSetting);
         }
 
         #region 命令
@@ -456,6 +459,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
         public void Cleanup()
         {
             historyQuoteDataManager.Dispose();
+            Messenger.Default.Unregister<int>(this, ColorFontSettingsUC.ColorStyleSettingToken);
         }
     }
 }

@@ -83,18 +83,27 @@ namespace Quote.Tests
             }
         }
 
+        /// <summary>A board that counts the restyles the host asks of it.</summary>
+        private class ColourBoard : QuoteBoardTests.BoardView
+        {
+            public int Restyled;
+
+            public override void OnColorStyleSetting(int msg) => Restyled++;
+        }
+
         [Fact]
         public void Colour_and_font_page_saves_the_setting_and_tells_the_boards()
         {
             Isolated.Run(() =>
             {
-                var told = 0;
-                DevExpress.Mvvm.Messenger.Default.Register<int>(told, ColorFontSettingsUC.ColorStyleSettingToken, m => told++);
+                var board = new ColourBoard();
+                var model = new DalnoTia.Modules.Quote.ViewModel.QuotesViewModel(board);
                 var page = new ColorFontSettingsUC();
                 Find<ComboBox>(page, c => c.Items.Contains("白色")).SelectedItem = "白色";
                 Find<CheckBox>(page).Checked = true;
                 ButtonOf(page, "确定").PerformClick();
-                Assert.Equal(1, told);
+                Assert.Equal(1, board.Restyled);
+                model.Cleanup();
                 Assert.Equal(ThemeType.Light, SysGlobals.GlSysSettings.SysFacadeSettings.QuoteThemeType);
                 Assert.Contains("<FQFontIsBold>true</FQFontIsBold>", File.ReadAllText(Path.Combine(SystemConfig.TBUserSettingsFile, "SysQuoteSettings.xml")));
             });

@@ -19,7 +19,7 @@ namespace Quote.Tests
     public class QuoteBoardTests
     {
         /// <summary>Records what the view model hands to the screen.</summary>
-        private class BoardView : IFuturesQuotesView
+        internal class BoardView : IFuturesQuotesView
         {
             public QuotesViewModel ViewModel;
             public List<TickDeepLevelModel> Bound = new List<TickDeepLevelModel>();
@@ -51,7 +51,7 @@ namespace Quote.Tests
             public void RestoreDefaultSort() { }
             public void UpdateDataIndex(bool isUpdateSortIndex = true) { }
             public void RefeshCustomFieldName(string msg) { }
-            public void OnColorStyleSetting(int msg) { }
+            public virtual void OnColorStyleSetting(int msg) { }
             public void RefreshSort() { }
             public void LoadThirdQuotesTypeUI(IEnumerable<TypeItemEntity> list) { }
         }
