@@ -80,7 +80,7 @@ namespace BriviVik.Common
         public static string ToPathString(this Guid id) => id.ToString("D");
     }
 
-    public static class SysGlobals
+    public static partial class SysGlobals
     {
         private static string loadedRoot;
         private static GlSysSettings settings;
@@ -110,12 +110,12 @@ namespace BriviVik.Common
         }
     }
 
-    public class SysFacadeSettings
+    public partial class SysFacadeSettings
     {
         public ThemeType SysThemeType { get; set; } = ThemeType.Black;
     }
 
-    public class SysQuoteSettings
+    public partial class SysQuoteSettings
     {
         /// <summary>T 型报价的字号</summary>
         public TBFontSize FQSelectedSizeTypeT { get; set; } = TBFontSize.x2;
@@ -124,7 +124,7 @@ namespace BriviVik.Common
         public bool FQFontIsBoldT { get; set; }
     }
 
-    public class GlSysSettings
+    public partial class GlSysSettings
     {
         public SysFacadeSettings SysFacadeSettings { get; set; } = new SysFacadeSettings();
 
@@ -178,6 +178,7 @@ namespace BriviVik.Common
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
+        public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
         /// <summary>期权市场的板块 ID</summary>
         public const string OptionSecDataID = "O";
 
@@ -298,6 +299,40 @@ namespace BriviVik.Common.Interface
     }
 }
 
+namespace BriviVik.Common.Interface
+{
+    /// <summary>合约标记位</summary>
+    public enum ECodeMarkID
+    {
+        [System.ComponentModel.Description("标记1")] Mark1 = 1,
+        [System.ComponentModel.Description("标记2")] Mark2,
+        [System.ComponentModel.Description("标记3")] Mark3,
+        [System.ComponentModel.Description("标记4")] Mark4,
+        [System.ComponentModel.Description("标记5")] Mark5,
+        [System.ComponentModel.Description("标记6")] Mark6,
+        [System.ComponentModel.Description("标记7")] Mark7,
+        [System.ComponentModel.Description("标记8")] Mark8,
+        [System.ComponentModel.Description("标记9")] Mark9,
+        [System.ComponentModel.Description("标记10")] Mark10,
+    }
+}
+
+namespace BriviVik.Modules.EntitiesEx
+{
+    public enum ECodeFilterTypeBase
+    {
+        None,
+    }
+
+    public enum 品种类型
+    {
+        期货,
+        期权,
+        股票,
+        指数,
+    }
+}
+
 namespace BriviVik.Common
 {
     using System.Drawing;
@@ -306,7 +341,7 @@ namespace BriviVik.Common
     using tbnative.FutureBiz;
 
     /// <summary>行情显示的格式与颜色，指标定时刷新设置</summary>
-    public static class CommonHelper
+    public static partial class CommonHelper
     {
         public const string DefaultCustomQuoteID = QuotesTypeHelper.DefaultCustomQuoteID;
 

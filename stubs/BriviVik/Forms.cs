@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using BriviVik.Common;
 using BriviVik.Common.Theme;
 using BriviVik.Modules.Entities;
+using BriviVik.Modules.Model;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
@@ -27,39 +28,51 @@ namespace BriviVik.Common
         White,
     }
 
-    /// <summary>宿主的模块项：标题与工作区设置</summary>
-    public class ModuleItemInfo
-    {
-        public ModuleItemInfo(string moduleName, string moduleTitle)
-        {
-            ModuleName = moduleName;
-            ModuleTitle = moduleTitle;
-        }
-
-        public string ModuleName { get; }
-
-        public string ModuleTitle { get; set; }
-
-        public string SettingsXml { get; set; }
-
-        public string Parameters { get; set; }
-
-        public ModuleItemInfo Clone() => (ModuleItemInfo)MemberwiseClone();
-    }
-
     /// <summary>宿主认得的模块（每次取一个新项）</summary>
     public static class ModuleItemConstant
     {
-        public static ModuleItemInfo OptionQuotes => new ModuleItemInfo("OptionQuotes", "期权T型报价");
+        public static ModuleItem OptionQuotes => new ModuleItem("OptionQuotes", "期权T型报价");
 
-        public static ModuleItemInfo OptionQuotesGroup => new ModuleItemInfo("OptionQuotesGroup", "期权报价");
+        public static ModuleItem OptionQuotesGroup => new ModuleItem("OptionQuotesGroup", "期权报价");
 
-        public static ModuleItemInfo SuperChart => new ModuleItemInfo("SuperChart", "K线图");
+        public static ModuleItem SuperChart => new ModuleItem("SuperChart", "K线图");
+
+        public static ModuleItem Quotes => new ModuleItem("Quotes", "行情报价");
+
+        public static ModuleItem FormQuotePage => new ModuleItem("FormQuotePage", "行情页");
+
+        public static ModuleItem CustomPage => new ModuleItem("CustomPage", "自定义页");
+
+        public static ModuleItem EnchangePositionOrderView => new ModuleItem("EnchangePositionOrderView", "持仓排名");
     }
 
+    /// <summary>宿主的提示文字与图片（空白占位）</summary>
     public static class Resources
     {
+        private static Bitmap Blank => new Bitmap(16, 16);
+
         public static string Confirm => "确认";
+
+        public static string Prompt => "提示";
+
+        public static Image RSpread => Blank;
+        public static Image maximize_16 => Blank;
+        public static Image restore_16 => Blank;
+        public static Image nav_icon_batch_order_16 => Blank;
+        public static Image nav_icon_custom_fieldsetting_16 => Blank;
+        public static Image nav_icon_custom_quotes_16 => Blank;
+        public static Image nav_icon_export_csvfile_16 => Blank;
+        public static Image nav_icon_fontcolor_16 => Blank;
+        public static Image nav_icon_fq_16 => Blank;
+        public static Image nav_icon_group_16 => Blank;
+        public static Image nav_icon_kline_16 => Blank;
+        public static Image nav_icon_merge_quotes_type_16 => Blank;
+        public static Image nav_icon_restore_deflayout_16 => Blank;
+        public static Image nav_icon_stockpicker_16 => Blank;
+        public static Image nav_icon_time_sale_16 => Blank;
+        public static Image nav_icon_top_16 => Blank;
+        public static Image nav_icon_zoom_window_16 => Blank;
+        public static Image nav_icon_zuhe_16 => Blank;
     }
 }
 
@@ -72,6 +85,19 @@ namespace BriviVik.Common.Theme
         FrontSubColor,
         LineColor,
         rfTextPrice,
+        TextBase,
+        Text01,
+        Text02,
+        TextCanceled,
+        NormalText,
+        SelectedText,
+        PriceUp,
+        PriceDown,
+        MainContractMark,
+        BackgroundPrice,
+        F01,
+        F03,
+        F04,
     }
 }
 
@@ -106,6 +132,19 @@ namespace BriviVik.Modules.Common.Forms
 
         public static Color QuoteNormalTextColor => IsLight ? Color.Black : Color.FromArgb(220, 220, 220);
 
+        /// <summary>持仓类列的底色</summary>
+        public static Color ColorDefaultfPositionBg => IsLight ? Color.FromArgb(250, 250, 235) : Color.FromArgb(30, 30, 30);
+
+        /// <summary>按当前主题重取颜色设置（颜色由主题算出，无需另读）</summary>
+        public static void LoadColorSettings()
+        {
+        }
+
+        public static void ApplyColorSettings()
+        {
+            LoadColorSettings();
+        }
+
         public static Color GetBackColor2(ThemeType themeType) => themeType == ThemeType.Light || themeType == ThemeType.White ? Color.White : Color.Black;
 
         public static Color GetElementColor(EElementColor element)
@@ -118,6 +157,22 @@ namespace BriviVik.Modules.Common.Forms
                     return ColorDefaultLineQuote;
                 case EElementColor.LineColor:
                     return ColorSelectedRowQuote;
+                case EElementColor.PriceUp:
+                    return Color.FromArgb(230, 0, 0);
+                case EElementColor.PriceDown:
+                    return Color.FromArgb(0, 150, 0);
+                case EElementColor.Text02:
+                case EElementColor.MainContractMark:
+                    return Color.FromArgb(234, 85, 4);
+                case EElementColor.TextCanceled:
+                    return Color.Gray;
+                case EElementColor.SelectedText:
+                case EElementColor.BackgroundPrice:
+                    return Color.White;
+                case EElementColor.F03:
+                    return ColorDefaultBgQuote;
+                case EElementColor.F04:
+                    return IsLight ? Color.FromArgb(204, 232, 255) : Color.FromArgb(48, 48, 48);
                 default:
                     return QuoteNormalTextColor;
             }
@@ -141,9 +196,9 @@ namespace BriviVik.Modules.Common.Forms
     /// <summary>
     /// 宿主页面的基类：模块项、工作区名、主题与清理。
     /// </summary>
-    public class BaseUserControl : UserControl
+    public partial class BaseUserControl : UserControl
     {
-        public ModuleItemInfo ModuleItemInfo { get; set; }
+        public ModuleItem ModuleItemInfo { get; set; }
 
         public string WorkspaceName { get; set; }
 
@@ -173,6 +228,7 @@ namespace BriviVik.Modules.Common.Forms
         public virtual void Cleanup()
         {
             IsCleared = true;
+            UnhookForm();
         }
 
         public void ControlAutoSize(bool x1, bool x2, bool x3, bool x4)

@@ -228,6 +228,57 @@ namespace BriviVik.Modules.Common.View.Common
     }
 }
 
+namespace BriviVik.Modules.Common.ViewModels
+{
+    using System.Windows.Input;
+
+    /// <summary>可联动的视图模型：所在联动分组及加入、取消分组的命令</summary>
+    public interface IGangedViewModel
+    {
+        IEnumerable<GroupID> GroupIds { get; }
+
+        ICommand SelectGroupCmd { get; }
+
+        ICommand CancelAllGroupCmd { get; }
+    }
+}
+
+namespace BriviVik.Modules.Common
+{
+    using BriviVik.Modules.Common.ViewModels;
+    using TBControls.ExtendToolBar;
+
+    public static partial class ClientHelper
+    {
+        /// <summary>联动按钮：点开列出各分组，勾选即加入或退出该分组</summary>
+        public static void InitGroupIDControl(DropDownBarItem item, IGangedViewModel viewModel)
+        {
+            item.ToolItem.Click += (s, e) =>
+            {
+                var menu = new ContextMenuStrip();
+                foreach (GroupID id in Enum.GetValues(typeof(GroupID)))
+                {
+                    if (id == GroupID.None)
+                    {
+                        continue;
+                    }
+                    var mi = new ToolStripMenuItem(id.ToString()) { Checked = viewModel.GroupIds.Contains(id), Tag = id };
+                    mi.Click += (o, a) => viewModel.SelectGroupCmd.Execute(((ToolStripMenuItem)o).Tag);
+                    menu.Items.Add(mi);
+                }
+                var cancel = new ToolStripMenuItem("取消联动");
+                cancel.Click += (o, a) => viewModel.CancelAllGroupCmd.Execute(null);
+                menu.Items.Add(cancel);
+                menu.Show(item.ToolItem.Owner, item.DropDownLocation);
+            };
+        }
+
+        public static void CleanupGangedGroupUC(DropDownBarItem item)
+        {
+        }
+    }
+}
+
 namespace BriviVik.Modules.Common
 {
     using System.Drawing;
@@ -296,7 +347,7 @@ namespace BriviVik.Modules.Common
         public NativeCodeID? Selected => (list.SelectedItem as Tuple<string, NativeCodeID>)?.Item2;
     }
 
-    public static class ClientHelper
+    public static partial class ClientHelper
     {
         private static List<InsertGoodsItem> ShowInsertGoods(string text, bool optionOnly)
         {
@@ -358,7 +409,7 @@ namespace BriviVik.Modules.Common
     public static class FormHelper
     {
         /// <summary>在宿主窗口中打开模块控件</summary>
-        public static void ShowForm(BriviVik.Common.ModuleItemInfo item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9, bool x10)
+        public static void ShowForm(BriviVik.Modules.Model.ModuleItem item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9, bool x10)
         {
             ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(item?.ModuleTitle ?? control.Text) { FormSize = new Size(900, 560), Owner = owner });
         }

@@ -12,6 +12,8 @@ namespace tbnative
         NMT_NeedNotShowBtn = 8,
         CommonDialog = 16,
         NMTMessageBox = 32,
+        MsgBox = NMTMessageBox,
+        OpenWin = NMT_DefaultShow,
         NMTDialog = 64,
     }
 
@@ -20,6 +22,8 @@ namespace tbnative
         MsgLevel_Normal = 0,
         NML_Info = 0,
         NMLWarning = 1,
+        Info = NML_Info,
+        Warning = NMLWarning,
         Serious = 2,
         NMLFatal = 3,
     }
@@ -71,6 +75,25 @@ namespace tbnative
         SZSE,
         otTBIndex,
         otTBBlockIndex,
+    }
+
+    public enum NativePrivilegeType
+    {
+        QryQuotations,
+        E_AccessRight_BaoBiao,
+    }
+
+    /// <summary>快照下载进度（0～1）</summary>
+    public class NativeSnapshotProgress
+    {
+        public double progress;
+    }
+
+    /// <summary>历史日期段（yyyyMMdd）</summary>
+    public struct NativeDatePeriod
+    {
+        public int begin;
+        public int end;
     }
 
     [Flags]
