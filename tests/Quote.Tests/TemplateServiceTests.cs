@@ -30,6 +30,7 @@ namespace Quote.Tests
         {
             SystemTemplateHelper.Init();
             ServiceLoader.LoadLayoutServices().GetAwaiter().GetResult();
+            KChartRelationService.Instance.LoadTask.GetAwaiter().GetResult();
         }
 
         internal static void WaitFor(string path)
