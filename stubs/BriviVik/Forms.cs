@@ -124,11 +124,15 @@ namespace BriviVik.Modules.Common.Forms
         }
     }
 
-    /// <summary>按屏幕 DPI 缩放控件</summary>
+    /// <summary>按屏幕 DPI 缩放控件；fill 时填满所在的容器</summary>
     public static class ControlAppearance
     {
-        public static void ControlAutoSize(Control control, bool scaleFont = false, bool x3 = false, bool x4 = false, bool x5 = false)
+        public static void ControlAutoSize(Control control, bool scaleFont = false, bool x3 = false, bool x4 = false, bool fill = true)
         {
+            if (fill)
+            {
+                control.Dock = DockStyle.Fill;
+            }
             var sx = TBUtils.Common.Win32Helper.ScaleX;
             var sy = TBUtils.Common.Win32Helper.ScaleY;
             if (Math.Abs(sx - 1) > 0.01 || Math.Abs(sy - 1) > 0.01)
@@ -213,6 +217,7 @@ namespace BriviVik.Modules.Common
         public static void UseThemeSkin(Control control)
         {
             control.BackColor = Forms.ThemeColors.ColorDefaultBgQuote;
+            control.ForeColor = Forms.ThemeColors.QuoteNormalTextColor;
         }
     }
 

@@ -336,7 +336,7 @@ namespace DevExpress.XtraEditors
         {
             base.OnPaint(e);
             ControlPaint.DrawBorder(e.Graphics, ClientRectangle, Color.Gray, ButtonBorderStyle.Solid);
-            TextRenderer.DrawText(e.Graphics, DisplayText + " ▾", Font, Rectangle.Inflate(ClientRectangle, -3, 0), Color.Black, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+            TextRenderer.DrawText(e.Graphics, DisplayText + " ▾", Font, Rectangle.Inflate(ClientRectangle, -3, 0), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
         }
     }
 

@@ -60,9 +60,10 @@ namespace TBControls
                 {
                     e.Graphics.FillRectangle(b, rect);
                 }
-                using (var sf = new StringFormat(StringFormatFlags.DirectionVertical) { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+                // 竖排：一字一行（libgdiplus 的 DirectionVertical 不出字）
+                using (var sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
                 {
-                    e.Graphics.DrawString(tabControl.TabPages[i].Text, Font, Brushes.White, rect, sf);
+                    e.Graphics.DrawString(string.Join("\n", tabControl.TabPages[i].Text.ToCharArray()), Font, Brushes.White, rect, sf);
                 }
             }
         }
