@@ -17,6 +17,9 @@ namespace BriviVik.Modules.KChart.Views.Chart
     public static class CodeIDExtensions
     {
         public static bool IsStockContract(NativeCodeID codeId) => codeId.IsStockContract();
+
+        /// <summary>主力合约：代码以 888 结尾的连续合约</summary>
+        public static bool IsMainCode(NativeCodeID codeId) => codeId.code != null && codeId.code.EndsWith("888");
     }
 
     public class SuperChartViewModel
@@ -25,7 +28,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
     }
 
     /// <summary>K 线（或分时）图：按合约收集推送的最新价画线</summary>
-    public class SuperChart : UserControl
+    public partial class SuperChart : UserControl
     {
         /// <summary>指标库中的指标</summary>
         private static readonly string[] knownIndicators = { "ImpliedVolatility", "Volatility", "MA", "MACD", "VOL" };
@@ -47,7 +50,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
 
         public SuperChartViewModel ViewModel { get; } = new SuperChartViewModel();
 
-        public ModuleItemInfo ModuleItemInfo { get; } = ModuleItemConstant.SuperChart;
+        public BriviVik.Modules.Model.ModuleItem ModuleItemInfo { get; } = ModuleItemConstant.SuperChart;
 
         public bool IgnoreTitle { get; set; }
 

@@ -23,6 +23,17 @@ namespace BriviVik.Modules.Entities
 
         public double PriceTick => NativeCodeProperty.priceTick;
 
+        /// <summary>每手股数（股票 100，其余 1）</summary>
+        public long HandShares => CodeID.category == NativeCategory.Stock ? 100 : 1;
+
+        /// <summary>指数类的 000 合约</summary>
+        public bool IsTB000 => CodeID.code.EndsWith("000");
+
+        /// <summary>期权标的代码</summary>
+        public string StrRelativeCode => NativeCodeProperty.underlying;
+
+        public string StrExpiredDate => NativeCodeProperty.expireDate == default(DateTime) ? string.Empty : NativeCodeProperty.expireDate.ToString("yyyy-MM-dd");
+
         /// <summary>合约乘数</summary>
         public double NContractUnit => NativeCodeProperty.multiplier;
 
@@ -48,11 +59,23 @@ namespace BriviVik.Modules.Entities
             this.tick = tick ?? throw new ArgumentNullException(nameof(tick));
         }
 
+        /// <summary>新快照：最新价变了就记下涨跌（闪烁），由界面定时复位</summary>
         public void SetTick(NativeTickDeepLevel newTick)
         {
-            LastPriceIsChanged = newTick.last > tick.last ? PriceChangeStatus.Increase
-                : newTick.last < tick.last ? PriceChangeStatus.Decrease : LastPriceIsChanged;
+            var changed = newTick.last > tick.last ? PriceChangeStatus.Increase
+                : newTick.last < tick.last ? PriceChangeStatus.Decrease : PriceChangeStatus.None;
+            if (changed != PriceChangeStatus.None)
+            {
+                LastPriceIsChanged = changed;
+                NoChangeTimes = 0;
+            }
             tick = newTick;
+        }
+
+        public void ResetLastPriceIsChanged()
+        {
+            LastPriceIsChanged = PriceChangeStatus.None;
+            NoChangeTimes = 0;
         }
 
         public ContractPropertyEntity GetContractProperty() => property;
@@ -67,10 +90,16 @@ namespace BriviVik.Modules.Entities
 
         public bool IsOption => CodeID.category == NativeCategory.OPTIONS;
 
-        /// <summary>最新价的变动（闪烁用，复位后为 None）</summary>
         public PriceChangeStatus LastPriceIsChanged { get; private set; }
 
-        public void ResetLastPriceIsChanged() => LastPriceIsChanged = PriceChangeStatus.None;
+        /// <summary>闪烁后未再变动的刷新次数</summary>
+        public int NoChangeTimes { get; set; }
+
+        /// <summary>清盘（无成交的）合约</summary>
+        public bool Cleared => tick.totalVol == 0;
+
+        /// <summary>0 值也显示</summary>
+        public bool IsDisplayZero => false;
 
         /// <summary>今结算：收盘前为最新价</summary>
         public double SettlePrice => tick.last;
@@ -84,6 +113,12 @@ namespace BriviVik.Modules.Entities
 
         public double Last => tick.last;
 
+        public double Open => tick.open;
+
+        public double High => tick.high;
+
+        public double Low => tick.low;
+
         public double Ask0 => tick.ask0;
 
         public double Bid0 => tick.bid0;
@@ -93,6 +128,33 @@ namespace BriviVik.Modules.Entities
         public int BidVol0 => tick.bidVol0;
 
         public double PreClose => tick.preClose;
+
+        public double PreClosePrice => tick.preClose;
+
+        /// <summary>昨结算（此行情源以昨收为结算价）</summary>
+        public double PreSettlePrice => tick.preClose;
+
+        public double TodayClose => 0;
+
+        /// <summary>涨停、跌停：昨结算上下 10%，按最小变动价位取整</summary>
+        public double UpperLimit => Math.Round(PreSettlePrice * 1.1 / property.PriceTick) * property.PriceTick;
+
+        public double LowerLimit => Math.Round(PreSettlePrice * 0.9 / property.PriceTick) * property.PriceTick;
+
+        /// <summary>涨跌（对昨结算）</summary>
+        public double Fluctuation => tick.last - PreSettlePrice;
+
+        /// <summary>涨跌幅（对昨结算，小数）</summary>
+        public double FluctuationSpread => PreSettlePrice == 0 ? 0 : Fluctuation / PreSettlePrice;
+
+        /// <summary>均价：成交额 / (成交量 × 合约乘数)</summary>
+        public double AvgPrice => tick.totalVol == 0 ? 0 : tick.turnover / (tick.totalVol * property.NativeCodeProperty.multiplier);
+
+        /// <summary>振幅（小数）</summary>
+        public double StockAmplitude => tick.preClose == 0 ? 0 : (tick.high - tick.low) / tick.preClose;
+
+        /// <summary>委比（小数）</summary>
+        public double CommitteeThan => tick.bidVol0 + tick.askVol0 == 0 ? 0 : (double)(tick.bidVol0 - tick.askVol0) / (tick.bidVol0 + tick.askVol0);
 
         /// <summary>涨跌</summary>
         public double FluctuationC => tick.last - tick.preClose;
@@ -104,6 +166,11 @@ namespace BriviVik.Modules.Entities
 
         public int TickVol => tick.tickVol;
 
+        /// <summary>量比（无历史成交量时为 0）</summary>
+        public double QuantityRange => 0;
+
+        public double TotalVolRadio => 0;
+
         public double TurnOver => tick.turnover;
 
         public double OpenInt => tick.openInt;
@@ -114,16 +181,80 @@ namespace BriviVik.Modules.Entities
         /// <summary>增仓比（%）</summary>
         public double OpenIntChgRange => tick.preOpenInt == 0 ? 0 : OpenIntChg / tick.preOpenInt * 100;
 
+
         /// <summary>沉淀资金</summary>
         public double OpenCapital => tick.openInt * tick.last * property.NativeCodeProperty.multiplier;
 
-        public DateTime Time => tick.time;
+        /// <summary>持仓相关（无持仓时为 0）</summary>
+        public double NetPosition => 0;
+
+        public double NetLever => 0;
+
+        public double NetLeverSort => 0;
+
+        public double NetMarketValue => 0;
+
+        public double TodayProfit => 0;
+
+        /// <summary>期权：内在价值、时间价值、隐含波动率与希腊值（无期权计算时为 0）</summary>
+        public double InnerValue => 0;
+
+        public double TimeValue => 0;
+
+        public double InnerVol => 0;
+
+        public double AbstractPrice => 0;
+
+        public double Delta => 0;
+
+        public double Gamma => 0;
+
+        public double Theta => 0;
+
+        public double Vega => 0;
+
+        public double Rho => 0;
+
+        public int ValidDays => IsOption ? Math.Max(0, (property.NativeCodeProperty.expireDate.Date - DateTime.Today).Days) : 0;
+
+        public string CustomField1 { get; set; }
+
+        public string CustomField2 { get; set; }
+
+        public string CustomField3 { get; set; }
+
+        /// <summary>快照时间（yyyyMMddHHmmssfff 形式的长整数，无快照时为 0）</summary>
+        public long Time => tick.time == default(DateTime) ? 0 : long.Parse(tick.time.ToString("yyyyMMddHHmmssfff"));
+
+        public string StatusDesc => GetMarketStatus();
+
+        public string GetMarketStatus() => tick.totalVol > 0 ? "交易" : "未开盘";
     }
 
     /// <summary>表格的一行：行情与用户附加的标记、序号、自定义字段</summary>
     public class TickDeepLevelModel
     {
         public TickDeepLevelEntity TickEntity { get; set; }
+
+        /// <summary>显示序号（置顶、移动时调整）</summary>
+        public int Index { get; set; }
+
+        /// <summary>保存的排序序号</summary>
+        public int SortIndex { get; set; }
+
+        public string Mark { get; set; }
+
+        public string Remark { get; set; }
+
+        public string CustomField { get; set; }
+
+        public int CustomFieldFlag1 { get; set; }
+
+        public int CustomFieldFlag2 { get; set; }
+
+        public int CustomFieldFlag3 { get; set; }
+
+        public override string ToString() => TickEntity?.CodeID.ToString();
     }
 }
 
@@ -146,5 +277,103 @@ namespace BriviVik.Modules.Entities.Quote
         public string FormattedContracts { get; set; }
 
         public List<ConstituentWeightItem> ConstituentWeightItems { get; } = new List<ConstituentWeightItem>();
+    }
+}
+
+
+
+namespace BriviVik.Modules.Entities.Settings
+{
+    public enum EQuoteSubscribeType
+    {
+        Unknown,
+        Realtime,
+        Real = Realtime,
+        Date,
+        Session,
+        Period,
+        HistoricalDate,
+        HistoricalDay,
+    }
+
+    /// <summary>报价的时段：实时、某日（切片）或起止日期</summary>
+    public class QuoteDatePeriodSetting
+    {
+        public EQuoteSubscribeType QuoteSubscribeType { get; set; }
+
+        public DateTime SectionDate { get; set; }
+
+        public DateTime BeginDate { get; set; }
+
+        public DateTime EndDate { get; set; }
+
+        public string QuoteSubscribeTypeDesc
+        {
+            get
+            {
+                switch (QuoteSubscribeType)
+                {
+                    case EQuoteSubscribeType.Date:
+                    case EQuoteSubscribeType.Session:
+                        return "历史切片";
+                    case EQuoteSubscribeType.Period:
+                        return "阶段统计";
+                    default:
+                        return "实时行情";
+                }
+            }
+        }
+
+        /// <summary>工具条上显示的时段</summary>
+        public string GetQuoteDateInfo()
+        {
+            switch (QuoteSubscribeType)
+            {
+                case EQuoteSubscribeType.Date:
+                case EQuoteSubscribeType.Session:
+                    return SectionDate.ToString("yyyy-MM-dd");
+                case EQuoteSubscribeType.Period:
+                    return BeginDate.ToString("yyyy-MM-dd") + "~" + EndDate.ToString("yyyy-MM-dd");
+                default:
+                    return "阶段统计";
+            }
+        }
+
+        /// <summary>用于文件名的时段</summary>
+        public string GetQuoteDateInfoEx()
+        {
+            switch (QuoteSubscribeType)
+            {
+                case EQuoteSubscribeType.Date:
+                case EQuoteSubscribeType.Session:
+                    return SectionDate.ToString("yyyyMMdd");
+                case EQuoteSubscribeType.Period:
+                    return BeginDate.ToString("yyyyMMdd") + "-" + EndDate.ToString("yyyyMMdd");
+                default:
+                    return DateTime.Now.ToString("yyyyMMddHHmmss");
+            }
+        }
+    }
+
+    /// <summary>深度行情数据中心（历史回放用）</summary>
+    public interface IDepthQuoteDataCenter
+    {
+        QuoteDatePeriodSetting DatePeriodSetting { get; }
+
+        BriviVik.Modules.Services.Futures.IDepthQuoteDataStore DepthQuoteDataStore { get; }
+    }
+
+    /// <summary>行情客户端：按 SPI 订阅快照，设置历史时段</summary>
+    public interface IQuoteAgentClr
+    {
+        int registerSpi(BriviVik.Modules.Services.DepthQuoteService spi);
+
+        void unregisterSpi(int spiId);
+
+        void subscribeSnapshot(int spiId, List<NativeCodeID> codeIDs);
+
+        void unsubscribeSnapshot(int spiId, List<NativeCodeID> codeIDs);
+
+        void setHistoryPeriod(int spiId, bool isHistory, int offsetDay, NativeDatePeriod period);
     }
 }

@@ -159,6 +159,8 @@ namespace tbnative
 
     public static class CNativeEnumConvert
     {
+        public static string ConvertToName(NativeExchange exch) => exch.ToString();
+
         public static string ConvertToDescription(NativeLoadStatus status)
         {
             switch (status)
