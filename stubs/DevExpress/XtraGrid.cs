@@ -346,9 +346,14 @@ namespace DevExpress.XtraGrid
             {
                 if (IsHandleCreated)
                 {
-                    BeginInvoke(new Action(() => mainView?.RefreshData()));
+                    BeginInvoke(new Action(() => OnListChanged(sender, e)));
                 }
                 return;
+            }
+            // 整表重置（重新加载）后，原先选中的行不再选中
+            if (e.ListChangedType == ListChangedType.Reset)
+            {
+                mainView?.ClearSelection();
             }
             mainView?.RefreshData();
         }

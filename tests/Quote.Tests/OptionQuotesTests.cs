@@ -26,9 +26,9 @@ namespace Quote.Tests
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
         }
 
-        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        internal static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
-        private static Form Show(Control control)
+        internal static Form Show(Control control)
         {
             var form = new Form { Width = 1300, Height = 800 };
             control.Dock = DockStyle.Fill;

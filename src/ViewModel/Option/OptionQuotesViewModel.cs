@@ -220,7 +220,11 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
             if (changed)
             {
                 CalcRows();
-                DisplayTickEntities.ResetBindings();
+                // 逐行刷新：整表重置会清掉表格里选中的行
+                for (var i = 0; i < DisplayTickEntities.Count; i++)
+                {
+                    DisplayTickEntities.ResetItem(i);
+                }
             }
         }
 
