@@ -22,6 +22,13 @@ namespace BriviVik.Common.Interface
             Title = title;
         }
 
+        public FormOptions(string title, Size formSize, bool showDialog, IWin32Window owner) : this(title)
+        {
+            FormSize = formSize;
+            ShowDialog = showDialog;
+            Owner = owner;
+        }
+
         public string Title { get; }
 
         public bool ShowDialog { get; set; }
@@ -523,10 +530,7 @@ namespace BriviVik.Modules.Common.Forms
         /// <summary>等待窗：关闭（Dispose）时消失</summary>
         public IDisposable ShowWaitForm(bool showDialog, string title, string caption)
         {
-            var form = new Form { Text = title, Size = new Size(320, 100), StartPosition = FormStartPosition.CenterParent, ControlBox = false };
-            form.Controls.Add(new Label { Text = caption, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
-            form.Show(FindForm());
-            return form;
+            return System.Windows.Forms.Controls.WaitFormExtensions.ShowWaitForm(this, showDialog, title, caption);
         }
 
         protected override void OnHandleCreated(EventArgs e)
