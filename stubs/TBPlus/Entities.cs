@@ -2,6 +2,7 @@
 // types and results.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TBPlus.Modules.Entities.StrategyCreator
 {
@@ -18,6 +19,14 @@ namespace TBPlus.Modules.Entities.StockUnit
     using TBPlus.Modules.Entities.Tactic;
 
     /// <summary>选股单元中的公式：公式设置及其作者与代码</summary>
+    /// <summary>K线按交易时间切分的方式</summary>
+    public enum EKCutTradeTimeFlag
+    {
+        [System.ComponentModel.Description("不切分")] None,
+        [System.ComponentModel.Description("按交易时段切分")] Session,
+        [System.ComponentModel.Description("按交易日切分")] Day,
+    }
+
     public class StockFormularModel
     {
         public StockFormularModel(CTacticSetting tacticSetting)
@@ -30,6 +39,9 @@ namespace TBPlus.Modules.Entities.StockUnit
         public string Code => TacticSetting.Master.Code;
 
         public string Author => TacticSetting.Master.Author;
+
+        /// <summary>参数（名=值，逗号分隔）</summary>
+        public string ParamDesc => string.Join(",", TacticSetting.Parameters.Select(p => p.Name + "=" + p.Value));
     }
 }
 
@@ -49,6 +61,20 @@ namespace TBPlus.Modules.Entities.TradeUnit
     public class DataRangeSetting
     {
         public int SampleBars { get; set; } = 100;
+
+        /// <summary>样本K线根数（界面的数值框）</summary>
+        public decimal SampleValue { get => SampleBars; set => SampleBars = (int)value; }
+
+        /// <summary>按日期取样本</summary>
+        public bool IsRangeDate { get; set; }
+
+        public DateTime SampleStartDate { get; set; } = DateTime.Today.AddYears(-1);
+
+        public bool EnableSampleEndDate { get; set; }
+
+        public DateTime SampleEndDate { get; set; } = DateTime.Today;
+
+        public bool IsEndDate => IsRangeDate && EnableSampleEndDate;
 
         public DataRange DataRange { get; set; } = new DataRange();
 
@@ -97,6 +123,34 @@ namespace TBPlus.Modules.Entities.TradeUnit
     /// <summary>K线数据设置</summary>
     public class KChartGoodsDataSetting
     {
+        public eTradeQuoteType TradeQuoteType { get; set; }
+
+        /// <summary>前复权</summary>
+        public bool FormerRights { get; set; }
+
+        public EKChartDataRange eKChartDataRange { get; set; }
+
+        public bool EnableCC { get; set; }
+
+        public bool EnableKCutTradeTime { get; set; }
+
+        public StockUnit.EKCutTradeTimeFlag KCutTradeTimeFlag { get; set; }
+
+        public bool EnableKCutShowEndTime { get; set; }
+    }
+
+    /// <summary>交易单元在 K 线页的显示方式</summary>
+    public enum eTradeQuoteType
+    {
+        KLine,
+        KLineAndSummary,
+        PrimaryIndex,
+    }
+
+    public enum EKChartDataRange
+    {
+        [System.ComponentModel.Description("全部数据")] All,
+        [System.ComponentModel.Description("样本数据")] Sample,
     }
 
     /// <summary>交易设置</summary>
@@ -145,7 +199,12 @@ namespace TBPlus.Modules.Entities.Insert
         StkContract = 1,
         PlexContract = 2,
         SpecialShow = 4,
-        Tactics = 8,
+        Futures = 8,
+        Stock = 16,
+        Foreign = 32,
+        Bonds = 64,
+        CustomIndexGoods = 128,
+        Tactics = 256,
     }
 }
 
@@ -153,9 +212,52 @@ namespace TBPlus.Modules.Interfaces.Insert
 {
     public class InsertedEventArgs : EventArgs
     {
-        public List<BriviVik.Modules.Common.InsertGoodsItem> InsertGoodsItems { get; set; }
+        public List<BriviVik.Modules.Common.GoodsItem> InsertGoodsItems { get; set; }
 
         /// <summary>选中的公式</summary>
         public List<BriviVik.Modules.Model.Quote.CFuncModel> InsertTacticItems { get; set; }
+
+        /// <summary>选中时按着 Shift</summary>
+        public bool UseShift { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.StrategyCreator
+{
+    /// <summary>模式的信号显示类别</summary>
+    public enum NativeRuleVisualType
+    {
+        RuleFirst,
+        NB_AND_PB,
+    }
+
+    public enum NativeRuleStyleType
+    {
+        NB_RULE_ALL_TYPE,
+    }
+}
+
+namespace BriviVik.Services
+{
+    using System.ComponentModel.Composition;
+    using System.Linq;
+    using tbnative;
+    using TBPlus.Modules.Entities.StrategyCreator;
+    using TBPlus.Modules.Interfaces.StrategyCreator;
+
+    public interface IPatternCreatorService
+    {
+        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6);
+    }
+
+    /// <summary>模式：公式表中输出文字信号的公式</summary>
+    [Export(typeof(IPatternCreatorService))]
+    public class PatternCreatorService : IPatternCreatorService
+    {
+        public List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6)
+        {
+            return CNativeStrategy.All().Where(x => x.GetPlotInfo().Any(p => p.ePlotType == NativePlotType.NativePlotType_String))
+                .Select(x => new CPatternItem { StrategyName = x.Name, StrategyDesc = x.Code }).ToList();
+        }
     }
 }

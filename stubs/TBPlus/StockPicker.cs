@@ -384,7 +384,7 @@ namespace BriviVik.Modules.Services
             }
             if (info.ScreenResultOutMode == ScreenResultOutMode.Mark)
             {
-                result.ForEach(c => ModuleService.CodeMarkWriter?.Invoke(c.id, (int)info.RemarkID, info.RemarkDesc));
+                result.ForEach(c => TBControls.Core.CodeCommentManager.SetMark(c.id, (int)info.RemarkID, info.RemarkDesc));
             }
             else if (info.SelectedCustQuoteType != null)
             {

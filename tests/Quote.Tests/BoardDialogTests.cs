@@ -198,7 +198,6 @@ namespace Quote.Tests
             Isolated.Run(() =>
             {
                 Compose();
-                ModuleService.CodeMarkWriter = CodeMarkHelper.SetCodeMarkContent;
                 var codes = new[] { "rb2505", "m2505", "cu2505" }.Select(Code).ToList();
                 var picker = new QuoteStockPicker();
                 var model = picker.ViewModel;

@@ -4,8 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using BriviVik.Modules.Common;
 using BriviVik.Modules.Common.Forms;
-using ZenleTec.Modules.Entities.StockUnit;
-using ZenleTec.Services.Model.GoodsProperty;
+using TBPlus.Modules.Entities.StockUnit;
+using TBPlus.Services.Model.GoodsProperty;
 using DalnoTia.Modules.Quote.ViewModel.SubItems;
 using Microsoft.Practices.ServiceLocation;
 

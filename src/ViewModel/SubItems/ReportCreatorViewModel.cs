@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using DevExpress.Mvvm;
-using BriviVik.Common.SysGlobals;
+using static BriviVik.Common.SysGlobals;
 using BriviVik.Modules.Common.ViewModels;
 using BriviVik.Modules.TradeUnit.Views;
 using TBPlus.Modules.Entities.Account;
