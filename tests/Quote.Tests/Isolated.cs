@@ -1,5 +1,9 @@
 using System;
 
+// The module keeps process-wide state (singletons, the user-data root, the quote source), and Mono
+// creates AppDomains unreliably from several threads at once: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Quote.Tests
 {
     /// <summary>
