@@ -34,8 +34,11 @@ namespace DalnoTia.Modules.Quote.View.SubItems
             cmbSecond.Items.AddRange(boards);
             cmbOperation.Items.AddRange(Operations);
             cmbOperation.SelectedIndex = 0;
-            cmbFirst.SelectedItem = boards.FirstOrDefault(x => x.Equals(first));
-            cmbSecond.SelectedItem = boards.FirstOrDefault(x => x.Equals(second));
+            // 板块的“全部”分类与板块本身同 ID：按 ID 找不到同层的板块时取同 ID 的板块
+            QuotesType Find(QuotesType type) => type == null ? null : boards.FirstOrDefault(x => x.Equals(type))
+                ?? boards.FirstOrDefault(x => (x.NativeSecDataID ?? x.CustomQuotesID) == (type.NativeSecDataID ?? type.CustomQuotesID));
+            cmbFirst.SelectedItem = Find(first);
+            cmbSecond.SelectedItem = Find(second);
             var calc = new Button { Text = "计算", Location = new Point(180, 150) };
             var close = new Button { Text = "关闭", Location = new Point(270, 150) };
             calc.Click += (s, e) => Merge();
