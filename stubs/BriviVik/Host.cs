@@ -1,5 +1,6 @@
 // Stand-in for the terminal's host shell: the main window that keeps pages as tabs, and IModuleService opening a control
-// in a window or a modal dialog.
+// in a window or a modal dialog; module pages by module item (ModuleFactories) with their workspace files, the custom
+// page's panes, the marks dialog, the privilege prompt.
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel;
@@ -95,15 +96,8 @@ namespace BriviVik.Common.Interface
 
         void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
 
-        void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, eTradeQuoteType quoteType);
+        void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, TBPlus.Modules.Entities.TradeUnit.eTradeQuoteType quoteType);
 
-    }
-
-    /// <summary>交易单元在 K 线页的显示方式</summary>
-    public enum eTradeQuoteType
-    {
-        KLine,
-        KLineAndSummary,
     }
 
     /// <summary>下单确认面板</summary>
@@ -492,7 +486,7 @@ namespace BriviVik.Common
         }
 
         /// <summary>K线页：交易单元的选中合约在宿主主窗口开一页 K 线图</summary>
-        public void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, eTradeQuoteType quoteType)
+        public void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, TBPlus.Modules.Entities.TradeUnit.eTradeQuoteType quoteType)
         {
             var goods = unit.Goods.FirstOrDefault(x => x.Selected) ?? unit.Goods.FirstOrDefault();
             var chart = new BriviVik.Modules.KChart.Views.Chart.SuperChart(true, goods?.GoodsSetting.DataRangeSetting.DataRange.GoodsKey.ConvertToCodeID() ?? default(NativeCodeID), null) { Dock = DockStyle.Fill };
@@ -797,10 +791,7 @@ namespace BriviVik.Modules.Common.Forms
         /// <summary>等待窗：关闭（Dispose）时消失</summary>
         public IDisposable ShowWaitForm(bool showDialog, string title, string caption)
         {
-            var form = new Form { Text = title, Size = new Size(320, 100), StartPosition = FormStartPosition.CenterParent, ControlBox = false };
-            form.Controls.Add(new Label { Text = caption, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
-            form.Show(FindForm());
-            return form;
+            return System.Windows.Forms.Controls.WaitFormExtensions.ShowWaitForm(this, showDialog, title, caption);
         }
 
         protected override void OnHandleCreated(EventArgs e)

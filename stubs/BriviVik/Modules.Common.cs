@@ -1,4 +1,5 @@
-// Stand-in for the terminal's BriviVik.Modules.Common: view-model base, layout base and the board-tree picker control.
+// Stand-in for the terminal's BriviVik.Modules.Common: view-model base, layout base and the board-tree picker control;
+// message dialogs and the strategy report job over the formula engine stand-in.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,6 +28,8 @@ namespace BriviVik.Modules.Common.ViewModels
     }
 
     /// <summary>数据范围设置的视图模型</summary>
+    [System.ComponentModel.Composition.Export(typeof(DataRangeSettingViewModel))]
+    [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
     public class DataRangeSettingViewModel
     {
         public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; private set; }
@@ -37,7 +40,53 @@ namespace BriviVik.Modules.Common.ViewModels
         {
             DataRangeSetting = dataRangeSetting;
             KChartGoodsDataSetting = kChartGoodsDataSetting;
+            GoodsDataRangeSettingViewModel.GoodsRangeSettingViewModel.DataRangeSetting = dataRangeSetting;
         }
+
+        public GoodsDataRangeSettingViewModel GoodsDataRangeSettingViewModel { get; } = new GoodsDataRangeSettingViewModel();
+
+        public List<KeyValuePair<Enum, string>> KChartDataRanges { get; } = TBUtils.Common.NormalCommon.ToList(typeof(TBPlus.Modules.Entities.TradeUnit.EKChartDataRange));
+
+        public List<KeyValuePair<Enum, string>> KCutTradeTimeFlags { get; } = TBUtils.Common.NormalCommon.ToList(typeof(TBPlus.Modules.Entities.StockUnit.EKCutTradeTimeFlag));
+
+        public string GetKCutTradeTimeFlagTip() => KCutTradeTimeFlags[(int)KChartGoodsDataSetting.KCutTradeTimeFlag].Value;
+    }
+
+    /// <summary>周期与样本范围</summary>
+    public class GoodsDataRangeSettingViewModel
+    {
+        public GoodsTermSettingViewModel GoodsTermSettingViewModel { get; } = new GoodsTermSettingViewModel();
+
+        public GoodsRangeSettingViewModel GoodsRangeSettingViewModel { get; } = new GoodsRangeSettingViewModel();
+    }
+
+    public enum EGoodsTerm
+    {
+        [Description("分钟")] Minute,
+        [Description("日线")] Day,
+    }
+
+    /// <summary>K线周期：种类与 N 值（分钟线可设 N）</summary>
+    public class GoodsTermSettingViewModel
+    {
+        public List<KeyValuePair<Enum, string>> Terms { get; } = TBUtils.Common.NormalCommon.ToList(typeof(EGoodsTerm));
+
+        public Enum CurrentTerm { get; set; } = EGoodsTerm.Day;
+
+        public decimal CurrentNValue { get; set; } = 1;
+
+        public bool EnableNValue => EGoodsTerm.Minute.Equals(CurrentTerm);
+    }
+
+    public class GoodsRangeSettingViewModel
+    {
+        public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; set; }
+    }
+
+    /// <summary>文档页的视图模型</summary>
+    public class DocumentModuleViewModel : ViewModelCore
+    {
+        public void Close() => Cleanup();
     }
 
     /// <summary>可接收联动消息的视图模型</summary>
@@ -246,6 +295,16 @@ namespace BriviVik.Modules.Common.View.Common
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
     }
 
+    /// <summary>板块选择（单选）：选中的板块为结果</summary>
+    public class QuotesBlocksUC : QuotesTypesView
+    {
+        public QuotesBlocksUC(bool leafOnly, bool showCustomType, bool? callBackType, string hglNativeSecDataID, string excludedQuotesType, bool showNativeQuotes, bool showNolatinQuotes, bool showNocalcQuotes)
+            : base(leafOnly, false, callBackType, hglNativeSecDataID, excludedQuotesType, showNativeQuotes, showNolatinQuotes, showNocalcQuotes)
+        {
+            Text = "选择板块";
+        }
+    }
+
     /// <summary>合约树（商品选择）：勾选品种板块，给出其中的合约</summary>
     public class ContractTree : QuotesTypesView
     {
@@ -387,6 +446,12 @@ namespace BriviVik.Modules.Common
             return ok && view.Selected.HasValue ? new List<GoodsItem> { new GoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
         }
 
+        /// <summary>选中的公式按缺省参数建出设置（已在 existing 中的代码也给出，由调用方替换）</summary>
+        public static List<TBPlus.Modules.Entities.Tactic.CTacticSetting> GetInsertDependedSettings(List<BriviVik.Modules.Model.Quote.CFuncModel> items, List<string> existing)
+        {
+            return items.Select(x => new TBPlus.Modules.Entities.Tactic.CTacticSetting(x, true)).ToList();
+        }
+
         private static bool IsSearchKey(Keys key) => key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key >= Keys.NumPad0 && key <= Keys.NumPad9;
 
         private static string KeyText(Keys key) => key >= Keys.NumPad0 && key <= Keys.NumPad9 ? ((char)('0' + key - Keys.NumPad0)).ToString() : ((char)key).ToString().ToLowerInvariant();
@@ -421,9 +486,25 @@ namespace BriviVik.Modules.Common
             return true;
         }
 
+        /// <summary>表格的样式：整行选择、只读、不可加行</summary>
+        public static void InitGridView(DataGridView grid, bool x2, bool x3)
+        {
+            grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            grid.ReadOnly = true;
+            grid.AllowUserToAddRows = false;
+            grid.RowHeadersVisible = false;
+        }
+
+        /// <summary>测试设置：代替文件对话框，给出文件名</summary>
+        public static Func<string, string> FileNameHandler;
+
         /// <summary>选文件：导入时打开，导出时保存；取消时为空串</summary>
         public static string GetFileDialogFileName(string fileName, string defaultExt, string filter, ExportType type, string title = null)
         {
+            if (FileNameHandler != null)
+            {
+                return FileNameHandler(fileName);
+            }
             using (FileDialog dialog = type == ExportType.XML ? (FileDialog)new SaveFileDialog() : new OpenFileDialog())
             {
                 dialog.FileName = fileName ?? string.Empty;
@@ -436,6 +517,24 @@ namespace BriviVik.Modules.Common
 
         public static void ShowInsertGoodsTactic(TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x3, bool x4, bool x5)
         {
+            if (type == TBPlus.Modules.Entities.Insert.ESearchType.Tactics)
+            {
+                // 公式：从公式表中选（可多选）
+                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, Size = new Size(300, 300) };
+                formulas.Items.AddRange(tbnative.CNativeStrategy.All().Select(x => (object)new BriviVik.Modules.Model.Quote.CFuncModel(x)).ToArray());
+                formulas.Format += (s, e) => e.Value = ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Code + " " + ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Name;
+                var host = new UserControl { Size = formulas.Size };
+                var ok = new Button { Text = "确定", Dock = DockStyle.Bottom };
+                ok.Click += (s, e) => host.ParentForm.DialogResult = DialogResult.OK;
+                formulas.Dock = DockStyle.Fill;
+                host.Controls.Add(formulas);
+                host.Controls.Add(ok);
+                if (ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(host, new FormOptions("选择公式") { FormSize = host.Size, PressEscKeyToClose = true }) == DialogResult.OK)
+                {
+                    inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertTacticItems = formulas.CheckedItems.Cast<BriviVik.Modules.Model.Quote.CFuncModel>().ToList() });
+                }
+                return;
+            }
             var items = ShowInsertGoods(string.Empty, false);
             if (items != null)
             {

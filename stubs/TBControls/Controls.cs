@@ -1,5 +1,6 @@
 // Stand-in for the terminal's TBControls panels and tab strips: a double-buffered panel, a themed tab control and a
-// vertical tab label that shows and switches a tab control's pages.
+// vertical tab label that shows and switches a tab control's pages; the code comments (ten marks per contract, in the
+// user settings folder).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -29,6 +30,13 @@ namespace TBControls
         public TreeViewEx()
         {
             DoubleBuffered = true;
+        }
+
+        /// <summary>自绘文字时按缺省样式画</summary>
+        protected override void OnDrawNode(DrawTreeNodeEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawNode(e);
         }
     }
 
@@ -74,9 +82,10 @@ namespace TBControls
                 {
                     e.Graphics.FillRectangle(b, rect);
                 }
-                using (var sf = new StringFormat(StringFormatFlags.DirectionVertical) { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+                // 竖排：一字一行（libgdiplus 的 DirectionVertical 不出字）
+                using (var sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
                 {
-                    e.Graphics.DrawString(tabControl.TabPages[i].Text, Font, Brushes.White, rect, sf);
+                    e.Graphics.DrawString(string.Join("\n", tabControl.TabPages[i].Text.ToCharArray()), Font, Brushes.White, rect, sf);
                 }
             }
         }

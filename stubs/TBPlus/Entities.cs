@@ -1,7 +1,8 @@
 // Stand-in for the terminal's TBPlus entities: the pattern (mode) items of the strategy creator, the insert-goods search
-// types and results.
+// types and results; the pattern service (the formula table's formulas with a text signal).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TBPlus.Modules.Entities.StrategyCreator
 {
@@ -18,6 +19,14 @@ namespace TBPlus.Modules.Entities.StockUnit
     using TBPlus.Modules.Entities.Tactic;
 
     /// <summary>选股单元中的公式：公式设置及其作者与代码</summary>
+    /// <summary>K线按交易时间切分的方式</summary>
+    public enum EKCutTradeTimeFlag
+    {
+        [System.ComponentModel.Description("不切分")] None,
+        [System.ComponentModel.Description("按交易时段切分")] Session,
+        [System.ComponentModel.Description("按交易日切分")] Day,
+    }
+
     public class StockFormularModel
     {
         public StockFormularModel(CTacticSetting tacticSetting)
@@ -30,6 +39,9 @@ namespace TBPlus.Modules.Entities.StockUnit
         public string Code => TacticSetting.Master.Code;
 
         public string Author => TacticSetting.Master.Author;
+
+        /// <summary>参数（名=值，逗号分隔）</summary>
+        public string ParamDesc => string.Join(",", TacticSetting.Parameters.Select(p => p.Name + "=" + p.Value));
     }
 }
 
@@ -49,6 +61,20 @@ namespace TBPlus.Modules.Entities.TradeUnit
     public class DataRangeSetting
     {
         public int SampleBars { get; set; } = 100;
+
+        /// <summary>样本K线根数（界面的数值框）</summary>
+        public decimal SampleValue { get => SampleBars; set => SampleBars = (int)value; }
+
+        /// <summary>按日期取样本</summary>
+        public bool IsRangeDate { get; set; }
+
+        public DateTime SampleStartDate { get; set; } = DateTime.Today.AddYears(-1);
+
+        public bool EnableSampleEndDate { get; set; }
+
+        public DateTime SampleEndDate { get; set; } = DateTime.Today;
+
+        public bool IsEndDate => IsRangeDate && EnableSampleEndDate;
 
         public DataRange DataRange { get; set; } = new DataRange();
 
@@ -97,6 +123,34 @@ namespace TBPlus.Modules.Entities.TradeUnit
     /// <summary>K线数据设置</summary>
     public class KChartGoodsDataSetting
     {
+        public eTradeQuoteType TradeQuoteType { get; set; }
+
+        /// <summary>前复权</summary>
+        public bool FormerRights { get; set; }
+
+        public EKChartDataRange eKChartDataRange { get; set; }
+
+        public bool EnableCC { get; set; }
+
+        public bool EnableKCutTradeTime { get; set; }
+
+        public StockUnit.EKCutTradeTimeFlag KCutTradeTimeFlag { get; set; }
+
+        public bool EnableKCutShowEndTime { get; set; }
+    }
+
+    /// <summary>交易单元在 K 线页的显示方式</summary>
+    public enum eTradeQuoteType
+    {
+        KLine,
+        KLineAndSummary,
+        PrimaryIndex,
+    }
+
+    public enum EKChartDataRange
+    {
+        [System.ComponentModel.Description("全部数据")] All,
+        [System.ComponentModel.Description("样本数据")] Sample,
     }
 
     /// <summary>交易设置</summary>
@@ -108,6 +162,11 @@ namespace TBPlus.Modules.Entities.TradeUnit
     /// <summary>合约的设置：数据范围、K线数据与交易设置</summary>
     public class GoodsSettingModel
     {
+        public GoodsSettingModel()
+            : this(new GoodsKey())
+        {
+        }
+
         public GoodsSettingModel(GoodsKey key)
         {
             DataRangeSetting = new DataRangeSetting { DataRange = new DataRange { GoodsKey = key } };
@@ -124,9 +183,9 @@ namespace TBPlus.Modules.Entities.TradeUnit
 
         public string GoodsName { get; set; }
 
-        public DataRangeSetting DataRangeSetting { get; }
+        public DataRangeSetting DataRangeSetting { get; set; }
 
-        public KChartGoodsDataSetting KChartGoodsDataSetting { get; } = new KChartGoodsDataSetting();
+        public KChartGoodsDataSetting KChartGoodsDataSetting { get; set; } = new KChartGoodsDataSetting();
 
         public TradeSetting TradeSetting { get; } = new TradeSetting();
     }
@@ -145,6 +204,7 @@ namespace TBPlus.Modules.Entities.Insert
         Foreign = 32,
         Bonds = 64,
         CustomIndexGoods = 128,
+        Tactics = 256,
     }
 }
 
@@ -153,6 +213,9 @@ namespace TBPlus.Modules.Interfaces.Insert
     public class InsertedEventArgs : EventArgs
     {
         public List<BriviVik.Modules.Common.GoodsItem> InsertGoodsItems { get; set; }
+
+        /// <summary>选中的公式</summary>
+        public List<BriviVik.Modules.Model.Quote.CFuncModel> InsertTacticItems { get; set; }
 
         /// <summary>选中时按着 Shift</summary>
         public bool UseShift { get; set; }

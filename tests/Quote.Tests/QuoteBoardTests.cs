@@ -43,7 +43,7 @@ namespace Quote.Tests
         }
 
         /// <summary>在开着的行情页上做 body，做完关掉主窗口</summary>
-        private static void Screen(Action<Quotes> body)
+        internal static void Screen(Action<Quotes> body)
         {
             var quotes = Start();
             try

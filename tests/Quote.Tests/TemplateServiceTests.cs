@@ -30,11 +30,28 @@ namespace Quote.Tests
         {
             SystemTemplateHelper.Init();
             ServiceLoader.LoadLayoutServices().GetAwaiter().GetResult();
+            KChartRelationService.Instance.LoadTask.GetAwaiter().GetResult();
+        }
+
+        private static bool Complete(string path)
+        {
+            try
+            {
+                using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    return stream.Length > 0 && System.Xml.Linq.XDocument.Load(stream) != null;
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is System.Xml.XmlException)
+            {
+                return false;
+            }
         }
 
         internal static void WaitFor(string path)
         {
-            for (int i = 0; i < 100 && !File.Exists(path); i++)
+            // The file is written in the background: wait until it is there and no longer being written.
+            for (int i = 0; i < 100 && !Complete(path); i++)
             {
                 Thread.Sleep(50);
             }
@@ -55,7 +72,7 @@ namespace Quote.Tests
                 Assert.Equal(FuturesTemplate, LayoutService.Instance.GetTemplate(rebar).Id);
                 Assert.Equal(StockTemplate, LayoutService.Instance.GetTemplate(Board("S.SSE.银行")).Id);
                 var columns = LayoutService.Instance.Get(rebar).TemplateLayout.Columns;
-                Assert.Equal("TickEntity.Code", columns[0].FieldName);
+                Assert.Equal("SortIndex", columns[0].FieldName);
                 Assert.Contains(columns, c => c.FieldName == "TickEntity.OpenInt");
                 // A custom board has no link of its own and falls back to the root entry.
                 var custom = new QuotesType { Type = EQuotesType.Custom, CustomQuotesID = "c1", Title = "我的" };
@@ -126,10 +143,10 @@ namespace Quote.Tests
                     Assert.Equal("TickEntity.PreClose", columns[0].FieldName);
                     Assert.Equal("TickEntity.Time", columns.Last().FieldName);
                     Assert.False(columns.Last().IsVisible);
-                    Assert.Equal("TickEntity.Code", LayoutService.Instance.Get(Board("F.SHFE.cu")).TemplateLayout.Columns[0].FieldName);
+                    Assert.Equal("SortIndex", LayoutService.Instance.Get(Board("F.SHFE.cu")).TemplateLayout.Columns[0].FieldName);
 
                     LayoutService.Instance.RestoreCore(Board("F.SHFE.rb"));
-                    Assert.Equal("TickEntity.Code", LayoutService.Instance.Get(Board("F.SHFE.rb")).TemplateLayout.Columns[0].FieldName);
+                    Assert.Equal("SortIndex", LayoutService.Instance.Get(Board("F.SHFE.rb")).TemplateLayout.Columns[0].FieldName);
                 }, root);
             }
             finally
@@ -163,7 +180,7 @@ namespace Quote.Tests
                 var rebar = Board("F.SHFE.rb");
                 SystemBoardMapService.Instance.UpdateRelation(rebar, copy.Id);
                 Assert.Equal(copy.Id, LayoutService.Instance.GetTemplate(rebar).Id);
-                Assert.Equal("TickEntity.StrSymbolName", LayoutService.Instance.Get(rebar).TemplateLayout.Columns[0].FieldName);
+                Assert.Equal("TickEntity.Code", LayoutService.Instance.Get(rebar).TemplateLayout.Columns[0].FieldName);
                 Assert.Contains(copy.Id.ToString(), File.ReadAllText(Path.Combine(TemplatesDir, "Mapper", "DefaultMap.ptm")));
             });
         }
