@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition.Hosting;
 using System.Windows.Forms;
 using BriviVik.Common;
@@ -33,6 +34,9 @@ namespace DalnoTia.Modules.Quote
             AppHelper.CMainForm = new CMainForm();
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
+            var board = QuotesTypeHelper.GetChildQuotesTypes(QuotesTypeHelper.GetAllFirstStepQuoteTypes().First()).First();
+            var futuresQuotes = new View.Future.FuturesQuotes(board);
+            AppHelper.CMainForm.OpenPage(futuresQuotes, futuresQuotes.ModuleItemInfo.ModuleTitle);
             Application.Run(AppHelper.CMainForm);
         }
     }

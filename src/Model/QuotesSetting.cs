@@ -16,5 +16,12 @@ namespace DalnoTia.Modules.Quote.Model
 
         public tbnative.NativeCodeID SelectedCodeID { get; set; }
 
+        // 期货报价（FuturesQuotes）按页面保存的界面设置
+        public string WorkspaceName { get; set; }
+
+        public List<QuotesUISetting> QuotesUISettings { get; set; }
+
+        public QuotesUISetting GetQuotesUISetting(string quotesID) => QuotesUISettings?.Find(x => x.QuotesID == quotesID);
+
     }
 }

@@ -79,7 +79,7 @@ namespace BriviVik.Common
         public static string ToPathString(this Guid id) => id.ToString("D");
     }
 
-    public static class SysGlobals
+    public static partial class SysGlobals
     {
         private static string loadedRoot;
         private static GlSysSettings settings;
@@ -121,6 +121,24 @@ namespace BriviVik.Common
 
         /// <summary>T 型报价是否加粗</summary>
         public bool FQFontIsBoldT { get; set; }
+
+        /// <summary>期货报价的字号</summary>
+        public TBFontSize FQSelectedSizeType { get; set; } = TBFontSize.x2;
+
+        /// <summary>期货报价是否加粗</summary>
+        public bool FQFontIsBold { get; set; }
+
+        /// <summary>定时重排的间隔（秒，0 为不重排）</summary>
+        public int RefreshSortInterval { get; set; } = 30;
+
+        /// <summary>自定义板块显示持仓统计列</summary>
+        public bool IsShowPositionSum { get; set; }
+
+        /// <summary>定时读基础数据</summary>
+        public bool IsEnableReadBaseData { get; set; }
+
+        /// <summary>读基础数据的间隔（毫秒）</summary>
+        public int ReadBaseDataRate { get; set; } = 60000;
     }
 
     public class GlSysSettings
@@ -161,7 +179,7 @@ namespace BriviVik.Common
         }
     }
 
-    public static class SystemConfig
+    public static partial class SystemConfig
     {
         /// <summary>用户设置目录（用户数据根下的 Settings）</summary>
         public static string TBUserSettingsFile => Path.Combine(Base.CommonWorkDatas.Root, "Settings");
@@ -173,7 +191,7 @@ namespace BriviVik.Common
     /// <summary>
     /// 行情源的板块树：一级为市场，二级为交易所，三级为品种（期权为标的，股票、指数为分类）。
     /// </summary>
-    public static class QuotesTypeHelper
+    public static partial class QuotesTypeHelper
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
@@ -287,7 +305,7 @@ namespace BriviVik.Common
     using tbnative.FutureBiz;
 
     /// <summary>行情显示的格式与颜色</summary>
-    public static class CommonHelper
+    public static partial class CommonHelper
     {
         private static readonly Color Up = Color.FromArgb(255, 60, 60);
         private static readonly Color Down = Color.FromArgb(0, 200, 0);
@@ -350,7 +368,7 @@ namespace BriviVik.Common
             }
         }
 
-        public static string GetFontSizeText(Enum size)
+        public static string GetFontSizeText(System.Enum size)
         {
             var names = new[] { "特大", "大", "中", "小", "特小" };
             var i = Convert.ToInt32(size);
@@ -388,7 +406,7 @@ namespace BriviVik.Common
 
 namespace BriviVik.Common.CustomQuote
 {
-    public static class CustomQuoteHelper
+    public static partial class CustomQuoteHelper
     {
         /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
         public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)

@@ -42,13 +42,13 @@ namespace BriviVik.Common
 
         public string SettingsXml { get; set; }
 
-        public string Parameters { get; set; }
+        public object Parameters { get; set; }
 
         public ModuleItemInfo Clone() => (ModuleItemInfo)MemberwiseClone();
     }
 
     /// <summary>宿主认得的模块（每次取一个新项）</summary>
-    public static class ModuleItemConstant
+    public static partial class ModuleItemConstant
     {
         public static ModuleItemInfo OptionQuotes => new ModuleItemInfo("OptionQuotes", "期权T型报价");
 
@@ -57,7 +57,7 @@ namespace BriviVik.Common
         public static ModuleItemInfo SuperChart => new ModuleItemInfo("SuperChart", "K线图");
     }
 
-    public static class Resources
+    public static partial class Resources
     {
         public static string Confirm => "确认";
     }
@@ -72,6 +72,20 @@ namespace BriviVik.Common.Theme
         FrontSubColor,
         LineColor,
         rfTextPrice,
+        c5,
+        c8,
+        c10,
+        c11,
+        c12,
+        c15,
+        c17,
+        gridRowColorOdd,
+        gridRowForeColor,
+        gridHeaderColor,
+        gridHeaderBackColor,
+        gridRowColorFocused,
+        SelectedForeColor,
+        NormalForeColor,
     }
 }
 
@@ -89,7 +103,7 @@ namespace BriviVik.Modules.Common.Forms
     }
 
     /// <summary>主题颜色：深色主题为黑底，浅色主题为白底</summary>
-    public static class ThemeColors
+    public static partial class ThemeColors
     {
         private static ThemeType Theme = ThemeType.Black;
 
@@ -118,6 +132,20 @@ namespace BriviVik.Modules.Common.Forms
                     return ColorDefaultLineQuote;
                 case EElementColor.LineColor:
                     return ColorSelectedRowQuote;
+                case EElementColor.gridRowColorOdd:
+                    return ColorDefaultBgQuote;
+                case EElementColor.gridHeaderBackColor:
+                    return IsLight ? Color.FromArgb(235, 235, 235) : Color.FromArgb(40, 40, 40);
+                case EElementColor.gridRowColorFocused:
+                    return ColorSelectedRowQuote;
+                case EElementColor.c8:
+                    return Color.Gold;
+                case EElementColor.c11:
+                    return Color.FromArgb(255, 60, 60);
+                case EElementColor.c12:
+                    return Color.FromArgb(0, 200, 0);
+                case EElementColor.c17:
+                    return Color.Gray;
                 default:
                     return QuoteNormalTextColor;
             }
@@ -141,7 +169,7 @@ namespace BriviVik.Modules.Common.Forms
     /// <summary>
     /// 宿主页面的基类：模块项、工作区名、主题与清理。
     /// </summary>
-    public class BaseUserControl : UserControl
+    public partial class BaseUserControl : UserControl
     {
         public ModuleItemInfo ModuleItemInfo { get; set; }
 
@@ -200,7 +228,7 @@ namespace BriviVik.Modules.Common
 
         public string LayoutFile { get; set; }
 
-        public string Extra { get; set; }
+        public object Extra { get; set; }
 
         public bool IsIgnoreLayout { get; set; }
 
@@ -217,7 +245,7 @@ namespace BriviVik.Modules.Common
     }
 
     /// <summary>DevExpress 表格的常用操作：初始化、右键菜单项、布局保存与恢复</summary>
-    public static class DevWfHelper
+    public static partial class DevWfHelper
     {
         private static GridView View(GridControl grid) => grid.MainView;
 
@@ -358,7 +386,7 @@ namespace BriviVik.Modules.Entities
 namespace BriviVik.Modules.Common.Forms
 {
     /// <summary>行情订阅：每个订阅者一组合约，行情源推送所有订阅者的合约</summary>
-    public static class SubscribeHelper
+    public static partial class SubscribeHelper
     {
         private static readonly Dictionary<int, List<long>> subscribers = new Dictionary<int, List<long>>();
 

@@ -44,11 +44,11 @@ namespace BriviVik.Common.Interface
         public FormStartPosition StartPosition { get; set; } = FormStartPosition.CenterParent;
     }
 
-    public interface IModuleService
+    public partial interface IModuleService
     {
         DialogResult DialogUserControl(Control control, FormOptions options);
 
-        void ShowUserControl(Control control, FormOptions options);
+        Form ShowUserControl(Control control, FormOptions options);
 
         void ShowCompositionCalcForm(Control owner, List<NativeCodeID> codeIds);
 
@@ -78,7 +78,7 @@ namespace BriviVik.Common.Interface
 namespace BriviVik.Common
 {
     /// <summary>宿主主窗口：每页一个标签</summary>
-    public class CMainForm : Form
+    public partial class CMainForm : Form
     {
         private readonly TabControl pages = new TabControl { Dock = DockStyle.Fill };
 
@@ -109,14 +109,14 @@ namespace BriviVik.Common
         }
     }
 
-    public static class AppHelper
+    public static partial class AppHelper
     {
         public static CMainForm CMainForm { get; set; }
     }
 
     /// <summary>打开控件的窗口与对话框</summary>
     [Export(typeof(IModuleService))]
-    public class ModuleService : IModuleService
+    public partial class ModuleService : IModuleService
     {
         /// <summary>测试设置：代替用户关闭对话框，返回对话框结果</summary>
         public static Func<Form, DialogResult> DialogHandler;
@@ -213,10 +213,17 @@ namespace BriviVik.Common
             return form;
         }
 
-        public void ShowUserControl(Control control, FormOptions options)
+        /// <summary>在窗口里打开控件（ShowDialog 时模态；DialogHandler 设置时由它关闭对话框），返回窗口</summary>
+        public Form ShowUserControl(Control control, FormOptions options)
         {
             var form = CreateForm(control, options);
-            if (options.ShowDialog)
+            if (options.ShowDialog && DialogHandler != null)
+            {
+                form.Show();
+                form.DialogResult = DialogHandler(form);
+                form.Hide();
+            }
+            else if (options.ShowDialog)
             {
                 form.ShowDialog(options.Owner);
             }
@@ -224,6 +231,7 @@ namespace BriviVik.Common
             {
                 form.Show(options.Owner);
             }
+            return form;
         }
     }
 }

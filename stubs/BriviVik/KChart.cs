@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using BriviVik.Common;
 using BriviVik.Modules.Entities;
+using BriviVik.Modules.Model;
 using BriviVik.Modules.Services.Futures;
 using DevExpress.Mvvm;
 using TBPlus.Modules.Entities.Tactic;
@@ -35,7 +36,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
         private readonly bool isKLine;
         private NativeCodeID curCodeID;
 
-        public SuperChart(bool isKLine, NativeCodeID codeID, object x3)
+        public SuperChart(bool isKLine, NativeCodeID codeID, object x3 = null)
         {
             this.isKLine = isKLine;
             SetStyle(ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.ResizeRedraw, true);
@@ -43,6 +44,21 @@ namespace BriviVik.Modules.KChart.Views.Chart
             BackColor = Color.Black;
             CurCodeID = codeID;
             DataManager.Instance.DataCenter.MarketDataDeepLevelData.DataDeepLevelDataChanged += OnTicks;
+        }
+
+        /// <summary>多图窗口的一张 K 线图</summary>
+        public SuperChart(string title, NativeCodeID codeID, QuotesType quotesType, TickDeepLevelModel[] quotesList, ModuleItem templateItem)
+            : this(true, codeID)
+        {
+            Text = title;
+            QuotesType = quotesType;
+        }
+
+        public QuotesType QuotesType { get; set; }
+
+        /// <summary>图上上下翻的合约列表</summary>
+        public void SetQuotesList(IList<TickDeepLevelModel> list)
+        {
         }
 
         public SuperChartViewModel ViewModel { get; } = new SuperChartViewModel();

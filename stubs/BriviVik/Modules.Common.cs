@@ -282,7 +282,7 @@ namespace BriviVik.Modules.Common
         public NativeCodeID? Selected => (list.SelectedItem as Tuple<string, NativeCodeID>)?.Item2;
     }
 
-    public static class ClientHelper
+    public static partial class ClientHelper
     {
         private static List<InsertGoodsItem> ShowInsertGoods(string text, bool optionOnly)
         {
@@ -343,8 +343,23 @@ namespace BriviVik.Modules.Common
 
     public static class FormHelper
     {
+        /// <summary>在窗口里打开控件（非模态）</summary>
+        public static void ShowUserControlForm(Control control, Form owner, string title, bool x4, bool x5, bool x6)
+        {
+            ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(title ?? control.Text) { Owner = owner });
+        }
+
+        /// <summary>放着控件的对话框窗口（由调用方显示）</summary>
+        public static Form CreateUserControlForm(Control control, Form owner, bool isDialog)
+        {
+            var form = new Form { Owner = owner, StartPosition = FormStartPosition.CenterParent };
+            control.Dock = DockStyle.Fill;
+            form.Controls.Add(control);
+            return form;
+        }
+
         /// <summary>在宿主窗口中打开模块控件</summary>
-        public static void ShowForm(BriviVik.Common.ModuleItemInfo item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9, bool x10)
+        public static void ShowForm(BriviVik.Common.ModuleItemInfo item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9 = false, bool x10 = false)
         {
             ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(item?.ModuleTitle ?? control.Text) { FormSize = new Size(900, 560), Owner = owner });
         }

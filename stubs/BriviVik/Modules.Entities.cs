@@ -32,6 +32,17 @@ namespace BriviVik.Modules.Entities
         /// <summary>期权到期日</summary>
         public DateTime ExpiredDate => NativeCodeProperty.expireDate;
 
+        public string StrExpiredDate => NativeCodeProperty.codeId.category == NativeCategory.OPTIONS ? ExpiredDate.ToString("yyyy-MM-dd") : string.Empty;
+
+        /// <summary>TB 指数合约（代码以 000 结尾）</summary>
+        public bool IsTB000 => Code.EndsWith("000");
+
+        /// <summary>关联（标的）合约代码</summary>
+        public string StrRelativeCode => NativeCodeProperty.underlying;
+
+        /// <summary>每手股数</summary>
+        public int HandShares => CodeID.category == NativeCategory.Stock ? 100 : 1;
+
         /// <summary>期权的标的合约</summary>
         public NativeCodeID GetTargetCodeID() => NativeQuoteSource.FindProperty(NativeCodeProperty.underlying)?.codeId ?? CodeID;
     }
@@ -117,13 +128,117 @@ namespace BriviVik.Modules.Entities
         /// <summary>沉淀资金</summary>
         public double OpenCapital => tick.openInt * tick.last * property.NativeCodeProperty.multiplier;
 
-        public DateTime Time => tick.time;
+        /// <summary>时间（毫秒时间戳）</summary>
+        public long Time => tick.time == default(DateTime) ? 0 : (long)(tick.time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+
+        // 期货报价（FuturesQuotes）用到的派生值
+        public int NoChangeTimes { get; set; }
+
+        /// <summary>今日无成交</summary>
+        public bool Cleared => tick.totalVol == 0;
+
+        public bool IsDisplayZero => false;
+
+        public double Open => tick.open;
+
+        public double High => tick.high;
+
+        public double Low => tick.low;
+
+        public double PreClosePrice => tick.preClose;
+
+        /// <summary>昨结算（此行情源以昨收为昨结）</summary>
+        public double PreSettlePrice => tick.preClose;
+
+        public double TodayClose => 0;
+
+        public double UpperLimit => Math.Round(PreSettlePrice * 1.1 / property.PriceTick) * property.PriceTick;
+
+        public double LowerLimit => Math.Round(PreSettlePrice * 0.9 / property.PriceTick) * property.PriceTick;
+
+        /// <summary>结算价涨跌</summary>
+        public double Fluctuation => tick.last - PreSettlePrice;
+
+        public double FluctuationSpread => PreSettlePrice == 0 ? 0 : Fluctuation / PreSettlePrice;
+
+        public double AvgPrice => tick.totalVol == 0 ? 0 : tick.turnover / (tick.totalVol * property.NContractUnit);
+
+        /// <summary>振幅</summary>
+        public double StockAmplitude => tick.preClose == 0 ? 0 : (tick.high - tick.low) / tick.preClose;
+
+        /// <summary>委比</summary>
+        public double CommitteeThan => tick.bidVol0 + tick.askVol0 == 0 ? 0 : (double)(tick.bidVol0 - tick.askVol0) / (tick.bidVol0 + tick.askVol0);
+
+        /// <summary>量比（无历史均量，为 0）</summary>
+        public double QuantityRange => 0;
+
+        // 持仓统计（行情源的账户无持仓）
+        public double NetPosition => 0;
+
+        public double NetLever => 0;
+
+        public double NetMarketValue => 0;
+
+        public double TodayProfit => 0;
+
+        // 期权值（在 OptionHelper.CalcOptionData 之外为 0）
+        public double InnerValue { get; set; }
+
+        public double TimeValue { get; set; }
+
+        public double InnerVol { get; set; }
+
+        public double AbstractPrice { get; set; }
+
+        public double Delta { get; set; }
+
+        public double Gamma { get; set; }
+
+        public double Theta { get; set; }
+
+        public double Vega { get; set; }
+
+        public double Rho { get; set; }
+
+        /// <summary>期权剩余天数</summary>
+        public int ValidDays => IsOption ? Math.Max(0, (property.ExpiredDate.Date - DateTime.Today).Days) : 0;
+
+        public string CustomField1 { get; set; }
+
+        public string CustomField2 { get; set; }
+
+        public string CustomField3 { get; set; }
     }
 
     /// <summary>表格的一行：行情与用户附加的标记、序号、自定义字段</summary>
-    public class TickDeepLevelModel
+    public class TickDeepLevelModel : System.ComponentModel.INotifyPropertyChanged
     {
-        public TickDeepLevelEntity TickEntity { get; set; }
+        private TickDeepLevelEntity tickEntity;
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>行情（每次赋值都通知，表格重画该行）</summary>
+        public TickDeepLevelEntity TickEntity
+        {
+            get => tickEntity;
+            set
+            {
+                tickEntity = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(TickEntity)));
+            }
+        }
+
+        /// <summary>显示序号（置顶、移动时调整）</summary>
+        public int Index { get; set; }
+
+        /// <summary>保存的排序序号</summary>
+        public int SortIndex { get; set; }
+
+        public int CustomFieldFlag1 { get; set; }
+
+        public int CustomFieldFlag2 { get; set; }
+
+        public int CustomFieldFlag3 { get; set; }
     }
 }
 

@@ -18,6 +18,15 @@ namespace BriviVik.Modules.Model
         Strip,
         Trend,
         Division,
+        EQuotesType_Future,
+        EQuotesType_Option,
+        EQuotesType_CategoryNotStock,
+        EQuotesType_CategoryStock,
+        ChinaFuturesOption,
+        CommodityOptions,
+        FrequencyCustomField,
+        CustomCalculationField,
+        CustomFieldWithoutHistory,
     }
 
     /// <summary>字号：x0 最大，x4 最小</summary>

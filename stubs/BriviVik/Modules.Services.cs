@@ -34,6 +34,40 @@ namespace BriviVik.Modules.Services.Futures
 
         /// <summary>交易中心</summary>
         public tbnative.FutureBiz.TradeCenter TradeCenterClr { get; } = new tbnative.FutureBiz.TradeCenter();
+
+        /// <summary>历史快照的进度（0～1）</summary>
+        public Action<double> OnHistorySnapshotProgress { get; set; }
+
+        /// <summary>阶段统计：起止日之间</summary>
+        public void SetHistoryPeriod(DateTime begin, DateTime end, int offsetDay, BriviVik.Modules.Entities.Settings.EQuoteSubscribeType type)
+        {
+            var setting = DataCenter.DatePeriodSetting;
+            setting.BeginDate = begin.AddDays(offsetDay);
+            setting.EndDate = end.AddDays(offsetDay);
+            setting.QuoteSubscribeType = type;
+            OnHistorySnapshotProgress?.Invoke(1);
+        }
+
+        /// <summary>某一日（按 offsetDay 前后移动）</summary>
+        public void SetHistoryDate(DateTime date, int offsetDay)
+        {
+            var setting = DataCenter.DatePeriodSetting;
+            setting.SectionDate = (date == DateTime.MinValue ? DateTime.Today : date).AddDays(offsetDay);
+            setting.QuoteSubscribeType = BriviVik.Modules.Entities.Settings.EQuoteSubscribeType.HistoricalDate;
+            OnHistorySnapshotProgress?.Invoke(1);
+        }
+
+        public void ClearHistoryPeriod()
+        {
+            DataCenter.DatePeriodSetting.QuoteSubscribeType = BriviVik.Modules.Entities.Settings.EQuoteSubscribeType.Real;
+        }
+
+        /// <summary>订阅着的合约（行情源只有一种订阅）</summary>
+        public void GetSubscribeCodeIDs(out List<long> byteCodeIDs, out List<long> ext2CodeIDs)
+        {
+            byteCodeIDs = NativeQuoteSource.SubscribedIds.ToList();
+            ext2CodeIDs = new List<long>();
+        }
     }
 
     public class DataCenter
@@ -43,6 +77,9 @@ namespace BriviVik.Modules.Services.Futures
         public MarketDataDeepLevelData MarketDataDeepLevelData { get; } = new MarketDataDeepLevelData();
 
         public TradeAccountData TradeAccountData { get; } = new TradeAccountData();
+
+        /// <summary>报价的时段（实时或历史）</summary>
+        public BriviVik.Modules.Entities.Settings.QuoteDatePeriodSetting DatePeriodSetting { get; } = new BriviVik.Modules.Entities.Settings.QuoteDatePeriodSetting();
     }
 
     /// <summary>登录的交易账户：读自 Data/accounts.csv（账号,经纪商,可用）</summary>
@@ -66,6 +103,12 @@ namespace BriviVik.Modules.Services.Futures
             var p = NativeQuoteSource.GetProperty(id);
             return p == null ? null : new ContractPropertyEntity(p);
         }
+
+        public bool IsStockContract(NativeCodeID codeId) => codeId.category == NativeCategory.Stock;
+
+        public NativeCodeID GetCodeID(long id) => NativeQuoteSource.GetProperty(id)?.codeId ?? default(NativeCodeID);
+
+        public NativeCodeID GetCodeID(BriviVik.Modules.Common.InsertNativeCode code) => code.CodeID;
     }
 
     /// <summary>深度行情数据：订阅的合约在行情源推送时更新并通知</summary>
@@ -117,6 +160,13 @@ namespace BriviVik.Modules.Services.Futures
                 }
                 return e;
             }
+        }
+
+        /// <summary>合约的标记说明（无标记时为 null）</summary>
+        public CodeCommentEntity GetCodeComment(long id)
+        {
+            var marks = Enumerable.Range(1, 10).Select(i => BriviVik.Common.CommonHelper.GetCodeIDMark(id, i)).ToList();
+            return marks.Any(x => x.Length > 0) ? new CodeCommentEntity(marks) : null;
         }
 
         /// <summary>给实体挂上合约的分类（此行情源只有一种分类，无需设置）</summary>

@@ -63,7 +63,7 @@ namespace DevExpress.Utils
         public HorzAlignment HAlignment { get; set; }
     }
 
-    public class AppearanceObject
+    public partial class AppearanceObject
     {
         public Font Font { get; set; } = System.Windows.Forms.Control.DefaultFont;
 
@@ -220,19 +220,6 @@ namespace DevExpress.XtraGrid
         }
     }
 
-    public class GridColumnSortInfo
-    {
-        public GridColumnSortInfo(GridColumn column, ColumnSortOrder sortOrder)
-        {
-            Column = column;
-            SortOrder = sortOrder;
-        }
-
-        public GridColumn Column { get; }
-
-        public ColumnSortOrder SortOrder { get; }
-    }
-
     /// <summary>排序列：改动后视图重排</summary>
     public class GridColumnSortInfoCollection : IEnumerable<GridColumnSortInfo>
     {
@@ -255,6 +242,8 @@ namespace DevExpress.XtraGrid
             items.Clear();
             view.OnSortChanged();
         }
+
+        public void Add(GridColumn column, ColumnSortOrder order) => Add(new GridColumnSortInfo(column, order));
 
         public void Add(GridColumnSortInfo info)
         {
@@ -293,7 +282,7 @@ namespace DevExpress.XtraGrid
     /// <summary>
     /// 表格控件：主视图画出数据源的行，鼠标与键盘交给视图处理。
     /// </summary>
-    public class GridControl : System.Windows.Forms.Control, ISupportInitialize
+    public partial class GridControl : System.Windows.Forms.Control, ISupportInitialize
     {
         private object dataSource;
         private GridView mainView;
@@ -337,11 +326,17 @@ namespace DevExpress.XtraGrid
                     list.ListChanged += OnListChanged;
                 }
                 mainView?.RefreshData();
+                mainView?.RaiseDataSourceChanged();
             }
         }
 
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
+            if (e.ListChangedType == ListChangedType.ItemChanged && mainView != null && !mainView.OptionsBehavior.ImmediateUpdateRowPosition)
+            {
+                mainView.Invalidate();
+                return;
+            }
             if (InvokeRequired)
             {
                 if (IsHandleCreated)
@@ -405,6 +400,19 @@ namespace DevExpress.XtraGrid
 
 namespace DevExpress.XtraGrid.Columns
 {
+    public class GridColumnSortInfo
+    {
+        public GridColumnSortInfo(GridColumn column, ColumnSortOrder sortOrder)
+        {
+            Column = column;
+            SortOrder = sortOrder;
+        }
+
+        public GridColumn Column { get; }
+
+        public ColumnSortOrder SortOrder { get; }
+    }
+
     public class OptionsColumn
     {
         public bool AllowEdit { get; set; } = true;
@@ -416,12 +424,12 @@ namespace DevExpress.XtraGrid.Columns
         public DefaultBoolean AllowSort { get; set; } = DefaultBoolean.Default;
     }
 
-    public class OptionsColumnFilter
+    public partial class OptionsColumnFilter
     {
         public bool AllowFilter { get; set; } = true;
     }
 
-    public class GridColumn
+    public partial class GridColumn
     {
         internal GridView view;
         internal ColumnSortOrder sortOrder;
@@ -499,7 +507,7 @@ namespace DevExpress.XtraGrid.Columns
         }
     }
 
-    public class GridColumnCollection : List<GridColumn>
+    public partial class GridColumnCollection : List<GridColumn>
     {
         private readonly GridView view;
 
@@ -652,11 +660,12 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         None,
         Column,
         RowCell,
+        RowIndicator,
         EmptyRow,
         Footer,
     }
 
-    public class GridHitInfo
+    public partial class GridHitInfo
     {
         public GridHitTest HitTest { get; set; }
 
@@ -756,9 +765,8 @@ namespace DevExpress.XtraGrid.Views.Grid
     public delegate void ColumnHeaderCustomDrawEventHandler(object sender, ColumnHeaderCustomDrawEventArgs e);
 
     /// <summary>表格自带的右键菜单</summary>
-    public class GridViewMenu
+    public class GridViewMenu : DevExpress.Utils.Menu.DXSubMenuItem
     {
-        public List<object> Items { get; } = new List<object>();
     }
 
     public class PopupMenuShowingEventArgs : EventArgs
@@ -775,7 +783,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     /// <summary>
     /// 表格视图：列、行（数据源按排序列排好的顺序，行句柄即显示位置）、焦点与选择、单元格编辑和绘制。
     /// </summary>
-    public class GridView : BaseView
+    public partial class GridView : BaseView
     {
         private readonly List<int> order = new List<int>();
         private readonly HashSet<int> selected = new HashSet<int>();
@@ -881,8 +889,14 @@ namespace DevExpress.XtraGrid.Views.Grid
             get => topRowIndex;
             set
             {
-                topRowIndex = Math.Max(0, Math.Min(value, Math.Max(0, order.Count - VisibleRowCapacity)));
+                var top = Math.Max(0, Math.Min(value, Math.Max(0, order.Count - VisibleRowCapacity)));
+                var changed = top != topRowIndex;
+                topRowIndex = top;
                 Invalidate();
+                if (changed)
+                {
+                    TopRowChanged?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 
@@ -968,8 +982,9 @@ namespace DevExpress.XtraGrid.Views.Grid
                     IOrderedEnumerable<int> sorted = null;
                     foreach (var s in sorts)
                     {
-                        Func<int, object> key = i => GetValue(list[i], s.Column.FieldName);
-                        var comparer = Comparer<object>.Create(CompareValues);
+                        var custom = s.Column.SortMode == ColumnSortMode.Custom && CustomColumnSort != null;
+                        Func<int, object> key = i => custom ? list[i] : GetValue(list[i], s.Column.FieldName);
+                        var comparer = Comparer<object>.Create(custom ? (Comparison<object>)((a, b) => CompareCustom(s, a, b)) : CompareValues);
                         sorted = sorted == null
                             ? (s.SortOrder == ColumnSortOrder.Descending ? rows.OrderByDescending(key, comparer) : rows.OrderBy(key, comparer))
                             : (s.SortOrder == ColumnSortOrder.Descending ? sorted.ThenByDescending(key, comparer) : sorted.ThenBy(key, comparer));
@@ -1144,7 +1159,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         private IEnumerable<Tuple<GridColumn, Rectangle>> ColumnBounds(int y, int height)
         {
-            var x = 0;
+            var x = IndicatorOffset;
             foreach (var c in VisibleColumns)
             {
                 yield return Tuple.Create(c, new Rectangle(x, y, c.Width, height));
@@ -1166,6 +1181,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             var y = HeaderHeight;
             for (var h = topRowIndex; h < order.Count && y < client.Height - FooterHeight; h++, y += RowPixelHeight)
             {
+                DrawRowIndicator(cache, h, new Rectangle(0, y, IndicatorOffset, RowPixelHeight));
                 foreach (var cb in ColumnBounds(y, RowPixelHeight))
                 {
                     if (cb.Item2.Left < client.Right)
@@ -1230,6 +1246,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             }
             var flags = TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis;
             flags |= appearance.TextOptions.HAlignment == HorzAlignment.Center ? TextFormatFlags.HorizontalCenter
+                : appearance.TextOptions.HAlignment == HorzAlignment.Far ? TextFormatFlags.Right
+                : appearance.TextOptions.HAlignment == HorzAlignment.Near ? TextFormatFlags.Left
                 : value is string || value == null && column.ColumnEdit == null ? TextFormatFlags.Left : TextFormatFlags.Right;
             TextRenderer.DrawText(cache.Graphics, e.DisplayText, appearance.Font, Rectangle.Inflate(bounds, -3, 0), appearance.ForeColor, flags);
         }
@@ -1257,8 +1275,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public GridHitInfo CalcHitInfo(Point pt)
         {
-            var hit = new GridHitInfo();
-            var x = 0;
+            var hit = new GridHitInfo { HitPoint = pt };
+            var x = IndicatorOffset;
             foreach (var c in VisibleColumns)
             {
                 if (pt.X >= x && pt.X < x + c.Width)
@@ -1278,7 +1296,12 @@ namespace DevExpress.XtraGrid.Views.Grid
             else
             {
                 var handle = topRowIndex + (pt.Y - HeaderHeight) / RowPixelHeight;
-                if (handle < order.Count && hit.Column != null)
+                if (handle < order.Count && pt.X < IndicatorOffset)
+                {
+                    hit.HitTest = GridHitTest.RowIndicator;
+                    hit.RowHandle = handle;
+                }
+                else if (handle < order.Count && hit.Column != null)
                 {
                     hit.HitTest = GridHitTest.RowCell;
                     hit.RowHandle = handle;
@@ -1304,6 +1327,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 {
                     var next = hit.Column.SortOrder == ColumnSortOrder.Descending ? ColumnSortOrder.Ascending : ColumnSortOrder.Descending;
                     CloseEditor();
+                    StartSorting?.Invoke(this, EventArgs.Empty);
                     SortInfo.Clear();
                     SortInfo.Add(new GridColumnSortInfo(hit.Column, next));
                     EndSorting?.Invoke(this, EventArgs.Empty);
@@ -1449,5 +1473,369 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
 
         #endregion
+    }
+}
+
+namespace DevExpress.Utils.Menu
+{
+    /// <summary>带子项的菜单项</summary>
+    public class DXSubMenuItem
+    {
+        public List<object> Items { get; } = new List<object>();
+    }
+}
+
+namespace DevExpress.Utils
+{
+    public enum ToolTipType
+    {
+        Default,
+        Standard,
+        SuperTip,
+    }
+
+    public partial class AppearanceObject
+    {
+        public void DrawBackground(GraphicsCache cache, Rectangle bounds) => cache.FillRectangle(BackColor, bounds);
+
+        public void DrawString(GraphicsCache cache, string text, Rectangle bounds, Brush brush, StringFormat format) => cache.Graphics.DrawString(text, Font, brush, bounds, format);
+    }
+
+    public class SuperToolTipSetupArgs
+    {
+        public ToolTipItemContents Contents { get; } = new ToolTipItemContents();
+    }
+
+    public class ToolTipItemContents
+    {
+        public string Text { get; set; }
+    }
+
+    public class SuperToolTip
+    {
+        public string Text { get; private set; }
+
+        public void Setup(SuperToolTipSetupArgs args) => Text = args.Contents.Text;
+    }
+
+    public class ToolTipControlInfo
+    {
+        public ToolTipControlInfo(object obj, string text)
+        {
+            Object = obj;
+            Text = text;
+        }
+
+        public object Object { get; }
+
+        public string Text { get; }
+
+        public ToolTipType ToolTipType { get; set; }
+
+        public SuperToolTip SuperTip { get; set; }
+    }
+
+    public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
+    {
+        public System.Windows.Forms.Control SelectedControl { get; set; }
+
+        public Point ControlMousePosition { get; set; }
+
+        public ToolTipControlInfo Info { get; set; }
+    }
+
+    public delegate void ToolTipControllerGetActiveObjectInfoEventHandler(object sender, ToolTipControllerGetActiveObjectInfoEventArgs e);
+
+    /// <summary>悬停提示：固定提示或按鼠标位置问出的提示（对象变了才换）</summary>
+    public class ToolTipController : Component
+    {
+        private readonly ToolTip toolTip = new ToolTip();
+        private object shownObject;
+
+        public event ToolTipControllerGetActiveObjectInfoEventHandler GetActiveObjectInfo;
+
+        public void SetToolTip(System.Windows.Forms.Control control, string text) => toolTip.SetToolTip(control, text);
+
+        internal void Attach(System.Windows.Forms.Control control)
+        {
+            control.MouseMove += (s, e) =>
+            {
+                var args = new ToolTipControllerGetActiveObjectInfoEventArgs { SelectedControl = control, ControlMousePosition = e.Location };
+                GetActiveObjectInfo?.Invoke(this, args);
+                if (!Equals(args.Info?.Object, shownObject))
+                {
+                    shownObject = args.Info?.Object;
+                    toolTip.SetToolTip(control, args.Info?.SuperTip?.Text ?? args.Info?.Text);
+                }
+            };
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                toolTip.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
+
+namespace DevExpress.Data
+{
+    public enum UnboundColumnType
+    {
+        Bound,
+        Integer,
+        Decimal,
+        DateTime,
+        String,
+        Boolean,
+        Object,
+    }
+}
+
+namespace DevExpress.XtraGrid
+{
+    public enum ColumnSortMode
+    {
+        Default,
+        Value,
+        DisplayText,
+        Custom,
+    }
+
+    public partial class GridControl
+    {
+        private DevExpress.Utils.ToolTipController toolTipController;
+
+        public DevExpress.Utils.ToolTipController ToolTipController
+        {
+            get => toolTipController;
+            set
+            {
+                toolTipController = value;
+                value?.Attach(this);
+            }
+        }
+
+        public bool IsFocused => Focused;
+
+        public BaseView GetViewAt(Point pt) => MainView;
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            mainView?.RaiseMouseUp(e);
+        }
+    }
+}
+
+namespace DevExpress.XtraGrid.Columns
+{
+    public enum FixedStyle
+    {
+        None,
+        Left,
+        Right,
+    }
+
+    public enum AutoFilterCondition
+    {
+        Default,
+        Like,
+        Equals,
+        Contains,
+    }
+
+    public enum FilterPopupMode
+    {
+        Default,
+        List,
+        CheckedList,
+    }
+
+    public partial class OptionsColumnFilter
+    {
+        public AutoFilterCondition AutoFilterCondition { get; set; }
+
+        public FilterPopupMode FilterPopupMode { get; set; }
+    }
+
+    public partial class GridColumn
+    {
+        public FixedStyle Fixed { get; set; }
+
+        public int MaxWidth { get; set; }
+
+        public int MinWidth { get; set; }
+
+        public string ToolTip { get; set; }
+
+        public UnboundColumnType UnboundType { get; set; }
+
+        public ColumnSortMode SortMode { get; set; }
+    }
+
+    public partial class GridColumnCollection
+    {
+        /// <summary>按字段名取列</summary>
+        public GridColumn this[string fieldName] => ColumnByFieldName(fieldName);
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Base
+{
+    public class CustomColumnSortEventArgs : EventArgs
+    {
+        public GridColumn Column { get; set; }
+
+        public object RowObject1 { get; set; }
+
+        public object RowObject2 { get; set; }
+
+        public ColumnSortOrder SortOrder { get; set; }
+
+        public int Result { get; set; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void CustomColumnSortEventHandler(object sender, CustomColumnSortEventArgs e);
+}
+
+namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
+{
+    public partial class GridHitInfo
+    {
+        public Point HitPoint { get; set; }
+
+        public bool InColumnPanel => HitTest == GridHitTest.Column;
+    }
+
+    public class IndicatorObjectInfoArgs
+    {
+        public bool IsRowIndicator { get; set; }
+
+        public AppearanceObject Appearance { get; set; }
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Grid
+{
+    using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+
+    public enum RowVisibleState
+    {
+        Hidden,
+        Visible,
+        Partially,
+    }
+
+    public class RowIndicatorCustomDrawEventArgs : EventArgs
+    {
+        public int RowHandle { get; set; }
+
+        public GraphicsCache Cache { get; set; }
+
+        public Rectangle Bounds { get; set; }
+
+        public IndicatorObjectInfoArgs Info { get; set; }
+
+        public AppearanceObject Appearance => Info.Appearance;
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void RowIndicatorCustomDrawEventHandler(object sender, RowIndicatorCustomDrawEventArgs e);
+
+    /// <summary>视图的数据：按当前排序的行</summary>
+    public class GridDataController
+    {
+        private readonly GridView view;
+
+        internal GridDataController(GridView view)
+        {
+            this.view = view;
+        }
+
+        public IList GetAllFilteredAndSortedRows() => Enumerable.Range(0, view.RowCount).Select(view.GetRow).ToList();
+    }
+
+    public partial class GridView
+    {
+        private int updateLock;
+
+        public event EventHandler TopRowChanged;
+        public event EventHandler ColumnFilterChanged;
+        public event EventHandler DataSourceChanged;
+        public event EventHandler StartSorting;
+        public event MouseEventHandler MouseUp;
+        public event RowIndicatorCustomDrawEventHandler CustomDrawRowIndicator;
+        public event CustomColumnSortEventHandler CustomColumnSort;
+
+        /// <summary>行号列的宽（大于 0 且 ShowIndicator 时画出）</summary>
+        public int IndicatorWidth { get; set; }
+
+        private int IndicatorOffset => OptionsView.ShowIndicator && IndicatorWidth > 0 ? IndicatorWidth : 0;
+
+        public GridDataController DataController => new GridDataController(this);
+
+        internal void RaiseDataSourceChanged() => DataSourceChanged?.Invoke(this, EventArgs.Empty);
+
+        internal void RaiseMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
+
+        /// <summary>自定义排序：事件没给结果时按值比较</summary>
+        private int CompareCustom(GridColumnSortInfo sort, object row1, object row2)
+        {
+            var e = new CustomColumnSortEventArgs { Column = sort.Column, RowObject1 = row1, RowObject2 = row2, SortOrder = sort.SortOrder };
+            CustomColumnSort(this, e);
+            return e.Handled ? e.Result : CompareValues(GetValue(row1, sort.Column.FieldName), GetValue(row2, sort.Column.FieldName));
+        }
+
+        private void DrawRowIndicator(GraphicsCache cache, int rowHandle, Rectangle bounds)
+        {
+            if (bounds.Width <= 0)
+            {
+                return;
+            }
+            var e = new RowIndicatorCustomDrawEventArgs { RowHandle = rowHandle, Cache = cache, Bounds = bounds, Info = new IndicatorObjectInfoArgs { IsRowIndicator = true, Appearance = Appearance.HeaderPanel.Clone() } };
+            CustomDrawRowIndicator?.Invoke(this, e);
+            if (!e.Handled)
+            {
+                cache.FillRectangle(Color.FromArgb(40, 40, 40), bounds);
+            }
+        }
+
+        public RowVisibleState IsRowVisible(int rowHandle) => rowHandle >= topRowIndex && rowHandle < topRowIndex + VisibleRowCapacity ? RowVisibleState.Visible : RowVisibleState.Hidden;
+
+        public void MakeColumnVisible(GridColumn column)
+        {
+        }
+
+        /// <summary>某列等于给出值的第一行</summary>
+        public int LocateByValue(string fieldName, object value)
+        {
+            for (var i = 0; i < order.Count; i++)
+            {
+                if (Equals(GetValue(GetRow(i), fieldName), value))
+                {
+                    return i;
+                }
+            }
+            return int.MinValue;
+        }
+
+        public void RefreshRow(int rowHandle) => Invalidate();
+
+        public void BeginUpdate() => updateLock++;
+
+        public void EndUpdate()
+        {
+            updateLock = Math.Max(0, updateLock - 1);
+            Invalidate();
+        }
+
+        public void Focus() => GridControl?.Focus();
     }
 }

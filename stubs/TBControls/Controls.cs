@@ -99,3 +99,33 @@ namespace TBControls.Common
         }
     }
 }
+
+namespace TBControls
+{
+    /// <summary>工具条的绘制（选中项加底色）</summary>
+    public class ToolStripRender : ToolStripProfessionalRenderer
+    {
+    }
+}
+
+namespace TBControls.Common
+{
+    /// <summary>弹出框：里面放一个控件，在另一控件旁按方向弹出</summary>
+    public class Popup : ToolStripDropDown
+    {
+        public Popup(Control content)
+        {
+            Padding = Padding.Empty;
+            Items.Add(new ToolStripControlHost(content) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false });
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (Items.Count > 0)
+            {
+                Items[0].Size = Size;
+            }
+        }
+    }
+}

@@ -51,10 +51,12 @@ namespace TBUtils.Common
 
         public static Size DpiSize(int width, int height) => new Size((int)Math.Round(width * scale), DpiH(height));
 
+        public static Size DpiSize(double width, double height) => new Size((int)Math.Round(width * scale), (int)Math.Round(height * scale));
+
         public static Rectangle DpiRect(int x, int y, int width, int height) => new Rectangle((int)Math.Round(x * scale), DpiH(y), (int)Math.Round(width * scale), DpiH(height));
     }
 
-    public static class NormalCommon
+    public static partial class NormalCommon
     {
         /// <summary>界面字体</summary>
         public static FontFamily AppFontFamily => SystemFonts.DefaultFont.FontFamily;
@@ -63,7 +65,7 @@ namespace TBUtils.Common
 
 namespace TBUtils.Common
 {
-    public static class FileHelper
+    public static partial class FileHelper
     {
         public static void DeleteFile(string fileName)
         {

@@ -10,6 +10,10 @@ namespace ZenleTec.Modules.Entities.Insert
     {
         Futures = 1,
         Option = 2,
+        Goods_Futures = 4,
+        Goods_Index = 8,
+        Goods_Bussiness = 16,
+        Goods_Account = 32,
     }
 }
 

@@ -7,6 +7,7 @@ namespace tbnative
     public enum ENotifyMsgType
     {
         MsgType_ERROR = 1,
+        ErrorMsg = 1,
         NMT_DefaultShow = 2,
         NMT_DefaultBtnStyle = 4,
         NMT_NeedNotShowBtn = 8,
@@ -18,6 +19,7 @@ namespace tbnative
     public enum ENotifyMsgLevel
     {
         MsgLevel_Normal = 0,
+        Medium = 1,
         NML_Info = 0,
         NMLWarning = 1,
         Serious = 2,
@@ -68,5 +70,30 @@ namespace tbnative
     {
         None = 0,
         CodeInvisibleSec = 1,
+    }
+}
+
+namespace tbnative
+{
+    public enum NativeOptionType
+    {
+        NATIVE_OPT_UNKNOWN,
+        NATIVE_OPT_CALL,
+        NATIVE_OPT_PUT,
+        NativeOptionType_OP_CALL = NATIVE_OPT_CALL,
+        NativeOptionType_OP_PUT = NATIVE_OPT_PUT,
+        opTypeCall = NATIVE_OPT_CALL,
+        opTypePut = NATIVE_OPT_PUT,
+    }
+
+    public enum NativeRuleVisualType
+    {
+        RuleFirst,
+    }
+
+    /// <summary>枚举的名称与描述</summary>
+    public static class CNativeEnumConvert
+    {
+        public static string ConvertToName(NativeExchange exch) => exch.ToString();
     }
 }

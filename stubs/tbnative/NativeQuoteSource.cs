@@ -38,6 +38,15 @@ namespace tbnative
         public bool isCall;
         public double strike;
         public DateTime expireDate;
+
+        /// <summary>期权属性（非期权为 null）</summary>
+        public NativeOptionProperty optionProperty => codeId.category == NativeCategory.OPTIONS ? new NativeOptionProperty { opType = isCall ? NativeOptionType.NATIVE_OPT_CALL : NativeOptionType.NATIVE_OPT_PUT, strikePrice = strike } : null;
+    }
+
+    public class NativeOptionProperty
+    {
+        public NativeOptionType opType;
+        public double strikePrice;
     }
 
     /// <summary>一笔深度行情快照</summary>
@@ -172,6 +181,18 @@ namespace tbnative
                 ask0 = t.ask0, bid0 = t.bid0, askVol0 = t.askVol0, bidVol0 = t.bidVol0, totalVol = t.totalVol,
                 tickVol = t.tickVol, openInt = t.openInt, preOpenInt = t.preOpenInt, turnover = t.turnover, time = t.time,
             };
+        }
+
+        /// <summary>订阅着的合约</summary>
+        public static List<long> SubscribedIds
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return subscribed.ToList();
+                }
+            }
         }
 
         public static void Subscribe(IEnumerable<long> ids)

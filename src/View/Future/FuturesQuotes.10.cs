@@ -243,7 +243,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 		///     增加一个单头行情的头字段
 		/// </summary>
 		/// <param name="headerItem"></param>
-		private void AddDefaultSingleQuotesHeader(HeaderItemModel headerItem)
+		private void AddHItem(HeaderItemModel headerItem)
 		{
 			DefaultHeaderTemplate.HeaderItems.Add(headerItem);
 		}
@@ -444,7 +444,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 				return worker.TestRunning(type);
 			}
 
-			private void ResetButtonCaption()
+			public void ResetButtonCaption()
 			{
 				var running = GetCurrentIndexRefresherRunning();
 				// Caption and Tag are updated together so the click handler acts on the state the

@@ -38,7 +38,6 @@ using BriviVik.Private.Security;
 
 using DalnoTia.Modules.EasyOption.ViewModel;
 using DalnoTia.Modules.Quote.Common;
-using DalnoTia.Modules.Quote.Enum;
 using DalnoTia.Modules.Quote.Interface;
 using DalnoTia.Modules.Quote.Model;
 using DalnoTia.Modules.Quote.View.FFTransaction.View;

@@ -26,7 +26,7 @@ namespace DalnoTia.Modules.Quote.View.Future {
 			var refreshButtoner = new PopupButtonRealTimeRefresher(currentQuotesType, this.RefreshWorker, this);
 			// The toggle button is redrawn each time the menu closes so its caption shows the
 			// worker state.
-			pop.CloseUp += (sender, e) => refreshButtoner.RedrawButton();
+			pop.CloseUp += (sender, e) => refreshButtoner.ResetButtonCaption();
 			SubAddItem(pop, sub, refreshButtoner.CreateButton());
 
 			DevExpress.XtraBars.BarButtonItem itemSetting = new DevExpress.XtraBars.BarButtonItem() { Caption = RefreshItemRangeLimit() ? Properties.Resource.RefreshPeriodically1String : Properties.Resource.RefreshPeriodically2String, Name = "refreshIndexPeriod" };
@@ -46,7 +46,7 @@ namespace DalnoTia.Modules.Quote.View.Future {
 		/// <param name="e"></param>
 		private void RefreshIndexPeriod_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e) {
 
-			var indexSetting = BriviVik.Common.CommonHelper.GetAllQuotesIndexSettings(this.WorkspaceName);
+			var indexSetting = Quote.View.SubItems.QuoteFormulaIndexSettingViewModel.GetAllQuotesIndexSettings(this.WorkspaceName);
 
 			var vmSetting = this.RefreshWorker.GetViewModelSetting();
 			new Quote.View.SubItems.IndexRefreshSettingUC(indexSetting, vmSetting).ShowDialog(Properties.Resource.IndexRefreshTimeIntervalSettingString);

@@ -219,7 +219,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 		{
 			CurrHeaderTemplate.ResetIndex();
 			var templateFilePath = CommonHelper.GetTemplateFilePath(this.CurrHeaderTemplate.TemplateName, EHeaderTemplateType.Stock);
-			TBUtils.Common.Serializer.XmlSerializerToFile(CurrHeaderTemplate, templateFilePath);
+			Serializer.XmlSerializerToFile(CurrHeaderTemplate, templateFilePath);
 		}
 
 		/// <summary>
@@ -347,7 +347,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 		{
 			var list = new List<string[]>();
 
-			var quotesIndexSet = CommonHelper.LoadQuotesIndexSetting(this.WorkspaceName, this.ViewModel.ThirdQuotesType);
+			var quotesIndexSet = QuoteFormulaIndexSettingViewModel.LoadQuotesIndexSetting(this.WorkspaceName, this.ViewModel.ThirdQuotesType);
 			if (quotesIndexSet == null)
 			{
 				return list;

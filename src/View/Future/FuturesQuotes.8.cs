@@ -210,7 +210,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                 // Mark-prefixed and custom-field cells use a font 3 points smaller, scaled for
                 // DPI. For example, a 12pt row font at ScaleX 1.25 gives 12 − 3.75 = 8.25pt.
                 // Headers keep the full row size.
-                var contenFont = new Font(rowFont.FontFamily, rowFont.Size - 3F * Win32Helper.ScaleX, rowFont.Style, rowFont.Unit);
+                var contenFont = new Font(rowFont.FontFamily, rowFont.Size - 3F * TBUtils.Common.Win32Helper.ScaleX, rowFont.Style, rowFont.Unit);
                 for (var i = 0; i < mainView.Columns.Count; i++)
                 {
                     var col = mainView.Columns[i];
@@ -529,7 +529,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 
         public void LoadWorkspaceSetting(string settingsXml)
         {
-            var settings = TBUtils.Common.Serializer.XmlDeserializer<QuotesSetting>(settingsXml);
+            var settings = Serializer.XmlDeserializer<QuotesSetting>(settingsXml);
             LoadWorkspaceSetting(settings);
         }
 
@@ -554,7 +554,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                 if (!string.IsNullOrEmpty(s.TemplateName))
                 {
                     var path = CommonHelper.GetTemplateFilePath(s.TemplateName);
-                    CurrHeaderTemplate = TBUtils.Common.Serializer.XmlDeserializerFromFile<HeaderTemplateModel>(path);
+                    CurrHeaderTemplate = Serializer.XmlDeserializerFromFile<BriviVik.Modules.Common.Model.HeaderTemplateModel>(path);
                 }
             }
 

@@ -52,14 +52,14 @@ namespace DalnoTia.Modules.Quote.View.Future {
 		/// <summary>
 		/// 表单按键
 		/// </summary>
-		protected override void OnFormKeyDown(System.Windows.Forms.KeyEventArgs e) {
+		public override void OnFormKeyDown(System.Windows.Forms.KeyEventArgs e) {
 			DevDgQuote_KeyDown(this, e);
 		}
 
 		/// <summary>
 		/// 表单按键
 		/// </summary>
-		protected override void OnFormKeyUp(System.Windows.Forms.KeyEventArgs e) {
+		public override void OnFormKeyUp(System.Windows.Forms.KeyEventArgs e) {
 			//不可见 退出
 			if (!IsVisible) {
 				// The key-up is ignored while hidden, so a hidden quote list never changes history

@@ -1,0 +1,785 @@
+// Stand-in for the terminal's host pieces that the futures board (FuturesQuotes) uses: the page base's title, maximize and
+// form-key events, the board titles, code marks, base-data status, cell formats and colours, the grid's layout files, menu
+// items and CSV export.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using BriviVik.Common;
+using BriviVik.Common.Interface;
+using BriviVik.Modules.Common.Forms;
+using BriviVik.Modules.Entities;
+using BriviVik.Modules.Model;
+using BriviVik.Modules.Model.Quote;
+using DevExpress.Utils;
+using DevExpress.XtraBars;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraPrinting;
+using tbnative;
+
+namespace BriviVik.Common
+{
+    public static partial class ModuleItemConstant
+    {
+        /// <summary>自定义板块的行情页（FuturesQuotes）</summary>
+        public static ModuleItemInfo QuoteCustom => new ModuleItemInfo("QuoteCustom", "板块行情");
+
+        public static ModuleItemInfo EnchangePositionOrderView => new ModuleItemInfo("EnchangePositionOrderView", "持仓排名");
+    }
+
+    /// <summary>界面图标（空白占位图）</summary>
+    public static partial class Resources
+    {
+        private static Image Blank => new Bitmap(16, 16);
+
+        public static Image nav_icon_custom_quotes_16 => Blank;
+        public static Image nav_icon_custom_fieldsetting_16 => Blank;
+        public static Image nav_icon_fontcolor_16 => Blank;
+        public static Image nav_icon_stockpicker_16 => Blank;
+        public static Image nav_icon_merge_quotes_type_16 => Blank;
+        public static Image nav_icon_top_16 => Blank;
+        public static Image nav_icon_save_deflayout_16 => Blank;
+        public static Image nav_icon_restore_deflayout_16 => Blank;
+        public static Image nav_icon_kuai_su_16 => Blank;
+        public static Image nav_icon_zuhe_16 => Blank;
+        public static Image nav_icon_batch_order_16 => Blank;
+        public static Image nav_icon_kline_16 => Blank;
+        public static Image nav_icon_time_sale_16 => Blank;
+        public static Image nav_icon_fq_16 => Blank;
+        public static Image nav_icon_export_csvfile_16 => Blank;
+        public static Image nav_icon_zoom_window_16 => Blank;
+        public static Image nav_icon_group_16 => Blank;
+        public static Image RSpread => Blank;
+        public static Image restore_b_16 => Blank;
+        public static Image maximize_b_16 => Blank;
+    }
+
+    public static partial class SysGlobals
+    {
+        private static readonly HashSet<Control> loadedControls = new HashSet<Control>();
+
+        /// <summary>控件是否已载入过（第一次问时记下）</summary>
+        public static bool GetControlLoadedFlag(Control control)
+        {
+            lock (loadedControls)
+            {
+                return !loadedControls.Add(control);
+            }
+        }
+
+        /// <summary>定时读基础数据的时钟</summary>
+        public static Timer RefreshBaseDataTimer { get; } = new Timer { Interval = 60000 };
+
+        /// <summary>当前页面的编码</summary>
+        public static int CurrentPageCode { get; set; }
+    }
+
+    public static partial class QuotesTypeHelper
+    {
+        public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
+
+        public const string UserCustomIndexQuoteID = "UserCustomIndexQuote";
+
+        /// <summary>板块的标题：自定义板块为其名称，其它为“上级_本级”</summary>
+        public static string GetQuotesTitle(QuotesType type, string customQuoteID)
+        {
+            if (!string.IsNullOrEmpty(customQuoteID) && SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuoteID, out var item))
+            {
+                return item.Title;
+            }
+            return type?.TitleWithParent ?? string.Empty;
+        }
+    }
+
+    public static partial class CommonHelper
+    {
+        public static string DefaultCustomQuoteID => QuotesTypeHelper.DefaultCustomQuoteID;
+
+        private static string SettingFile(string name) => Path.Combine(SystemConfig.TBUserSettingsFile, name);
+
+        /// <summary>定时读基础数据的板块</summary>
+        public static List<QuotesType> LoadBaseDataStatus() => Serializer.XmlDeserializerFromFile<List<QuotesType>>(SettingFile("BaseDataStatus.xml")) ?? new List<QuotesType>();
+
+        public static void SaveBaseDataStatus(List<QuotesType> types) => Serializer.XmlSerializerToFile(types, SettingFile("BaseDataStatus.xml"));
+
+        /// <summary>“添加到自定义行情”菜单的分组：除去给出的板块</summary>
+        public static List<CustomQuoteGroup> GetMenuCustomQuoteGroupList(List<string> excludeIds)
+        {
+            return SysGlobals.CustomQuoteList
+                .Select(g => new CustomQuoteGroup(g.Name) { CustomQuoteItems = g.CustomQuoteItems.Where(x => !excludeIds.Contains(x.ID)).ToList() })
+                .Where(g => g.CustomQuoteItems.Count > 0).ToList();
+        }
+
+        /// <summary>表格默认布局文件（按控件类型）</summary>
+        public static string GetGridControlDefaultLayoutFileName(string typeName) => Path.Combine(SystemConfig.UserLayoutFilePath, typeName + ".default");
+
+        private static Dictionary<long, string[]> marks;
+
+        private static Dictionary<long, string[]> Marks => marks ?? (marks = (Serializer.XmlDeserializerFromFile<List<string>>(SettingFile("CodeMarks.xml")) ?? new List<string>())
+            .Select(x => x.Split('|')).ToDictionary(x => long.Parse(x[0]), x => x.Skip(1).ToArray()));
+
+        /// <summary>合约的第 index 个标记（1～10）</summary>
+        public static string GetCodeIDMark(long codeId, int index) => Marks.TryGetValue(codeId, out var m) && index >= 1 && index <= m.Length ? m[index - 1] : string.Empty;
+
+        /// <summary>名称后的标记星号：有标记的合约加 *</summary>
+        public static string GetMarkStarStr(long codeId) => Marks.TryGetValue(codeId, out var m) && m.Any(x => x.Length > 0) ? "*" : string.Empty;
+
+        public static void SetCodeMarkContent(long codeId, int index, string content)
+        {
+            if (!Marks.TryGetValue(codeId, out var m))
+            {
+                Marks[codeId] = m = Enumerable.Repeat(string.Empty, 10).ToArray();
+            }
+            m[index - 1] = content ?? string.Empty;
+            Serializer.XmlSerializerToFile(Marks.Select(x => x.Key + "|" + string.Join("|", x.Value)).ToList(), SettingFile("CodeMarks.xml"));
+        }
+
+        public static string FormatNumberString(double value, ContractPropertyEntity property, bool showSign) => FormatNumberString(value, property?.CodeID, showSign);
+
+        /// <summary>按小数位格式化；0 且不显示零时为空</summary>
+        public static string FormatNumberString(double value, bool isDisplayZero, int digits) => value == 0 && !isDisplayZero ? string.Empty : value.ToString("N" + digits);
+
+        /// <summary>0 显示为 -（TB000 指数也显示 0）</summary>
+        public static string FormatNumberStringZero(double value, bool isTB000, ContractPropertyEntity property) => value == 0 && !isTB000 ? "-" : FormatNumberString(value, property, false);
+
+        public static string GetExchangePlaceName(NativeExchange exch)
+        {
+            switch (exch)
+            {
+                case NativeExchange.SHFE: return "上期所";
+                case NativeExchange.DCE: return "大商所";
+                case NativeExchange.CZCE: return "郑商所";
+                case NativeExchange.CFFEX: return "中金所";
+                case NativeExchange.INE: return "能源中心";
+                case NativeExchange.SSE: return "上交所";
+                case NativeExchange.SZSE: return "深交所";
+                default: return exch.ToString();
+            }
+        }
+
+        /// <summary>毫秒时间戳（"MS"）或秒时间戳转本地时间</summary>
+        public static DateTime TBLongDateToDateTime(long value, string unit) => new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(unit == "MS" ? value : value * 1000.0).ToLocalTime();
+
+        /// <summary>最新价刚变动时的底色</summary>
+        public static Color TickToBgColor(double price, TickDeepLevelEntity tick)
+        {
+            if (tick == null || price != tick.Last)
+            {
+                return Color.Transparent;
+            }
+            return tick.LastPriceIsChanged == PriceChangeStatus.Up ? Color.FromArgb(90, 30, 30) : tick.LastPriceIsChanged == PriceChangeStatus.Down ? Color.FromArgb(20, 70, 20) : Color.Transparent;
+        }
+
+        /// <summary>分类字段的颜色：1 红、-1 绿、其它常色</summary>
+        public static Color CustomFieldForeColor(int flag, bool x) => DataToColor(flag);
+
+        public static QuoteIndexRefreshSetting LoadQuotesIndexRefreshSetting() => Serializer.XmlDeserializerFromFile<QuoteIndexRefreshSetting>(SettingFile("QuoteIndexRefreshSetting.xml"));
+
+        public static void SaveQuotesIndexRefreshSetting(QuoteIndexRefreshSetting setting) => Serializer.XmlSerializerToFile(setting, SettingFile("QuoteIndexRefreshSetting.xml"));
+    }
+}
+
+namespace BriviVik.Common.Interface
+{
+    /// <summary>合约标记</summary>
+    public enum ECodeMarkID
+    {
+        [Description("标记1")] Mark1 = 1,
+        [Description("标记2")] Mark2,
+        [Description("标记3")] Mark3,
+        [Description("标记4")] Mark4,
+        [Description("标记5")] Mark5,
+        [Description("标记6")] Mark6,
+        [Description("标记7")] Mark7,
+        [Description("标记8")] Mark8,
+        [Description("标记9")] Mark9,
+        [Description("标记10")] Mark10,
+    }
+
+    /// <summary>按序号建控件（多图窗口用）</summary>
+    public interface IControlFactory
+    {
+        UserControl Create(int index);
+    }
+}
+
+namespace BriviVik.Modules.Model.Quote
+{
+    /// <summary>指标定时刷新的设置</summary>
+    public class QuoteIndexRefreshSetting
+    {
+        public bool Enabled { get; set; }
+
+        public double Period { get; set; }
+
+        public List<QuotesType> EnabledSectors { get; set; } = new List<QuotesType>();
+    }
+}
+
+namespace BriviVik.Modules.Common.Forms
+{
+    /// <summary>页面所在的停靠文档</summary>
+    public class BaseDocument
+    {
+        public string Caption { get; set; }
+    }
+
+    public partial class BaseUserControl
+    {
+        private Form keyForm;
+
+        /// <summary>页面标题</summary>
+        public string Title { get; set; }
+
+        /// <summary>停靠文档（作为宿主主窗口的页时为空）</summary>
+        public BaseDocument Document { get; set; }
+
+        /// <summary>页面的视图模型</summary>
+        public object ViewModel { get; set; }
+
+        public bool IsVisible => Visible && IsHandleCreated && !IsDisposed;
+
+        /// <summary>最外层的页面控件</summary>
+        public BaseUserControl OutermostBaseUC
+        {
+            get
+            {
+                BaseUserControl outer = this;
+                for (var p = Parent; p != null; p = p.Parent)
+                {
+                    outer = p as BaseUserControl ?? outer;
+                }
+                return outer;
+            }
+        }
+
+        public bool IsMaximize { get; set; }
+
+        public event EventHandler IsMaximizeChanged;
+
+        /// <summary>最大化或还原：最大化时控件铺满所在窗口</summary>
+        public void MaximizeOrRestore(BaseUserControl control)
+        {
+            control.IsMaximize = !control.IsMaximize;
+            var form = control.FindForm();
+            if (form != null)
+            {
+                form.WindowState = control.IsMaximize ? FormWindowState.Maximized : FormWindowState.Normal;
+            }
+            control.IsMaximizeChanged?.Invoke(control, EventArgs.Empty);
+        }
+
+        /// <summary>定时读基础数据的板块项是否有效</summary>
+        public bool IsBaseDataStatusEnabled(QuotesType type) => QuotesType.IsValidQuoteType(type);
+
+        /// <summary>模块权限：此终端登录的账户都可用行情</summary>
+        public bool CheckPrivilege() => true;
+
+        /// <summary>弹出窗口：在单独的窗口里再开一个同类页面</summary>
+        public void ZoomWindow()
+        {
+            if (ModuleItemInfo?.Parameters is object[] args && Activator.CreateInstance(GetType(), args) is Control copy)
+            {
+                ServiceLocation().ShowUserControl(copy, new FormOptions(Title ?? Text) { FormSize = Size });
+            }
+        }
+
+        private static IModuleService ServiceLocation() => Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IModuleService>();
+
+        public virtual int GetPageCode() => FindForm()?.GetHashCode() ?? 0;
+
+        /// <summary>接收所在窗口的按键（UseFormKeyEvent 时）</summary>
+        public bool UseFormKeyEvent { get; set; }
+
+        public virtual void OnFormKeyDown(KeyEventArgs e)
+        {
+        }
+
+        public virtual void OnFormKeyUp(KeyEventArgs e)
+        {
+        }
+
+        /// <summary>挂上所在窗口的按键事件</summary>
+        public void EnsureKeyEvents()
+        {
+            var form = FindForm();
+            if (!UseFormKeyEvent || form == null || form == keyForm)
+            {
+                return;
+            }
+            if (keyForm != null)
+            {
+                keyForm.KeyDown -= Form_KeyDown;
+                keyForm.KeyUp -= Form_KeyUp;
+            }
+            keyForm = form;
+            form.KeyPreview = true;
+            form.KeyDown += Form_KeyDown;
+            form.KeyUp += Form_KeyUp;
+        }
+
+        private bool OwnsKey => Visible && ContainsFocus;
+
+        private void Form_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (OwnsKey)
+            {
+                OnFormKeyDown(e);
+            }
+        }
+
+        private void Form_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (OwnsKey)
+            {
+                OnFormKeyUp(e);
+            }
+        }
+
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            EnsureKeyEvents();
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            EnsureKeyEvents();
+        }
+    }
+
+    /// <summary>常用绘制资源</summary>
+    public class GDIResHelper
+    {
+        public static GDIResHelper Instance { get; } = new GDIResHelper();
+
+        public StringFormat CenterFormat { get; } = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+    }
+}
+
+namespace BriviVik.Modules
+{
+    /// <summary>列显示切换后的回调</summary>
+    public delegate void ShowColumnDelegate();
+}
+
+namespace BriviVik.Modules.Common
+{
+    using BriviVik.Modules.Common.Model;
+    using DalnoTia.Modules.Quote.Enums;
+    using DalnoTia.Modules.Quote.ViewModel.SubItems;
+
+    public static partial class DevWfHelper
+    {
+        /// <summary>测试设置：代替用户在保存文件对话框里选文件（参数为建议的文件名）</summary>
+        public static Func<string, string> SaveFileHandler;
+
+        public static HorzAlignment ConvertHAligment(EHeaderHorzAlignment alignment) => (HorzAlignment)(int)alignment;
+
+        public static FixedStyle ConvertFixedStyle(EFixedStyle style) => (FixedStyle)(int)style;
+
+        public static BarButtonItem CreateBarButtonMenuItem(string caption, string shortcut = null, string hint = null) =>
+            new BarButtonItem { Caption = caption, ShortcutKeyDisplayString = shortcut, Hint = hint };
+
+        public static BarSubItem CreateBarSubMenuItem(string caption) => new BarSubItem { Caption = caption };
+
+        public static BarCheckItem CreateBarCheckMenuItem(string caption, bool isChecked, object tag = null, int groupIndex = 0) =>
+            new BarCheckItem { Caption = caption, Checked = isChecked, Tag = tag, GroupIndex = groupIndex };
+
+        public static BarEditItem CreateBarEditMenuItem(string caption, bool value) => new BarEditItem { Caption = caption, EditValue = value };
+
+        /// <summary>“显示列”子菜单（按视图的列）</summary>
+        public static void AddGridViewPopupMenuShowColumns(GridView view, PopupMenu menu)
+        {
+            AddGridViewPopupMenuShowColumns(view.Columns, menu);
+        }
+
+        /// <summary>“保存布局”：把当前列布局写到表格的布局文件</summary>
+        public static void AddGridViewPopupMenuSaveDefLayout(GridControl grid, PopupMenu menu)
+        {
+            var item = new BarButtonItem { Caption = "保存布局" };
+            item.ItemClick += (s, e) => SaveGridControlLayout(grid);
+            menu.ItemLinks.Add(item);
+        }
+
+        /// <summary>按内容调列宽，每列再留些空</summary>
+        public static void BestFitColumnsAddWidth(GridView view)
+        {
+            view.BestFitColumns();
+            foreach (var c in view.VisibleColumns)
+            {
+                c.Width += 6;
+            }
+        }
+
+        /// <summary>把列布局写到给出的文件</summary>
+        public static void SaveGridControlLayout(GridControl grid, string file)
+        {
+            var path = file.Replace('\\', Path.DirectorySeparatorChar);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, grid.MainView.Columns.Select(c => $"{c.FieldName},{c.VisibleIndex},{c.Width}"));
+        }
+
+        /// <summary>从表格的布局文件恢复列布局</summary>
+        public static void RestoreGridControlLayout(GridControl grid)
+        {
+            var tag = grid.Tag as GridControlTag;
+            if (tag != null && !tag.IsIgnoreLayout && !string.IsNullOrEmpty(tag.LayoutFile))
+            {
+                RestoreGridControlLayout(grid, tag.LayoutFile, null);
+            }
+        }
+
+        /// <summary>从文件恢复列布局（列按字段名对应；文件里没有的列不动）</summary>
+        public static void RestoreGridControlLayout(GridControl grid, string file, string x3)
+        {
+            var path = file.Replace('\\', Path.DirectorySeparatorChar);
+            if (!File.Exists(path))
+            {
+                return;
+            }
+            var view = grid.MainView;
+            var items = File.ReadAllLines(path).Select(l => l.Split(',')).Where(f => f.Length == 3)
+                .Select(f => new { Column = view.Columns.ColumnByFieldName(f[0]), Index = int.Parse(f[1]), Width = int.Parse(f[2]) })
+                .Where(x => x.Column != null).ToList();
+            foreach (var x in items.OrderBy(x => x.Index))
+            {
+                x.Column.VisibleIndex = x.Index;
+                x.Column.Width = x.Width;
+            }
+        }
+
+        /// <summary>把表格的可见列（显示顺序）导出为 CSV：先让用户选文件，单元格文本可由 CustomizeCell 改</summary>
+        public static void ExportCSVFile(GridControl grid, CsvExportOptionsEx option, string fileName)
+        {
+            string path;
+            if (SaveFileHandler != null)
+            {
+                path = SaveFileHandler(fileName);
+            }
+            else
+            {
+                using (var dialog = new SaveFileDialog { FileName = fileName + ".csv", Filter = "CSV 文件|*.csv" })
+                {
+                    path = dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+                }
+            }
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
+            var view = grid.MainView;
+            var columns = view.VisibleColumns;
+            string Cell(string text) => text.IndexOfAny(new[] { ',', '"', '\n' }) >= 0 ? "\"" + text.Replace("\"", "\"\"") + "\"" : text;
+            var lines = new List<string> { string.Join(",", columns.Select(c => Cell(c.Caption ?? string.Empty))) };
+            for (var row = 0; row < view.RowCount; row++)
+            {
+                lines.Add(string.Join(",", columns.Select(c =>
+                {
+                    var e = new CustomizeCellEventArgs { AreaType = SheetAreaType.DataArea, RowHandle = row, ColumnFieldName = c.FieldName, Value = view.GetDisplayText(row, c) };
+                    option.RaiseCustomizeCell(e);
+                    return Cell(e.Value?.ToString() ?? string.Empty);
+                })));
+            }
+            File.WriteAllLines(path, lines, new UTF8Encoding(true));
+        }
+    }
+
+    public static class PopupMenuExtensions
+    {
+        /// <summary>清空菜单项</summary>
+        public static void ClearPopupMenuItem(this PopupMenu menu)
+        {
+            menu.ItemLinks.Clear();
+        }
+    }
+
+    public static partial class ClientHelper
+    {
+        /// <summary>联动分组按钮：下拉选组</summary>
+        public static void InitGroupIDControl(BarButtonItem button, object viewModel)
+        {
+        }
+
+        public static void CleanupGangedGroupUC(BarButtonItem button)
+        {
+        }
+
+        public static void ControlAutoSize(Control control, bool x1, bool x2, bool x3, bool x4) => ControlAppearance.ControlAutoSize(control);
+    }
+}
+
+namespace BriviVik.Modules.Model
+{
+    /// <summary>模块项的保存内容（图表模板文件）</summary>
+    public class ModuleItem
+    {
+        public string SettingsXml { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.EntitiesEx.MarkSymbol
+{
+    /// <summary>公式选股的标记结果</summary>
+    public class QuoteMarkSymbolInfo
+    {
+    }
+}
+
+namespace BriviVik.Modules.Entities
+{
+    /// <summary>合约的标记</summary>
+    public class CodeCommentEntity
+    {
+        private readonly List<string> marks;
+
+        public CodeCommentEntity(List<string> marks)
+        {
+            this.marks = marks;
+        }
+
+        /// <summary>有内容的标记：“标记n:内容”</summary>
+        public string GetMarksDetails() => string.Join(" ", marks.Select((m, i) => m.Length > 0 ? $"标记{i + 1}:{m}" : null).Where(x => x != null));
+    }
+}
+
+namespace BriviVik.Modules.Entities.Settings
+{
+    public enum EQuoteSubscribeType
+    {
+        Real,
+        HistoricalDay,
+        HistoricalDate,
+    }
+
+    /// <summary>报价时段：实时、阶段统计（起止日）或某一日</summary>
+    public class QuoteDatePeriodSetting
+    {
+        public EQuoteSubscribeType QuoteSubscribeType { get; set; }
+
+        public DateTime BeginDate { get; set; } = DateTime.Today;
+
+        public DateTime EndDate { get; set; } = DateTime.Today;
+
+        public DateTime SectionDate { get; set; } = DateTime.Today;
+
+        public string QuoteSubscribeTypeDesc => QuoteSubscribeType == EQuoteSubscribeType.Real ? "实时行情" : QuoteSubscribeType == EQuoteSubscribeType.HistoricalDay ? "阶段统计" : "历史日期";
+
+        public string GetQuoteDateInfo() => QuoteSubscribeType == EQuoteSubscribeType.Real ? "实时" : QuoteSubscribeType == EQuoteSubscribeType.HistoricalDay ? $"{BeginDate:yyyy-MM-dd}~{EndDate:yyyy-MM-dd}" : $"{SectionDate:yyyy-MM-dd}";
+    }
+}
+
+namespace TBUtils.Common
+{
+    public static class MessageIDs
+    {
+        public const string RefreshSysSettings = "RefreshSysSettings";
+
+        public static class SettingIds
+        {
+            public const string ShowPositionSum = "ShowPositionSum";
+        }
+    }
+
+    public static partial class NormalCommon
+    {
+        /// <summary>枚举值的描述（无描述时为名称）</summary>
+        public static string GetDesciption(System.Enum value) =>
+            (value.GetType().GetField(value.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false).FirstOrDefault() as DescriptionAttribute)?.Description ?? value.ToString();
+
+        /// <summary>枚举的值与描述</summary>
+        public static List<KeyValuePair<int, string>> ToList(Type enumType) =>
+            System.Enum.GetValues(enumType).Cast<System.Enum>().Select(v => new KeyValuePair<int, string>(Convert.ToInt32(v), GetDesciption(v))).ToList();
+
+        /// <summary>毫秒时间戳显示为日期（withTime 时带时分秒）</summary>
+        public static string UnixMillTimeToSecFormatString(this long value, bool withTime) =>
+            value == 0 ? "-" : BriviVik.Common.CommonHelper.TBLongDateToDateTime(value, "MS").ToString(withTime ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd");
+    }
+
+    public static partial class FileHelper
+    {
+        /// <summary>复制文件（源不存在时不做）</summary>
+        public static void FileCopy(string source, string target, bool overwrite)
+        {
+            if (File.Exists(source))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(source, target, overwrite);
+            }
+        }
+
+        /// <summary>把目录里的文件复制到另一目录（已有的覆盖；源不存在时只建目标目录）</summary>
+        public static void DirectoryCopy(string source, string target)
+        {
+            Directory.CreateDirectory(target);
+            if (Directory.Exists(source))
+            {
+                foreach (var file in Directory.GetFiles(source))
+                {
+                    File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
+                }
+            }
+        }
+    }
+}
+
+namespace BriviVik.Common
+{
+    using BriviVik.Common.Interface;
+
+    public static partial class AppHelper
+    {
+        public static Form MainForm => CMainForm;
+
+        /// <summary>是否 TBSmart 版（批量下单只在该版）</summary>
+        public static bool IsTBSmart => false;
+    }
+
+    public partial class CMainForm
+    {
+        public void ShowWaitForm(bool x) => Cursor = Cursors.WaitCursor;
+
+        public void CloseWaitForm(bool x) => Cursor = Cursors.Default;
+    }
+
+    public partial class ModuleService
+    {
+        /// <summary>宿主的功能窗口：标题与所给合约</summary>
+        private void ShowHostWindow(string title, IEnumerable<NativeCodeID> codeIds, Control owner)
+        {
+            var label = new Label { Text = string.Join(Environment.NewLine, codeIds.Select(c => $"{c.code} {NativeQuoteSource.GetProperty(c.id)?.symbolName}")), Dock = DockStyle.Fill };
+            ShowUserControl(label, new FormOptions(title) { FormSize = new Size(360, 240), Owner = owner?.FindForm() });
+        }
+
+        public void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound) => ShowHostWindow("相关板块", new[] { NativeQuoteSource.GetProperty(codeId).codeId }, null);
+
+        public void ShowQuotesMarks(List<long> codeIds) => ShowHostWindow("标记", codeIds.Select(id => NativeQuoteSource.GetProperty(id).codeId), null);
+
+        public void ShowPlaceOrder(Form owner, NativeCodeID codeId) => ShowHostWindow("交易师", new[] { codeId }, owner);
+
+        public void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId) => ShowHostWindow("普通下单", new[] { codeId }, owner);
+
+        public void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId) => ShowHostWindow("调仓下单", new[] { codeId }, owner);
+
+        public void ShowCoverPosition(Form owner, NativeCodeID codeId, object x3) => ShowHostWindow("快速下单", new[] { codeId }, owner);
+
+        public void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> list, object baccountList, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item) => ShowHostWindow("模式运行 " + item?.StrategyName, list, owner);
+
+        public void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds) => ShowHostWindow("批量下单", codeIds, owner);
+
+        public void ShowAccountPosition(List<NativeCodeID> codeIds) => ShowHostWindow("显示持仓", codeIds, null);
+
+        public void ShowCalculator(Control owner, NativeCodeID codeId) => ShowHostWindow("头寸计算", new[] { codeId }, owner);
+
+        /// <summary>多图：从 startIndex 起 pageMax 张图排成网格</summary>
+        public void ShowMultiKLine(ModuleItemInfo item, IControlFactory factory, int count, int startIndex, int pageMax)
+        {
+            var columns = (int)Math.Ceiling(Math.Sqrt(Math.Max(1, pageMax)));
+            var table = new TableLayoutPanel { ColumnCount = columns, RowCount = (pageMax + columns - 1) / columns };
+            for (var i = 0; i < pageMax; i++)
+            {
+                var chart = factory.Create(startIndex + i);
+                if (chart != null)
+                {
+                    chart.Dock = DockStyle.Fill;
+                    table.Controls.Add(chart);
+                }
+            }
+            ShowUserControl(table, new FormOptions(item.ModuleTitle) { FormSize = new Size(1000, 700) });
+        }
+
+        public void ShowDocument(Control view, string contentName, object viewModel, ModuleItemInfo item) => AppHelper.CMainForm?.OpenPage(view, item.ModuleTitle);
+
+        /// <summary>工作区保存（宿主的页面设置）</summary>
+        public void SaveWorkspace(Form form, bool x2)
+        {
+        }
+    }
+}
+
+namespace BriviVik.Common.Interface
+{
+    public partial interface IModuleService
+    {
+        void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
+
+        void ShowQuotesMarks(List<long> codeIds);
+
+        void ShowPlaceOrder(Form owner, NativeCodeID codeId);
+
+        void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId);
+
+        void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId);
+
+        void ShowCoverPosition(Form owner, NativeCodeID codeId, object x3);
+
+        void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> list, object baccountList, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item);
+
+        void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds);
+
+        void ShowAccountPosition(List<NativeCodeID> codeIds);
+
+        void ShowCalculator(Control owner, NativeCodeID codeId);
+
+        void ShowMultiKLine(ModuleItemInfo item, IControlFactory factory, int count, int startIndex, int pageMax);
+
+        void ShowDocument(Control view, string contentName, object viewModel, ModuleItemInfo item);
+
+        void SaveWorkspace(Form form, bool x2);
+    }
+}
+
+namespace BriviVik.Common.CustomQuote
+{
+    public static partial class CustomQuoteHelper
+    {
+        public static void AddToCustomQuoteGroup(string customQuotesID, List<NativeCodeID> codeIds) => AddToCustomQuoteGroupEx(customQuotesID, codeIds, false, false, default(NativeCodeID));
+
+        public static void AddToCustomQuoteGroup(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5) => AddToCustomQuoteGroupEx(customQuotesID, codeIds, x3, x4, x5);
+    }
+}
+
+namespace BriviVik.Modules.Common.Forms
+{
+    public static partial class ThemeColors
+    {
+        /// <summary>持仓列的底色</summary>
+        public static Color ColorDefaultfPositionBg => IsLight ? Color.FromArgb(250, 245, 225) : Color.FromArgb(30, 30, 20);
+    }
+
+    public static partial class SubscribeHelper
+    {
+        /// <summary>快照订阅（历史时段）：与实时订阅同一行情源</summary>
+        public static void SubscribeSnapshot(List<NativeCodeID> codeIds)
+        {
+            if (codeIds != null)
+            {
+                NativeQuoteSource.Subscribe(codeIds.Select(c => c.id));
+            }
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common
+{
+    public static partial class ClientHelper
+    {
+        /// <summary>按下字母或数字时打开键盘精灵（期货、指数等）；返回是否处理了按键</summary>
+        public static bool ShowInsertGoodsTactic(KeyEventArgs e, ZenleTec.Modules.Entities.Insert.ESearchType type, EventHandler<ZenleTec.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool isInsertChart, bool isInsertMark, bool isInsertSecurity)
+        {
+            if (e.Modifiers != Keys.None || !IsSearchKey(e.KeyCode))
+            {
+                return false;
+            }
+            ShowInsertGoodsTactic(e.KeyCode, ZenleTec.Modules.Entities.Insert.ESearchType.Futures, inserted);
+            return true;
+        }
+    }
+}
