@@ -84,4 +84,11 @@ namespace DalnoTia.Modules.Quote.Interface
             return new Size(width, Math.Max(MinimumSize.Height, title.Height + rows * itemHeight + 12));
         }
     }
+
+    /// <summary>
+    /// 表格列的比较器
+    /// </summary>
+    public interface ITableColumnCompare<T> : IComparer<T>
+    {
+    }
 }

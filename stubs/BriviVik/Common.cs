@@ -7,6 +7,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Entities;
 using BriviVik.Modules.Model.Quote;
 using tbnative;
 
@@ -109,12 +110,12 @@ namespace BriviVik.Common
         }
     }
 
-    public class SysFacadeSettings
+    public partial class SysFacadeSettings
     {
         public ThemeType SysThemeType { get; set; } = ThemeType.Black;
     }
 
-    public class SysQuoteSettings
+    public partial class SysQuoteSettings
     {
         /// <summary>T 型报价的字号</summary>
         public TBFontSize FQSelectedSizeTypeT { get; set; } = TBFontSize.x2;
@@ -122,26 +123,11 @@ namespace BriviVik.Common
         /// <summary>T 型报价是否加粗</summary>
         public bool FQFontIsBoldT { get; set; }
 
-        /// <summary>期货报价的字号</summary>
-        public TBFontSize FQSelectedSizeType { get; set; } = TBFontSize.x2;
-
-        /// <summary>期货报价是否加粗</summary>
-        public bool FQFontIsBold { get; set; }
-
-        /// <summary>定时重排的间隔（秒，0 为不重排）</summary>
-        public int RefreshSortInterval { get; set; } = 30;
-
         /// <summary>自定义板块显示持仓统计列</summary>
         public bool IsShowPositionSum { get; set; }
-
-        /// <summary>定时读基础数据</summary>
-        public bool IsEnableReadBaseData { get; set; }
-
-        /// <summary>读基础数据的间隔（毫秒）</summary>
-        public int ReadBaseDataRate { get; set; } = 60000;
     }
 
-    public class GlSysSettings
+    public partial class GlSysSettings
     {
         public SysFacadeSettings SysFacadeSettings { get; set; } = new SysFacadeSettings();
 
@@ -195,6 +181,7 @@ namespace BriviVik.Common
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
+        public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
         /// <summary>期权市场的板块 ID</summary>
         public const string OptionSecDataID = "O";
 
@@ -281,6 +268,24 @@ namespace BriviVik.Common
     }
 }
 
+namespace BriviVik.Common
+{
+    /// <summary>按板块取行情实体</summary>
+    public static class QuotesTypeDatas
+    {
+        /// <summary>
+        /// item 为空时取 type 板块的合约；否则取 type 之下 ID 为 item.ID 的子板块的，或 ID 为 item.ID 的自定义板块的。
+        /// </summary>
+        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, TypeItemEntity item, object x3 = null)
+        {
+            var board = item == null ? type : type?.GetChildQuotesTypes().FirstOrDefault(x => x.NativeSecDataID == item.ID);
+            var codeIds = board != null ? QuotesTypeHelper.GetCodeIDs(board)
+                : SysGlobals.CustomQuoteList.TryGetQuoteItem(item.ID, out var custom) ? custom.CodeList : new List<NativeCodeID>();
+            return codeIds.Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
+        }
+    }
+}
+
 namespace BriviVik.Common.Properties
 {
     public static class Resource
@@ -297,6 +302,40 @@ namespace BriviVik.Common.Interface
     }
 }
 
+namespace BriviVik.Common.Interface
+{
+    /// <summary>合约标记位</summary>
+    public enum ECodeMarkID
+    {
+        [System.ComponentModel.Description("标记1")] Mark1 = 1,
+        [System.ComponentModel.Description("标记2")] Mark2,
+        [System.ComponentModel.Description("标记3")] Mark3,
+        [System.ComponentModel.Description("标记4")] Mark4,
+        [System.ComponentModel.Description("标记5")] Mark5,
+        [System.ComponentModel.Description("标记6")] Mark6,
+        [System.ComponentModel.Description("标记7")] Mark7,
+        [System.ComponentModel.Description("标记8")] Mark8,
+        [System.ComponentModel.Description("标记9")] Mark9,
+        [System.ComponentModel.Description("标记10")] Mark10,
+    }
+}
+
+namespace BriviVik.Modules.EntitiesEx
+{
+    public enum ECodeFilterTypeBase
+    {
+        None,
+    }
+
+    public enum 品种类型
+    {
+        期货,
+        期权,
+        股票,
+        指数,
+    }
+}
+
 namespace BriviVik.Common
 {
     using System.Drawing;
@@ -304,9 +343,25 @@ namespace BriviVik.Common
     using BriviVik.Modules.Entities.Option;
     using tbnative.FutureBiz;
 
-    /// <summary>行情显示的格式与颜色</summary>
+    /// <summary>行情显示的格式与颜色，指标定时刷新设置</summary>
     public static partial class CommonHelper
     {
+        public const string DefaultCustomQuoteID = QuotesTypeHelper.DefaultCustomQuoteID;
+
+        private static string QuotesIndexRefreshSettingFile => Path.Combine(SystemConfig.TBUserSettingsFile, "QuotesIndexRefreshSetting.xml");
+
+        /// <summary>指标定时刷新设置（用户设置目录下的文件）；没有保存过时为 null</summary>
+        public static QuoteIndexRefreshSetting LoadQuotesIndexRefreshSetting()
+        {
+            return File.Exists(QuotesIndexRefreshSettingFile) ? Serializer.XmlDeserializerFromFile<QuoteIndexRefreshSetting>(QuotesIndexRefreshSettingFile) : null;
+        }
+
+        public static void SaveQuotesIndexRefreshSetting(QuoteIndexRefreshSetting setting)
+        {
+            Directory.CreateDirectory(SystemConfig.TBUserSettingsFile);
+            Serializer.XmlSerializerToFile(setting, QuotesIndexRefreshSettingFile);
+        }
+
         private static readonly Color Up = Color.FromArgb(255, 60, 60);
         private static readonly Color Down = Color.FromArgb(0, 200, 0);
         private static readonly Color Flat = Color.FromArgb(220, 220, 220);
@@ -391,15 +446,6 @@ namespace BriviVik.Common
             }
             showName = string.Join(",", codeIds.Select(c => c.code));
             targetCode = string.Join(",", codeIds.Select(c => NativeQuoteSource.GetProperty(c.id)?.underlying).Where(x => x != null).Distinct());
-        }
-    }
-
-    /// <summary>按板块取行情实体</summary>
-    public static class QuotesTypeDatas
-    {
-        public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, object x2, object x3)
-        {
-            return QuotesTypeHelper.GetCodeIDs(type).Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
         }
     }
 }

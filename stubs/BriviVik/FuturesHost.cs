@@ -28,36 +28,16 @@ namespace BriviVik.Common
     public static partial class ModuleItemConstant
     {
         /// <summary>自定义板块的行情页（FuturesQuotes）</summary>
-        public static ModuleItemInfo QuoteCustom => new ModuleItemInfo("QuoteCustom", "板块行情");
-
-        public static ModuleItemInfo EnchangePositionOrderView => new ModuleItemInfo("EnchangePositionOrderView", "持仓排名");
+        public static ModuleItem QuoteCustom => new ModuleItem("QuoteCustom", "板块行情");
     }
 
     /// <summary>界面图标（空白占位图）</summary>
     public static partial class Resources
     {
-        private static Image Blank => new Bitmap(16, 16);
-
-        public static Image nav_icon_custom_quotes_16 => Blank;
-        public static Image nav_icon_custom_fieldsetting_16 => Blank;
-        public static Image nav_icon_fontcolor_16 => Blank;
-        public static Image nav_icon_stockpicker_16 => Blank;
-        public static Image nav_icon_merge_quotes_type_16 => Blank;
-        public static Image nav_icon_top_16 => Blank;
-        public static Image nav_icon_save_deflayout_16 => Blank;
-        public static Image nav_icon_restore_deflayout_16 => Blank;
-        public static Image nav_icon_kuai_su_16 => Blank;
-        public static Image nav_icon_zuhe_16 => Blank;
-        public static Image nav_icon_batch_order_16 => Blank;
-        public static Image nav_icon_kline_16 => Blank;
-        public static Image nav_icon_time_sale_16 => Blank;
-        public static Image nav_icon_fq_16 => Blank;
-        public static Image nav_icon_export_csvfile_16 => Blank;
-        public static Image nav_icon_zoom_window_16 => Blank;
-        public static Image nav_icon_group_16 => Blank;
-        public static Image RSpread => Blank;
-        public static Image restore_b_16 => Blank;
-        public static Image maximize_b_16 => Blank;
+        public static Image nav_icon_save_deflayout_16 => new Bitmap(16, 16);
+        public static Image nav_icon_kuai_su_16 => new Bitmap(16, 16);
+        public static Image restore_b_16 => new Bitmap(16, 16);
+        public static Image maximize_b_16 => new Bitmap(16, 16);
     }
 
     public static partial class SysGlobals
@@ -72,18 +52,10 @@ namespace BriviVik.Common
                 return !loadedControls.Add(control);
             }
         }
-
-        /// <summary>定时读基础数据的时钟</summary>
-        public static Timer RefreshBaseDataTimer { get; } = new Timer { Interval = 60000 };
-
-        /// <summary>当前页面的编码</summary>
-        public static int CurrentPageCode { get; set; }
     }
 
     public static partial class QuotesTypeHelper
     {
-        public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
-
         public const string UserCustomIndexQuoteID = "UserCustomIndexQuote";
 
         /// <summary>板块的标题：自定义板块为其名称，其它为“上级_本级”</summary>
@@ -99,14 +71,7 @@ namespace BriviVik.Common
 
     public static partial class CommonHelper
     {
-        public static string DefaultCustomQuoteID => QuotesTypeHelper.DefaultCustomQuoteID;
-
         private static string SettingFile(string name) => Path.Combine(SystemConfig.TBUserSettingsFile, name);
-
-        /// <summary>定时读基础数据的板块</summary>
-        public static List<QuotesType> LoadBaseDataStatus() => Serializer.XmlDeserializerFromFile<List<QuotesType>>(SettingFile("BaseDataStatus.xml")) ?? new List<QuotesType>();
-
-        public static void SaveBaseDataStatus(List<QuotesType> types) => Serializer.XmlSerializerToFile(types, SettingFile("BaseDataStatus.xml"));
 
         /// <summary>“添加到自定义行情”菜单的分组：除去给出的板块</summary>
         public static List<CustomQuoteGroup> GetMenuCustomQuoteGroupList(List<string> excludeIds)
@@ -140,219 +105,23 @@ namespace BriviVik.Common
             Serializer.XmlSerializerToFile(Marks.Select(x => x.Key + "|" + string.Join("|", x.Value)).ToList(), SettingFile("CodeMarks.xml"));
         }
 
-        public static string FormatNumberString(double value, ContractPropertyEntity property, bool showSign) => FormatNumberString(value, property?.CodeID, showSign);
-
-        /// <summary>按小数位格式化；0 且不显示零时为空</summary>
-        public static string FormatNumberString(double value, bool isDisplayZero, int digits) => value == 0 && !isDisplayZero ? string.Empty : value.ToString("N" + digits);
-
-        /// <summary>0 显示为 -（TB000 指数也显示 0）</summary>
-        public static string FormatNumberStringZero(double value, bool isTB000, ContractPropertyEntity property) => value == 0 && !isTB000 ? "-" : FormatNumberString(value, property, false);
-
-        public static string GetExchangePlaceName(NativeExchange exch)
-        {
-            switch (exch)
-            {
-                case NativeExchange.SHFE: return "上期所";
-                case NativeExchange.DCE: return "大商所";
-                case NativeExchange.CZCE: return "郑商所";
-                case NativeExchange.CFFEX: return "中金所";
-                case NativeExchange.INE: return "能源中心";
-                case NativeExchange.SSE: return "上交所";
-                case NativeExchange.SZSE: return "深交所";
-                default: return exch.ToString();
-            }
-        }
-
-        /// <summary>毫秒时间戳（"MS"）或秒时间戳转本地时间</summary>
-        public static DateTime TBLongDateToDateTime(long value, string unit) => new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(unit == "MS" ? value : value * 1000.0).ToLocalTime();
-
-        /// <summary>最新价刚变动时的底色</summary>
-        public static Color TickToBgColor(double price, TickDeepLevelEntity tick)
-        {
-            if (tick == null || price != tick.Last)
-            {
-                return Color.Transparent;
-            }
-            return tick.LastPriceIsChanged == PriceChangeStatus.Up ? Color.FromArgb(90, 30, 30) : tick.LastPriceIsChanged == PriceChangeStatus.Down ? Color.FromArgb(20, 70, 20) : Color.Transparent;
-        }
-
-        /// <summary>分类字段的颜色：1 红、-1 绿、其它常色</summary>
-        public static Color CustomFieldForeColor(int flag, bool x) => DataToColor(flag);
-
-        public static QuoteIndexRefreshSetting LoadQuotesIndexRefreshSetting() => Serializer.XmlDeserializerFromFile<QuoteIndexRefreshSetting>(SettingFile("QuoteIndexRefreshSetting.xml"));
-
-        public static void SaveQuotesIndexRefreshSetting(QuoteIndexRefreshSetting setting) => Serializer.XmlSerializerToFile(setting, SettingFile("QuoteIndexRefreshSetting.xml"));
-    }
-}
-
-namespace BriviVik.Common.Interface
-{
-    /// <summary>合约标记</summary>
-    public enum ECodeMarkID
-    {
-        [Description("标记1")] Mark1 = 1,
-        [Description("标记2")] Mark2,
-        [Description("标记3")] Mark3,
-        [Description("标记4")] Mark4,
-        [Description("标记5")] Mark5,
-        [Description("标记6")] Mark6,
-        [Description("标记7")] Mark7,
-        [Description("标记8")] Mark8,
-        [Description("标记9")] Mark9,
-        [Description("标记10")] Mark10,
-    }
-
-    /// <summary>按序号建控件（多图窗口用）</summary>
-    public interface IControlFactory
-    {
-        UserControl Create(int index);
-    }
-}
-
-namespace BriviVik.Modules.Model.Quote
-{
-    /// <summary>指标定时刷新的设置</summary>
-    public class QuoteIndexRefreshSetting
-    {
-        public bool Enabled { get; set; }
-
-        public double Period { get; set; }
-
-        public List<QuotesType> EnabledSectors { get; set; } = new List<QuotesType>();
+        /// <summary>终端的长整数时间（yyyyMMddHHmmss，"MS" 时带毫秒）转时间</summary>
+        public static DateTime TBLongDateToDateTime(long value, string unit) => value == 0 ? DateTime.MinValue : DateTime.ParseExact(value.ToString(), unit == "MS" ? "yyyyMMddHHmmssfff" : "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
     }
 }
 
 namespace BriviVik.Modules.Common.Forms
 {
-    /// <summary>页面所在的停靠文档</summary>
-    public class BaseDocument
-    {
-        public string Caption { get; set; }
-    }
-
     public partial class BaseUserControl
     {
-        private Form keyForm;
-
-        /// <summary>页面标题</summary>
-        public string Title { get; set; }
-
-        /// <summary>停靠文档（作为宿主主窗口的页时为空）</summary>
-        public BaseDocument Document { get; set; }
-
-        /// <summary>页面的视图模型</summary>
-        public object ViewModel { get; set; }
-
-        public bool IsVisible => Visible && IsHandleCreated && !IsDisposed;
-
-        /// <summary>最外层的页面控件</summary>
-        public BaseUserControl OutermostBaseUC
-        {
-            get
-            {
-                BaseUserControl outer = this;
-                for (var p = Parent; p != null; p = p.Parent)
-                {
-                    outer = p as BaseUserControl ?? outer;
-                }
-                return outer;
-            }
-        }
-
-        public bool IsMaximize { get; set; }
-
-        public event EventHandler IsMaximizeChanged;
-
-        /// <summary>最大化或还原：最大化时控件铺满所在窗口</summary>
-        public void MaximizeOrRestore(BaseUserControl control)
-        {
-            control.IsMaximize = !control.IsMaximize;
-            var form = control.FindForm();
-            if (form != null)
-            {
-                form.WindowState = control.IsMaximize ? FormWindowState.Maximized : FormWindowState.Normal;
-            }
-            control.IsMaximizeChanged?.Invoke(control, EventArgs.Empty);
-        }
-
-        /// <summary>定时读基础数据的板块项是否有效</summary>
-        public bool IsBaseDataStatusEnabled(QuotesType type) => QuotesType.IsValidQuoteType(type);
-
-        /// <summary>模块权限：此终端登录的账户都可用行情</summary>
-        public bool CheckPrivilege() => true;
-
-        /// <summary>弹出窗口：在单独的窗口里再开一个同类页面</summary>
-        public void ZoomWindow()
-        {
-            if (ModuleItemInfo?.Parameters is object[] args && Activator.CreateInstance(GetType(), args) is Control copy)
-            {
-                ServiceLocation().ShowUserControl(copy, new FormOptions(Title ?? Text) { FormSize = Size });
-            }
-        }
-
-        private static IModuleService ServiceLocation() => Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IModuleService>();
-
-        public virtual int GetPageCode() => FindForm()?.GetHashCode() ?? 0;
-
-        /// <summary>接收所在窗口的按键（UseFormKeyEvent 时）</summary>
+        /// <summary>接收所在窗口的按键（页在载入时挂上）</summary>
         public bool UseFormKeyEvent { get; set; }
 
-        public virtual void OnFormKeyDown(KeyEventArgs e)
-        {
-        }
+        /// <summary>再挂上所在窗口的按键事件（换了窗口时）</summary>
+        public void EnsureKeyEvents() => HookForm();
 
-        public virtual void OnFormKeyUp(KeyEventArgs e)
-        {
-        }
-
-        /// <summary>挂上所在窗口的按键事件</summary>
-        public void EnsureKeyEvents()
-        {
-            var form = FindForm();
-            if (!UseFormKeyEvent || form == null || form == keyForm)
-            {
-                return;
-            }
-            if (keyForm != null)
-            {
-                keyForm.KeyDown -= Form_KeyDown;
-                keyForm.KeyUp -= Form_KeyUp;
-            }
-            keyForm = form;
-            form.KeyPreview = true;
-            form.KeyDown += Form_KeyDown;
-            form.KeyUp += Form_KeyUp;
-        }
-
-        private bool OwnsKey => Visible && ContainsFocus;
-
-        private void Form_KeyDown(object sender, KeyEventArgs e)
-        {
-            if (OwnsKey)
-            {
-                OnFormKeyDown(e);
-            }
-        }
-
-        private void Form_KeyUp(object sender, KeyEventArgs e)
-        {
-            if (OwnsKey)
-            {
-                OnFormKeyUp(e);
-            }
-        }
-
-        protected override void OnParentChanged(EventArgs e)
-        {
-            base.OnParentChanged(e);
-            EnsureKeyEvents();
-        }
-
-        protected override void OnHandleCreated(EventArgs e)
-        {
-            base.OnHandleCreated(e);
-            EnsureKeyEvents();
-        }
+        /// <summary>定时读基础数据的板块项是否有效</summary>
+        public bool IsBaseDataStatusEnabled(BaseDataStatus status) => status.Enable;
     }
 
     /// <summary>常用绘制资源</summary>
@@ -372,18 +141,17 @@ namespace BriviVik.Modules
 
 namespace BriviVik.Modules.Common
 {
-    using BriviVik.Modules.Common.Model;
-    using DalnoTia.Modules.Quote.Enums;
-    using DalnoTia.Modules.Quote.ViewModel.SubItems;
 
     public static partial class DevWfHelper
     {
         /// <summary>测试设置：代替用户在保存文件对话框里选文件（参数为建议的文件名）</summary>
         public static Func<string, string> SaveFileHandler;
 
-        public static HorzAlignment ConvertHAligment(EHeaderHorzAlignment alignment) => (HorzAlignment)(int)alignment;
+        /// <summary>表格列的对齐（两种对齐枚举的取值一一对应）</summary>
+        public static HorzAlignment ConvertHAligment(TBControls.TableControl.Element.HorzAlignment alignment) => (HorzAlignment)(int)alignment;
 
-        public static FixedStyle ConvertFixedStyle(EFixedStyle style) => (FixedStyle)(int)style;
+        /// <summary>列的固定方式（None、Left、Right 按值对应）</summary>
+        public static FixedStyle ConvertFixedStyle(System.Enum style) => (FixedStyle)Convert.ToInt32(style);
 
         public static BarButtonItem CreateBarButtonMenuItem(string caption, string shortcut = null, string hint = null) =>
             new BarButtonItem { Caption = caption, ShortcutKeyDisplayString = shortcut, Hint = hint };
@@ -516,23 +284,6 @@ namespace BriviVik.Modules.Common
     }
 }
 
-namespace BriviVik.Modules.Model
-{
-    /// <summary>模块项的保存内容（图表模板文件）</summary>
-    public class ModuleItem
-    {
-        public string SettingsXml { get; set; }
-    }
-}
-
-namespace TBPlus.Modules.EntitiesEx.MarkSymbol
-{
-    /// <summary>公式选股的标记结果</summary>
-    public class QuoteMarkSymbolInfo
-    {
-    }
-}
-
 namespace BriviVik.Modules.Entities
 {
     /// <summary>合约的标记</summary>
@@ -550,32 +301,6 @@ namespace BriviVik.Modules.Entities
     }
 }
 
-namespace BriviVik.Modules.Entities.Settings
-{
-    public enum EQuoteSubscribeType
-    {
-        Real,
-        HistoricalDay,
-        HistoricalDate,
-    }
-
-    /// <summary>报价时段：实时、阶段统计（起止日）或某一日</summary>
-    public class QuoteDatePeriodSetting
-    {
-        public EQuoteSubscribeType QuoteSubscribeType { get; set; }
-
-        public DateTime BeginDate { get; set; } = DateTime.Today;
-
-        public DateTime EndDate { get; set; } = DateTime.Today;
-
-        public DateTime SectionDate { get; set; } = DateTime.Today;
-
-        public string QuoteSubscribeTypeDesc => QuoteSubscribeType == EQuoteSubscribeType.Real ? "实时行情" : QuoteSubscribeType == EQuoteSubscribeType.HistoricalDay ? "阶段统计" : "历史日期";
-
-        public string GetQuoteDateInfo() => QuoteSubscribeType == EQuoteSubscribeType.Real ? "实时" : QuoteSubscribeType == EQuoteSubscribeType.HistoricalDay ? $"{BeginDate:yyyy-MM-dd}~{EndDate:yyyy-MM-dd}" : $"{SectionDate:yyyy-MM-dd}";
-    }
-}
-
 namespace TBUtils.Common
 {
     public static class MessageIDs
@@ -590,14 +315,6 @@ namespace TBUtils.Common
 
     public static partial class NormalCommon
     {
-        /// <summary>枚举值的描述（无描述时为名称）</summary>
-        public static string GetDesciption(System.Enum value) =>
-            (value.GetType().GetField(value.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false).FirstOrDefault() as DescriptionAttribute)?.Description ?? value.ToString();
-
-        /// <summary>枚举的值与描述</summary>
-        public static List<KeyValuePair<int, string>> ToList(Type enumType) =>
-            System.Enum.GetValues(enumType).Cast<System.Enum>().Select(v => new KeyValuePair<int, string>(Convert.ToInt32(v), GetDesciption(v))).ToList();
-
         /// <summary>毫秒时间戳显示为日期（withTime 时带时分秒）</summary>
         public static string UnixMillTimeToSecFormatString(this long value, bool withTime) =>
             value == 0 ? "-" : BriviVik.Common.CommonHelper.TBLongDateToDateTime(value, "MS").ToString(withTime ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd");
@@ -679,7 +396,7 @@ namespace BriviVik.Common
         public void ShowCalculator(Control owner, NativeCodeID codeId) => ShowHostWindow("头寸计算", new[] { codeId }, owner);
 
         /// <summary>多图：从 startIndex 起 pageMax 张图排成网格</summary>
-        public void ShowMultiKLine(ModuleItemInfo item, IControlFactory factory, int count, int startIndex, int pageMax)
+        public void ShowMultiKLine(ModuleItem item, IControlFactory factory, int count, int startIndex, int pageMax)
         {
             var columns = (int)Math.Ceiling(Math.Sqrt(Math.Max(1, pageMax)));
             var table = new TableLayoutPanel { ColumnCount = columns, RowCount = (pageMax + columns - 1) / columns };
@@ -695,7 +412,7 @@ namespace BriviVik.Common
             ShowUserControl(table, new FormOptions(item.ModuleTitle) { FormSize = new Size(1000, 700) });
         }
 
-        public void ShowDocument(Control view, string contentName, object viewModel, ModuleItemInfo item) => AppHelper.CMainForm?.OpenPage(view, item.ModuleTitle);
+        public void ShowDocument(Control view, string contentName, object viewModel, ModuleItem item) => AppHelper.CMainForm?.OpenPage(view, item.ModuleTitle);
 
         /// <summary>工作区保存（宿主的页面设置）</summary>
         public void SaveWorkspace(Form form, bool x2)
@@ -728,9 +445,9 @@ namespace BriviVik.Common.Interface
 
         void ShowCalculator(Control owner, NativeCodeID codeId);
 
-        void ShowMultiKLine(ModuleItemInfo item, IControlFactory factory, int count, int startIndex, int pageMax);
+        void ShowMultiKLine(ModuleItem item, IControlFactory factory, int count, int startIndex, int pageMax);
 
-        void ShowDocument(Control view, string contentName, object viewModel, ModuleItemInfo item);
+        void ShowDocument(Control view, string contentName, object viewModel, ModuleItem item);
 
         void SaveWorkspace(Form form, bool x2);
     }
@@ -748,12 +465,6 @@ namespace BriviVik.Common.CustomQuote
 
 namespace BriviVik.Modules.Common.Forms
 {
-    public static partial class ThemeColors
-    {
-        /// <summary>持仓列的底色</summary>
-        public static Color ColorDefaultfPositionBg => IsLight ? Color.FromArgb(250, 245, 225) : Color.FromArgb(30, 30, 20);
-    }
-
     public static partial class SubscribeHelper
     {
         /// <summary>快照订阅（历史时段）：与实时订阅同一行情源</summary>
@@ -781,5 +492,16 @@ namespace BriviVik.Modules.Common
             ShowInsertGoodsTactic(e.KeyCode, ZenleTec.Modules.Entities.Insert.ESearchType.Futures, inserted);
             return true;
         }
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.StrategyCreator
+{
+    using TBPlus.Modules.Entities.StrategyCreator;
+
+    /// <summary>模式（策略）创建服务：可运行的模式列表</summary>
+    public interface IPatternCreatorService
+    {
+        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType type, bool x4, bool x5, bool x6, bool x7);
     }
 }

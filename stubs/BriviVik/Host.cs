@@ -1,15 +1,16 @@
 // Stand-in for the terminal's host shell: the main window that keeps pages as tabs, and IModuleService opening a control
 // in a window or a modal dialog.
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.ComponentModel.Composition;
-using System.Linq;
+using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using System;
 using BriviVik.Common.Interface;
 using BriviVik.Modules.Common.View.Common;
 using BriviVik.Modules.Entities;
+using TBControls.ExtendToolBar;
 using tbnative;
 
 namespace BriviVik.Common.Interface
@@ -261,6 +262,327 @@ namespace BriviVik.Common
             Controls.Add(grid);
             Controls.Add(info);
             Controls.Add(buttons);
+        }
+    }
+}
+
+namespace BriviVik.Modules.Model
+{
+    /// <summary>宿主的模块项：名称、标题、参数与工作区设置</summary>
+    public class ModuleItem
+    {
+        public ModuleItem()
+        {
+        }
+
+        public ModuleItem(string moduleName, string moduleTitle)
+        {
+            ModuleName = moduleName;
+            ModuleTitle = moduleTitle;
+        }
+
+        public string ModuleName { get; set; }
+
+        public string ModuleTitle { get; set; }
+
+        public object Parameters { get; set; }
+
+        public string SettingsXml { get; set; }
+
+        public ModuleItem Clone() => (ModuleItem)MemberwiseClone();
+    }
+}
+
+namespace BriviVik.Common.Interface
+{
+    /// <summary>按序号创建控件（多K线）</summary>
+    public interface IControlFactory
+    {
+        UserControl Create(int index);
+    }
+}
+
+namespace BriviVik.Modules.Common.Forms
+{
+    using BriviVik.Common;
+    using BriviVik.Modules.Model;
+
+    /// <summary>可按 Esc 关闭的窗口</summary>
+    public class BaseForm : Form
+    {
+        public BaseForm()
+        {
+            KeyPreview = true;
+            KeyDown += (s, e) =>
+            {
+                if (PressEscKeyToClose && e.KeyCode == Keys.Escape)
+                {
+                    Close();
+                }
+            };
+        }
+
+        public bool PressEscKeyToClose { get; set; } = true;
+    }
+
+    /// <summary>页所在的文档：标题与文档管理器</summary>
+    public class ModuleDocument
+    {
+        private readonly BaseUserControl owner;
+
+        internal ModuleDocument(BaseUserControl owner)
+        {
+            this.owner = owner;
+            Manager = new DocumentManager(owner);
+        }
+
+        public DocumentManager Manager { get; }
+
+        public string Caption
+        {
+            get => owner.Parent?.Text;
+            set
+            {
+                if (owner.Parent is TabPage page)
+                {
+                    page.Text = value;
+                }
+            }
+        }
+    }
+
+    public class DocumentManager
+    {
+        private readonly Control owner;
+
+        internal DocumentManager(Control owner)
+        {
+            this.owner = owner;
+        }
+
+        public ContainerControl ContainerControl => owner.FindForm();
+    }
+
+    /// <summary>
+    /// 宿主页的基类：模块项、工作区、主题、最大化、窗体按键转发（最外层的页收到窗体的按键后交给 OnFormKeyDown 等）。
+    /// </summary>
+    public partial class BaseUserControl
+    {
+        private bool isMaximize;
+        private Form hookedForm;
+
+        public event EventHandler IsMaximizeChanged;
+
+        public object ViewModel { get; set; }
+
+        public string Title { get; set; }
+
+        public ModuleDocument Document => FindForm() == null ? null : new ModuleDocument(this);
+
+        /// <summary>最外层的页控件</summary>
+        public BaseUserControl OutermostBaseUC
+        {
+            get
+            {
+                BaseUserControl outer = this;
+                for (var p = Parent; p != null; p = p.Parent)
+                {
+                    if (p is BaseUserControl b)
+                    {
+                        outer = b;
+                    }
+                }
+                return outer;
+            }
+        }
+
+        public bool IsVisible => Visible && IsHandleCreated && (FindForm()?.Visible ?? false);
+
+        public bool IsMaximize
+        {
+            get => isMaximize;
+            set
+            {
+                isMaximize = value;
+                IsMaximizeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>权限检查：账户须有进入行情的权限</summary>
+        public bool CheckPrivilege() => TBPlus.Services.Authen.AuthenService.Instance.HasModulePrivilege(GetType().Name);
+
+        public virtual void OnActived(EventArgs e)
+        {
+        }
+
+        public virtual int GetPageCode() => SysGlobals.CurrentPageCode;
+
+        public virtual void ZoomWindow(bool isFull = false)
+        {
+            ShowZoomForm();
+        }
+
+        public virtual void OnFormKeyDown(KeyEventArgs e)
+        {
+        }
+
+        public virtual void OnFormKeyPress(KeyPressEventArgs e)
+        {
+        }
+
+        public virtual void OnFormKeyUp(KeyEventArgs e)
+        {
+        }
+
+        /// <summary>在界面线程上执行（句柄未建或已销毁时不执行）</summary>
+        public void TryBeginInvoke(Action action)
+        {
+            if (IsDisposed)
+            {
+                return;
+            }
+            if (!IsHandleCreated)
+            {
+                action();
+                return;
+            }
+            if (InvokeRequired)
+            {
+                BeginInvoke(action);
+            }
+            else
+            {
+                action();
+            }
+        }
+
+        /// <summary>最大化或还原：在主窗口页中切换主窗口的最大化</summary>
+        public void MaximizeOrRestore(Control control = null)
+        {
+            var form = (control ?? this).FindForm();
+            if (form != null)
+            {
+                form.WindowState = form.WindowState == FormWindowState.Maximized ? FormWindowState.Normal : FormWindowState.Maximized;
+                IsMaximize = form.WindowState == FormWindowState.Maximized;
+            }
+        }
+
+        /// <summary>把本控件弹到一个独立窗口里</summary>
+        public Form ShowZoomForm()
+        {
+            var parent = Parent;
+            var form = new BaseForm { Text = Title ?? ModuleItemInfo?.ModuleTitle, Size = Size };
+            Dock = DockStyle.Fill;
+            form.Controls.Add(this);
+            form.FormClosing += (s, e) =>
+            {
+                form.Controls.Remove(this);
+                parent?.Controls.Add(this);
+            };
+            form.Show(parent?.FindForm());
+            return form;
+        }
+
+        /// <summary>等待窗：关闭（Dispose）时消失</summary>
+        public IDisposable ShowWaitForm(bool showDialog, string title, string caption)
+        {
+            var form = new Form { Text = title, Size = new Size(320, 100), StartPosition = FormStartPosition.CenterParent, ControlBox = false };
+            form.Controls.Add(new Label { Text = caption, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+            form.Show(FindForm());
+            return form;
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            BeginInvoke((Action)HookForm);
+        }
+
+        private void UnhookForm()
+        {
+            if (hookedForm != null)
+            {
+                hookedForm.KeyPress -= Form_KeyPress;
+                hookedForm.KeyUp -= Form_KeyUp;
+                hookedForm = null;
+            }
+        }
+
+        /// <summary>最外层页接收所在窗体的按键</summary>
+        private void HookForm()
+        {
+            var form = FindForm();
+            if (form == null || form == hookedForm || OutermostBaseUC != this)
+            {
+                return;
+            }
+            hookedForm = form;
+            form.KeyPreview = true;
+            form.KeyPress += Form_KeyPress;
+            form.KeyUp += Form_KeyUp;
+        }
+
+        private bool IsActivePage => hookedForm != null && ContainsFocus;
+
+        private void Form_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            if (IsActivePage)
+            {
+                OnFormKeyPress(e);
+            }
+        }
+
+        private void Form_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (IsActivePage)
+            {
+                OnFormKeyUp(e);
+            }
+        }
+
+        /// <summary>按下的键先交给页（在子控件自己处理之前）</summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            const int WM_KEYDOWN = 0x100, WM_SYSKEYDOWN = 0x104;
+            if ((msg.Msg == WM_KEYDOWN || msg.Msg == WM_SYSKEYDOWN) && OutermostBaseUC == this)
+            {
+                var e = new KeyEventArgs(keyData);
+                OnFormKeyDown(e);
+                if (e.Handled)
+                {
+                    return true;
+                }
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+    }
+
+    public class ToolBarHelper
+    {
+        public LabelBarItem CreateLabelBarItem(string caption, Image image = null)
+        {
+            return new LabelBarItem(caption) { Image = image };
+        }
+
+        public ButtonBarItem CreateButtonBarItem(string caption, Image image, EventHandler<BarItemClickEventArgs> click, string hint = null, bool beginGroup = false)
+        {
+            var item = new ButtonBarItem(caption) { Image = image, Hint = hint ?? caption };
+            if (click != null)
+            {
+                item.ToolItem.Click += (s, e) => click(item, new BarItemClickEventArgs(item));
+            }
+            return item;
+        }
+
+        public DropDownBarItem CreateDropDownBarItem(string caption, Image image, ToolStripItem[] items, Padding padding, EventHandler<BarItemClickEventArgs> click, string hint = null)
+        {
+            var item = new DropDownBarItem(caption) { Image = image, Hint = hint ?? caption };
+            item.ToolItem.Padding = padding;
+            if (click != null)
+            {
+                item.ToolItem.Click += (s, e) => click(item, new BarItemClickEventArgs(item));
+            }
+            return item;
         }
     }
 }

@@ -18,6 +18,9 @@ namespace BriviVik.Modules.KChart.Views.Chart
     public static class CodeIDExtensions
     {
         public static bool IsStockContract(NativeCodeID codeId) => codeId.IsStockContract();
+
+        /// <summary>主力合约：代码以 888 结尾的连续合约</summary>
+        public static bool IsMainCode(NativeCodeID codeId) => codeId.code != null && codeId.code.EndsWith("888");
     }
 
     public class SuperChartViewModel
@@ -26,7 +29,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
     }
 
     /// <summary>K 线（或分时）图：按合约收集推送的最新价画线</summary>
-    public class SuperChart : UserControl
+    public partial class SuperChart : UserControl
     {
         /// <summary>指标库中的指标</summary>
         private static readonly string[] knownIndicators = { "ImpliedVolatility", "Volatility", "MA", "MACD", "VOL" };
@@ -54,8 +57,6 @@ namespace BriviVik.Modules.KChart.Views.Chart
             QuotesType = quotesType;
         }
 
-        public QuotesType QuotesType { get; set; }
-
         /// <summary>图上上下翻的合约列表</summary>
         public void SetQuotesList(IList<TickDeepLevelModel> list)
         {
@@ -63,7 +64,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
 
         public SuperChartViewModel ViewModel { get; } = new SuperChartViewModel();
 
-        public ModuleItemInfo ModuleItemInfo { get; } = ModuleItemConstant.SuperChart;
+        public BriviVik.Modules.Model.ModuleItem ModuleItemInfo { get; } = ModuleItemConstant.SuperChart;
 
         public bool IgnoreTitle { get; set; }
 
@@ -113,7 +114,7 @@ namespace BriviVik.Modules.KChart.Views.Chart
             {
                 return null;
             }
-            var setting = new CTacticSetting(new BriviVik.Modules.Model.Quote.CFuncModel { NativeStrategyKey = new CNativeStrategyKey { Code = code } }, true);
+            var setting = new CTacticSetting(new BriviVik.Modules.Model.Quote.CFuncModel { Code = code }, true);
             setting.Parameters.Add(new TacticParameter { Name = "Show" });
             return setting;
         }

@@ -26,6 +26,20 @@ namespace BriviVik.Modules.Common.ViewModels
         }
     }
 
+    /// <summary>数据范围设置的视图模型</summary>
+    public class DataRangeSettingViewModel
+    {
+        public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; private set; }
+
+        public TBPlus.Modules.Entities.TradeUnit.KChartGoodsDataSetting KChartGoodsDataSetting { get; private set; }
+
+        public void Init(TBPlus.Modules.Entities.TradeUnit.DataRangeSetting dataRangeSetting, TBPlus.Modules.Entities.TradeUnit.KChartGoodsDataSetting kChartGoodsDataSetting)
+        {
+            DataRangeSetting = dataRangeSetting;
+            KChartGoodsDataSetting = kChartGoodsDataSetting;
+        }
+    }
+
     /// <summary>可接收联动消息的视图模型</summary>
     public class BaseGangedViewModel : ViewModelCore
     {
@@ -214,6 +228,57 @@ namespace BriviVik.Modules.Common.View.Common
     }
 }
 
+namespace BriviVik.Modules.Common.ViewModels
+{
+    using System.Windows.Input;
+
+    /// <summary>可联动的视图模型：所在联动分组及加入、取消分组的命令</summary>
+    public interface IGangedViewModel
+    {
+        IEnumerable<GroupID> GroupIds { get; }
+
+        ICommand SelectGroupCmd { get; }
+
+        ICommand CancelAllGroupCmd { get; }
+    }
+}
+
+namespace BriviVik.Modules.Common
+{
+    using BriviVik.Modules.Common.ViewModels;
+    using TBControls.ExtendToolBar;
+
+    public static partial class ClientHelper
+    {
+        /// <summary>联动按钮：点开列出各分组，勾选即加入或退出该分组</summary>
+        public static void InitGroupIDControl(DropDownBarItem item, IGangedViewModel viewModel)
+        {
+            item.ToolItem.Click += (s, e) =>
+            {
+                var menu = new ContextMenuStrip();
+                foreach (GroupID id in Enum.GetValues(typeof(GroupID)))
+                {
+                    if (id == GroupID.None)
+                    {
+                        continue;
+                    }
+                    var mi = new ToolStripMenuItem(id.ToString()) { Checked = viewModel.GroupIds.Contains(id), Tag = id };
+                    mi.Click += (o, a) => viewModel.SelectGroupCmd.Execute(((ToolStripMenuItem)o).Tag);
+                    menu.Items.Add(mi);
+                }
+                var cancel = new ToolStripMenuItem("取消联动");
+                cancel.Click += (o, a) => viewModel.CancelAllGroupCmd.Execute(null);
+                menu.Items.Add(cancel);
+                menu.Show(item.ToolItem.Owner, item.DropDownLocation);
+            };
+        }
+
+        public static void CleanupGangedGroupUC(DropDownBarItem item)
+        {
+        }
+    }
+}
+
 namespace BriviVik.Modules.Common
 {
     using System.Drawing;
@@ -359,7 +424,7 @@ namespace BriviVik.Modules.Common
         }
 
         /// <summary>在宿主窗口中打开模块控件</summary>
-        public static void ShowForm(BriviVik.Common.ModuleItemInfo item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9 = false, bool x10 = false)
+        public static void ShowForm(BriviVik.Modules.Model.ModuleItem item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9 = false, bool x10 = false)
         {
             ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(item?.ModuleTitle ?? control.Text) { FormSize = new Size(900, 560), Owner = owner });
         }

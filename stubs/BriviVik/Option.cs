@@ -313,7 +313,17 @@ namespace TBUtils.Common
     [Flags]
     public enum NativeMarketType
     {
+        None = 0,
         NMT_FUTURE = 1,
+        SHFE = 2,
+        DCE = 4,
+        CZCE = 8,
+        CFFEX = 16,
+        SH = 32,
+        SZ = 64,
+        HK = 128,
+        HK_FUTURES = 256,
+        CME = 512,
     }
 
     /// <summary>交易账户号</summary>
@@ -681,6 +691,9 @@ namespace BriviVik.Modules.Services.Option
         public static long DateTimeToLongDate(DateTime time) => long.Parse(time.ToString("yyyyMMddHHmmssfff"));
 
         public static bool EqualsZero(double value) => Math.Abs(value) < 1e-10;
+
+        /// <summary>yyyyMMddHHmmssfff 形式的长整数转时间</summary>
+        public static DateTime LongDateToDateTimeWithMS(long value) => DateTime.ParseExact(value.ToString(), "yyyyMMddHHmmssfff", System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -1547,14 +1547,11 @@ namespace DevExpress.Utils
     public delegate void ToolTipControllerGetActiveObjectInfoEventHandler(object sender, ToolTipControllerGetActiveObjectInfoEventArgs e);
 
     /// <summary>悬停提示：固定提示或按鼠标位置问出的提示（对象变了才换）</summary>
-    public class ToolTipController : Component
+    public partial class ToolTipController
     {
-        private readonly ToolTip toolTip = new ToolTip();
         private object shownObject;
 
         public event ToolTipControllerGetActiveObjectInfoEventHandler GetActiveObjectInfo;
-
-        public void SetToolTip(System.Windows.Forms.Control control, string text) => toolTip.SetToolTip(control, text);
 
         internal void Attach(System.Windows.Forms.Control control)
         {
@@ -1568,15 +1565,6 @@ namespace DevExpress.Utils
                     toolTip.SetToolTip(control, args.Info?.SuperTip?.Text ?? args.Info?.Text);
                 }
             };
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                toolTip.Dispose();
-            }
-            base.Dispose(disposing);
         }
     }
 }

@@ -13,6 +13,8 @@ namespace tbnative
         NMT_NeedNotShowBtn = 8,
         CommonDialog = 16,
         NMTMessageBox = 32,
+        MsgBox = NMTMessageBox,
+        OpenWin = NMT_DefaultShow,
         NMTDialog = 64,
     }
 
@@ -22,13 +24,25 @@ namespace tbnative
         Medium = 1,
         NML_Info = 0,
         NMLWarning = 1,
+        Info = NML_Info,
+        Warning = NMLWarning,
         Serious = 2,
         NMLFatal = 3,
     }
 
     public enum NativePlotType
     {
+        NativePlotType_Number,
+        NativePlotType_String,
         INDEX_LINE,
+    }
+
+    /// <summary>公式执行的加载阶段</summary>
+    public enum NativeLoadStatus
+    {
+        LS_Load,
+        LS_Calc,
+        LS_Finish,
     }
 }
 
@@ -65,6 +79,25 @@ namespace tbnative
         otTBBlockIndex,
     }
 
+    public enum NativePrivilegeType
+    {
+        QryQuotations,
+        E_AccessRight_BaoBiao,
+    }
+
+    /// <summary>快照下载进度（0～1）</summary>
+    public class NativeSnapshotProgress
+    {
+        public double progress;
+    }
+
+    /// <summary>历史日期段（yyyyMMdd）</summary>
+    public struct NativeDatePeriod
+    {
+        public int begin;
+        public int end;
+    }
+
     [Flags]
     public enum NativeOptionExportType
     {
@@ -75,25 +108,8 @@ namespace tbnative
 
 namespace tbnative
 {
-    public enum NativeOptionType
-    {
-        NATIVE_OPT_UNKNOWN,
-        NATIVE_OPT_CALL,
-        NATIVE_OPT_PUT,
-        NativeOptionType_OP_CALL = NATIVE_OPT_CALL,
-        NativeOptionType_OP_PUT = NATIVE_OPT_PUT,
-        opTypeCall = NATIVE_OPT_CALL,
-        opTypePut = NATIVE_OPT_PUT,
-    }
-
     public enum NativeRuleVisualType
     {
         RuleFirst,
-    }
-
-    /// <summary>枚举的名称与描述</summary>
-    public static class CNativeEnumConvert
-    {
-        public static string ConvertToName(NativeExchange exch) => exch.ToString();
     }
 }

@@ -38,9 +38,21 @@ namespace tbnative
         public bool isCall;
         public double strike;
         public DateTime expireDate;
-
         /// <summary>期权属性（非期权为 null）</summary>
-        public NativeOptionProperty optionProperty => codeId.category == NativeCategory.OPTIONS ? new NativeOptionProperty { opType = isCall ? NativeOptionType.NATIVE_OPT_CALL : NativeOptionType.NATIVE_OPT_PUT, strikePrice = strike } : null;
+        public NativeOptionProperty optionProperty;
+    }
+
+    public enum NativeOptionType
+    {
+        opTypeUnknown,
+        opTypeCall,
+        opTypePut,
+        callOption = opTypeCall,
+        putOption = opTypePut,
+        NATIVE_OPT_CALL = opTypeCall,
+        NATIVE_OPT_PUT = opTypePut,
+        NativeOptionType_OP_CALL = opTypeCall,
+        NativeOptionType_OP_PUT = opTypePut,
     }
 
     public class NativeOptionProperty
@@ -112,6 +124,7 @@ namespace tbnative
                     p.expireDate = o[3][0] == '+' ? DateTime.Today.AddDays(int.Parse(o[3].Substring(1)))
                         : DateTime.ParseExact(o[3], "yyyy-MM-dd", CultureInfo.InvariantCulture);
                     p.variety = o[0];
+                    p.optionProperty = new NativeOptionProperty { opType = p.isCall ? NativeOptionType.opTypeCall : NativeOptionType.opTypePut, strikePrice = p.strike };
                 }
                 properties.Add(p.codeId.id, p);
                 ticks.Add(p.codeId.id, NewTick(p));
@@ -215,6 +228,61 @@ namespace tbnative
             }
         }
 
+        /// <summary>yyyyMMdd 日期前后移动若干个交易日（跳过周末）</summary>
+        public static int AddTradingDays(int date, int offset)
+        {
+            var d = DateTime.ParseExact(date.ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            var step = Math.Sign(offset);
+            for (int n = Math.Abs(offset); n > 0;)
+            {
+                d = d.AddDays(step);
+                if (d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday)
+                {
+                    n--;
+                }
+            }
+            return int.Parse(d.ToString("yyyyMMdd"));
+        }
+
+        /// <summary>某日收盘价：由合约与日期确定，昨收上下 5% 以内，按最小变动价位取整</summary>
+        private static double DayClose(NativeCodeProperty p, DateTime day)
+        {
+            var seed = (int)((p.codeId.id * 397) ^ day.ToBinary().GetHashCode());
+            var r = new Random(seed).NextDouble() - 0.5;
+            return Math.Max(p.priceTick, Math.Round(p.preClose * (1 + r / 10) / p.priceTick) * p.priceTick);
+        }
+
+        /// <summary>起止日期（yyyyMMdd）之间的历史快照：开盘为前一日收盘，高低为区间内收盘的高低，量为各日之和</summary>
+        public static NativeTickDeepLevel GetHistoryTick(long id, int begin, int end)
+        {
+            var p = GetProperty(id);
+            if (p == null)
+            {
+                return null;
+            }
+            var first = DateTime.ParseExact(begin.ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            var last = DateTime.ParseExact(Math.Max(begin, end).ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
+            var pre = DayClose(p, DateTime.ParseExact(AddTradingDays(begin, -1).ToString(), "yyyyMMdd", CultureInfo.InvariantCulture));
+            var tick = new NativeTickDeepLevel { id = id, preClose = pre, open = pre, high = pre, low = pre, last = pre, time = last.AddHours(15) };
+            for (var d = first; d <= last; d = d.AddDays(1))
+            {
+                if (d.DayOfWeek == DayOfWeek.Saturday || d.DayOfWeek == DayOfWeek.Sunday)
+                {
+                    continue;
+                }
+                var close = DayClose(p, d);
+                var vol = new Random((int)id ^ d.DayOfYear).Next(1000, 100000);
+                tick.last = close;
+                tick.high = Math.Max(tick.high, close);
+                tick.low = Math.Min(tick.low, close);
+                tick.totalVol += vol;
+                tick.turnover += vol * close * p.multiplier;
+            }
+            tick.bid0 = tick.last;
+            tick.ask0 = tick.last + p.priceTick;
+            return tick;
+        }
+
         /// <summary>每个已订阅合约的价格按最小变动价位随机游走一步，并推送变化</summary>
         public static void Step()
         {
@@ -252,5 +320,45 @@ namespace tbnative
                 TicksChanged?.Invoke(changed);
             }
         }
+
+        #region 历史K线
+
+        /// <summary>
+        /// 日线：往日 count-1 根（以合约编号为种子从昨收向前随机游走，同一合约每次相同）加当日一根（当前快照）。
+        /// </summary>
+        public static List<NativeBar> GetHistoryBars(long id, int count)
+        {
+            var p = GetProperty(id);
+            var t = GetTick(id);
+            var bars = new List<NativeBar>();
+            if (p == null || count <= 0)
+            {
+                return bars;
+            }
+            var random = new Random((int)id);
+            var close = p.preClose;
+            for (int i = 1; i < count; i++)
+            {
+                var open = Math.Max(p.priceTick, Math.Round(close * (1 + (random.NextDouble() - 0.5) * 0.03) / p.priceTick) * p.priceTick);
+                var spread = Math.Abs(open - close) + random.Next(0, 5) * p.priceTick;
+                bars.Insert(0, new NativeBar { date = DateTime.Today.AddDays(-i), open = open, close = close, high = Math.Max(open, close) + spread / 2, low = Math.Max(p.priceTick, Math.Min(open, close) - spread / 2), volume = random.Next(1000, 100000) });
+                close = open;
+            }
+            bars.Add(new NativeBar { date = DateTime.Today, open = t.open, high = t.high, low = t.low, close = t.last, volume = t.totalVol });
+            return bars;
+        }
+
+        #endregion
+    }
+
+    /// <summary>一根K线</summary>
+    public class NativeBar
+    {
+        public DateTime date;
+        public double open;
+        public double high;
+        public double low;
+        public double close;
+        public long volume;
     }
 }

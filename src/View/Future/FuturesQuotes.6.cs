@@ -119,7 +119,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 				Caption = "应用模板"
 			};
 
-			foreach (var template in CommonHelper.GetHeaderTemplates(EHeaderTemplateType.Stock))
+			foreach (var template in Setting.HeaderTemplateSettings.GetHeaderTemplates(EHeaderTemplateType.Quote))
 			{
 				var bbiTemplate = new BarCheckItem()
 				{
@@ -218,7 +218,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 		private void SaveCurrHeaderTemplate()
 		{
 			CurrHeaderTemplate.ResetIndex();
-			var templateFilePath = CommonHelper.GetTemplateFilePath(this.CurrHeaderTemplate.TemplateName, EHeaderTemplateType.Stock);
+			var templateFilePath = CommonHelper.GetTemplateFilePath(this.CurrHeaderTemplate.TemplateName, EHeaderTemplateType.Quote);
 			Serializer.XmlSerializerToFile(CurrHeaderTemplate, templateFilePath);
 		}
 

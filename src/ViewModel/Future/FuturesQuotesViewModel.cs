@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Threading;
 using System.Windows.Input;
 using DevExpress.Mvvm;
 using BriviVik.Common;
@@ -13,7 +12,6 @@ using BriviVik.Modules.Model;
 using BriviVik.Modules.Services;
 using BriviVik.Modules.Services.Futures;
 using TBPlus.Modules.Entities.StrategyCreator;
-using TBPlus.Services;
 using DalnoTia.Modules.Quote.Data;
 using DalnoTia.Modules.Quote.Interface;
 using DalnoTia.Modules.Quote.View.Future;
@@ -24,7 +22,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Future
     /// <summary>
     /// 期货行情的视图模型：板块下的三级板块栏、当前三级板块的行（行情源推送时原地刷新）、选中行、排序序号与各菜单命令。
     /// </summary>
-    public class FuturesQuotesViewModel
+    public partial class FuturesQuotesViewModel
     {
         /// <summary>三级板块栏第一项：板块的全部合约</summary>
         public const string AllCategoryText = "全部";
@@ -329,15 +327,6 @@ namespace DalnoTia.Modules.Quote.ViewModel.Future
         }
 
         #endregion
-
-        /// <summary>
-        /// 指标刷新：按板块的指标设置重算该板块合约的指标数据
-        /// </summary>
-        public static void ExecuteHandler(string workspaceName, QuotesType type, CancellationToken token)
-        {
-            token.ThrowIfCancellationRequested();
-            QuoteStrategyDataService.Instance.RefreshData(100, type.FullTitle);
-        }
 
         public void Cleanup()
         {
