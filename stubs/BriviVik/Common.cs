@@ -193,10 +193,18 @@ namespace BriviVik.Common
 
         private static void EnsureTree()
         {
-            if (firstStep != null)
+            lock (children)
             {
-                return;
+                if (firstStep == null)
+                {
+                    BuildTree();
+                }
             }
+        }
+
+        /// <summary>建板块树（在锁内，各线程只建一次）</summary>
+        private static void BuildTree()
+        {
             var list = new List<QuotesType>();
             foreach (var market in marketIds.Select(x => x.Split(':')))
             {

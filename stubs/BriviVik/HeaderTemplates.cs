@@ -24,8 +24,8 @@ namespace BriviVik.Common
         public const string SysOptionHeaderTemplate = "SysOption";
         public const string SysIndexHeaderTemplate = "SysIndex";
 
-        /// <summary>用户的某类表头模板目录（用户数据根下 HeaderTemplates/类型）</summary>
-        public static string GetHeaderTemplateTypePath(EHeaderTemplateType type) => Path.Combine(Base.CommonWorkDatas.Root, "HeaderTemplates", type.ToString());
+        /// <summary>用户的某类表头模板目录（用户数据根下 HeaderTemplates/类型，没有时建出）</summary>
+        public static string GetHeaderTemplateTypePath(EHeaderTemplateType type) => Directory.CreateDirectory(Path.Combine(Base.CommonWorkDatas.Root, "HeaderTemplates", type.ToString())).FullName;
 
         /// <summary>随程序带的某类默认表头模板目录</summary>
         public static string GetDefaultHeaderTemplatePath(EHeaderTemplateType type) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HeaderTemplates", type.ToString());
