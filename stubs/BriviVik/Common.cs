@@ -122,6 +122,9 @@ namespace BriviVik.Common
 
         /// <summary>T 型报价是否加粗</summary>
         public bool FQFontIsBoldT { get; set; }
+
+        /// <summary>自定义板块显示持仓统计列</summary>
+        public bool IsShowPositionSum { get; set; }
     }
 
     public partial class GlSysSettings
@@ -162,7 +165,7 @@ namespace BriviVik.Common
         }
     }
 
-    public static class SystemConfig
+    public static partial class SystemConfig
     {
         /// <summary>用户设置目录（用户数据根下的 Settings）</summary>
         public static string TBUserSettingsFile => Path.Combine(Base.CommonWorkDatas.Root, "Settings");
@@ -174,7 +177,7 @@ namespace BriviVik.Common
     /// <summary>
     /// 行情源的板块树：一级为市场，二级为交易所，三级为品种（期权为标的，股票、指数为分类）。
     /// </summary>
-    public static class QuotesTypeHelper
+    public static partial class QuotesTypeHelper
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
@@ -190,10 +193,18 @@ namespace BriviVik.Common
 
         private static void EnsureTree()
         {
-            if (firstStep != null)
+            lock (children)
             {
-                return;
+                if (firstStep == null)
+                {
+                    BuildTree();
+                }
             }
+        }
+
+        /// <summary>建板块树（在锁内，各线程只建一次）</summary>
+        private static void BuildTree()
+        {
             var list = new List<QuotesType>();
             foreach (var market in marketIds.Select(x => x.Split(':')))
             {
@@ -420,7 +431,7 @@ namespace BriviVik.Common
             }
         }
 
-        public static string GetFontSizeText(Enum size)
+        public static string GetFontSizeText(System.Enum size)
         {
             var names = new[] { "特大", "大", "中", "小", "特小" };
             var i = Convert.ToInt32(size);
@@ -449,7 +460,7 @@ namespace BriviVik.Common
 
 namespace BriviVik.Common.CustomQuote
 {
-    public static class CustomQuoteHelper
+    public static partial class CustomQuoteHelper
     {
         /// <summary>把合约加进自定义板块（已有的不重复加）</summary>
         public static void AddToCustomQuoteGroupEx(string customQuotesID, List<NativeCodeID> codeIds, bool x3, bool x4, NativeCodeID x5)

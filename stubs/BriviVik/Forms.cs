@@ -29,7 +29,7 @@ namespace BriviVik.Common
     }
 
     /// <summary>宿主认得的模块（每次取一个新项）</summary>
-    public static class ModuleItemConstant
+    public static partial class ModuleItemConstant
     {
         public static ModuleItem OptionQuotes => new ModuleItem("OptionQuotes", "期权T型报价");
 
@@ -47,7 +47,7 @@ namespace BriviVik.Common
     }
 
     /// <summary>宿主的提示文字与图片（空白占位）</summary>
-    public static class Resources
+    public static partial class Resources
     {
         private static Bitmap Blank => new Bitmap(16, 16);
 
@@ -85,6 +85,20 @@ namespace BriviVik.Common.Theme
         FrontSubColor,
         LineColor,
         rfTextPrice,
+        c5,
+        c8,
+        c10,
+        c11,
+        c12,
+        c15,
+        c17,
+        gridRowColorOdd,
+        gridRowForeColor,
+        gridHeaderColor,
+        gridHeaderBackColor,
+        gridRowColorFocused,
+        SelectedForeColor,
+        NormalForeColor,
         TextBase,
         Text01,
         Text02,
@@ -115,7 +129,7 @@ namespace BriviVik.Modules.Common.Forms
     }
 
     /// <summary>主题颜色：深色主题为黑底，浅色主题为白底</summary>
-    public static class ThemeColors
+    public static partial class ThemeColors
     {
         private static ThemeType Theme = ThemeType.Black;
 
@@ -157,6 +171,20 @@ namespace BriviVik.Modules.Common.Forms
                     return ColorDefaultLineQuote;
                 case EElementColor.LineColor:
                     return ColorSelectedRowQuote;
+                case EElementColor.gridRowColorOdd:
+                    return ColorDefaultBgQuote;
+                case EElementColor.gridHeaderBackColor:
+                    return IsLight ? Color.FromArgb(235, 235, 235) : Color.FromArgb(40, 40, 40);
+                case EElementColor.gridRowColorFocused:
+                    return ColorSelectedRowQuote;
+                case EElementColor.c8:
+                    return Color.Gold;
+                case EElementColor.c11:
+                    return Color.FromArgb(255, 60, 60);
+                case EElementColor.c12:
+                    return Color.FromArgb(0, 200, 0);
+                case EElementColor.c17:
+                    return Color.Gray;
                 case EElementColor.PriceUp:
                     return Color.FromArgb(230, 0, 0);
                 case EElementColor.PriceDown:
@@ -260,7 +288,7 @@ namespace BriviVik.Modules.Common
 
         public string LayoutFile { get; set; }
 
-        public string Extra { get; set; }
+        public object Extra { get; set; }
 
         public bool IsIgnoreLayout { get; set; }
 
@@ -278,7 +306,7 @@ namespace BriviVik.Modules.Common
     }
 
     /// <summary>DevExpress 表格的常用操作：初始化、右键菜单项、布局保存与恢复</summary>
-    public static class DevWfHelper
+    public static partial class DevWfHelper
     {
         private static GridView View(GridControl grid) => grid.MainView;
 
@@ -419,7 +447,7 @@ namespace BriviVik.Modules.Entities
 namespace BriviVik.Modules.Common.Forms
 {
     /// <summary>行情订阅：每个订阅者一组合约，行情源推送所有订阅者的合约</summary>
-    public static class SubscribeHelper
+    public static partial class SubscribeHelper
     {
         private static readonly Dictionary<int, List<long>> subscribers = new Dictionary<int, List<long>>();
 

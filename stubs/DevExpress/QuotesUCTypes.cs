@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace DevExpress.Utils
 {
     /// <summary>控件的悬停提示</summary>
-    public class ToolTipController : Component
+    public partial class ToolTipController : Component
     {
         private readonly ToolTip toolTip = new ToolTip();
 

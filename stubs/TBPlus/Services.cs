@@ -134,6 +134,25 @@ namespace TBPlus.Services
 
         public void RefreshData(int progress, string note) => IndexDataChanged?.Invoke(this, new ProgressChangedEventArgs(progress, note));
 
+        private readonly Dictionary<string, double> indexValues = new Dictionary<string, double>();
+
+        /// <summary>合约的指标值（按指标名；未算过为 0）</summary>
+        public double GetQuoteIndexStrategyData(long codeId, string indexName)
+        {
+            lock (indexValues)
+            {
+                return indexValues.TryGetValue(codeId + "|" + indexName, out var v) ? v : 0;
+            }
+        }
+
+        public void SetQuoteIndexStrategyData(long codeId, string indexName, double value)
+        {
+            lock (indexValues)
+            {
+                indexValues[codeId + "|" + indexName] = value;
+            }
+        }
+
         public void RefreshReportData(int progress, string note) => ReportDataChanged?.Invoke(this, new ProgressChangedEventArgs(progress, note));
     }
 }

@@ -49,6 +49,10 @@ namespace tbnative
         opTypePut,
         callOption = opTypeCall,
         putOption = opTypePut,
+        NATIVE_OPT_CALL = opTypeCall,
+        NATIVE_OPT_PUT = opTypePut,
+        NativeOptionType_OP_CALL = opTypeCall,
+        NativeOptionType_OP_PUT = opTypePut,
     }
 
     public class NativeOptionProperty
@@ -190,6 +194,18 @@ namespace tbnative
                 ask0 = t.ask0, bid0 = t.bid0, askVol0 = t.askVol0, bidVol0 = t.bidVol0, totalVol = t.totalVol,
                 tickVol = t.tickVol, openInt = t.openInt, preOpenInt = t.preOpenInt, turnover = t.turnover, time = t.time,
             };
+        }
+
+        /// <summary>订阅着的合约</summary>
+        public static List<long> SubscribedIds
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return subscribed.ToList();
+                }
+            }
         }
 
         public static void Subscribe(IEnumerable<long> ids)

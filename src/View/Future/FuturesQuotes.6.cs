@@ -119,7 +119,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 				Caption = "应用模板"
 			};
 
-			foreach (var template in CommonHelper.GetHeaderTemplates(EHeaderTemplateType.Stock))
+			foreach (var template in Setting.HeaderTemplateSettings.GetHeaderTemplates(EHeaderTemplateType.Quote))
 			{
 				var bbiTemplate = new BarCheckItem()
 				{
@@ -218,8 +218,8 @@ namespace DalnoTia.Modules.Quote.View.Future
 		private void SaveCurrHeaderTemplate()
 		{
 			CurrHeaderTemplate.ResetIndex();
-			var templateFilePath = CommonHelper.GetTemplateFilePath(this.CurrHeaderTemplate.TemplateName, EHeaderTemplateType.Stock);
-			TBUtils.Common.Serializer.XmlSerializerToFile(CurrHeaderTemplate, templateFilePath);
+			var templateFilePath = CommonHelper.GetTemplateFilePath(this.CurrHeaderTemplate.TemplateName, EHeaderTemplateType.Quote);
+			Serializer.XmlSerializerToFile(CurrHeaderTemplate, templateFilePath);
 		}
 
 		/// <summary>
@@ -347,7 +347,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 		{
 			var list = new List<string[]>();
 
-			var quotesIndexSet = CommonHelper.LoadQuotesIndexSetting(this.WorkspaceName, this.ViewModel.ThirdQuotesType);
+			var quotesIndexSet = QuoteFormulaIndexSettingViewModel.LoadQuotesIndexSetting(this.WorkspaceName, this.ViewModel.ThirdQuotesType);
 			if (quotesIndexSet == null)
 			{
 				return list;
