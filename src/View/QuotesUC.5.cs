@@ -625,7 +625,7 @@ namespace DalnoTia.Modules.Quote.View
 
         private void LoadFontSizeListCore(ToolStripMenuItem bbiMenuFontSize)
         {
-            var bciFontBold = DevWfHelper.CreateBarCheckMenuItem("加粗", (ViewModel != null && (ViewModel.IsFontBold)));
+            var bciFontBold = ControlHelper.CreateMenuItem("加粗", isChecked: (ViewModel != null && (ViewModel.IsFontBold)));
             bciFontBold.Click += (o, e) =>
             {
                 // The check state is flipped here by hand and then passed on as the new bold
@@ -644,8 +644,8 @@ namespace DalnoTia.Modules.Quote.View
            
             foreach (var item in types)
             {
-                var bciFontSize = DevWfHelper.CreateBarCheckMenuItem(CommonHelper.GetFontSizeText((TBFontSize)item),
-                    (ViewModel != null && (ViewModel.SelectedsizeType == (TBFontSize)item)), item, 4);
+                var bciFontSize = ControlHelper.CreateMenuItem(CommonHelper.GetFontSizeText((TBFontSize)item),
+                    isChecked: (ViewModel != null && (ViewModel.SelectedsizeType == (TBFontSize)item)), tag: item);
                 bciFontSize.Click += (o, e) =>
                 {
                     {

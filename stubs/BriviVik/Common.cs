@@ -140,6 +140,9 @@ namespace BriviVik.Common
 
         /// <summary>T 型报价是否加粗</summary>
         public bool FQFontIsBoldT { get; set; }
+
+        /// <summary>自定义板块显示持仓统计列</summary>
+        public bool IsShowPositionSum { get; set; }
     }
 
     public partial class GlSysSettings
@@ -180,7 +183,7 @@ namespace BriviVik.Common
         }
     }
 
-    public static class SystemConfig
+    public static partial class SystemConfig
     {
         /// <summary>用户设置目录（用户数据根下的 Settings）</summary>
         public static string TBUserSettingsFile => Path.Combine(Base.CommonWorkDatas.Root, "Settings");
@@ -192,7 +195,7 @@ namespace BriviVik.Common
     /// <summary>
     /// 行情源的板块树：一级为市场，二级为交易所，三级为品种（期权为标的，股票、指数为分类）。
     /// </summary>
-    public static class QuotesTypeHelper
+    public static partial class QuotesTypeHelper
     {
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
@@ -236,10 +239,18 @@ namespace BriviVik.Common
 
         private static void EnsureTree()
         {
-            if (firstStep != null)
+            lock (children)
             {
-                return;
+                if (firstStep == null)
+                {
+                    BuildTree();
+                }
             }
+        }
+
+        /// <summary>建板块树（在锁内，各线程只建一次）</summary>
+        private static void BuildTree()
+        {
             var list = new List<QuotesType>();
             foreach (var market in marketIds.Select(x => x.Split(':')))
             {
@@ -347,12 +358,6 @@ namespace BriviVik.Common
             IEnumerable<QuotesType> Tree(QuotesType t) => new[] { t }.Concat(GetChildQuotesTypes(t).SelectMany(Tree));
             var all = GetAllFirstStepQuoteTypes().Concat(new[] { CustomRootType }).SelectMany(Tree).ToList();
             return quotesTypes.Select(t => all.FirstOrDefault(x => x.Equals(t))).Where(x => x != null).ToList();
-        }
-
-        /// <summary>板块标题：自定义板块为其名称</summary>
-        public static string GetQuotesTitle(QuotesType quotesType, string customQuoteID)
-        {
-            return customQuoteID != null && SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuoteID, out var item) ? item.Title : quotesType?.TitleWithParent;
         }
 
         /// <summary>板块内的合约（自定义分组为其各板块的合约）</summary>
@@ -548,7 +553,7 @@ namespace BriviVik.Common
             }
         }
 
-        public static string GetFontSizeText(Enum size)
+        public static string GetFontSizeText(System.Enum size)
         {
             var names = new[] { "特大", "大", "中", "小", "特小" };
             var i = Convert.ToInt32(size);
@@ -577,7 +582,7 @@ namespace BriviVik.Common
 
 namespace BriviVik.Common.CustomQuote
 {
-    public static class CustomQuoteHelper
+    public static partial class CustomQuoteHelper
     {
         /// <summary>“添加到自定义板块”的子菜单：每个分组下列出其板块，点选时交给 onClick</summary>
         public static void LoadCustomQuoteMenuItem(System.Windows.Forms.ToolStripMenuItem menu, Action<CustomQuoteItem> onClick, object x3)
@@ -621,8 +626,7 @@ namespace BriviVik.Common.CustomQuote
         /// <summary>菜单中的自定义板块分组（不含 ignoreIDs 的板块；空分组不列）</summary>
         public static List<CustomQuoteGroup> GetMenuCustomQuoteGroupList(List<string> ignoreIDs)
         {
-            return SysGlobals.CustomQuoteList.Select(g => new CustomQuoteGroup(g.Name) { CustomQuoteItems = g.CustomQuoteItems.Where(x => !ignoreIDs.Contains(x.ID)).ToList() })
-                .Where(g => g.CustomQuoteItems.Count > 0).ToList();
+            return CommonHelper.GetMenuCustomQuoteGroupList(ignoreIDs);
         }
 
         public static void ForceSaveCustomQuote() => SysGlobals.CustomQuoteList.Save();

@@ -29,7 +29,7 @@ namespace BriviVik.Common
     }
 
     /// <summary>宿主认得的模块（每次取一个新项）</summary>
-    public static class ModuleItemConstant
+    public static partial class ModuleItemConstant
     {
         public static ModuleItem OptionQuotes => new ModuleItem("OptionQuotes", "期权T型报价");
 
@@ -47,7 +47,7 @@ namespace BriviVik.Common
     }
 
     /// <summary>宿主的提示文字与图片（空白占位）</summary>
-    public static class Resources
+    public static partial class Resources
     {
         private static Bitmap Blank => new Bitmap(16, 16);
 
@@ -86,6 +86,20 @@ namespace BriviVik.Common.Theme
         FrontSubColor,
         LineColor,
         rfTextPrice,
+        c5,
+        c8,
+        c10,
+        c11,
+        c12,
+        c15,
+        c17,
+        gridRowColorOdd,
+        gridRowForeColor,
+        gridHeaderColor,
+        gridHeaderBackColor,
+        gridRowColorFocused,
+        SelectedForeColor,
+        NormalForeColor,
         TextBase,
         Text01,
         Text02,
@@ -116,7 +130,7 @@ namespace BriviVik.Modules.Common.Forms
     }
 
     /// <summary>主题颜色：深色主题为黑底，浅色主题为白底</summary>
-    public static class ThemeColors
+    public static partial class ThemeColors
     {
         private static ThemeType Theme = ThemeType.Black;
 
@@ -158,6 +172,20 @@ namespace BriviVik.Modules.Common.Forms
                     return ColorDefaultLineQuote;
                 case EElementColor.LineColor:
                     return ColorSelectedRowQuote;
+                case EElementColor.gridRowColorOdd:
+                    return ColorDefaultBgQuote;
+                case EElementColor.gridHeaderBackColor:
+                    return IsLight ? Color.FromArgb(235, 235, 235) : Color.FromArgb(40, 40, 40);
+                case EElementColor.gridRowColorFocused:
+                    return ColorSelectedRowQuote;
+                case EElementColor.c8:
+                    return Color.Gold;
+                case EElementColor.c11:
+                    return Color.FromArgb(255, 60, 60);
+                case EElementColor.c12:
+                    return Color.FromArgb(0, 200, 0);
+                case EElementColor.c17:
+                    return Color.Gray;
                 case EElementColor.PriceUp:
                     return Color.FromArgb(230, 0, 0);
                 case EElementColor.PriceDown:
@@ -267,7 +295,7 @@ namespace BriviVik.Modules.Common
 
         public string LayoutFile { get; set; }
 
-        public string Extra { get; set; }
+        public object Extra { get; set; }
 
         public bool IsIgnoreLayout { get; set; }
 
@@ -285,15 +313,9 @@ namespace BriviVik.Modules.Common
     }
 
     /// <summary>DevExpress 表格的常用操作：初始化、右键菜单项、布局保存与恢复</summary>
-    public static class DevWfHelper
+    public static partial class DevWfHelper
     {
         private static GridView View(GridControl grid) => grid.MainView;
-
-        /// <summary>可勾选的菜单项</summary>
-        public static ToolStripMenuItem CreateBarCheckMenuItem(string caption, bool isChecked, object tag = null, int groupIndex = 0)
-        {
-            return new ToolStripMenuItem(caption) { Checked = isChecked, Tag = tag };
-        }
 
         public static void InitGridControl(GridControl grid, bool useLayout = false, string layoutFile = "", string extra = "", bool x5 = false, bool x6 = false, BarManager barManager = null, Action restoreTheme = null)
         {
@@ -432,7 +454,7 @@ namespace BriviVik.Modules.Entities
 namespace BriviVik.Modules.Common.Forms
 {
     /// <summary>行情订阅：每个订阅者一组合约，行情源推送所有订阅者的合约</summary>
-    public static class SubscribeHelper
+    public static partial class SubscribeHelper
     {
         private static readonly Dictionary<int, List<long>> subscribers = new Dictionary<int, List<long>>();
 

@@ -54,11 +54,11 @@ namespace BriviVik.Common.Interface
         public FormStartPosition StartPosition { get; set; } = FormStartPosition.CenterParent;
     }
 
-    public interface IModuleService
+    public partial interface IModuleService
     {
         DialogResult DialogUserControl(Control control, FormOptions options);
 
-        void ShowUserControl(Control control, FormOptions options);
+        Form ShowUserControl(Control control, FormOptions options);
 
         void ShowCompositionCalcForm(Control owner, List<NativeCodeID> codeIds);
 
@@ -66,35 +66,16 @@ namespace BriviVik.Common.Interface
 
         DialogResult ShowContractTree(Control owner, ref List<NativeCodeID> codeIds);
 
-        void ShowDocument(Control content, string title, object viewModel, BriviVik.Modules.Model.ModuleItem moduleItem);
-
-        void SaveWorkspace(Form form, bool x2);
-
         List<T> GetModuleList<T>(string workspaceName) where T : Control;
 
         TBPlus.Services.Model.Authen.PrivilegeQryResult QryPermissionAndPrompt(NativePrivilegeType type);
 
-        void ShowQuotesMarks(List<long> codeIds);
-
         void ShowQuotesMarksClear(List<long> codeIds);
-
-        void ShowCalculator(Control owner, NativeCodeID codeId);
-
-        void ShowAccountPosition(List<NativeCodeID> codeIds);
 
         void ShowPlaceOrder(Form owner, NativeCodeID codeId, bool x3);
 
-        void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId);
-
-        void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId);
-
         void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> codeIds, List<TBUtils.Common.NativeTradeAccountID> accounts, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item, bool x5);
 
-        void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds);
-
-        void ShowMultiKLine(BriviVik.Modules.Model.ModuleItem moduleItem, IControlFactory factory, int count, int startIndex, int pageMax);
-
-        void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
 
         void ShowKChartUserControl(TBPlus.Modules.Entities.TradeUnit.TradeUnitModel unit, TBPlus.Modules.Entities.TradeUnit.eTradeQuoteType quoteType);
 
@@ -121,11 +102,9 @@ namespace BriviVik.Common.Interface
 namespace BriviVik.Common
 {
     /// <summary>宿主主窗口：每页一个标签</summary>
-    public class CMainForm : Form
+    public partial class CMainForm : Form
     {
         private readonly TabControl pages = new TabControl { Dock = DockStyle.Fill };
-
-        private Form waitForm;
 
         public CMainForm()
         {
@@ -236,17 +215,6 @@ namespace BriviVik.Common
             }
         }
 
-        public void ShowWaitForm(bool x1)
-        {
-            waitForm = new Form { Text = "请稍候", Size = new Size(240, 80), StartPosition = FormStartPosition.CenterParent, ControlBox = false, ShowInTaskbar = false };
-            waitForm.Show(this);
-        }
-
-        public void CloseWaitForm(bool x1)
-        {
-            waitForm?.Close();
-            waitForm = null;
-        }
 
         /// <summary>加一页（或切到已有的同名页）</summary>
         public void OpenPage(Control control, string title)
@@ -267,11 +235,9 @@ namespace BriviVik.Common
         }
     }
 
-    public static class AppHelper
+    public static partial class AppHelper
     {
         public static CMainForm CMainForm { get; set; }
-
-        public static Form MainForm => CMainForm;
 
         /// <summary>本终端是否为 TBSmart 版（账户设置的 Edition）</summary>
         public static bool IsTBSmart => TBPlus.Services.Authen.AuthenService.Instance.Edition == "TBSmart";
@@ -292,7 +258,7 @@ namespace BriviVik.Common
 
     /// <summary>打开控件的窗口与对话框</summary>
     [Export(typeof(IModuleService))]
-    public class ModuleService : IModuleService
+    public partial class ModuleService : IModuleService
     {
         /// <summary>测试设置：代替用户关闭对话框，返回对话框结果</summary>
         public static Func<Form, DialogResult> DialogHandler;
@@ -389,11 +355,6 @@ namespace BriviVik.Common
             return form;
         }
 
-        public void ShowDocument(Control content, string title, object viewModel, BriviVik.Modules.Model.ModuleItem moduleItem)
-        {
-            AppHelper.CMainForm.OpenPage(content, moduleItem?.ModuleTitle ?? title);
-        }
-
         public void SaveWorkspace(Form form, bool x2) => AppHelper.CMainForm?.SaveWorkspace(form, x2);
 
         public List<T> GetModuleList<T>(string workspaceName) where T : Control => AppHelper.CMainForm?.PageControls.OfType<T>().ToList() ?? new List<T>();
@@ -430,59 +391,11 @@ namespace BriviVik.Common
             codeIds.ForEach(id => Enumerable.Range(1, 10).ToList().ForEach(i => TBControls.Core.CodeCommentManager.SetMark(id, i, string.Empty)));
         }
 
-        /// <summary>宿主的交易与分析窗口：列出所开的合约及其最新价</summary>
-        private void ShowHostWindow(IWin32Window owner, string title, IEnumerable<NativeCodeID> codeIds)
-        {
-            var list = new ListView { View = System.Windows.Forms.View.Details, FullRowSelect = true, Name = "codes" };
-            list.Columns.Add("代码", 90);
-            list.Columns.Add("名称", 120);
-            list.Columns.Add("最新价", 90);
-            foreach (var c in codeIds ?? Enumerable.Empty<NativeCodeID>())
-            {
-                var tick = NativeQuoteSource.GetTick(c.id);
-                list.Items.Add(new ListViewItem(new[] { c.code, NativeQuoteSource.GetProperty(c.id)?.symbolName, tick?.last.ToString() }));
-            }
-            var form = CreateForm(list, new FormOptions(title) { FormSize = new Size(340, 240) });
-            form.Show(owner);
-        }
-
-        public void ShowCalculator(Control owner, NativeCodeID codeId) => ShowHostWindow(owner?.FindForm(), "头寸计算器", new[] { codeId });
-
-        public void ShowAccountPosition(List<NativeCodeID> codeIds) => ShowHostWindow(AppHelper.MainForm, "持仓", codeIds);
-
-        public void ShowPlaceOrder(Form owner, NativeCodeID codeId, bool x3) => ShowHostWindow(owner, "下单", new[] { codeId });
-
-        public void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId) => ShowHostWindow(owner, "普通下单", new[] { codeId });
-
-        public void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId) => ShowHostWindow(owner, "调仓下单", new[] { codeId });
+        public void ShowPlaceOrder(Form owner, NativeCodeID codeId, bool x3) => ShowPlaceOrder(owner, codeId);
 
         public void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> codeIds, List<TBUtils.Common.NativeTradeAccountID> accounts, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item, bool x5)
         {
-            ShowHostWindow(owner?.FindForm(), "模式运行 - " + item?.StrategyName, codeIds);
-        }
-
-        public void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds) => ShowHostWindow(owner?.FindForm(), "批量下单", codeIds);
-
-        /// <summary>多K线：从 startIndex 起 pageMax 个图排成网格</summary>
-        public void ShowMultiKLine(BriviVik.Modules.Model.ModuleItem moduleItem, IControlFactory factory, int count, int startIndex, int pageMax)
-        {
-            var columns = (int)Math.Ceiling(Math.Sqrt(pageMax));
-            var grid = new TableLayoutPanel { ColumnCount = columns, RowCount = (pageMax + columns - 1) / columns };
-            for (int i = 0; i < pageMax; i++)
-            {
-                var chart = factory.Create(startIndex + i);
-                chart.Dock = DockStyle.Fill;
-                grid.Controls.Add(chart);
-            }
-            for (int i = 0; i < grid.ColumnCount; i++)
-            {
-                grid.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / grid.ColumnCount));
-            }
-            for (int i = 0; i < grid.RowCount; i++)
-            {
-                grid.RowStyles.Add(new RowStyle(SizeType.Percent, 100f / grid.RowCount));
-            }
-            ShowUserControl(grid, new FormOptions($"{moduleItem?.ModuleTitle}（{pageMax}/{count}）") { FormSize = new Size(1000, 700), Owner = AppHelper.MainForm });
+            ShowModePlaceOrderWindow(owner, codeIds, accounts, item);
         }
 
         /// <summary>K线页：交易单元的选中合约在宿主主窗口开一页 K 线图</summary>
@@ -509,10 +422,17 @@ namespace BriviVik.Common
         }
 
 
-        public void ShowUserControl(Control control, FormOptions options)
+        /// <summary>在窗口里打开控件（ShowDialog 时模态；DialogHandler 设置时由它关闭对话框），返回窗口</summary>
+        public Form ShowUserControl(Control control, FormOptions options)
         {
             var form = CreateForm(control, options);
-            if (options.ShowDialog)
+            if (options.ShowDialog && DialogHandler != null)
+            {
+                form.Show();
+                form.DialogResult = DialogHandler(form);
+                form.Hide();
+            }
+            else if (options.ShowDialog)
             {
                 form.ShowDialog(options.Owner);
             }
@@ -520,6 +440,7 @@ namespace BriviVik.Common
             {
                 form.Show(options.Owner);
             }
+            return form;
         }
     }
 }
@@ -572,7 +493,7 @@ namespace BriviVik.Modules.Model
 
         public string ModuleTitle { get; set; }
 
-        public string Parameters { get; set; }
+        public object Parameters { get; set; }
 
         public string SettingsXml { get; set; }
 
@@ -911,13 +832,3 @@ namespace BriviVik.Services.Authen
     }
 }
 
-namespace TBUtils.Common
-{
-    /// <summary>宿主消息的令牌</summary>
-    public static class MessageIDs
-    {
-        public const string AddModulePane = "AddModulePane";
-
-        public const string RefreshCustomQuote = "RefreshCustomQuote";
-    }
-}

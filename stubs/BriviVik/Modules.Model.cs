@@ -19,6 +19,15 @@ namespace BriviVik.Modules.Model
         Trend,
         Division,
         CustomConfig,
+        EQuotesType_Future,
+        EQuotesType_Option,
+        EQuotesType_CategoryNotStock,
+        EQuotesType_CategoryStock,
+        ChinaFuturesOption,
+        CommodityOptions,
+        FrequencyCustomField,
+        CustomCalculationField,
+        CustomFieldWithoutHistory,
     }
 
     /// <summary>字号：x0 最大，x4 最小</summary>

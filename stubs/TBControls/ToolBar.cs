@@ -11,9 +11,9 @@ namespace TBControls
 {
     public static class ControlHelper
     {
-        public static ToolStripMenuItem CreateMenuItem(string text, string shortcut = null, string toolTip = null, bool isChecked = false)
+        public static ToolStripMenuItem CreateMenuItem(string text, string shortcut = null, string toolTip = null, bool isChecked = false, object tag = null)
         {
-            var item = new ToolStripMenuItem(text) { ShortcutKeyDisplayString = shortcut, ToolTipText = toolTip, Checked = isChecked };
+            var item = new ToolStripMenuItem(text) { ShortcutKeyDisplayString = shortcut, ToolTipText = toolTip, Checked = isChecked, Tag = tag };
             return item;
         }
 

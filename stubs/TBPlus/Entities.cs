@@ -224,36 +224,25 @@ namespace TBPlus.Modules.Interfaces.Insert
 
 namespace TBPlus.Modules.Interfaces.StrategyCreator
 {
-    /// <summary>模式的信号显示类别</summary>
-    public enum NativeRuleVisualType
-    {
-        RuleFirst,
-        NB_AND_PB,
-    }
-
     public enum NativeRuleStyleType
     {
         NB_RULE_ALL_TYPE,
     }
 }
 
-namespace BriviVik.Services
+namespace TBPlus.Modules.Interfaces.StrategyCreator
 {
     using System.ComponentModel.Composition;
     using System.Linq;
     using tbnative;
     using TBPlus.Modules.Entities.StrategyCreator;
-    using TBPlus.Modules.Interfaces.StrategyCreator;
-
-    public interface IPatternCreatorService
-    {
-        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6);
-    }
 
     /// <summary>模式：公式表中输出文字信号的公式</summary>
     [Export(typeof(IPatternCreatorService))]
     public class PatternCreatorService : IPatternCreatorService
     {
+        public List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, bool x4, bool x5, bool x6, bool x7) => GetPatternItems(x1, x2, visualType, NativeRuleStyleType.NB_RULE_ALL_TYPE, x5, x6);
+
         public List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6)
         {
             return CNativeStrategy.All().Where(x => x.GetPlotInfo().Any(p => p.ePlotType == NativePlotType.NativePlotType_String))

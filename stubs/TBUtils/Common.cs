@@ -60,6 +60,8 @@ namespace TBUtils.Common
 
         public static Size DpiSize(int width, int height) => new Size((int)Math.Round(width * scale), DpiH(height));
 
+        public static Size DpiSize(double width, double height) => new Size((int)Math.Round(width * scale), (int)Math.Round(height * scale));
+
         public static Rectangle DpiRect(int x, int y, int width, int height) => new Rectangle((int)Math.Round(x * scale), DpiH(y), (int)Math.Round(width * scale), DpiH(height));
     }
 
@@ -72,8 +74,7 @@ namespace TBUtils.Common
 
 namespace TBUtils.Common
 {
-
-    public static class FileHelper
+    public static partial class FileHelper
     {
         public static void DeleteFile(string fileName)
         {

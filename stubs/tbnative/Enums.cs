@@ -7,6 +7,7 @@ namespace tbnative
     public enum ENotifyMsgType
     {
         MsgType_ERROR = 1,
+        ErrorMsg = 1,
         NMT_DefaultShow = 2,
         NMT_DefaultBtnStyle = 4,
         NMT_NeedNotShowBtn = 8,
@@ -20,6 +21,7 @@ namespace tbnative
     public enum ENotifyMsgLevel
     {
         MsgLevel_Normal = 0,
+        Medium = 1,
         NML_Info = 0,
         NMLWarning = 1,
         Info = NML_Info,
@@ -101,5 +103,14 @@ namespace tbnative
     {
         None = 0,
         CodeInvisibleSec = 1,
+    }
+}
+
+namespace tbnative
+{
+    public enum NativeRuleVisualType
+    {
+        RuleFirst,
+        NB_AND_PB,
     }
 }

@@ -13,6 +13,7 @@ using DalnoTia.Modules.Quote.View.Group;
 using DalnoTia.Modules.Quote.View.Option;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using tbnative;
 using Xunit;

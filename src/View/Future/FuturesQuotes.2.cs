@@ -38,7 +38,6 @@ using BriviVik.Private.Security;
 
 using DalnoTia.Modules.EasyOption.ViewModel;
 using DalnoTia.Modules.Quote.Common;
-using DalnoTia.Modules.Quote.Enum;
 using DalnoTia.Modules.Quote.Interface;
 using DalnoTia.Modules.Quote.Model;
 using DalnoTia.Modules.Quote.View.FFTransaction.View;
@@ -421,7 +420,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                 }
                 var column = CreateGridColumn(headerItem.HeaderCaption, headerItem.FieldName, headerItem.HeaderName,
                     i, DevWfHelper.ConvertHAligment(headerItem.HeaderHAlign), DevWfHelper.ConvertFixedStyle(headerItem.FixedStyle),
-                    headerItem.IsVisible, headerItem.MaxWidth, headerItem.HeaderWidth, headerItem.AllowFilter);
+                    headerItem.IsVisible, headerItem.MaxWidth, headerItem.Width, headerItem.AllowFilter);
                 tmpColumns[i] = column;
             }
             // The new columns are built first and swapped in with a single Clear and AddRange, so

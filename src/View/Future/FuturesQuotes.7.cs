@@ -356,7 +356,7 @@ namespace DalnoTia.Modules.Quote.View.Future
             // The default templates are copied into the user template folder before reading, so
             // the list always contains the defaults.
             FileHelper.DirectoryCopy(SystemConfig.GetDefaultHeaderTemplatePath(EHeaderTemplateType.Quote), SystemConfig.GetHeaderTemplateTypePath(EHeaderTemplateType.Quote));
-            var settingDefault = CommonHelper.GetHeaderTemplates(EHeaderTemplateType.Quote);
+            var settingDefault = HeaderTemplateSettings.GetHeaderTemplates(EHeaderTemplateType.Quote);
             lsResult.AddRange(settingDefault);
             return lsResult;
         }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using DalnoTia.Modules.Quote.Enums;
 using DalnoTia.Modules.Quote.Services;
 using DalnoTia.Modules.Quote.ViewModel.SubItems;
 using TBControls.TableControl.Element;
@@ -30,31 +31,52 @@ namespace BriviVik.Modules.Common.Model
             SortOrder = sortOrder;
         }
 
-        public string HeaderCaption { get; }
+        public HeaderItemModel()
+        {
+        }
 
-        public string FieldName { get; }
+        /// <summary>
+        /// 期货报价（FuturesQuotes）的列：标题、字段、列名、位置、对齐、固定、可见与最大宽度
+        /// </summary>
+        public HeaderItemModel(string headerCaption, string fieldName, string headerName, int index, EHeaderHorzAlignment headerHAlign, EFixedStyle fixedStyle, bool isVisible, int maxWidth)
+        {
+            HeaderCaption = headerCaption;
+            FieldName = fieldName;
+            HeaderName = headerName;
+            Index = index;
+            HeaderHAlign = (HorzAlignment)(int)headerHAlign;
+            FixedStyle = fixedStyle;
+            IsVisible = isVisible;
+            MaxWidth = maxWidth;
+        }
 
-        public ColumnSource Source { get; }
+        public string HeaderCaption { get; set; }
 
-        public string HeaderName { get; }
+        public string FieldName { get; set; }
+
+        public ColumnSource Source { get; set; }
+
+        public string HeaderName { get; set; }
 
         public int Index { get; set; }
 
         public HorzAlignment HeaderHAlign { get; set; }
 
-        public EFixedStyle FixedStyle { get; }
+        public EFixedStyle FixedStyle { get; set; }
 
-        public bool IsVisible { get; }
+        public bool IsVisible { get; set; }
 
-        public int MaxWidth { get; }
+        public int MaxWidth { get; set; }
 
-        public int Width { get; }
+        public int Width { get; set; }
 
-        public bool AllowBestFit { get; }
+        public bool AllowBestFit { get; set; }
 
-        public bool AllowFilter { get; }
+        public bool AllowFilter { get; set; }
 
-        public SortOrder SortOrder { get; }
+        public SortOrder SortOrder { get; set; }
+
+        public HeaderItemModel Clone() => (HeaderItemModel)MemberwiseClone();
     }
 
     /// <summary>
@@ -67,5 +89,33 @@ namespace BriviVik.Modules.Common.Model
         public bool IsSystem { get; set; }
 
         public List<HeaderItemModel> HeaderItems { get; set; } = new List<HeaderItemModel>();
+
+        /// <summary>显示的标题（空时为模板名）</summary>
+        public string TemplateTitle
+        {
+            get => string.IsNullOrEmpty(templateTitle) ? TemplateName : templateTitle;
+            set => templateTitle = value;
+        }
+
+        private string templateTitle;
+
+        public bool IsDefault { get; set; }
+
+        /// <summary>按列顺序重编 Index</summary>
+        public void ResetIndex()
+        {
+            for (var i = 0; i < HeaderItems.Count; i++)
+            {
+                HeaderItems[i].Index = i;
+            }
+        }
+
+        /// <summary>深复制（各列也复制）</summary>
+        public object Clone()
+        {
+            var copy = (HeaderTemplateModel)MemberwiseClone();
+            copy.HeaderItems = HeaderItems.Select(x => x.Clone()).ToList();
+            return copy;
+        }
     }
 }
