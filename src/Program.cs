@@ -30,9 +30,14 @@ namespace DalnoTia.Modules.Quote
                 return calc;
             };
 
+            CMainForm.ModuleFactories[ModuleItemConstant.FormQuotePage.ModuleName] = () => new View.Group.Quotes();
+            CMainForm.ModuleFactories[ModuleItemConstant.Quotes.ModuleName] = () => new View.Group.Quotes();
             AppHelper.CMainForm = new CMainForm();
+            AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
+            // 回到第一页（行情页）
+            AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             Application.Run(AppHelper.CMainForm);
         }
     }

@@ -67,7 +67,6 @@ namespace BriviVik.Modules.Services.Quote { internal static class NamespacePlace
 namespace BriviVik.Modules.Services.Quotes { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Smart.Entities { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Smart.Tactic { internal static class NamespacePlaceholder { } }
-namespace BriviVik.Modules.Smart.Views.Setting.QuoteSettings { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit.Entity { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.TradeUnit.Model { internal static class NamespacePlaceholder { } }
@@ -158,7 +157,6 @@ namespace BriviVik.Common.Controls { internal static class NamespacePlaceholder 
 namespace BriviVik.Common.Helpers { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Entities.Template { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Entities.KChart { internal static class NamespacePlaceholder { } }
-namespace TBPlus.Modules.Entities.Sys { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Services.Tactic { internal static class NamespacePlaceholder { } }
 namespace TB.Controls.TableControl { internal static class NamespacePlaceholder { } }
 namespace TBControl { internal static class NamespacePlaceholder { } }
@@ -215,3 +213,16 @@ namespace TBNativeProxy { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.Interfaces.TradeUnit { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.Services.MarkSymbols { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.EntitiesEx.MarkSymbol { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Extensions { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Modules.Rpt { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Modules.Entities.Rpt { internal static class NamespacePlaceholder { } }
+namespace DalnoTia.Modules.Quote.View.Template { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TradeUnit.ViewModels.User { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Common.View { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TradeUnit.View { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Common.View.Setting { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TradeUnit.View.User { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TradeUnit.ViewModels.User.Resource { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TradeUnit.Views.ScreenGoodsSubItems { internal static class NamespacePlaceholder { } }
+namespace TBPlus.Modules.Rpt.Views { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TradeUnit.View.User.Resource { internal static class NamespacePlaceholder { } }

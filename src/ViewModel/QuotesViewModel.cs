@@ -11,6 +11,7 @@ using BriviVik.Modules.Entities;
 using BriviVik.Modules.Entities.Settings;
 using BriviVik.Modules.Model;
 using BriviVik.Modules.Services.Futures;
+using BriviVik.Modules.Smart.Views.Setting.QuoteSettings;
 using TBPlus.Modules.Entities.StrategyCreator;
 using DalnoTia.Modules.Quote.Data;
 using DalnoTia.Modules.Quote.HistoryQuote;
@@ -66,6 +67,8 @@ namespace DalnoTia.Modules.Quote.ViewModel
                 }
             });
             CancelAllGroupCmd = new DelegateCommand(() => groupIds.Clear());
+            // 宿主的配色与字体设置改变时，页面重设字体与颜色
+            Messenger.Default.Register<int>(this, ColorFontSettingsUC.ColorStyleSettingToken, view.OnColorStyleSetting);
         }
 
         #region 命令
@@ -108,7 +111,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
         /// <summary>当前三级板块</summary>
         public QuotesType ThirdQuotesType { get; private set; }
 
-        public IEnumerable<TypeItemEntity> CategoryItemList => categoryItemList;
+        public IReadOnlyList<TypeItemEntity> CategoryItemList => categoryItemList;
 
         /// <summary>三级板块栏的显示顺序：选中项在溢出区时把它排到最前</summary>
         public List<TypeItemEntity> SortedCategoryItemList { get; private set; } = new List<TypeItemEntity>();
@@ -456,6 +459,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
         public void Cleanup()
         {
             historyQuoteDataManager.Dispose();
+            Messenger.Default.Unregister<int>(this, ColorFontSettingsUC.ColorStyleSettingToken);
         }
     }
 }

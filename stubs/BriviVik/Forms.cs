@@ -56,6 +56,7 @@ namespace BriviVik.Common
         public static string Prompt => "提示";
 
         public static Image RSpread => Blank;
+        public static Image right_b_16 => Blank;
         public static Image maximize_16 => Blank;
         public static Image restore_16 => Blank;
         public static Image nav_icon_batch_order_16 => Blank;
@@ -230,6 +231,12 @@ namespace BriviVik.Modules.Common.Forms
     /// </summary>
     public partial class BaseUserControl : UserControl
     {
+        /// <summary>页控件铺满所在的容器</summary>
+        public BaseUserControl()
+        {
+            Dock = DockStyle.Fill;
+        }
+
         public ModuleItem ModuleItemInfo { get; set; }
 
         public string WorkspaceName { get; set; }
@@ -309,6 +316,12 @@ namespace BriviVik.Modules.Common
     public static partial class DevWfHelper
     {
         private static GridView View(GridControl grid) => grid.MainView;
+
+        /// <summary>可勾选的菜单项</summary>
+        public static ToolStripMenuItem CreateBarCheckMenuItem(string caption, bool isChecked, object tag = null, int groupIndex = 0)
+        {
+            return new ToolStripMenuItem(caption) { Checked = isChecked, Tag = tag };
+        }
 
         public static void InitGridControl(GridControl grid, bool useLayout = false, string layoutFile = "", string extra = "", bool x5 = false, bool x6 = false, BarManager barManager = null, Action restoreTheme = null)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the terminal's host pieces that the futures board (FuturesQuotes) uses: the page base's title, maximize and
-// form-key events, the board titles, code marks, base-data status, cell formats and colours, the grid's layout files, menu
-// items and CSV export.
+// form-key events, code marks, base-data status, cell formats and colours, the grid's layout files, menu items and CSV
+// export.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -57,22 +57,10 @@ namespace BriviVik.Common
     public static partial class QuotesTypeHelper
     {
         public const string UserCustomIndexQuoteID = "UserCustomIndexQuote";
-
-        /// <summary>板块的标题：自定义板块为其名称，其它为“上级_本级”</summary>
-        public static string GetQuotesTitle(QuotesType type, string customQuoteID)
-        {
-            if (!string.IsNullOrEmpty(customQuoteID) && SysGlobals.CustomQuoteList.TryGetQuoteItem(customQuoteID, out var item))
-            {
-                return item.Title;
-            }
-            return type?.TitleWithParent ?? string.Empty;
-        }
     }
 
     public static partial class CommonHelper
     {
-        private static string SettingFile(string name) => Path.Combine(SystemConfig.TBUserSettingsFile, name);
-
         /// <summary>“添加到自定义行情”菜单的分组：除去给出的板块</summary>
         public static List<CustomQuoteGroup> GetMenuCustomQuoteGroupList(List<string> excludeIds)
         {
@@ -84,26 +72,13 @@ namespace BriviVik.Common
         /// <summary>表格默认布局文件（按控件类型）</summary>
         public static string GetGridControlDefaultLayoutFileName(string typeName) => Path.Combine(SystemConfig.UserLayoutFilePath, typeName + ".default");
 
-        private static Dictionary<long, string[]> marks;
-
-        private static Dictionary<long, string[]> Marks => marks ?? (marks = (Serializer.XmlDeserializerFromFile<List<string>>(SettingFile("CodeMarks.xml")) ?? new List<string>())
-            .Select(x => x.Split('|')).ToDictionary(x => long.Parse(x[0]), x => x.Skip(1).ToArray()));
-
         /// <summary>合约的第 index 个标记（1～10）</summary>
-        public static string GetCodeIDMark(long codeId, int index) => Marks.TryGetValue(codeId, out var m) && index >= 1 && index <= m.Length ? m[index - 1] : string.Empty;
+        public static string GetCodeIDMark(long codeId, int index) => TBControls.Core.CodeCommentManager.GetMark(codeId, index);
 
         /// <summary>名称后的标记星号：有标记的合约加 *</summary>
-        public static string GetMarkStarStr(long codeId) => Marks.TryGetValue(codeId, out var m) && m.Any(x => x.Length > 0) ? "*" : string.Empty;
+        public static string GetMarkStarStr(long codeId) => TBControls.Core.CodeCommentManager.GetCodeComment(codeId) != null ? "*" : string.Empty;
 
-        public static void SetCodeMarkContent(long codeId, int index, string content)
-        {
-            if (!Marks.TryGetValue(codeId, out var m))
-            {
-                Marks[codeId] = m = Enumerable.Repeat(string.Empty, 10).ToArray();
-            }
-            m[index - 1] = content ?? string.Empty;
-            Serializer.XmlSerializerToFile(Marks.Select(x => x.Key + "|" + string.Join("|", x.Value)).ToList(), SettingFile("CodeMarks.xml"));
-        }
+        public static void SetCodeMarkContent(long codeId, int index, string content) => TBControls.Core.CodeCommentManager.SetMark(codeId, index, content);
 
         /// <summary>终端的长整数时间（yyyyMMddHHmmss，"MS" 时带毫秒）转时间</summary>
         public static DateTime TBLongDateToDateTime(long value, string unit) => value == 0 ? DateTime.MinValue : DateTime.ParseExact(value.ToString(), unit == "MS" ? "yyyyMMddHHmmssfff" : "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
@@ -157,9 +132,6 @@ namespace BriviVik.Modules.Common
             new BarButtonItem { Caption = caption, ShortcutKeyDisplayString = shortcut, Hint = hint };
 
         public static BarSubItem CreateBarSubMenuItem(string caption) => new BarSubItem { Caption = caption };
-
-        public static BarCheckItem CreateBarCheckMenuItem(string caption, bool isChecked, object tag = null, int groupIndex = 0) =>
-            new BarCheckItem { Caption = caption, Checked = isChecked, Tag = tag, GroupIndex = groupIndex };
 
         public static BarEditItem CreateBarEditMenuItem(string caption, bool value) => new BarEditItem { Caption = caption, EditValue = value };
 
@@ -303,16 +275,6 @@ namespace BriviVik.Modules.Entities
 
 namespace TBUtils.Common
 {
-    public static class MessageIDs
-    {
-        public const string RefreshSysSettings = "RefreshSysSettings";
-
-        public static class SettingIds
-        {
-            public const string ShowPositionSum = "ShowPositionSum";
-        }
-    }
-
     public static partial class NormalCommon
     {
         /// <summary>毫秒时间戳显示为日期（withTime 时带时分秒）</summary>
@@ -344,112 +306,6 @@ namespace TBUtils.Common
                 }
             }
         }
-    }
-}
-
-namespace BriviVik.Common
-{
-    using BriviVik.Common.Interface;
-
-    public static partial class AppHelper
-    {
-        public static Form MainForm => CMainForm;
-
-        /// <summary>是否 TBSmart 版（批量下单只在该版）</summary>
-        public static bool IsTBSmart => false;
-    }
-
-    public partial class CMainForm
-    {
-        public void ShowWaitForm(bool x) => Cursor = Cursors.WaitCursor;
-
-        public void CloseWaitForm(bool x) => Cursor = Cursors.Default;
-    }
-
-    public partial class ModuleService
-    {
-        /// <summary>宿主的功能窗口：标题与所给合约</summary>
-        private void ShowHostWindow(string title, IEnumerable<NativeCodeID> codeIds, Control owner)
-        {
-            var label = new Label { Text = string.Join(Environment.NewLine, codeIds.Select(c => $"{c.code} {NativeQuoteSource.GetProperty(c.id)?.symbolName}")), Dock = DockStyle.Fill };
-            ShowUserControl(label, new FormOptions(title) { FormSize = new Size(360, 240), Owner = owner?.FindForm() });
-        }
-
-        public void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound) => ShowHostWindow("相关板块", new[] { NativeQuoteSource.GetProperty(codeId).codeId }, null);
-
-        public void ShowQuotesMarks(List<long> codeIds) => ShowHostWindow("标记", codeIds.Select(id => NativeQuoteSource.GetProperty(id).codeId), null);
-
-        public void ShowPlaceOrder(Form owner, NativeCodeID codeId) => ShowHostWindow("交易师", new[] { codeId }, owner);
-
-        public void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId) => ShowHostWindow("普通下单", new[] { codeId }, owner);
-
-        public void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId) => ShowHostWindow("调仓下单", new[] { codeId }, owner);
-
-        public void ShowCoverPosition(Form owner, NativeCodeID codeId, object x3) => ShowHostWindow("快速下单", new[] { codeId }, owner);
-
-        public void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> list, object baccountList, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item) => ShowHostWindow("模式运行 " + item?.StrategyName, list, owner);
-
-        public void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds) => ShowHostWindow("批量下单", codeIds, owner);
-
-        public void ShowAccountPosition(List<NativeCodeID> codeIds) => ShowHostWindow("显示持仓", codeIds, null);
-
-        public void ShowCalculator(Control owner, NativeCodeID codeId) => ShowHostWindow("头寸计算", new[] { codeId }, owner);
-
-        /// <summary>多图：从 startIndex 起 pageMax 张图排成网格</summary>
-        public void ShowMultiKLine(ModuleItem item, IControlFactory factory, int count, int startIndex, int pageMax)
-        {
-            var columns = (int)Math.Ceiling(Math.Sqrt(Math.Max(1, pageMax)));
-            var table = new TableLayoutPanel { ColumnCount = columns, RowCount = (pageMax + columns - 1) / columns };
-            for (var i = 0; i < pageMax; i++)
-            {
-                var chart = factory.Create(startIndex + i);
-                if (chart != null)
-                {
-                    chart.Dock = DockStyle.Fill;
-                    table.Controls.Add(chart);
-                }
-            }
-            ShowUserControl(table, new FormOptions(item.ModuleTitle) { FormSize = new Size(1000, 700) });
-        }
-
-        public void ShowDocument(Control view, string contentName, object viewModel, ModuleItem item) => AppHelper.CMainForm?.OpenPage(view, item.ModuleTitle);
-
-        /// <summary>工作区保存（宿主的页面设置）</summary>
-        public void SaveWorkspace(Form form, bool x2)
-        {
-        }
-    }
-}
-
-namespace BriviVik.Common.Interface
-{
-    public partial interface IModuleService
-    {
-        void ShowRelatedQuotesType(long codeId, bool closeWhenNotFound);
-
-        void ShowQuotesMarks(List<long> codeIds);
-
-        void ShowPlaceOrder(Form owner, NativeCodeID codeId);
-
-        void ShowNormalPlaceOrderWindow(Form owner, NativeCodeID codeId);
-
-        void ShowAdjustPositionPlaceOrderByCodeIDWindow(Form owner, NativeCodeID codeId);
-
-        void ShowCoverPosition(Form owner, NativeCodeID codeId, object x3);
-
-        void ShowModePlaceOrderWindow(Control owner, List<NativeCodeID> list, object baccountList, TBPlus.Modules.Entities.StrategyCreator.CPatternItem item);
-
-        void ShowBatchOrder(Control owner, List<NativeCodeID> codeIds);
-
-        void ShowAccountPosition(List<NativeCodeID> codeIds);
-
-        void ShowCalculator(Control owner, NativeCodeID codeId);
-
-        void ShowMultiKLine(ModuleItem item, IControlFactory factory, int count, int startIndex, int pageMax);
-
-        void ShowDocument(Control view, string contentName, object viewModel, ModuleItem item);
-
-        void SaveWorkspace(Form form, bool x2);
     }
 }
 
@@ -492,16 +348,5 @@ namespace BriviVik.Modules.Common
             ShowInsertGoodsTactic(e.KeyCode, ZenleTec.Modules.Entities.Insert.ESearchType.Futures, inserted);
             return true;
         }
-    }
-}
-
-namespace TBPlus.Modules.Interfaces.StrategyCreator
-{
-    using TBPlus.Modules.Entities.StrategyCreator;
-
-    /// <summary>模式（策略）创建服务：可运行的模式列表</summary>
-    public interface IPatternCreatorService
-    {
-        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType type, bool x4, bool x5, bool x6, bool x7);
     }
 }

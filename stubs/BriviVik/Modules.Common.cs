@@ -27,6 +27,8 @@ namespace BriviVik.Modules.Common.ViewModels
     }
 
     /// <summary>数据范围设置的视图模型</summary>
+    [System.ComponentModel.Composition.Export(typeof(DataRangeSettingViewModel))]
+    [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
     public class DataRangeSettingViewModel
     {
         public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; private set; }
@@ -37,7 +39,53 @@ namespace BriviVik.Modules.Common.ViewModels
         {
             DataRangeSetting = dataRangeSetting;
             KChartGoodsDataSetting = kChartGoodsDataSetting;
+            GoodsDataRangeSettingViewModel.GoodsRangeSettingViewModel.DataRangeSetting = dataRangeSetting;
         }
+
+        public GoodsDataRangeSettingViewModel GoodsDataRangeSettingViewModel { get; } = new GoodsDataRangeSettingViewModel();
+
+        public List<KeyValuePair<Enum, string>> KChartDataRanges { get; } = TBUtils.Common.NormalCommon.ToList(typeof(TBPlus.Modules.Entities.TradeUnit.EKChartDataRange));
+
+        public List<KeyValuePair<Enum, string>> KCutTradeTimeFlags { get; } = TBUtils.Common.NormalCommon.ToList(typeof(TBPlus.Modules.Entities.StockUnit.EKCutTradeTimeFlag));
+
+        public string GetKCutTradeTimeFlagTip() => KCutTradeTimeFlags[(int)KChartGoodsDataSetting.KCutTradeTimeFlag].Value;
+    }
+
+    /// <summary>周期与样本范围</summary>
+    public class GoodsDataRangeSettingViewModel
+    {
+        public GoodsTermSettingViewModel GoodsTermSettingViewModel { get; } = new GoodsTermSettingViewModel();
+
+        public GoodsRangeSettingViewModel GoodsRangeSettingViewModel { get; } = new GoodsRangeSettingViewModel();
+    }
+
+    public enum EGoodsTerm
+    {
+        [Description("分钟")] Minute,
+        [Description("日线")] Day,
+    }
+
+    /// <summary>K线周期：种类与 N 值（分钟线可设 N）</summary>
+    public class GoodsTermSettingViewModel
+    {
+        public List<KeyValuePair<Enum, string>> Terms { get; } = TBUtils.Common.NormalCommon.ToList(typeof(EGoodsTerm));
+
+        public Enum CurrentTerm { get; set; } = EGoodsTerm.Day;
+
+        public decimal CurrentNValue { get; set; } = 1;
+
+        public bool EnableNValue => EGoodsTerm.Minute.Equals(CurrentTerm);
+    }
+
+    public class GoodsRangeSettingViewModel
+    {
+        public TBPlus.Modules.Entities.TradeUnit.DataRangeSetting DataRangeSetting { get; set; }
+    }
+
+    /// <summary>文档页的视图模型</summary>
+    public class DocumentModuleViewModel : ViewModelCore
+    {
+        public void Close() => Cleanup();
     }
 
     /// <summary>可接收联动消息的视图模型</summary>
@@ -53,6 +101,24 @@ namespace BriviVik.Modules.Common.ViewModels
 
 namespace BriviVik.Modules.Common.Model
 {
+    /// <summary>自定义字段分类（CustomField1～3）</summary>
+    public class QuoteFieldName
+    {
+        private static readonly string[] Names = { "分类一", "分类二", "分类三" };
+
+        public int FieldID { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsEdit { get; set; }
+
+        public static string GetFieldName(int fieldId) => fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
+
+        public static List<QuoteFieldName> GetQuoteFieldNameList() => Enumerable.Range(1, Names.Length).Select(i => new QuoteFieldName { FieldID = i, Name = GetFieldName(i) }).ToList();
+
+        public override string ToString() => Name;
+    }
+
     public abstract class LayoutBase
     {
         [System.Xml.Serialization.XmlAttribute]
@@ -83,14 +149,15 @@ namespace BriviVik.Modules.Common.View.Common
         private readonly bool showCustom;
 
         /// <summary>
-        /// 可只列某个一级板块（nativeRootId，如期权 O）之下的板块；showNative 为 false 时不列行情源板块；showCustom 时列出自定义板块。
+        /// 可只列某个一级板块（hglNativeSecDataID，如期权 O）之下的板块。参数名照调用方；各调用方的用法是：第二个参数为真时可勾选，
+        /// callBackType 为 false 时不列行情源板块，showNativeQuotes 为真时列出自定义板块。
         /// </summary>
-        public QuotesTypesView(bool leafOnly, bool checkable, bool? showNative, string nativeRootId, string customRootId, bool showCustom, bool x7, bool x8)
-            : this(leafOnly, checkable)
+        public QuotesTypesView(bool leafOnly, bool showCustomType, bool? callBackType, string hglNativeSecDataID, string excludedQuotesType, bool showNativeQuotes, bool showNolatinQuotes, bool showNocalcQuotes)
+            : this(leafOnly, showCustomType)
         {
-            this.showNative = showNative ?? true;
-            this.nativeRootId = nativeRootId;
-            this.showCustom = showCustom;
+            this.showNative = callBackType ?? true;
+            this.nativeRootId = hglNativeSecDataID;
+            this.showCustom = showNativeQuotes;
         }
 
         public QuotesTypesView(bool leafOnly, bool checkable)
@@ -226,6 +293,28 @@ namespace BriviVik.Modules.Common.View.Common
 
         public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
     }
+
+    /// <summary>板块选择（单选）：选中的板块为结果</summary>
+    public class QuotesBlocksUC : QuotesTypesView
+    {
+        public QuotesBlocksUC(bool leafOnly, bool showCustomType, bool? callBackType, string hglNativeSecDataID, string excludedQuotesType, bool showNativeQuotes, bool showNolatinQuotes, bool showNocalcQuotes)
+            : base(leafOnly, false, callBackType, hglNativeSecDataID, excludedQuotesType, showNativeQuotes, showNolatinQuotes, showNocalcQuotes)
+        {
+            Text = "选择板块";
+        }
+    }
+
+    /// <summary>合约树（商品选择）：勾选品种板块，给出其中的合约</summary>
+    public class ContractTree : QuotesTypesView
+    {
+        public ContractTree(bool showCustom)
+            : base(true, true, null, null, null, showCustom, true, true)
+        {
+        }
+
+        /// <summary>勾选板块中的合约（不重复）</summary>
+        public List<tbnative.NativeCodeID> CheckedCodeIDList => CheckedQuotesTypes.SelectMany(QuotesTypeHelper.GetCodeIDs).GroupBy(x => x.id).Select(x => x.First()).ToList();
+    }
 }
 
 namespace BriviVik.Modules.Common.ViewModels
@@ -288,7 +377,7 @@ namespace BriviVik.Modules.Common
     using tbnative;
 
     /// <summary>插入商品（键盘精灵）的一项</summary>
-    public class InsertGoodsItem
+    public class GoodsItem
     {
         public InsertGoodsCode CodeID { get; set; }
     }
@@ -349,11 +438,17 @@ namespace BriviVik.Modules.Common
 
     public static partial class ClientHelper
     {
-        private static List<InsertGoodsItem> ShowInsertGoods(string text, bool optionOnly)
+        private static List<GoodsItem> ShowInsertGoods(string text, bool optionOnly)
         {
             var view = new InsertGoodsView(text, optionOnly);
             var ok = ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(view, new FormOptions("键盘精灵") { FormSize = view.Size, PressEscKeyToClose = true }) == DialogResult.OK;
-            return ok && view.Selected.HasValue ? new List<InsertGoodsItem> { new InsertGoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
+            return ok && view.Selected.HasValue ? new List<GoodsItem> { new GoodsItem { CodeID = new InsertGoodsCode { nCodeID = new InsertNativeCode { CodeID = view.Selected.Value } } } } : null;
+        }
+
+        /// <summary>选中的公式按缺省参数建出设置（已在 existing 中的代码也给出，由调用方替换）</summary>
+        public static List<TBPlus.Modules.Entities.Tactic.CTacticSetting> GetInsertDependedSettings(List<BriviVik.Modules.Model.Quote.CFuncModel> items, List<string> existing)
+        {
+            return items.Select(x => new TBPlus.Modules.Entities.Tactic.CTacticSetting(x, true)).ToList();
         }
 
         private static bool IsSearchKey(Keys key) => key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key >= Keys.NumPad0 && key <= Keys.NumPad9;
@@ -375,8 +470,70 @@ namespace BriviVik.Modules.Common
             return true;
         }
 
+        /// <summary>键入字母或数字时打开键盘精灵；返回是否处理了按键</summary>
+        public static bool ShowInsertGoodsTactic(KeyPressEventArgs e, TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x4, bool x5, bool x6)
+        {
+            if (!char.IsLetterOrDigit(e.KeyChar))
+            {
+                return false;
+            }
+            var items = ShowInsertGoods(e.KeyChar.ToString(), false);
+            if (items != null)
+            {
+                inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertGoodsItems = items, UseShift = (Control.ModifierKeys & Keys.Shift) != 0 });
+            }
+            return true;
+        }
+
+        /// <summary>表格的样式：整行选择、只读、不可加行</summary>
+        public static void InitGridView(DataGridView grid, bool x2, bool x3)
+        {
+            grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            grid.ReadOnly = true;
+            grid.AllowUserToAddRows = false;
+            grid.RowHeadersVisible = false;
+        }
+
+        /// <summary>测试设置：代替文件对话框，给出文件名</summary>
+        public static Func<string, string> FileNameHandler;
+
+        /// <summary>选文件：导入时打开，导出时保存；取消时为空串</summary>
+        public static string GetFileDialogFileName(string fileName, string defaultExt, string filter, ExportType type, string title = null)
+        {
+            if (FileNameHandler != null)
+            {
+                return FileNameHandler(fileName);
+            }
+            using (FileDialog dialog = type == ExportType.XML ? (FileDialog)new SaveFileDialog() : new OpenFileDialog())
+            {
+                dialog.FileName = fileName ?? string.Empty;
+                dialog.DefaultExt = defaultExt;
+                dialog.Filter = filter;
+                dialog.Title = title ?? string.Empty;
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : string.Empty;
+            }
+        }
+
         public static void ShowInsertGoodsTactic(TBPlus.Modules.Entities.Insert.ESearchType type, EventHandler<TBPlus.Modules.Interfaces.Insert.InsertedEventArgs> inserted, bool x3, bool x4, bool x5)
         {
+            if (type == TBPlus.Modules.Entities.Insert.ESearchType.Tactics)
+            {
+                // 公式：从公式表中选（可多选）
+                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, Size = new Size(300, 300) };
+                formulas.Items.AddRange(tbnative.CNativeStrategy.All().Select(x => (object)new BriviVik.Modules.Model.Quote.CFuncModel(x)).ToArray());
+                formulas.Format += (s, e) => e.Value = ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Code + " " + ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Name;
+                var host = new UserControl { Size = formulas.Size };
+                var ok = new Button { Text = "确定", Dock = DockStyle.Bottom };
+                ok.Click += (s, e) => host.ParentForm.DialogResult = DialogResult.OK;
+                formulas.Dock = DockStyle.Fill;
+                host.Controls.Add(formulas);
+                host.Controls.Add(ok);
+                if (ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(host, new FormOptions("选择公式") { FormSize = host.Size, PressEscKeyToClose = true }) == DialogResult.OK)
+                {
+                    inserted(null, new TBPlus.Modules.Interfaces.Insert.InsertedEventArgs { InsertTacticItems = formulas.CheckedItems.Cast<BriviVik.Modules.Model.Quote.CFuncModel>().ToList() });
+                }
+                return;
+            }
             var items = ShowInsertGoods(string.Empty, false);
             if (items != null)
             {
@@ -406,6 +563,14 @@ namespace BriviVik.Modules.Common
         }
     }
 
+    /// <summary>文件对话框的用途</summary>
+    public enum ExportType
+    {
+        None,
+        ImportFile,
+        XML,
+    }
+
     public static class FormHelper
     {
         /// <summary>在窗口里打开控件（非模态）</summary>
@@ -414,19 +579,152 @@ namespace BriviVik.Modules.Common
             ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(title ?? control.Text) { Owner = owner });
         }
 
-        /// <summary>放着控件的对话框窗口（由调用方显示）</summary>
-        public static Form CreateUserControlForm(Control control, Form owner, bool isDialog)
+        /// <summary>放着控件的窗口（由调用方显示）</summary>
+        public static Form CreateUserControlForm(Control control, Form owner, bool x3)
         {
-            var form = new Form { Owner = owner, StartPosition = FormStartPosition.CenterParent };
+            var form = new Form { Text = control.Text, ClientSize = control.Size, StartPosition = FormStartPosition.CenterParent, Owner = owner };
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
             return form;
+        }
+
+        /// <summary>以对话框打开控件</summary>
+        public static DialogResult DialogUserControl(Control control, Form owner)
+        {
+            return ServiceLocator.Current.GetInstance<IModuleService>().DialogUserControl(control, new FormOptions(control.Text) { FormSize = control.Size, Owner = owner, ShowDialog = true });
         }
 
         /// <summary>在宿主窗口中打开模块控件</summary>
         public static void ShowForm(BriviVik.Modules.Model.ModuleItem item, Control control, Form owner, bool x4, bool x5, bool x6, bool x7, bool x8, bool x9 = false, bool x10 = false)
         {
             ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(control, new FormOptions(item?.ModuleTitle ?? control.Text) { FormSize = new Size(900, 560), Owner = owner });
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common.Dialog
+{
+    public enum DialogActions
+    {
+        DialogOk,
+        DialogOkCancel,
+    }
+
+    public enum DialogBoxResult
+    {
+        OK,
+        Cancel,
+    }
+
+    /// <summary>提示框（HTML 标记去掉后显示）</summary>
+    public static class DialogManager
+    {
+        public static DialogBoxResult DialogResult(string message, string title, DialogActions actions)
+        {
+            var text = System.Text.RegularExpressions.Regex.Replace(message.Replace("<br/>", Environment.NewLine), "<[^>]+>", string.Empty);
+            var buttons = actions == DialogActions.DialogOkCancel ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK;
+            return MessageBox.Show(text, title, buttons) == System.Windows.Forms.DialogResult.OK ? DialogBoxResult.OK : DialogBoxResult.Cancel;
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common.UIHelpers.Skin
+{
+    public enum ToastNotificationType
+    {
+        NotificationSignalMagenta,
+    }
+}
+
+namespace BriviVik.Modules.Common.Services
+{
+    using System.Linq;
+    using tbnative;
+    using TBPlus.Modules.Entities.Tactic;
+    using TBPlus.Services.Model.GoodsProperty;
+
+    /// <summary>策略报告：按合约的日线执行各公式，记下各输出在最后一根K线上的值</summary>
+    public class JobService
+    {
+        public static JobService Instance { get; } = new JobService();
+
+        /// <summary>已生成的报告：合约、公式|输出 → 值</summary>
+        public List<Tuple<GoodsKey, Dictionary<string, object>>> Reports { get; } = new List<Tuple<GoodsKey, Dictionary<string, object>>>();
+
+        /// <summary>生成一个合约的报告；返回出错信息，成功时为空串</summary>
+        public string FirstPhaseMakeReport(GoodsKey key, bool x2, List<CTacticSetting> tactics, ref int makingIndex)
+        {
+            var codeId = key.ConvertToCodeID();
+            if (NativeQuoteSource.GetHistoryBars(codeId.id, 1).Count == 0)
+            {
+                return "没有" + key.Goods + "的行情数据";
+            }
+            var valid = tactics.Where(t => t.Master?.NativeStrategy != null).ToList();
+            var report = new Dictionary<string, object>();
+            using (var exec = new TBNativeStrategyExecute(null))
+            {
+                exec.InsertInstrument(new NativeDataRange { CodeID = codeId, BarCount = 250 }, null);
+                valid.ForEach(t => exec.InsertStrategy(new NativeStrategyInfo { name = t.Master.Code, author = t.Master.Author, @params = t.Parameters.Select(p => p.ConvertToDPR()).ToList() }));
+                exec.ExecuteAllStrategy();
+                foreach (var t in valid)
+                {
+                    foreach (var plot in t.Master.NativeStrategy.GetPlotInfo())
+                    {
+                        report[t.Master.Code + "|" + plot.strName] = (object)exec.GetPlotStringValue(0, t.Master.Code, plot.strName) ?? exec.GetPlotNumericValue(0, t.Master.Code, plot.strName);
+                    }
+                }
+            }
+            lock (Reports)
+            {
+                Reports.Add(Tuple.Create(key, report));
+            }
+            makingIndex++;
+            return string.Empty;
+        }
+    }
+}
+
+namespace BriviVik.Modules.Common.Common
+{
+    using System.Windows.Forms;
+
+    public static class TreeNodeHelper
+    {
+        /// <summary>勾选传给下级；上级在下级全勾时勾上，否则取消</summary>
+        public static void CheckTreeNode(TreeNode node)
+        {
+            void Down(TreeNode n)
+            {
+                foreach (TreeNode c in n.Nodes)
+                {
+                    c.Checked = n.Checked;
+                    Down(c);
+                }
+            }
+            Down(node);
+            for (var p = node.Parent; p != null; p = p.Parent)
+            {
+                p.Checked = p.Nodes.Cast<TreeNode>().All(x => x.Checked);
+            }
+        }
+
+        /// <summary>勾选节点的 Tag（onlyLeaf 时只取叶子）</summary>
+        public static List<object> GetCheckNodesData(TreeNode root, bool onlyLeaf)
+        {
+            var result = new List<object>();
+            void Walk(TreeNode n)
+            {
+                if (n.Checked && n.Tag != null && (!onlyLeaf || n.Nodes.Count == 0))
+                {
+                    result.Add(n.Tag);
+                }
+                foreach (TreeNode c in n.Nodes)
+                {
+                    Walk(c);
+                }
+            }
+            Walk(root);
+            return result;
         }
     }
 }

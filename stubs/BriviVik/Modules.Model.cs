@@ -27,6 +27,7 @@ namespace BriviVik.Modules.Model
         FrequencyCustomField,
         CustomCalculationField,
         CustomFieldWithoutHistory,
+        CustomConfig,
     }
 
     /// <summary>字号：x0 最大，x4 最小</summary>
@@ -100,7 +101,12 @@ namespace BriviVik.Modules.Model
 
         public List<QuotesType> GetChildQuotesTypes() => BriviVik.Common.QuotesTypeHelper.GetChildQuotesTypes(this);
 
+        /// <summary>交易所板块的行情市场（其余板块为 null）</summary>
+        public TBUtils.Common.NativeMarketType? GetNativeMarketType() => Enum.TryParse(Title, out TBUtils.Common.NativeMarketType t) ? t : (TBUtils.Common.NativeMarketType?)null;
+
         public static bool IsValidQuoteType(QuotesType type) => type != null;
+
+        public object Clone() => MemberwiseClone();
 
         private string Key => (!string.IsNullOrEmpty(NativeSecDataID) ? NativeSecDataID : !string.IsNullOrEmpty(CustomQuotesID) ? CustomQuotesID : Title) + "_" + Level.UniqueId;
 
@@ -124,6 +130,10 @@ namespace BriviVik.Modules.Model
         public string GroupName { get; set; }
 
         public List<tbnative.NativeCodeID> CodeList { get; set; } = new List<tbnative.NativeCodeID>();
+
+        /// <summary>刚新建的板块</summary>
+        [XmlIgnore]
+        public bool IsAddNew { get; set; }
     }
 
     /// <summary>三级板块标签</summary>
@@ -252,5 +262,31 @@ namespace BriviVik.Modules.Model.Quote
         public double Period { get; set; }
 
         public List<QuotesType> EnabledSectors { get; set; } = new List<QuotesType>();
+    }
+}
+
+namespace BriviVik.Modules.Model
+{
+    /// <summary>自定义字段分类：某个分类字段下，一个一级板块所选的二级板块</summary>
+    public class QuotesCustomFieldSetting : ICloneable
+    {
+        public QuotesCustomFieldSetting()
+        {
+        }
+
+        public QuotesCustomFieldSetting(int quoteField, QuotesType firstQuotesType)
+        {
+            QuoteField = quoteField;
+            FirstQuotesType = firstQuotesType;
+        }
+
+        /// <summary>分类字段（1～3，即 CustomField1～3）</summary>
+        public int QuoteField { get; set; }
+
+        public QuotesType FirstQuotesType { get; set; }
+
+        public List<QuotesType> SecondQuoteTypes { get; set; } = new List<QuotesType>();
+
+        public object Clone() => new QuotesCustomFieldSetting(QuoteField, FirstQuotesType) { SecondQuoteTypes = new List<QuotesType>(SecondQuoteTypes) };
     }
 }

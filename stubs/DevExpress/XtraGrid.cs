@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -380,6 +381,21 @@ namespace DevExpress.XtraGrid
             mainView?.OnMouseDown(e);
         }
 
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            mainView?.OnMouseUp(e);
+        }
+
+        /// <summary>成批改动期间不重画</summary>
+        public void BeginUpdate() => SuspendLayout();
+
+        public void EndUpdate()
+        {
+            ResumeLayout();
+            mainView?.RefreshData();
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
@@ -451,6 +467,12 @@ namespace DevExpress.XtraGrid.Columns
         public string FieldName { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>列值的类型（PopulateColumns 由数据源得出）</summary>
+        public Type ColumnType { get; set; } = typeof(object);
+
+        /// <summary>固定在左或右（此表格只记下，不分区绘制）</summary>
+        public FixedStyle Fixed { get; set; }
 
         public int Width { get; set; } = 75;
 
@@ -769,6 +791,19 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public delegate void RowCellStyleEventHandler(object sender, RowCellStyleEventArgs e);
 
+    public class RowCellClickEventArgs : EventArgs
+    {
+        public MouseButtons Button { get; set; }
+
+        public int Clicks { get; set; }
+
+        public GridColumn Column { get; set; }
+
+        public int RowHandle { get; set; }
+    }
+
+    public delegate void RowCellClickEventHandler(object sender, RowCellClickEventArgs e);
+
     public class ColumnHeaderCustomDrawEventArgs : EventArgs
     {
         public GridColumn Column { get; set; }
@@ -810,6 +845,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     public partial class GridView : BaseView
     {
         private readonly List<int> order = new List<int>();
+        private int rowCount;
         private readonly HashSet<int> selected = new HashSet<int>();
         private int focusedRowHandle = int.MinValue;
         private int topRowIndex;
@@ -868,7 +904,32 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event MouseEventHandler MouseDown;
         public event KeyEventHandler KeyDown;
 
-        private IList List => GridControl?.DataSource as IList;
+        public event EventHandler RowCountChanged;
+        public event RowIndicatorCustomDrawEventHandler CustomDrawRowIndicator;
+        public event RowCellClickEventHandler RowCellClick;
+        public event MouseEventHandler MouseUp;
+
+        /// <summary>行号列的宽度（OptionsView.ShowIndicator 且有 CustomDrawRowIndicator 时画在最左）</summary>
+        public int IndicatorWidth { get; set; } = 20;
+
+        public int BestFitMaxRowCount { get => OptionsView.BestFitMaxRowCount; set => OptionsView.BestFitMaxRowCount = value; }
+
+        private IList List => GridControl?.DataSource is IListSource source ? source.GetList() : GridControl?.DataSource as IList;
+
+        /// <summary>按数据源建列：DataTable 的列或行类型的属性</summary>
+        public void PopulateColumns()
+        {
+            Columns.Clear();
+            var list = List;
+            var properties = list is ITypedList typed ? typed.GetItemProperties(null) : list != null && list.Count > 0 ? TypeDescriptor.GetProperties(list[0]) : null;
+            foreach (PropertyDescriptor p in properties ?? new PropertyDescriptorCollection(null))
+            {
+                Columns.Add(new GridColumn { FieldName = p.Name, Caption = p.DisplayName, ColumnType = p.PropertyType, Visible = true });
+            }
+        }
+
+        /// <summary>DataTable 数据源的行</summary>
+        public DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as DataRowView)?.Row;
 
         public int RowCount => order.Count;
 
@@ -962,6 +1023,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             {
                 return null;
             }
+            if (row is DataRowView view)
+            {
+                return view.Row.Table.Columns.Contains(path) && view[path] != DBNull.Value ? view[path] : null;
+            }
             foreach (var name in path.Split('.'))
             {
                 var p = row.GetType().GetProperty(name);
@@ -1020,6 +1085,11 @@ namespace DevExpress.XtraGrid.Views.Grid
                     rows = sorted;
                 }
                 order.AddRange(rows);
+            }
+            if (order.Count != rowCount)
+            {
+                rowCount = order.Count;
+                RowCountChanged?.Invoke(this, EventArgs.Empty);
             }
             selected.RemoveWhere(h => h >= order.Count);
             if (order.Count == 0)
@@ -1189,6 +1259,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             CustomColumnDisplayText?.Invoke(this, e);
             return e.DisplayText;
         }
+
+        private int IndicatorOffset => OptionsView.ShowIndicator && (CustomDrawRowIndicator != null) ? IndicatorWidth : 0;
 
         private IEnumerable<Tuple<GridColumn, Rectangle>> ColumnBounds(int y, int height)
         {
@@ -1388,11 +1460,17 @@ namespace DevExpress.XtraGrid.Views.Grid
                 Invalidate();
             }
             MouseDown?.Invoke(this, e);
+            if (hit.InRow)
+            {
+                RowCellClick?.Invoke(this, new RowCellClickEventArgs { Button = e.Button, Clicks = e.Clicks, Column = hit.Column, RowHandle = hit.RowHandle });
+            }
             if (hit.InRow && e.Button == MouseButtons.Left && GetRow(hit.RowHandle) != null)
             {
                 ShowEditor(hit.RowHandle, hit.Column);
             }
         }
+
+        internal void OnMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
 
         internal void OnKeyDown(KeyEventArgs e)
         {
@@ -1644,12 +1722,6 @@ namespace DevExpress.XtraGrid
         public bool IsFocused => Focused;
 
         public BaseView GetViewAt(Point pt) => MainView;
-
-        protected override void OnMouseUp(MouseEventArgs e)
-        {
-            base.OnMouseUp(e);
-            mainView?.RaiseMouseUp(e);
-        }
     }
 }
 
@@ -1686,8 +1758,6 @@ namespace DevExpress.XtraGrid.Columns
 
     public partial class GridColumn
     {
-        public FixedStyle Fixed { get; set; }
-
         public int MaxWidth { get; set; }
 
         public int MinWidth { get; set; }
@@ -1738,6 +1808,9 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     public class IndicatorObjectInfoArgs
     {
         public bool IsRowIndicator { get; set; }
+
+        /// <summary>行号列的文字（未自画时画出）</summary>
+        public string DisplayText { get; set; }
 
         public AppearanceObject Appearance { get; set; }
     }
@@ -1792,20 +1865,11 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event EventHandler ColumnFilterChanged;
         public event EventHandler DataSourceChanged;
         public event EventHandler StartSorting;
-        public event MouseEventHandler MouseUp;
-        public event RowIndicatorCustomDrawEventHandler CustomDrawRowIndicator;
         public event CustomColumnSortEventHandler CustomColumnSort;
-
-        /// <summary>行号列的宽（大于 0 且 ShowIndicator 时画出）</summary>
-        public int IndicatorWidth { get; set; }
-
-        private int IndicatorOffset => OptionsView.ShowIndicator && IndicatorWidth > 0 ? IndicatorWidth : 0;
 
         public GridDataController DataController => new GridDataController(this);
 
         internal void RaiseDataSourceChanged() => DataSourceChanged?.Invoke(this, EventArgs.Empty);
-
-        internal void RaiseMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
 
         /// <summary>自定义排序：事件没给结果时按值比较</summary>
         private int CompareCustom(GridColumnSortInfo sort, object row1, object row2)
@@ -1826,6 +1890,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (!e.Handled)
             {
                 cache.FillRectangle(Color.FromArgb(40, 40, 40), bounds);
+                TextRenderer.DrawText(cache.Graphics, e.Info.DisplayText, Appearance.Row.Font, bounds, Color.Gray, TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
             }
         }
 

@@ -2,6 +2,7 @@
 // types and results.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TBPlus.Modules.Entities.StrategyCreator
 {
@@ -18,6 +19,14 @@ namespace TBPlus.Modules.Entities.StockUnit
     using TBPlus.Modules.Entities.Tactic;
 
     /// <summary>选股单元中的公式：公式设置及其作者与代码</summary>
+    /// <summary>K线按交易时间切分的方式</summary>
+    public enum EKCutTradeTimeFlag
+    {
+        [System.ComponentModel.Description("不切分")] None,
+        [System.ComponentModel.Description("按交易时段切分")] Session,
+        [System.ComponentModel.Description("按交易日切分")] Day,
+    }
+
     public class StockFormularModel
     {
         public StockFormularModel(CTacticSetting tacticSetting)
@@ -30,6 +39,9 @@ namespace TBPlus.Modules.Entities.StockUnit
         public string Code => TacticSetting.Master.Code;
 
         public string Author => TacticSetting.Master.Author;
+
+        /// <summary>参数（名=值，逗号分隔）</summary>
+        public string ParamDesc => string.Join(",", TacticSetting.Parameters.Select(p => p.Name + "=" + p.Value));
     }
 }
 
@@ -50,6 +62,20 @@ namespace TBPlus.Modules.Entities.TradeUnit
     {
         public int SampleBars { get; set; } = 100;
 
+        /// <summary>样本K线根数（界面的数值框）</summary>
+        public decimal SampleValue { get => SampleBars; set => SampleBars = (int)value; }
+
+        /// <summary>按日期取样本</summary>
+        public bool IsRangeDate { get; set; }
+
+        public DateTime SampleStartDate { get; set; } = DateTime.Today.AddYears(-1);
+
+        public bool EnableSampleEndDate { get; set; }
+
+        public DateTime SampleEndDate { get; set; } = DateTime.Today;
+
+        public bool IsEndDate => IsRangeDate && EnableSampleEndDate;
+
         public DataRange DataRange { get; set; } = new DataRange();
 
         /// <summary>把样本设置写入数据范围</summary>
@@ -57,6 +83,29 @@ namespace TBPlus.Modules.Entities.TradeUnit
         {
             DataRange.BarCount = SampleBars;
         }
+    }
+
+    /// <summary>交易单元：分组、名称与其中的合约</summary>
+    public class TradeUnitModel
+    {
+        public string GroupName { get; set; }
+
+        public string UnitName { get; set; }
+
+        public List<TradeGoodsModel> Goods { get; } = new List<TradeGoodsModel>();
+    }
+
+    /// <summary>交易单元中的合约</summary>
+    public class TradeGoodsModel
+    {
+        public TradeGoodsModel(GoodsSettingModel setting)
+        {
+            GoodsSetting = setting;
+        }
+
+        public GoodsSettingModel GoodsSetting { get; }
+
+        public bool Selected { get; set; }
     }
 
     /// <summary>数据范围：合约与日线根数</summary>
@@ -74,6 +123,34 @@ namespace TBPlus.Modules.Entities.TradeUnit
     /// <summary>K线数据设置</summary>
     public class KChartGoodsDataSetting
     {
+        public eTradeQuoteType TradeQuoteType { get; set; }
+
+        /// <summary>前复权</summary>
+        public bool FormerRights { get; set; }
+
+        public EKChartDataRange eKChartDataRange { get; set; }
+
+        public bool EnableCC { get; set; }
+
+        public bool EnableKCutTradeTime { get; set; }
+
+        public StockUnit.EKCutTradeTimeFlag KCutTradeTimeFlag { get; set; }
+
+        public bool EnableKCutShowEndTime { get; set; }
+    }
+
+    /// <summary>交易单元在 K 线页的显示方式</summary>
+    public enum eTradeQuoteType
+    {
+        KLine,
+        KLineAndSummary,
+        PrimaryIndex,
+    }
+
+    public enum EKChartDataRange
+    {
+        [System.ComponentModel.Description("全部数据")] All,
+        [System.ComponentModel.Description("样本数据")] Sample,
     }
 
     /// <summary>交易设置</summary>
@@ -85,18 +162,30 @@ namespace TBPlus.Modules.Entities.TradeUnit
     /// <summary>合约的设置：数据范围、K线数据与交易设置</summary>
     public class GoodsSettingModel
     {
+        public GoodsSettingModel()
+            : this(new GoodsKey())
+        {
+        }
+
         public GoodsSettingModel(GoodsKey key)
         {
             DataRangeSetting = new DataRangeSetting { DataRange = new DataRange { GoodsKey = key } };
+        }
+
+        /// <summary>复制另一份设置的合约与名称</summary>
+        public GoodsSettingModel(GoodsSettingModel other)
+            : this(other.DataRangeSetting.DataRange.GoodsKey)
+        {
+            GoodsName = other.GoodsName;
         }
 
         public string GoodsCode => DataRangeSetting.DataRange.GoodsKey.Goods;
 
         public string GoodsName { get; set; }
 
-        public DataRangeSetting DataRangeSetting { get; }
+        public DataRangeSetting DataRangeSetting { get; set; }
 
-        public KChartGoodsDataSetting KChartGoodsDataSetting { get; } = new KChartGoodsDataSetting();
+        public KChartGoodsDataSetting KChartGoodsDataSetting { get; set; } = new KChartGoodsDataSetting();
 
         public TradeSetting TradeSetting { get; } = new TradeSetting();
     }
@@ -110,6 +199,12 @@ namespace TBPlus.Modules.Entities.Insert
         StkContract = 1,
         PlexContract = 2,
         SpecialShow = 4,
+        Futures = 8,
+        Stock = 16,
+        Foreign = 32,
+        Bonds = 64,
+        CustomIndexGoods = 128,
+        Tactics = 256,
     }
 }
 
@@ -117,6 +212,57 @@ namespace TBPlus.Modules.Interfaces.Insert
 {
     public class InsertedEventArgs : EventArgs
     {
-        public List<BriviVik.Modules.Common.InsertGoodsItem> InsertGoodsItems { get; set; }
+        public List<BriviVik.Modules.Common.GoodsItem> InsertGoodsItems { get; set; }
+
+        /// <summary>选中的公式</summary>
+        public List<BriviVik.Modules.Model.Quote.CFuncModel> InsertTacticItems { get; set; }
+
+        /// <summary>选中时按着 Shift</summary>
+        public bool UseShift { get; set; }
+    }
+}
+
+namespace TBPlus.Modules.Interfaces.StrategyCreator
+{
+    /// <summary>模式的信号显示类别</summary>
+    public enum NativeRuleVisualType
+    {
+        RuleFirst,
+        NB_AND_PB,
+    }
+
+    public enum NativeRuleStyleType
+    {
+        NB_RULE_ALL_TYPE,
+    }
+}
+
+namespace BriviVik.Services
+{
+    using System.ComponentModel.Composition;
+    using System.Linq;
+    using tbnative;
+    using TBPlus.Modules.Entities.StrategyCreator;
+    using TBPlus.Modules.Interfaces.StrategyCreator;
+
+    /// <summary>模式（策略）创建服务：可运行的模式列表</summary>
+    public interface IPatternCreatorService
+    {
+        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6);
+
+        List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, bool x4, bool x5, bool x6, bool x7);
+    }
+
+    /// <summary>模式：公式表中输出文字信号的公式</summary>
+    [Export(typeof(IPatternCreatorService))]
+    public class PatternCreatorService : IPatternCreatorService
+    {
+        public List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, NativeRuleStyleType styleType, bool x5, bool x6)
+        {
+            return CNativeStrategy.All().Where(x => x.GetPlotInfo().Any(p => p.ePlotType == NativePlotType.NativePlotType_String))
+                .Select(x => new CPatternItem { StrategyName = x.Name, StrategyDesc = x.Code }).ToList();
+        }
+
+        public List<CPatternItem> GetPatternItems(bool x1, bool x2, NativeRuleVisualType visualType, bool x4, bool x5, bool x6, bool x7) => GetPatternItems(x1, x2, visualType, NativeRuleStyleType.NB_RULE_ALL_TYPE, x5, x6);
     }
 }

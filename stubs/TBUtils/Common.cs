@@ -83,6 +83,20 @@ namespace TBUtils.Common
                 System.IO.File.Delete(fileName);
             }
         }
+
+        /// <summary>写文本文件（UTF-8 带 BOM）；返回出错信息，成功时为空串</summary>
+        public static string WriteStringToFile(string content, string fileName)
+        {
+            try
+            {
+                System.IO.File.WriteAllText(fileName, content, new System.Text.UTF8Encoding(true));
+                return string.Empty;
+            }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
+            {
+                return ex.Message;
+            }
+        }
     }
 }
 
@@ -95,9 +109,9 @@ namespace TBUtils.Common
     public static partial class NormalCommon
     {
         /// <summary>枚举的（值, 说明）列表</summary>
-        public static List<KeyValuePair<int, string>> ToList(Type enumType)
+        public static List<KeyValuePair<Enum, string>> ToList(Type enumType)
         {
-            return Enum.GetValues(enumType).Cast<Enum>().Select(x => new KeyValuePair<int, string>(Convert.ToInt32(x), x.GetDesciption())).ToList();
+            return Enum.GetValues(enumType).Cast<Enum>().Select(x => new KeyValuePair<Enum, string>(x, x.GetDesciption())).ToList();
         }
 
         /// <summary>枚举值的 Description 说明，无则为名称</summary>

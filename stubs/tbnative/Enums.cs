@@ -105,11 +105,3 @@ namespace tbnative
         CodeInvisibleSec = 1,
     }
 }
-
-namespace tbnative
-{
-    public enum NativeRuleVisualType
-    {
-        RuleFirst,
-    }
-}

@@ -1,72 +1,21 @@
+using System;
 using System.Collections.Generic;
-using System.IO;
-using BriviVik.Common;
+using System.Windows.Forms;
+using TBControls.Core;
 
 namespace DalnoTia.Modules.Quote.ViewModel.SubItems
 {
     /// <summary>
-    /// 合约标记：每个合约 10 个标记位（1～10），存于用户设置目录
+    /// 合约标记：每个合约 10 个标记位（1～10），存于终端的合约备注（CodeCommentManager）
     /// </summary>
     public static class CodeMarkHelper
     {
-        private static Dictionary<long, string[]> marks;
-        private static string loadedFrom;
-
-        private static string FilePath => Path.Combine(SystemConfig.TBUserSettingsFile, "CodeMarks.txt");
-
-        private static Dictionary<long, string[]> Marks
-        {
-            get
-            {
-                if (marks == null || loadedFrom != FilePath)
-                {
-                    loadedFrom = FilePath;
-                    marks = new Dictionary<long, string[]>();
-                    if (File.Exists(FilePath))
-                    {
-                        foreach (var line in File.ReadAllLines(FilePath))
-                        {
-                            var parts = line.Split('\t');
-                            marks[long.Parse(parts[0])] = Slots(parts);
-                        }
-                    }
-                }
-                return marks;
-            }
-        }
-
-        private static string[] Slots(string[] parts)
-        {
-            var result = new string[11];
-            for (int i = 1; i < parts.Length && i < 11; i++)
-            {
-                result[i] = parts[i].Length == 0 ? null : parts[i];
-            }
-            return result;
-        }
-
         /// <summary>
         /// 设置第 markValue 个标记的内容，空串为清除
         /// </summary>
         public static void SetCodeMarkContent(long codeId, int markValue, string content)
         {
-            if (markValue < 1 || markValue > 10)
-            {
-                return;
-            }
-            if (!Marks.TryGetValue(codeId, out var slots))
-            {
-                Marks[codeId] = slots = new string[11];
-            }
-            slots[markValue] = string.IsNullOrEmpty(content) ? null : content;
-            var dir = Path.GetDirectoryName(FilePath);
-            Directory.CreateDirectory(dir);
-            var lines = new List<string>();
-            foreach (var pair in Marks)
-            {
-                lines.Add(pair.Key + "\t" + string.Join("\t", pair.Value, 1, 10));
-            }
-            File.WriteAllLines(FilePath, lines);
+            CodeCommentManager.SetMark(codeId, markValue, content);
         }
 
         /// <summary>
@@ -74,22 +23,25 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
         /// </summary>
         public static string GetCodeIDMark(long codeId, int index)
         {
-            if (!Marks.TryGetValue(codeId, out var slots))
+            return index == 0 ? CodeCommentManager.GetCodeComment(codeId)?.Remark ?? string.Empty : CodeCommentManager.GetMark(codeId, index);
+        }
+
+        /// <summary>
+        /// Ctrl+数字（含小键盘）给合约设第 n 个标记，Alt+数字清除（0 为第 10 个）；处理了按键时为 true
+        /// </summary>
+        public static bool SetMarkOnKeyDown(IEnumerable<long> codeIds, KeyEventArgs e)
+        {
+            var isDigit = (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9) || (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9);
+            if (!isDigit || (e.Modifiers != Keys.Control && e.Modifiers != Keys.Alt))
             {
-                return string.Empty;
+                return false;
             }
-            if (index == 0)
+            int markValue = Math.Min(Math.Abs(e.KeyCode - Keys.D0), Math.Abs(e.KeyCode - Keys.NumPad0));
+            foreach (var codeId in codeIds)
             {
-                for (int i = 1; i <= 10; i++)
-                {
-                    if (!string.IsNullOrEmpty(slots[i]))
-                    {
-                        return slots[i];
-                    }
-                }
-                return string.Empty;
+                SetCodeMarkContent(codeId, markValue == 0 ? 10 : markValue, e.Modifiers == Keys.Alt ? "" : "*");
             }
-            return index > 0 && index <= 10 ? slots[index] ?? string.Empty : string.Empty;
+            return true;
         }
 
         /// <summary>
