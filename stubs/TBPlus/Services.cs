@@ -37,14 +37,18 @@ namespace TBPlus.Services.Authen
     /// <summary>登录账户的权限：Data/account.txt 的 BrokerType、Modules、Markets</summary>
     public class AuthenService
     {
-        public static AuthenService Instance { get; } = new AuthenService();
+        private static AuthenService instance;
+
+        public static AuthenService Instance => instance ?? (instance = new AuthenService());
+
+        /// <summary>登录账户文件（缺省为 Data/account.txt）；在首次使用 Instance 前设置</summary>
+        public static string AccountFile { get; set; } = Path.Combine(Path.GetDirectoryName(new Uri(typeof(AuthenService).Assembly.CodeBase).LocalPath), "Data", "account.txt");
 
         private readonly Dictionary<string, string> values;
 
         private AuthenService()
         {
-            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(AuthenService).Assembly.CodeBase).LocalPath), "Data", "account.txt");
-            values = File.ReadAllLines(file).Where(x => x.Length > 0 && x[0] != '#' && x.Contains('='))
+            values = File.ReadAllLines(AccountFile).Where(x => x.Length > 0 && x[0] != '#' && x.Contains('='))
                 .Select(x => x.Split(new[] { '=' }, 2)).ToDictionary(x => x[0].Trim(), x => x[1].Trim());
         }
 
