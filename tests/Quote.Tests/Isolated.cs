@@ -12,16 +12,28 @@ namespace Quote.Tests
     /// </summary>
     public static class Isolated
     {
+        /// <summary>Mono's loader now and then fails on compiler-generated types in a new domain; such a run is tried again.</summary>
+        private const string LoaderFault = "Recursive type definition detected";
+
         public static void Run(Action body, string root = null)
         {
-            var domain = AppDomain.CreateDomain("test-" + Guid.NewGuid().ToString("N"), null, AppDomain.CurrentDomain.SetupInformation);
-            try
+            for (int attempt = 1; ; attempt++)
             {
-                domain.DoCallBack(new Runner(body, root).Go);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
+                var setup = AppDomain.CurrentDomain.SetupInformation;
+                setup.ShadowCopyFiles = "false";
+                var domain = AppDomain.CreateDomain("test-" + Guid.NewGuid().ToString("N"), null, setup);
+                try
+                {
+                    domain.DoCallBack(new Runner(body, root).Go);
+                    return;
+                }
+                catch (Exception ex) when (attempt < 3 && ex.Message.Contains(LoaderFault))
+                {
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
             }
         }
 
