@@ -191,6 +191,7 @@ namespace BriviVik.Entities.System { internal static class NamespacePlaceholder 
 namespace BriviVik.Modules.Common.Data { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Common.Definition { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Common.Interfaces { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.Common.Interfaces.TradeUnit { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Entities.Command { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Interfaces.Entities.TradeUnit { internal static class NamespacePlaceholder { } }
 namespace BriviVik.Modules.Interfaces.Entities { internal static class NamespacePlaceholder { } }

@@ -796,9 +796,7 @@ namespace DalnoTia.Modules.Quote.View
                 Name = "bbiAddIndex",
                 Text = "指标设置",
             };
-            item.Click += (s, en) =>
-            {
-            };
+            item.Click += new IndexMenuHandlers { owner = this, pop = pop }.IndexSetting_Click;
             PopupAddLink(pop, item, true);
 
             var refreshButtoner = new PopupButtonRealTimeRefresher(currentQuotesType, IndexCalcService, this);

@@ -86,7 +86,26 @@ namespace BriviVik.Modules.Common.ViewModels
     /// <summary>文档页的视图模型</summary>
     public class DocumentModuleViewModel : ViewModelCore
     {
+        private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
         public void Close() => Cleanup();
+
+        protected T GetProperty<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            return properties.TryGetValue(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name, out var value) ? (T)value : default(T);
+        }
+
+        /// <summary>值有变化时保存并发出属性变化通知</summary>
+        protected void SetProperty<T>(System.Linq.Expressions.Expression<Func<T>> property, T value)
+        {
+            var name = ((System.Linq.Expressions.MemberExpression)property.Body).Member.Name;
+            if (properties.TryGetValue(name, out var old) && Equals(old, value))
+            {
+                return;
+            }
+            properties[name] = value;
+            RaisePropertyChanged(name);
+        }
     }
 
     /// <summary>可接收联动消息的视图模型</summary>

@@ -66,6 +66,37 @@ namespace BriviVik.Modules.Model.Quote
 
 namespace TBPlus.Modules.Entities.Tactic
 {
+    public static class BindingListExtensions
+    {
+        /// <summary>批量修改：其间不发列表变化通知，结束时（reset 为真）发一次重置</summary>
+        public static IDisposable BatchUpdate<T>(this System.ComponentModel.BindingList<T> list, bool reset)
+        {
+            var raise = list.RaiseListChangedEvents;
+            list.RaiseListChangedEvents = false;
+            return new BatchScope(() =>
+            {
+                list.RaiseListChangedEvents = raise;
+                if (reset)
+                {
+                    list.ResetBindings();
+                }
+            });
+        }
+
+        private sealed class BatchScope : IDisposable
+        {
+            private Action end;
+
+            public BatchScope(Action end) => this.end = end;
+
+            public void Dispose()
+            {
+                end?.Invoke();
+                end = null;
+            }
+        }
+    }
+
     /// <summary>公式设置：公式与其参数</summary>
     public class CTacticSetting
     {

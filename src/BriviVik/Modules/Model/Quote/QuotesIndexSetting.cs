@@ -119,6 +119,13 @@ namespace BriviVik.Modules.Model.Quote
     }
 
     /// <summary>
+    /// 一组指标的计算方式（暂无可选项）
+    /// </summary>
+    public class QuoteIndexCalcType
+    {
+    }
+
+    /// <summary>
     /// 一组指标
     /// </summary>
     public class QuotesIndexSettingGroup
@@ -128,6 +135,8 @@ namespace BriviVik.Modules.Model.Quote
         public string Name { get; set; }
 
         public QuotesIndexSetting IndexSetting { get; set; } = new QuotesIndexSetting();
+
+        public QuoteIndexCalcType IndexCalcType { get; set; } = new QuoteIndexCalcType();
 
         /// <summary>
         /// 深复制，Id 不变
