@@ -539,7 +539,7 @@ namespace BriviVik.Modules.Common
             if (type == TBPlus.Modules.Entities.Insert.ESearchType.Tactics)
             {
                 // 公式：从公式表中选（可多选）
-                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, Size = new Size(300, 300) };
+                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, FormattingEnabled = true, Size = new Size(300, 300) };
                 formulas.Items.AddRange(tbnative.CNativeStrategy.All().Select(x => (object)new BriviVik.Modules.Model.Quote.CFuncModel(x)).ToArray());
                 formulas.Format += (s, e) => e.Value = ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Code + " " + ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Name;
                 var host = new UserControl { Size = formulas.Size };

@@ -15,7 +15,7 @@ namespace System.Windows.Forms.Controls
         private readonly ListBox groups = new ListBox { Name = "groups", Dock = DockStyle.Fill, DisplayMember = nameof(GroupTableItem.Name) };
         private readonly TextBox txtName = new TextBox { Name = "txtName", Dock = DockStyle.Top };
         private readonly ListBox tactics = new ListBox { Name = "tactics", Dock = DockStyle.Fill, DisplayMember = nameof(StockFormularModel.Code) };
-        private readonly CheckedListBox vars = new CheckedListBox { Name = "vars", Dock = DockStyle.Fill, CheckOnClick = true };
+        private readonly CheckedListBox vars = new CheckedListBox { Name = "vars", Dock = DockStyle.Fill, CheckOnClick = true, DisplayMember = nameof(FormulaVarName.VarName) };
         private GroupTableItem current;
         private bool filling;
 
@@ -40,7 +40,6 @@ namespace System.Windows.Forms.Controls
             Controls.Add(left);
             Controls.Add(bottom);
 
-            vars.Format += (s, e) => e.Value = ((FormulaVarName)e.ListItem).VarName;
             vars.ItemCheck += Vars_ItemCheck;
             tactics.SelectedIndexChanged += (s, e) => SelectTactic();
             txtName.TextChanged += (s, e) =>
