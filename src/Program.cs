@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition.Hosting;
 using System.Windows.Forms;
 using BriviVik.Common;
@@ -36,6 +37,9 @@ namespace DalnoTia.Modules.Quote
             AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
+            var board = QuotesTypeHelper.GetChildQuotesTypes(QuotesTypeHelper.GetAllFirstStepQuoteTypes().First()).First();
+            var futuresQuotes = new View.Future.FuturesQuotes(board);
+            AppHelper.CMainForm.OpenPage(futuresQuotes, futuresQuotes.ModuleItemInfo.ModuleTitle);
             // 回到第一页（行情页）
             AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
             Application.Run(AppHelper.CMainForm);

@@ -113,7 +113,7 @@ namespace BriviVik.Modules.Common.Model
 
         public bool IsEdit { get; set; }
 
-        public static string GetFieldName(int fieldId) => fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
+        public static string GetFieldName(IConvertible field) => Convert.ToInt32(field) is int fieldId && fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
 
         public static List<QuoteFieldName> GetQuoteFieldNameList() => Enumerable.Range(1, Names.Length).Select(i => new QuoteFieldName { FieldID = i, Name = GetFieldName(i) }).ToList();
 

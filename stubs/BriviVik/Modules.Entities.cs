@@ -297,8 +297,8 @@ namespace BriviVik.Modules.Entities.Settings
         Date,
         Session,
         Period,
-        HistoricalDate,
-        HistoricalDay,
+        HistoricalDate = Date,
+        HistoricalDay = Period,
     }
 
     /// <summary>报价的时段：实时、某日（切片）或起止日期</summary>

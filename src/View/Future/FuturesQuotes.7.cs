@@ -145,10 +145,8 @@ namespace DalnoTia.Modules.Quote.View.Future
             var frm = ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(block, fo);
             if (frm.DialogResult == DialogResult.OK)
             {
-                // The tab strip and the quote lists are both refreshed from the same checked set,
-                // so they stay in step.
-                Quotes.RefreshFirstStepTabControl(block.CheckedQuotesTypes);
-                Quotes.RefreshQuotes(block.CheckedQuotesTypes);
+                // The tab strip and the quote lists are both rebuilt from the checked set.
+                Quotes.InitQuotesTypes(block.CheckedQuotesTypes);
                 // When the view sits inside a group, the group's workspace is saved; otherwise the
                 // quotes' own workspace is saved.
                 if (QuotesGroup != null)
@@ -762,9 +760,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                         case "TickEntity.CustomField1":
                         case "TickEntity.CustomField2":
                         case "TickEntity.CustomField3":
-                            // The parse uses the whole "TickEntity.CustomFieldN" string as the
-                            // enum name.
-                            if (Enum.TryParse(column.FieldName, out quoteCustomField))
+                            if (Enum.TryParse(column.FieldName.Substring("TickEntity.".Length), out quoteCustomField))
                             {
                                 column.Caption = QuoteFieldName.GetFieldName(quoteCustomField);
                             }

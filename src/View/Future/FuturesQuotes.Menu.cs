@@ -26,10 +26,10 @@ namespace DalnoTia.Modules.Quote.View.Future {
 		/// </summary>
 		private void MenuItemPeriodSetting_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e) {
 			//历史时期
-			var dr = new Quote.View.SubItems.SetHistoryPeriodUC(Properties.Resource.PeriodSummaryString).ShowDialog();
+			var dr = new Quote.View.SubItems.SetHistoryPeriodUC(Properties.Resource.PeriodSummaryString, DataManager.Instance.DataCenter.DatePeriodSetting).ShowDialog();
 			// The subscription follows whatever mode the dialog saved: a day range, one section
 			// date, or real-time, which clears the history.
-			if (dr.DialogResult == System.Windows.Forms.DialogResult.OK) {
+			if (dr == System.Windows.Forms.DialogResult.OK) {
 				var datePeriodSetting = DataManager.Instance.DataCenter.DatePeriodSetting;
 				switch (datePeriodSetting.QuoteSubscribeType) {
 					case BriviVik.Modules.Entities.Settings.EQuoteSubscribeType.HistoricalDay:

@@ -174,7 +174,12 @@ namespace DalnoTia.Modules.Quote.View.Group
             }
         }
 
-        private void InitQuotesTypes(List<BriviVik.Modules.Model.QuotesType> quotesTypeList)
+        /// <summary>
+        /// 选中的板块
+        /// </summary>
+        internal List<QuotesType> GetQuotesTypes() => quotesTypeList;
+
+        internal void InitQuotesTypes(List<BriviVik.Modules.Model.QuotesType> quotesTypeList)
         {
             // 按权限过滤报价的板块
             void FilterByPrivilege(List<QuotesType> items)
