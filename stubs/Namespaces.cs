@@ -226,3 +226,12 @@ namespace TBNativeProxy { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.Interfaces.TradeUnit { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.Services.MarkSymbols { internal static class NamespacePlaceholder { } }
 namespace TBPlus.Modules.EntitiesEx.MarkSymbol { internal static class NamespacePlaceholder { } }
+// IndexQuotesGroup, IndexQuotesUC, BaseQuotesUC
+namespace ZenleTec.Services { internal static class NamespacePlaceholder { } }
+namespace ZenleTec.Base.Utilities { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Modules.TableControl { internal static class NamespacePlaceholder { } }
+namespace DalnoTia.Modules.Quote.View.Futures { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Common.QuoteTypes { internal static class NamespacePlaceholder { } }
+namespace BriviVik.Facade.MessageCenter { internal static class NamespacePlaceholder { } }
+namespace BriviVik.TradeUnit.Interface.Services { internal static class NamespacePlaceholder { } }
+namespace TB.Infrastructure.Services { internal static class NamespacePlaceholder { } }

@@ -185,6 +185,10 @@ namespace DalnoTia.Modules.Quote.ViewModel
                 return new List<NativeCodeID>();
             }
             var board = ThirdQuotesType.Title == AllCategoryText ? ThirdQuotesType.ParentID : ThirdQuotesType;
+            if (!string.IsNullOrEmpty(board.IndexCode) || !string.IsNullOrEmpty(board.IndexGroup))
+            {
+                return QuotesTypeHelper.GetCodeIDs(board);
+            }
             if (!string.IsNullOrEmpty(board.CustomQuotesID))
             {
                 return SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == board.CustomQuotesID)?.CodeList.ToList() ?? new List<NativeCodeID>();
@@ -237,7 +241,8 @@ namespace DalnoTia.Modules.Quote.ViewModel
 
         public NativeCodeID SelectedCodeID => QuoteSelectedTick?.CodeID ?? default(NativeCodeID);
 
-        public Action<TickDeepLevelEntity> SelectedTickChanged { private get; set; }
+        /// <summary>选中行变化：行情与所在板块的自定义板块 ID</summary>
+        public Action<TickDeepLevelEntity, string> SelectedTickChanged { private get; set; }
 
         public bool IsFontBold { get; set; }
 
@@ -252,7 +257,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
             SelectedTickModel = model;
             if (notify)
             {
-                SelectedTickChanged?.Invoke(model.TickEntity);
+                SelectedTickChanged?.Invoke(model.TickEntity, QuotesType?.CustomQuotesID);
             }
         }
 

@@ -200,6 +200,11 @@ namespace BriviVik.Common
         public const string DefaultCustomQuoteID = "CustomQuote_Default";
 
         public const string DefaultCustomIndexQuoteID = "CustomIndexQuote_Default";
+
+        /// <summary>指数行情页：左侧指数板块、右侧成分股的板块 ID</summary>
+        public const string IndexQuoteRootIDOnIndexQuote = "IndexQuote_Root";
+
+        public const string DetailRootIDOnIndexQuote = "IndexQuote_Detail";
         /// <summary>期权市场的板块 ID</summary>
         public const string OptionSecDataID = "O";
 
@@ -364,6 +369,14 @@ namespace BriviVik.Common
         public static List<NativeCodeID> GetCodeIDs(QuotesType type)
         {
             EnsureTree();
+            if (!string.IsNullOrEmpty(type.IndexCode))
+            {
+                return TBPlus.Services.FinanceInfoService.GetIndexMembers(type.IndexCode);
+            }
+            if (!string.IsNullOrEmpty(type.IndexGroup))
+            {
+                return NativeQuoteSource.Contracts.Where(x => x.codeId.category == NativeCategory.index && x.variety == type.IndexGroup).Select(x => x.codeId).ToList();
+            }
             if (type.Type == EQuotesType.Custom)
             {
                 var boards = string.IsNullOrEmpty(type.CustomQuotesID) ? GetChildQuotesTypes(type) : new List<QuotesType> { type };
@@ -421,6 +434,10 @@ namespace BriviVik.Common.Properties
     public static class Resource
     {
         public static string ErrorString => "错误";
+
+        public static string UserIndexQuotes => "自定义指数";
+
+        public static string QuotesTypeCustom => "自选";
     }
 }
 

@@ -39,6 +39,8 @@ namespace BriviVik.Common
 
         public static ModuleItem Quotes => new ModuleItem("Quotes", "行情报价");
 
+        public static ModuleItem IndexQuotesGroup => new ModuleItem("IndexQuotesGroup", "指数行情");
+
         public static ModuleItem FormQuotePage => new ModuleItem("FormQuotePage", "行情页");
 
         public static ModuleItem CustomPage => new ModuleItem("CustomPage", "自定义页");
@@ -211,6 +213,9 @@ namespace BriviVik.Modules.Common.Forms
     /// <summary>按屏幕 DPI 缩放控件；fill 时填满所在的容器</summary>
     public static class ControlAppearance
     {
+        /// <summary>焦点在控件或其子控件上</summary>
+        public static bool HasFocused(this Control control) => control.ContainsFocus;
+
         public static void ControlAutoSize(Control control, bool scaleFont = false, bool x3 = false, bool x4 = false, bool fill = true)
         {
             if (fill)

@@ -92,7 +92,7 @@ namespace BriviVik.Modules.Common.ViewModels
     /// <summary>可接收联动消息的视图模型</summary>
     public class BaseGangedViewModel : ViewModelCore
     {
-        public List<BaseGangedViewModel> SubGangedViewModelList { get; } = new List<BaseGangedViewModel>();
+        public List<IGangedViewModel> SubGangedViewModelList { get; } = new List<IGangedViewModel>();
 
         public virtual void ReceiveGangedMsg(tbnative.FutureBiz.GangedMsg gangedMsg)
         {

@@ -86,10 +86,37 @@ namespace TBPlus.Services.Authen
 
 namespace TBPlus.Services
 {
+    /// <summary>指数板块</summary>
+    public class IndexBlockInfo
+    {
+        public string BlockKey { get; set; }
+
+        public string BlockName { get; set; }
+    }
+
     /// <summary>股票财务数据与用户行业（板块代码表，存于用户设置目录）</summary>
     public class FinanceInfoService
     {
         public static FinanceInfoService Instance { get; } = new FinanceInfoService();
+
+        /// <summary>指数板块：行情源指数合约的分类（合约表的品种列），按出现顺序</summary>
+        public static List<IndexBlockInfo> GetIndexBlockInfos()
+        {
+            return NativeQuoteSource.Contracts.Where(x => x.codeId.category == NativeCategory.index).Select(x => x.variety).Distinct()
+                .Select(x => new IndexBlockInfo { BlockKey = x, BlockName = x }).ToList();
+        }
+
+        /// <summary>代码.交易所；空代码为空串</summary>
+        public static string GetCodeWithExch(NativeCodeID codeId) => string.IsNullOrEmpty(codeId.code) ? string.Empty : codeId.code + "." + codeId.exch;
+
+        /// <summary>指数成分（Data/indexmembers.csv：指数代码.交易所,成分代码.交易所|...）</summary>
+        public static List<NativeCodeID> GetIndexMembers(string indexCodeWithExch)
+        {
+            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(FinanceInfoService).Assembly.CodeBase).LocalPath), "Data", "indexmembers.csv");
+            var line = File.ReadLines(file).Where(x => !x.StartsWith("#")).Select(x => x.Split(',')).FirstOrDefault(x => x[0] == indexCodeWithExch);
+            return line == null ? new List<NativeCodeID>() : line[1].Split('|').Select(x => x.Split('.'))
+                .Select(x => NativeQuoteSource.FindProperty(x[0], x[1])).Where(x => x != null).Select(x => x.codeId).ToList();
+        }
 
         private readonly HashSet<string> requested = new HashSet<string>();
 

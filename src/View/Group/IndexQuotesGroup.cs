@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using tbnative;
 using BriviVik.Common;
 using BriviVik.Common.QuoteTypes;
-using BriviVik.Common.SysGlobals;
 using BriviVik.Modules.Common.Forms;
 using BriviVik.Modules.Common.ViewModels;
 using BriviVik.Modules.Entities;
@@ -16,6 +15,7 @@ using BriviVik.Modules.Services;
 using BriviVik.Modules.TableControl;
 using ZenleTec.Base.Utilities;
 using ZenleTec.Services;
+using TBPlus.Services;
 using DalnoTia.Modules.Quote.Interface;
 using DalnoTia.Modules.Quote.Model;
 using DalnoTia.Modules.Quote.View.Futures;
@@ -104,7 +104,7 @@ namespace DalnoTia.Modules.Quote.View.Group
                 this.panelRight.Controls.Add(this.codeQuotesUC);
                 codeQuotesUC.RestoreGridControlColumns();
             }
-            this.SetTheme(GlSysSettings.SysFacadeSettings.QuoteThemeType);
+            this.SetTheme(SysGlobals.GlSysSettings.SysFacadeSettings.QuoteThemeType);
         }
 
         private void TabControlGroup_SelectedIndexChanged(object sender, EventArgs e)

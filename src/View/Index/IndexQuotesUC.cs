@@ -8,7 +8,6 @@ using BriviVik.Common;
 using BriviVik.Common.Interface;
 using BriviVik.Common.Properties;
 using BriviVik.Common.QuoteTypes;
-using BriviVik.Common.SysGlobals;
 using BriviVik.Facade.MessageCenter;
 using BriviVik.Modules.Common.Forms;
 using BriviVik.Modules.Common.ViewModels;
@@ -21,6 +20,7 @@ using BriviVik.Services;
 using BriviVik.TradeUnit.Interface.Services;
 using ZenleTec.Base.Utilities;
 using ZenleTec.Services;
+using TBPlus.Services;
 using DalnoTia.Modules.Quote.Interface;
 using DalnoTia.Modules.Quote.Model;
 using DalnoTia.Modules.Quote.ViewModel.SubItems;
@@ -167,7 +167,7 @@ namespace DalnoTia.Modules.Quote.View.Index
                     quotesUC = new QuotesUC(quotesType);
                     quotesUC.IndexCalcService = new IndexCalcService(base.WorkspaceName, QuoteStrategyDataService.Instance);
                     quotesUC.QuoteScene = QuoteScene.IndexGroup;
-                    quotesUC.SetTheme(GlSysSettings.SysFacadeSettings.QuoteThemeType);
+                    quotesUC.SetTheme(SysGlobals.GlSysSettings.SysFacadeSettings.QuoteThemeType);
                 }
                 if (null == quotesUC)
                 {
