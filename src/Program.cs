@@ -32,8 +32,10 @@ namespace DalnoTia.Modules.Quote
 
             CMainForm.ModuleFactories[ModuleItemConstant.FormQuotePage.ModuleName] = () => new View.Group.Quotes();
             CMainForm.ModuleFactories[ModuleItemConstant.Quotes.ModuleName] = () => new View.Group.Quotes();
+            CMainForm.ModuleFactories[ModuleItemConstant.IndexQuotesGroup.ModuleName] = () => new View.Group.IndexQuotesGroup();
             AppHelper.CMainForm = new CMainForm();
             AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
+            AppHelper.CMainForm.OpenPage(ModuleItemConstant.IndexQuotesGroup);
             AppHelper.CMainForm.OpenPage(new View.Group.OptionQuotesGroup(), ModuleItemConstant.OptionQuotesGroup.ModuleTitle);
             AppHelper.CMainForm.OpenPage(new View.Option.OptionQuotes(), ModuleItemConstant.OptionQuotes.ModuleTitle);
             // 回到第一页（行情页）

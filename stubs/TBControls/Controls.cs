@@ -111,11 +111,23 @@ namespace TBControls.Common
             if (!isShowHeader)
             {
                 Appearance = TabAppearance.FlatButtons;
-                SizeMode = TabSizeMode.Fixed;
             }
         }
 
         public Rectangle OffsetRect { get; set; }
+
+        private bool hasSelected;
+
+        /// <summary>加第一页时选中它不算切换（Mono 在加页时发出切换事件，WinForms 不发）</summary>
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            var first = !hasSelected;
+            hasSelected = SelectedIndex >= 0;
+            if (!first)
+            {
+                base.OnSelectedIndexChanged(e);
+            }
+        }
 
         public void SetTheme(ThemeType themeType)
         {
