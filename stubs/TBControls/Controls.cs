@@ -116,14 +116,10 @@ namespace TBControls.Common
 
         public Rectangle OffsetRect { get; set; }
 
-        private bool hasSelected;
-
         /// <summary>加第一页时选中它不算切换（Mono 在加页时发出切换事件，WinForms 不发）</summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            var first = !hasSelected;
-            hasSelected = SelectedIndex >= 0;
-            if (!first)
+            if (TabCount > 1)
             {
                 base.OnSelectedIndexChanged(e);
             }
