@@ -86,7 +86,26 @@ namespace BriviVik.Modules.Common.ViewModels
     /// <summary>文档页的视图模型</summary>
     public class DocumentModuleViewModel : ViewModelCore
     {
+        private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
         public void Close() => Cleanup();
+
+        protected T GetProperty<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            return properties.TryGetValue(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name, out var value) ? (T)value : default(T);
+        }
+
+        /// <summary>值有变化时保存并发出属性变化通知</summary>
+        protected void SetProperty<T>(System.Linq.Expressions.Expression<Func<T>> property, T value)
+        {
+            var name = ((System.Linq.Expressions.MemberExpression)property.Body).Member.Name;
+            if (properties.TryGetValue(name, out var old) && Equals(old, value))
+            {
+                return;
+            }
+            properties[name] = value;
+            RaisePropertyChanged(name);
+        }
     }
 
     /// <summary>可接收联动消息的视图模型</summary>
@@ -113,7 +132,7 @@ namespace BriviVik.Modules.Common.Model
 
         public bool IsEdit { get; set; }
 
-        public static string GetFieldName(int fieldId) => fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
+        public static string GetFieldName(IConvertible field) => Convert.ToInt32(field) is int fieldId && fieldId >= 1 && fieldId <= Names.Length ? Names[fieldId - 1] : string.Empty;
 
         public static List<QuoteFieldName> GetQuoteFieldNameList() => Enumerable.Range(1, Names.Length).Select(i => new QuoteFieldName { FieldID = i, Name = GetFieldName(i) }).ToList();
 
@@ -520,7 +539,7 @@ namespace BriviVik.Modules.Common
             if (type == TBPlus.Modules.Entities.Insert.ESearchType.Tactics)
             {
                 // 公式：从公式表中选（可多选）
-                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, Size = new Size(300, 300) };
+                var formulas = new CheckedListBox { Name = "formulas", CheckOnClick = true, FormattingEnabled = true, Size = new Size(300, 300) };
                 formulas.Items.AddRange(tbnative.CNativeStrategy.All().Select(x => (object)new BriviVik.Modules.Model.Quote.CFuncModel(x)).ToArray());
                 formulas.Format += (s, e) => e.Value = ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Code + " " + ((BriviVik.Modules.Model.Quote.CFuncModel)e.ListItem).Name;
                 var host = new UserControl { Size = formulas.Size };
