@@ -111,11 +111,19 @@ namespace TBControls.Common
             if (!isShowHeader)
             {
                 Appearance = TabAppearance.FlatButtons;
-                SizeMode = TabSizeMode.Fixed;
             }
         }
 
         public Rectangle OffsetRect { get; set; }
+
+        /// <summary>加第一页时选中它不算切换（Mono 在加页时发出切换事件，WinForms 不发）</summary>
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            if (TabCount > 1)
+            {
+                base.OnSelectedIndexChanged(e);
+            }
+        }
 
         public void SetTheme(ThemeType themeType)
         {
