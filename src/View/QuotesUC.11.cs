@@ -52,11 +52,11 @@ namespace DalnoTia.Modules.Quote.View
         }
 
         /// <summary>
-        /// 从图表回到表格时刷新三级板块栏
+        /// 从图表回到表格时刷新三级板块栏的左右箭头（板块与表头不重载，焦点行留在图表的合约上）
         /// </summary>
         private void RefreshThirdUI()
         {
-            LoadThirdQuotesTypeUI(ViewModel.SortedCategoryItemList);
+            SetLeftRightButton();
         }
     }
 }

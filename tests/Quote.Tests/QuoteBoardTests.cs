@@ -95,7 +95,7 @@ namespace Quote.Tests
         }
 
         /// <summary>点列头（与用户在表头上单击相同）</summary>
-        private static void ClickHeader(Quotes quotes, string fieldName)
+        internal static void ClickHeader(Quotes quotes, string fieldName)
         {
             var table = Table(quotes);
             var grid = Field<DataGridView>(table, "grid");
