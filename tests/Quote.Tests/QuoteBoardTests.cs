@@ -25,7 +25,7 @@ namespace Quote.Tests
     /// <summary>The quote page as the start opens it: the host's main window, its first page, Quotes and its QuotesUC.</summary>
     public class QuoteBoardTests
     {
-        private static Quotes Start()
+        internal static Quotes Start()
         {
             var container = new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.AggregateCatalog(
                 new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(Quotes).Assembly), new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(AppHelper).Assembly)));
@@ -56,29 +56,29 @@ namespace Quote.Tests
             }
         }
 
-        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        internal static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
-        private static object Call(object owner, string name, params object[] args) =>
+        internal static object Call(object owner, string name, params object[] args) =>
             owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(owner, args);
 
-        private static TableControl Table(Quotes quotes) => Field<TableControl>(quotes.QuotesUC, "mainView");
+        internal static TableControl Table(Quotes quotes) => Field<TableControl>(quotes.QuotesUC, "mainView");
 
-        private static List<TickDeepLevelModel> Rows(Quotes quotes)
+        internal static List<TickDeepLevelModel> Rows(Quotes quotes)
         {
             var table = Table(quotes);
             return Enumerable.Range(0, table.RowCount).Select(i => (TickDeepLevelModel)table.GetRow(i)).ToList();
         }
 
-        private static string[] Codes(Quotes quotes) => Rows(quotes).Select(x => x.TickEntity.Code).ToArray();
+        internal static string[] Codes(Quotes quotes) => Rows(quotes).Select(x => x.TickEntity.Code).ToArray();
 
-        private static void Key(Quotes quotes, Keys keys)
+        internal static void Key(Quotes quotes, Keys keys)
         {
             quotes.OnFormKeyDown(new KeyEventArgs(keys));
             quotes.OnFormKeyUp(new KeyEventArgs(keys));
             Application.DoEvents();
         }
 
-        private static void Board(Quotes quotes, string exchange, string variety = null)
+        internal static void Board(Quotes quotes, string exchange, string variety = null)
         {
             quotes.TabStripL2.SelectedTab = quotes.TabStripL2.TabItems.Single(x => x.Text == exchange);
             if (variety != null)
@@ -88,7 +88,7 @@ namespace Quote.Tests
             Application.DoEvents();
         }
 
-        private static void Focus(Quotes quotes, string code)
+        internal static void Focus(Quotes quotes, string code)
         {
             Table(quotes).FocusedRowHandle = Array.IndexOf(Codes(quotes), code);
             Application.DoEvents();

@@ -1,0 +1,177 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BriviVik.Common;
+using BriviVik.Common.CustomQuote;
+using BriviVik.Modules.Common;
+using BriviVik.Modules.Model;
+using DalnoTia.Modules.Quote.View.Group;
+using tbnative;
+using Xunit;
+using static Quote.Tests.QuoteBoardTests;
+
+namespace Quote.Tests
+{
+    /// <summary>The board dialogs driven from the quote page's own menus, keys and handlers.</summary>
+    public class BoardMenuTests
+    {
+        private static T Find<T>(Control root, Func<T, bool> match = null) where T : Control =>
+            All(root).OfType<T>().FirstOrDefault(c => match == null || match(c));
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        private static Button ButtonOf(Control root, string text) => Find<Button>(root, b => b.Text == text);
+
+        /// <summary>模态窗口出现时由 act 作答</summary>
+        private static void Answer(string title, Action<Form> act)
+        {
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title && f.Visible);
+                if (form != null)
+                {
+                    Application.Idle -= idle;
+                    act(form);
+                }
+            };
+            Application.Idle += idle;
+        }
+
+        private static NativeCodeID Code(string code) => NativeQuoteSource.FindProperty(code).codeId;
+
+        private static CustomQuoteItem ShowCustomBoard(Quotes quotes, params string[] codes)
+        {
+            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).First(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
+            item.CodeList = codes.Select(Code).ToList();
+            quotes.QuotesUC.SwitchQuotesType(QuotesTypeHelper.GetCustomQuoteType(item));
+            Application.DoEvents();
+            return item;
+        }
+
+        [Fact]
+        public void Boards_to_show_become_the_tabs_and_are_saved_with_the_workspace()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                ModuleService.DialogHandler = form =>
+                {
+                    var tree = Find<TreeView>(form);
+                    foreach (var node in All(tree.Nodes))
+                    {
+                        node.Checked = node.Text == "SHFE" || node.Parent?.Text == "SHFE";
+                    }
+                    ButtonOf(form, "确定").PerformClick();
+                    return form.DialogResult;
+                };
+                quotes.ShowQuotesType();
+                ModuleService.DialogHandler = null;
+                Assert.Equal(new[] { "SHFE" }, quotes.TabStripL2.TabItems.Select(x => x.Text));
+                Assert.Contains("SHFE", quotes.ModuleItemInfo.SettingsXml);
+                Assert.DoesNotContain("DCE", quotes.ModuleItemInfo.SettingsXml);
+            }));
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>
+            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
+
+        [Fact]
+        public void Custom_board_takes_rows_with_Ctrl_Z_typed_codes_and_drops_rows_with_Del()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var item = ShowCustomBoard(quotes);
+                Board(quotes, "SHFE", "rb");
+                Focus(quotes, "rb2510");
+                Key(quotes, Keys.Control | Keys.Z);
+                Assert.Equal(new[] { "rb2510" }, item.CodeList.Select(x => x.code));
+
+                ShowCustomBoard(quotes, "rb2510");
+                ModuleService.DialogHandler = form =>
+                {
+                    form.Controls.Find("input", true).Single().Text = "cu2505";
+                    ((ListBox)form.Controls.Find("list", true).Single()).SelectedIndex = 0;
+                    return DialogResult.OK;
+                };
+                quotes.OnFormKeyPress(new KeyPressEventArgs('c'));
+                ModuleService.DialogHandler = null;
+                Application.DoEvents();
+                Assert.Equal(new[] { "rb2510", "cu2505" }, item.CodeList.Select(x => x.code));
+                Assert.Contains("cu2505", Codes(quotes));
+
+                Focus(quotes, "rb2510");
+                Answer(BriviVik.Common.Resources.Confirm, f => f.DialogResult = DialogResult.OK);
+                Key(quotes, Keys.Delete);
+                Assert.Equal(new[] { "cu2505" }, item.CodeList.Select(x => x.code));
+                Assert.Equal(new[] { "cu2505" }, Codes(quotes));
+            }));
+        }
+
+        [Fact]
+        public void Custom_boards_go_out_to_a_qst_file_and_come_back_from_the_board_menu()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var item = ShowCustomBoard(quotes, "rb2505", "m2505");
+                var file = Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "boards.qst");
+                ModuleService.DialogHandler = form =>
+                {
+                    Find<ExportCustQuote>(form).FileName = file;
+                    ButtonOf(form, "导出").PerformClick();
+                    return form.DialogResult;
+                };
+                quotes.QuotesUC.ShowExportCustomQuotesDlg();
+                Assert.True(File.Exists(file));
+
+                item.CodeList.Clear();
+                ClientHelper.FileNameHandler = x => file;
+                ModuleService.DialogHandler = form =>
+                {
+                    ButtonOf(form, "导入").PerformClick();
+                    return form.DialogResult;
+                };
+                Call(quotes.QuotesUC, "ShowImportCustomQuotesDlg");
+                ModuleService.DialogHandler = null;
+                Assert.Equal(new[] { "rb2505", "m2505" }, SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).First(x => x.ID == item.ID).CodeList.Select(x => x.code));
+            }));
+        }
+
+        [Fact]
+        public void History_period_menu_puts_the_board_on_the_chosen_period()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                Answer("阶段统计", dialog =>
+                {
+                    Find<RadioButton>(dialog, r => r.Text == "阶段统计").Checked = true;
+                    var pickers = dialog.Controls.OfType<DateTimePicker>().ToList();
+                    pickers[1].Value = new DateTime(2025, 3, 10);
+                    pickers[2].Value = new DateTime(2025, 3, 14);
+                    ButtonOf(dialog, "确定").PerformClick();
+                });
+                Call(quotes.QuotesUC, "MenuItemPeriodSetting_ItemClick", null, EventArgs.Empty);
+                var vm = quotes.QuotesUC.ViewModel;
+                Assert.False(vm.IsRealtimeQuote);
+                Assert.Equal(new DateTime(2025, 3, 10), vm.DatePeriodSetting.BeginDate);
+                Assert.Equal(new DateTime(2025, 3, 14), vm.DatePeriodSetting.EndDate);
+            }));
+        }
+
+        [Fact]
+        public void Strategy_report_is_refused_without_the_report_right()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                Focus(quotes, "cu2505");
+                var shown = string.Empty;
+                TBUtils.Common.ClientMessage.Shown = (title, text) => shown = text;
+                ModuleService.DialogHandler = form => throw new InvalidOperationException("opened " + form.Text);
+                Call(quotes.QuotesUC, "ReportCratorExec");
+                ModuleService.DialogHandler = null;
+                Assert.Equal("当前账户没有此功能的权限。", shown);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text == "策略报告");
+            }));
+        }
+    }
+}
