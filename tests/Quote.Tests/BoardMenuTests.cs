@@ -43,10 +43,22 @@ namespace Quote.Tests
 
         private static CustomQuoteItem ShowCustomBoard(Quotes quotes, params string[] codes)
         {
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).First(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
-            item.CodeList = codes.Select(Code).ToList();
+            var item = DefaultBoard(codes);
             quotes.QuotesUC.SwitchQuotesType(QuotesTypeHelper.GetCustomQuoteType(item));
             Application.DoEvents();
+            return item;
+        }
+
+        private static CustomQuoteItem DefaultBoard(params string[] codes)
+        {
+            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
+            if (item == null)
+            {
+                var group = new BriviVik.Modules.Model.Quote.CustomQuoteGroup("我的分组");
+                group.CustomQuoteItems.Add(item = new CustomQuoteItem { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = "自选", GroupName = group.Name });
+                SysGlobals.CustomQuoteList.Add(group);
+            }
+            item.CodeList = codes.Select(Code).ToList();
             return item;
         }
 
@@ -81,7 +93,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() => Screen(quotes =>
             {
-                var item = ShowCustomBoard(quotes);
+                var item = DefaultBoard();
                 Board(quotes, "SHFE", "rb");
                 Focus(quotes, "rb2510");
                 Key(quotes, Keys.Control | Keys.Z);
