@@ -16,37 +16,11 @@ namespace Quote.Tests
     /// <summary>行情页的手动排序、列布局、字体、多K线与图表返回</summary>
     public class QuoteBoardLayoutTests
     {
-        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        private static T Field<T>(object owner, string name) => QuoteBoardTests.Field<T>(owner, name);
 
-        private static object Call(object owner, string name, params object[] args) =>
-            owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(owner, args);
+        private static TableControl Table(Quotes quotes) => QuoteBoardTests.Table(quotes);
 
-        private static TableControl Table(Quotes quotes) => Field<TableControl>(quotes.QuotesUC, "mainView");
-
-        private static string[] Codes(Quotes quotes)
-        {
-            var table = Table(quotes);
-            return Enumerable.Range(0, table.RowCount).Select(i => ((TickDeepLevelModel)table.GetRow(i)).TickEntity.Code).ToArray();
-        }
-
-        private static void Key(Quotes quotes, Keys keys)
-        {
-            quotes.OnFormKeyDown(new KeyEventArgs(keys));
-            quotes.OnFormKeyUp(new KeyEventArgs(keys));
-            Application.DoEvents();
-        }
-
-        private static void Focus(Quotes quotes, string code)
-        {
-            Table(quotes).FocusedRowHandle = Array.IndexOf(Codes(quotes), code);
-            Application.DoEvents();
-        }
-
-        private static void Board(Quotes quotes, string exchange)
-        {
-            quotes.TabStripL2.SelectedTab = quotes.TabStripL2.TabItems.Single(x => x.Text == exchange);
-            Application.DoEvents();
-        }
+        private static string[] Codes(Quotes quotes) => QuoteBoardTests.Codes(quotes);
 
         private static ToolStripMenuItem Item(ToolStripItemCollection items, string text) => items.OfType<ToolStripMenuItem>().Single(x => x.Text == text);
 
@@ -56,16 +30,16 @@ namespace Quote.Tests
             Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
                 QuoteBoardTests.ClickHeader(quotes, "TickEntity.Code");
-                Focus(quotes, "cu2505");
-                Key(quotes, Keys.Alt | Keys.Up);
+                QuoteBoardTests.Focus(quotes, "cu2505");
+                QuoteBoardTests.Key(quotes, Keys.Alt | Keys.Up);
                 Assert.Equal(new[] { "ag2506", "cu2505", "au2506", "rb2505", "rb2510" }, Codes(quotes));
-                Key(quotes, Keys.Alt | Keys.Down);
-                Key(quotes, Keys.Alt | Keys.Down);
+                QuoteBoardTests.Key(quotes, Keys.Alt | Keys.Down);
+                QuoteBoardTests.Key(quotes, Keys.Alt | Keys.Down);
                 Assert.Equal(new[] { "ag2506", "au2506", "rb2505", "cu2505", "rb2510" }, Codes(quotes));
                 Assert.Equal("cu2505", ((TickDeepLevelModel)Table(quotes).GetRow(Table(quotes).FocusedRowHandle)).TickEntity.Code);
 
-                Board(quotes, "DCE");
-                Board(quotes, "SHFE");
+                QuoteBoardTests.Board(quotes, "DCE");
+                QuoteBoardTests.Board(quotes, "SHFE");
                 Assert.Equal(new[] { "ag2506", "au2506", "rb2505", "cu2505", "rb2510" }, Codes(quotes));
             }));
         }
@@ -76,18 +50,18 @@ namespace Quote.Tests
             Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
                 var columns = Table(quotes).Columns;
-                Call(quotes.QuotesUC, "ShowHeaderPopupMenu", new HitTestInfo { Type = HitTestType.Header }, System.Drawing.Point.Empty);
+                QuoteBoardTests.Call(quotes.QuotesUC, "ShowHeaderPopupMenu", new HitTestInfo { Type = HitTestType.Header }, System.Drawing.Point.Empty);
                 var menu = Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu");
                 Item(Item(menu.Items, "显示列").DropDownItems, "名称").PerformClick();
                 menu.Close();
                 Assert.False(columns["TickEntity.StrSymbolName"].Visible);
 
                 columns["TickEntity.Code"].ColumnWidth = 300;
-                Key(quotes, Keys.Alt | Keys.A);
+                QuoteBoardTests.Key(quotes, Keys.Alt | Keys.A);
                 Assert.True(columns["TickEntity.Code"].ColumnWidth < 300);
 
-                Board(quotes, "DCE");
-                Board(quotes, "SHFE");
+                QuoteBoardTests.Board(quotes, "DCE");
+                QuoteBoardTests.Board(quotes, "SHFE");
                 Assert.False(Table(quotes).Columns["TickEntity.StrSymbolName"].Visible);
 
                 Field<ButtonBarItem>(quotes.QuotesUC, "barBtnResoreDefLayout").ToolItem.PerformClick();
@@ -115,8 +89,8 @@ namespace Quote.Tests
         {
             Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
-                Focus(quotes, "rb2505");
-                Call(quotes.QuotesUC, "ResetContextMenu");
+                QuoteBoardTests.Focus(quotes, "rb2505");
+                QuoteBoardTests.Call(quotes.QuotesUC, "ResetContextMenu");
                 var menu = Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu");
                 var multi = menu.Items.OfType<ToolStripMenuItem>().Single(x => x.Text == DalnoTia.Modules.Quote.Properties.Resource.MultiKLineString);
                 Item(multi.DropDownItems, DalnoTia.Modules.Quote.Properties.Resource.FourKLineString).PerformClick();
@@ -133,11 +107,11 @@ namespace Quote.Tests
         {
             Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
-                Focus(quotes, "cu2505");
-                Key(quotes, Keys.Return);
+                QuoteBoardTests.Focus(quotes, "cu2505");
+                QuoteBoardTests.Key(quotes, Keys.Return);
                 var chart = Field<BriviVik.Modules.KChart.Views.Chart.SuperChart>(quotes.QuotesUC, "chartUC");
                 chart.CurCodeID = ((TickDeepLevelModel)Table(quotes).GetRow(Array.IndexOf(Codes(quotes), "au2506"))).TickEntity.CodeID;
-                Key(quotes, Keys.Escape);
+                QuoteBoardTests.Key(quotes, Keys.Escape);
                 Application.DoEvents();
                 Assert.True(quotes.QuotesUC.IsShowQuote);
                 Assert.Equal("au2506", ((TickDeepLevelModel)Table(quotes).GetRow(Table(quotes).FocusedRowHandle)).TickEntity.Code);
