@@ -97,6 +97,7 @@ namespace Quote.Tests
                 var window = Application.OpenForms.Cast<Form>().Single(x => x.Text == ModuleItemConstant.SuperChart.ModuleTitle);
                 var charts = Descendants(window).OfType<BriviVik.Modules.KChart.Views.Chart.SuperChart>().ToArray();
                 Assert.Equal(new[] { "rb2505", "rb2510", "cu2505", "au2506" }, charts.Select(x => x.CurCodeID.code));
+                window.Close();
             }));
         }
 
