@@ -417,11 +417,11 @@ namespace BriviVik.Common
     public static class QuotesTypeDatas
     {
         /// <summary>
-        /// item 为空时取 type 板块的合约；否则取 type 之下 ID 为 item.ID 的子板块的，或 ID 为 item.ID 的自定义板块的。
+        /// item 为空或其 ID 即 type 的 ID（“全部”）时取 type 板块的合约；否则取 type 之下 ID 为 item.ID 的子板块的，或 ID 为 item.ID 的自定义板块的。
         /// </summary>
         public static List<TickDeepLevelEntity> GetTicksByQuotesType(QuotesType type, TypeItemEntity item, object x3 = null)
         {
-            var board = item == null ? type : type?.GetChildQuotesTypes().FirstOrDefault(x => x.NativeSecDataID == item.ID);
+            var board = item == null || (item.ID != null && item.ID == type?.NativeSecDataID) ? type : type?.GetChildQuotesTypes().FirstOrDefault(x => x.NativeSecDataID == item.ID);
             var codeIds = board != null ? QuotesTypeHelper.GetCodeIDs(board)
                 : SysGlobals.CustomQuoteList.TryGetQuoteItem(item.ID, out var custom) ? custom.CodeList : new List<NativeCodeID>();
             return codeIds.Select(c => BriviVik.Modules.Services.Futures.DataManager.Instance.DataCenter.MarketDataDeepLevelData.GetTickEntity(c.id)).Where(t => t != null).ToList();
@@ -526,10 +526,10 @@ namespace BriviVik.Common
             return showSign && value.Value > 0 ? "+" + text : text;
         }
 
-        /// <summary>0 与空显示为空串</summary>
+        /// <summary>0 与空显示为空串；其余为数值本身（由调用处的格式取小数位），要千分位时为 N0 串</summary>
         public static object NumericToEmptyString(double? value, bool thousands = false)
         {
-            return value == null || value.Value == 0 ? string.Empty : value.Value.ToString(thousands ? "N0" : "G");
+            return value == null || value.Value == 0 ? string.Empty : thousands ? value.Value.ToString("N0") : (object)value.Value;
         }
 
         /// <summary>成交量、额：万、亿为单位</summary>

@@ -520,7 +520,7 @@ namespace DevExpress.XtraBars
             }
             foreach (var bar in Bars.Where(b => b.DockStyle == BarDockStyle.Top).OrderByDescending(b => b.DockCol))
             {
-                var strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = bar.Offset > 0 ? DockStyle.Right : DockStyle.Fill, AutoSize = bar.Offset > 0, Visible = bar.Visible };
+                var strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, CanOverflow = false, Dock = bar.Offset > 0 ? DockStyle.Right : DockStyle.Fill, AutoSize = bar.Offset > 0, Visible = bar.Visible };
                 foreach (var link in bar.ItemLinks)
                 {
                     if (link.BeginGroup && strip.Items.Count > 0)

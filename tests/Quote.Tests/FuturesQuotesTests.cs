@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BriviVik.Common;
 using BriviVik.Modules.Common;
@@ -12,6 +13,8 @@ using DalnoTia.Modules.Quote.View.SubItems;
 using DevExpress.Data;
 using DevExpress.XtraBars;
 using Microsoft.Practices.ServiceLocation;
+using tbnative;
+using TBPlus.Services;
 using Xunit;
 
 namespace Quote.Tests
@@ -28,6 +31,7 @@ namespace Quote.Tests
         {
             var container = new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(ModuleService).Assembly));
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocator(container));
+            TemplateServiceTests.Load();
             var board = QuotesTypeHelper.GetAllFirstStepQuoteTypes().Single(x => x.Title == "期货").GetChildQuotesTypes().Single(x => x.Title == "SHFE");
             var quotes = new FuturesQuotes(board) { Dock = DockStyle.Fill };
             form = new Form { Width = 1300, Height = 700 };
@@ -226,6 +230,14 @@ namespace Quote.Tests
                     Assert.Contains("IndexData.MA.MA5", fields);
                     Assert.Contains("IndexData.MA.MA10", fields);
                     Assert.Contains(quotes.CurrHeaderTemplate.HeaderItems, x => x.FieldName == "IndexData.MA.MA5");
+
+                    var row = quotes.ViewModel.TickDeepLevelList.First();
+                    for (var i = 0; i < 100 && QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(row.TickEntity.CodeID.id, "MA.MA5") == 0; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+                    var closes = NativeQuoteSource.GetHistoryBars(row.TickEntity.CodeID.id, 100).Select(b => b.close).ToArray();
+                    Assert.Equal(closes.Skip(95).Average().ToString("F2"), Call(quotes, "GetFormatDisplayText", "IndexData.MA.MA5", row));
                 }
             });
         }

@@ -163,6 +163,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 
             base.Cleanup();
             depthMarketDataHelper.Dispose();
+            RefreshWorker?.Dispose();
             pen.Dispose();
             brush.Dispose();
             timerTick.Stop();
@@ -224,6 +225,7 @@ namespace DalnoTia.Modules.Quote.View.Future
 
             //载入工作区自定义的布局
             LoadWorkspaceSetting(this.ModuleItemInfo.SettingsXml);
+            RefreshWorker = new DalnoTia.Modules.Quote.ViewModel.SubItems.IndexAutoRefreshWorker(this.WorkspaceName);
             // The saved grid columns are restored only when no workspace layout was loaded and the
             // panel is not inside a group module, so a workspace layout is not overwritten.
             if ((!WorkspaceIsLoaded) && !InGroupModule)

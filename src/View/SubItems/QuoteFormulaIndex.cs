@@ -88,6 +88,8 @@ namespace DalnoTia.Modules.Quote.View.SubItems
         {
             Setting.TacticIndexs = lines.Select(l => l.Trim().Split('.')).Where(x => x.Length == 2 && x[0].Length > 0 && x[1].Length > 0)
                 .GroupBy(x => x[0]).Select(g => new TacticIndex { TacticCode = g.Key, VarNames = g.Select(x => x[1]).Distinct().ToList() }).ToList();
+            // 计算按 Vars 取输出；这里的指标列只显示数值
+            Setting.TacticIndexs.ForEach(t => t.Vars = t.VarNames.Select(v => new FormulaVarItem(v, tbnative.NativePlotType.NativePlotType_Number, BriviVik.Modules.Model.Entities.EPlotValueFormat.FIXED2)).ToList());
         }
 
         public void Save()

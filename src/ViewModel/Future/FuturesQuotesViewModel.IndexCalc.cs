@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using System.Threading;
+using BriviVik.Modules.Model.Quote;
 using BriviVik.Modules.Model;
 using DalnoTia.Modules.Quote.Model;
 using DalnoTia.Modules.Quote.ViewModel.SubItems;
@@ -14,7 +17,14 @@ namespace DalnoTia.Modules.Quote.ViewModel.Future
         {
             var workers = IndexCalcService.WorkersOf(workspaceName);
             var results = IndexCalcService.ResultsOf(workspaceName);
-            foreach (var group in IndexCalcService.GroupsOf(quotesType))
+            // 板块自己的行情指标（指标添加）也作为一组计算，其结果按“公式.指标”供 FuturesQuotes 的指标列读取
+            var own = View.SubItems.QuoteFormulaIndexSettingViewModel.LoadQuotesIndexSetting(workspaceName, quotesType);
+            var groups = IndexCalcService.GroupsOf(quotesType).ToList();
+            if (own != null)
+            {
+                groups.Add(new QuotesIndexSettingGroup { Id = Guid.Empty, Name = "行情指标", IndexSetting = own });
+            }
+            foreach (var group in groups)
             {
                 workers.Enqueue(IndexWorkerIdentityExtensions.Convert(quotesType, group), group);
             }

@@ -15,13 +15,17 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
             new ConcurrentDictionary<QuotesType, ConcurrentDictionary<Tuple<long, Guid, string, string, string>, IIndexValue>>(IndexQuotesTypeEqulityComparer.Default);
 
         /// <summary>
-        /// 存一个结果，同一板块、合约与指标的旧值被替换
+        /// 存一个结果，同一板块、合约与指标的旧值被替换；数值也按“公式.指标”交给行情指标数据服务
         /// </summary>
         public void CacheCalcResult(QuotesType board, GoodsIndexResult result)
         {
             var codeId = result.Goods.DataRangeSetting.DataRange.GoodsKey.ConvertToCodeID().id;
             boards.GetOrAdd(board, x => new ConcurrentDictionary<Tuple<long, Guid, string, string, string>, IIndexValue>())
                 [Tuple.Create(codeId, result.GroupId, result.TacticAuth ?? string.Empty, result.TacticCode, result.Name)] = result.Value;
+            if (result.Value is NumberValue number)
+            {
+                TBPlus.Services.QuoteStrategyDataService.Instance.SetQuoteIndexStrategyData(codeId, result.TacticCode + "." + result.Name, number.Value);
+            }
         }
 
         /// <summary>
