@@ -118,7 +118,8 @@ namespace DalnoTia.Modules.Quote.ViewModel
 
         public TypeItemEntity SelectedTypeCategory { get; private set; }
 
-        public string CurCustomQuoteID => QuotesType?.CustomQuotesID;
+        /// <summary>当前自定义板块：分组之下选中的板块，或本身即自定义板块的二级板块</summary>
+        public string CurCustomQuoteID => ThirdQuotesType?.CustomQuotesID ?? QuotesType?.CustomQuotesID;
 
         public QuoteScene QuoteScene { get; set; }
 

@@ -286,11 +286,11 @@ namespace BriviVik.Common
             firstStep = list;
         }
 
-        /// <summary>一级板块</summary>
+        /// <summary>一级板块（有自定义板块时含自定义）</summary>
         public static List<QuotesType> GetAllFirstStepQuoteTypes()
         {
             EnsureTree();
-            return firstStep.ToList();
+            return firstStep.Concat(SysGlobals.CustomQuoteList.Count > 0 ? new[] { CustomRootType } : new QuotesType[0]).ToList();
         }
 
         /// <summary>子板块；自定义一级板块之下为分组，分组之下为自定义板块</summary>
@@ -331,7 +331,7 @@ namespace BriviVik.Common
         {
             if (quotesTypes == null)
             {
-                return GetAllFirstStepQuoteTypes().Concat(SysGlobals.CustomQuoteList.Count > 0 ? new[] { CustomRootType } : new QuotesType[0]).ToList();
+                return GetAllFirstStepQuoteTypes();
             }
             return quotesTypes.Where(x => x != null).Select(x =>
             {

@@ -33,7 +33,7 @@ namespace BriviVik.Common.CustomQuote
         public ExportCustQuote()
         {
             Size = new System.Drawing.Size(460, 420);
-            var options = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 70 };
+            var options = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 100 };
             var browse = new Button { Text = "浏览..." };
             browse.Click += (s, e) =>
             {
@@ -185,6 +185,7 @@ namespace BriviVik.Common.CustomQuote
         private readonly ListBox items = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
         private readonly ListBox codes = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false, SelectionMode = SelectionMode.MultiExtended };
         private readonly TextBox txtName = new TextBox { Width = 160 };
+        private readonly List<CustomQuoteItem> added = new List<CustomQuoteItem>();
 
         public CustomQuotes(bool showButtons)
         {
@@ -307,7 +308,8 @@ namespace BriviVik.Common.CustomQuote
             {
                 return;
             }
-            CurrentGroup.CustomQuoteItems.Add(new CustomQuoteItem { Title = name, GroupName = CurrentGroup.Name });
+            added.Add(new CustomQuoteItem { Title = name, GroupName = CurrentGroup.Name });
+            CurrentGroup.CustomQuoteItems.Add(added.Last());
             ShowItems();
             items.SelectedIndex = items.Items.Count - 1;
         }
@@ -360,12 +362,18 @@ namespace BriviVik.Common.CustomQuote
             }
         }
 
-        /// <summary>确定时保存；取消时丢弃改动，重读保存的板块</summary>
+        /// <summary>确定时保存并通知各报价（新建了板块时带上最后新建的，报价切到它）；取消时丢弃改动，重读保存的板块</summary>
         private void Close(DialogResult result)
         {
             if (result == DialogResult.OK)
             {
                 SysGlobals.CustomQuoteList.Save();
+                var last = added.LastOrDefault(x => SysGlobals.CustomQuoteList.TryGetQuoteItem(x.ID, out _));
+                if (last != null)
+                {
+                    last.IsAddNew = true;
+                }
+                DevExpress.Mvvm.Messenger.Default.Send(last, TBUtils.Common.MessageIDs.RefreshCustomQuote);
             }
             else
             {

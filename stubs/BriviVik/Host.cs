@@ -116,7 +116,7 @@ namespace BriviVik.Common
             DevExpress.Mvvm.Messenger.Default.Register<ModuleItem>(this, TBUtils.Common.MessageIDs.AddModulePane, AddModulePane);
             FormClosing += (s, e) =>
             {
-                if (PageControls.OfType<IWorkspacePart>().Any(x => x.WorkspaceIsChanged))
+                if (PageControls.Where(x => x.Created).OfType<IWorkspacePart>().Any(x => x.WorkspaceIsChanged))
                 {
                     SaveWorkspace(this, false);
                 }
@@ -203,10 +203,10 @@ namespace BriviVik.Common
             panel.Controls.Add(control, panel.ColumnCount - 1, 0);
         }
 
-        /// <summary>保存窗体中各模块的工作区设置</summary>
+        /// <summary>保存窗体中各模块的工作区设置（没有显示过的页不动，保留其已存的设置）</summary>
         public void SaveWorkspace(Form form, bool x2)
         {
-            foreach (var module in PageControls.OfType<BriviVik.Modules.Common.Forms.BaseUserControl>().Where(x => x is IWorkspacePart && x.ModuleItemInfo != null && x.FindForm() == form))
+            foreach (var module in PageControls.OfType<BriviVik.Modules.Common.Forms.BaseUserControl>().Where(x => x is IWorkspacePart && x.Created && x.ModuleItemInfo != null && x.FindForm() == form))
             {
                 ((IWorkspacePart)module).SaveWorkspaceSetting(module.WorkspaceName);
                 var file = WorkspaceFile(module.ModuleItemInfo);

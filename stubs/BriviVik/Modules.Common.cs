@@ -225,7 +225,7 @@ namespace BriviVik.Modules.Common.View.Common
                 }
                 tree.Nodes.Add(root);
             }
-            foreach (var type in QuotesTypeHelper.GetAllFirstStepQuoteTypes().Where(t => showNative && (nativeRootId == null || t.NativeSecDataID == nativeRootId)))
+            foreach (var type in QuotesTypeHelper.GetAllFirstStepQuoteTypes().Where(t => showNative && (nativeRootId == null || t.NativeSecDataID == nativeRootId) && !(showCustom && t.Type == EQuotesType.Custom)))
             {
                 var node = CreateNode(type);
                 if (node != null)

@@ -44,8 +44,10 @@ namespace Quote.Tests
         private static CustomQuoteItem ShowCustomBoard(Quotes quotes, params string[] codes)
         {
             var item = DefaultBoard(codes);
-            quotes.QuotesUC.SwitchQuotesType(QuotesTypeHelper.GetCustomQuoteType(item));
+            CustomQuoteHelper.RefreshCustomQuote();   // what the custom-board dialog sends on OK
             Application.DoEvents();
+            quotes.TabStripL1.SelectedTab = quotes.TabStripL1.TabItems.Single(x => x.Text == "自定义");
+            Board(quotes, item.GroupName, item.Title);
             return item;
         }
 

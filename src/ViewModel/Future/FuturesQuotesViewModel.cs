@@ -117,7 +117,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Future
 
         public TypeItemEntity SelectedTypeCategory { get; private set; }
 
-        public string CurCustomQuoteID => QuotesType.CustomQuotesID;
+        public string CurCustomQuoteID => ThirdQuotesType?.CustomQuotesID ?? QuotesType.CustomQuotesID;
 
         public bool IsCustomQuote => QuotesType.Type == EQuotesType.Custom || QuotesType.Type == EQuotesType.CustomQuotes;
 
