@@ -241,5 +241,46 @@ namespace Quote.Tests
                 }
             });
         }
+
+        [Fact]
+        public void Timed_refresh_set_from_the_board_menu_computes_the_indicators_added_on_its_all_tab()
+        {
+            Isolated.Run(() =>
+            {
+                var quotes = Open(out var form);
+                using (form)
+                {
+                    // What 指标添加 saves for the 全部 tab; the timed refresh offers that tab as its board.
+                    var setting = new QuoteFormulaIndexSettingViewModel();
+                    setting.LoadQuoteIndexs(quotes.WorkspaceName, quotes.ViewModel.ThirdQuotesType);
+                    setting.SetIndexs(new[] { "MA.MA5" });
+                    setting.Save();
+                    ModuleService.DialogHandler = f =>
+                    {
+                        IndexCalcTests.Controls(f).OfType<CheckBox>().Single().Checked = true;
+                        IndexCalcTests.Controls(f).OfType<NumericUpDown>().Single().Value = 5;
+                        IndexCalcTests.Controls(f).OfType<IndexRefreshQuotesTypesView>().Single().CheckAllQuotesType();
+                        return DialogResult.OK;
+                    };
+                    try
+                    {
+                        Call(quotes, "RefreshIndexPeriod_ItemClick", null, null);
+                    }
+                    finally
+                    {
+                        ModuleService.DialogHandler = null;
+                    }
+
+                    var row = quotes.ViewModel.TickDeepLevelList.First();
+                    for (var i = 0; i < 100 && QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(row.TickEntity.CodeID.id, "MA.MA5") == 0; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+                    var closes = NativeQuoteSource.GetHistoryBars(row.TickEntity.CodeID.id, 100).Select(b => b.close).ToArray();
+                    var ma5 = closes.Skip(95).Average();   // the last bar moves with the live price
+                    Assert.InRange(QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(row.TickEntity.CodeID.id, "MA.MA5"), ma5 * 0.99, ma5 * 1.01);
+                }
+            });
+        }
     }
 }

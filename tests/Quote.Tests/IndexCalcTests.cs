@@ -126,7 +126,7 @@ namespace Quote.Tests
             });
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
+        internal static System.Collections.Generic.IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
 
         [Fact]
         public void The_refresh_setting_is_refused_without_a_board_or_with_a_period_out_of_range()

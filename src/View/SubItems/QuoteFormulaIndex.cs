@@ -59,7 +59,9 @@ namespace DalnoTia.Modules.Quote.View.SubItems
 
         private static string SettingDir => Path.Combine(SystemConfig.TBUserSettingsFile, "QuoteIndex");
 
-        private static string GetFile(string workspaceName, QuotesType type) => Path.Combine(SettingDir, $"{workspaceName}_{string.Concat(type.FullTitle.Split(Path.GetInvalidFileNameChars()))}.xml");
+        /// <summary>按板块 ID 存（三级栏的“全部”与其板块同 ID，定时刷新的板块选择也按 ID）</summary>
+        private static string GetFile(string workspaceName, QuotesType type) =>
+            Path.Combine(SettingDir, $"{workspaceName}_{string.Concat(new[] { type.NativeSecDataID, type.CustomQuotesID, type.FullTitle }.First(x => !string.IsNullOrEmpty(x)).Split(Path.GetInvalidFileNameChars()))}.xml");
 
         /// <summary>板块的指标设置（没有时为 null）</summary>
         public static QuotesIndexSetting LoadQuotesIndexSetting(string workspaceName, QuotesType type) => Serializer.XmlDeserializerFromFile<QuotesIndexSetting>(GetFile(workspaceName, type));
