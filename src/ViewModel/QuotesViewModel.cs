@@ -23,42 +23,15 @@ namespace DalnoTia.Modules.Quote.ViewModel
     /// <summary>
     /// 报价表的视图模型：二级板块下的三级板块栏、当前板块的行、选中行、排序序号、历史时段与各菜单命令。
     /// </summary>
-    public class QuotesViewModel : IThirdQuotesType, IGangedViewModel
+    public class QuotesViewModel : BoardViewModel, IThirdQuotesType, IGangedViewModel
     {
-        /// <summary>三级板块栏第一项：二级板块的全部合约</summary>
-        public const string AllCategoryText = "全部";
-
-        private readonly IFuturesQuotesView view;
         private readonly HistoryQuoteDataManager historyQuoteDataManager;
-        private readonly List<TypeItemEntity> categoryItemList = new List<TypeItemEntity>();
-        private readonly Dictionary<string, QuotesType> categoryTypes = new Dictionary<string, QuotesType>();
         private readonly HashSet<GroupID> groupIds = new HashSet<GroupID>();
 
-        public QuotesViewModel(IFuturesQuotesView view)
+        public QuotesViewModel(IFuturesQuotesView view) : base(view)
         {
-            this.view = view;
             historyQuoteDataManager = new HistoryQuoteDataManager(this);
 
-            SaveDefSortClickCmd = new DelegateCommand(() => view.SaveSort());
-            RestoreDefSortClickCmd = new DelegateCommand(() => view.RestoreDefaultSort());
-            RefreshSortCmd = new DelegateCommand(() => view.RefreshSort());
-            KlineWindowCmd = new DelegateCommand(() => view.ShowKLineChart());
-            TimeSharingWindowCmd = new DelegateCommand(() => view.ShowTimeSharingChart());
-            ShowCustomQuotesCmd = new DelegateCommand(() => view.ShowCustomQuotes());
-            ShowCoverPositionCmd = new DelegateCommand(() => view.ShowCoverPosition());
-            QueryPositionCmd = new DelegateCommand(() => view.ShowPosition(GetSelectCodeIDs()));
-            AddToBatchOrderCmd = new DelegateCommand(() => view.ShowBatchOrder(GetSelectCodeIDs()));
-            ShowPositionCalculatorCmd = new DelegateCommand(() =>
-            {
-                if (QuoteSelectedTick != null)
-                {
-                    view.ShowPositionCalculator(QuoteSelectedTick.CodeID);
-                }
-            });
-            ShowModePlaceOrderCmd = new DelegateCommand<object>(item => view.ShowModePlaceOrder(item as CPatternItem));
-            ZoomWindowCmd = new DelegateCommand(() => (view as BaseUserControl)?.ZoomWindow());
-            MenuAddCQClickCmd = new DelegateCommand<object>(AddToCustomQuote);
-            MenuItemDeleteCmd = new DelegateCommand(DeleteFromCustomQuote);
             SelectGroupCmd = new DelegateCommand<object>(x =>
             {
                 if (x is GroupID id && !groupIds.Add(id))
@@ -71,67 +44,15 @@ namespace DalnoTia.Modules.Quote.ViewModel
             Messenger.Default.Register<int>(this, ColorFontSettingsUC.ColorStyleSettingToken, view.OnColorStyleSetting);
         }
 
-        #region 命令
-
-        public ICommand SaveDefSortClickCmd { get; }
-
-        public ICommand RestoreDefSortClickCmd { get; }
-
-        public ICommand RefreshSortCmd { get; }
-
-        public ICommand KlineWindowCmd { get; }
-
-        public ICommand TimeSharingWindowCmd { get; }
-
-        public ICommand ShowCustomQuotesCmd { get; }
-
-        public ICommand ShowCoverPositionCmd { get; }
-
-        public ICommand QueryPositionCmd { get; }
-
-        public ICommand AddToBatchOrderCmd { get; }
-
-        public ICommand ShowPositionCalculatorCmd { get; }
-
-        public ICommand ShowModePlaceOrderCmd { get; }
-
-        public ICommand ZoomWindowCmd { get; }
-
-        public ICommand MenuAddCQClickCmd { get; }
-
-        public ICommand MenuItemDeleteCmd { get; }
-
-        #endregion
-
         #region 板块
-
-        /// <summary>二级板块</summary>
-        public QuotesType QuotesType { get; private set; }
-
-        /// <summary>当前三级板块</summary>
-        public QuotesType ThirdQuotesType { get; private set; }
 
         public IReadOnlyList<TypeItemEntity> CategoryItemList => categoryItemList;
 
-        /// <summary>三级板块栏的显示顺序：选中项在溢出区时把它排到最前</summary>
-        public List<TypeItemEntity> SortedCategoryItemList { get; private set; } = new List<TypeItemEntity>();
-
-        public TypeItemEntity SelectedTypeCategory { get; private set; }
-
-        /// <summary>当前自定义板块：分组之下选中的板块，或本身即自定义板块的二级板块</summary>
-        public string CurCustomQuoteID => ThirdQuotesType?.CustomQuotesID ?? QuotesType?.CustomQuotesID;
-
         public QuoteScene QuoteScene { get; set; }
-
-        public bool IsCustomQuote => QuotesType != null && (QuotesType.Type == EQuotesType.Custom || QuotesType.Type == EQuotesType.CustomQuotes);
-
-        public bool IsCustomIndexQuote => IsCustomQuote && QuotesType.CustomQuotesID == QuotesTypeHelper.DefaultCustomIndexQuoteID;
 
         public bool IsUserCustomIndexQuote => IsCustomIndexQuote;
 
         public bool IsIndexQuote => QuoteScene != QuoteScene.Normal || QuotesType?.Type == EQuotesType.tagPlateIndexQuote;
-
-        public bool IsStockQuote => QuotesType?.Type == EQuotesType.Stock;
 
         public bool IsOptionQuote => TickDeepLevelList.Count > 0 && TickDeepLevelList.All(x => x.TickEntity.IsOption);
 
@@ -162,15 +83,6 @@ namespace DalnoTia.Modules.Quote.ViewModel
             }
         }
 
-        public void ResetSortedCategoryItemList(bool selectedFirst)
-        {
-            SortedCategoryItemList = categoryItemList.ToList();
-            if (selectedFirst && SelectedTypeCategory != null && SortedCategoryItemList.Remove(SelectedTypeCategory))
-            {
-                SortedCategoryItemList.Insert(0, SelectedTypeCategory);
-            }
-        }
-
         /// <summary>选中三级板块并载入它的合约</summary>
         public void SelectedTypeItemCmdExecute(TypeItemEntity item)
         {
@@ -197,8 +109,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
             return board.Title == AllCategoryText ? new List<NativeCodeID>() : QuotesTypeHelper.GetCodeIDs(board);
         }
 
-        /// <summary>按保存的排序序号生成行并交给界面</summary>
-        private void LoadTickList()
+        protected override void LoadTickList()
         {
             var codeIds = GetBoardCodeIDs();
             var sorted = ThirdQuotesType == null ? new Dictionary<long, int>() : QuotesSortedDatas.GetSortedQuotes(ThirdQuotesType, SelectedTypeCategory);
@@ -231,21 +142,15 @@ namespace DalnoTia.Modules.Quote.ViewModel
         /// <summary>表格绑定的行（原地刷新）</summary>
         public List<TickDeepLevelModel> TickDeepLevelList { get; } = new List<TickDeepLevelModel>();
 
+        protected override IEnumerable<TickDeepLevelModel> Rows => TickDeepLevelList;
+
         /// <summary>载入后要定位的合约</summary>
         public NativeCodeID InitCodeID { get; set; }
-
-        public int TopRowIndex { get; set; }
-
-        public TickDeepLevelModel SelectedTickModel { get; set; }
-
-        public TickDeepLevelEntity QuoteSelectedTick => SelectedTickModel?.TickEntity;
 
         public NativeCodeID SelectedCodeID => QuoteSelectedTick?.CodeID ?? default(NativeCodeID);
 
         /// <summary>选中行变化：行情与所在板块的自定义板块 ID</summary>
         public Action<TickDeepLevelEntity, string> SelectedTickChanged { private get; set; }
-
-        public bool IsFontBold { get; set; }
 
         public TBFontSize SelectedsizeType { get; set; } = TBFontSize.x3;
 
@@ -264,55 +169,17 @@ namespace DalnoTia.Modules.Quote.ViewModel
 
         public TickDeepLevelModel GetTickModel(NativeCodeID codeID) => TickDeepLevelList.FirstOrDefault(x => x.TickEntity.CodeID.Equals(codeID));
 
-        public List<NativeCodeID> GetSelectCodeIDs() => view.GetSelectedRows().Where(x => x != null).Select(x => x.TickEntity.CodeID).ToList();
-
         /// <summary>载入的定位合约只用一次</summary>
         public void ResetInitSort()
         {
             InitCodeID = default(NativeCodeID);
         }
 
-        /// <summary>按显示顺序重编 Index（及 SortIndex）</summary>
-        public void UpdateSortIndex(IEnumerable<TickDeepLevelModel> rows, bool isUpdateSortIndex)
-        {
-            var i = 0;
-            foreach (var row in rows.ToList())
-            {
-                row.Index = ++i;
-                if (isUpdateSortIndex)
-                {
-                    row.SortIndex = i;
-                }
-            }
-        }
-
-        /// <summary>按 SortIndex 保存合约顺序（默认排序）</summary>
-        public void SaveSortedCodeList(IEnumerable<TickDeepLevelModel> list = null)
-        {
-            if (ThirdQuotesType == null)
-            {
-                return;
-            }
-            var rows = list ?? TickDeepLevelList.OrderBy(x => x.SortIndex);
-            QuotesSortedDatas.SaveSortedQuotes(rows.Select(x => x.TickEntity.CodeID.id).ToList(), ThirdQuotesType, SelectedTypeCategory);
-        }
-
-        /// <summary>持仓汇总（此账户无持仓，不汇总）</summary>
-        public void CalcPositionSummary()
-        {
-        }
-
         #endregion
 
         #region 自定义板块
 
-        public bool IsAdd000 { get; set; }
-
-        public bool IsAdd888 { get; set; }
-
-        public bool IsAddMain { get; set; }
-
-        private void AddToCustomQuote(object id)
+        protected override void AddToCustomQuote(object id)
         {
             var codes = GetSelectCodeIDs();
             var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == (id as string ?? QuotesTypeHelper.DefaultCustomQuoteID));
@@ -322,19 +189,6 @@ namespace DalnoTia.Modules.Quote.ViewModel
             }
             item.CodeList.AddRange(codes.Where(c => !item.CodeList.Contains(c)));
             SysGlobals.CustomQuoteList.Save();
-        }
-
-        private void DeleteFromCustomQuote()
-        {
-            var codes = GetSelectCodeIDs();
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == CurCustomQuoteID);
-            if (item == null || codes.Count == 0 || view.ShowConfirmDialog("确定删除合约", codes) != true)
-            {
-                return;
-            }
-            item.CodeList.RemoveAll(codes.Contains);
-            SysGlobals.CustomQuoteList.Save();
-            LoadTickList();
         }
 
         /// <summary>把键入的合约加入当前自定义板块</summary>
@@ -354,19 +208,6 @@ namespace DalnoTia.Modules.Quote.ViewModel
             item.CodeList.AddRange(codes.Where(c => !item.CodeList.Contains(c)));
             SysGlobals.CustomQuoteList.Save();
             InitCodeID = codes.FirstOrDefault();
-            LoadTickList();
-        }
-
-        /// <summary>一键整理：按分类把当前板块的合约归入自定义板块</summary>
-        public void OneClickArrange(NativeCategory category)
-        {
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == CurCustomQuoteID);
-            if (item == null)
-            {
-                return;
-            }
-            item.CodeList = item.CodeList.OrderBy(x => x.category != category).ThenBy(x => x.code).ToList();
-            SysGlobals.CustomQuoteList.Save();
             LoadTickList();
         }
 
