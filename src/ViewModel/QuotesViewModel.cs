@@ -104,7 +104,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
             }
             if (!string.IsNullOrEmpty(board.CustomQuotesID))
             {
-                return SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == board.CustomQuotesID)?.CodeList.ToList() ?? new List<NativeCodeID>();
+                return SysGlobals.CustomQuoteList.TryGetQuoteItem(board.CustomQuotesID, out var custom) ? custom.CodeList.ToList() : new List<NativeCodeID>();
             }
             return board.Title == AllCategoryText ? new List<NativeCodeID>() : QuotesTypeHelper.GetCodeIDs(board);
         }
@@ -182,8 +182,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
         protected override void AddToCustomQuote(object id)
         {
             var codes = GetSelectCodeIDs();
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == (id as string ?? QuotesTypeHelper.DefaultCustomQuoteID));
-            if (item == null || codes.Count == 0)
+            if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(id as string ?? QuotesTypeHelper.DefaultCustomQuoteID, out var item) || codes.Count == 0)
             {
                 return;
             }
@@ -194,8 +193,7 @@ namespace DalnoTia.Modules.Quote.ViewModel
         /// <summary>把键入的合约加入当前自定义板块</summary>
         public void InsertGoods(List<NativeCodeID> codes, bool isUseShift)
         {
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == CurCustomQuoteID);
-            if (item == null)
+            if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(CurCustomQuoteID, out var item))
             {
                 InitCodeID = codes.FirstOrDefault();
                 var existing = GetTickModel(InitCodeID);

@@ -361,7 +361,7 @@ namespace BriviVik.Common
                 return null;
             }
             IEnumerable<QuotesType> Tree(QuotesType t) => new[] { t }.Concat(GetChildQuotesTypes(t).SelectMany(Tree));
-            var all = GetAllFirstStepQuoteTypes().Concat(new[] { CustomRootType }).SelectMany(Tree).ToList();
+            var all = GetAllFirstStepQuoteTypes().SelectMany(Tree).ToList();
             return quotesTypes.Select(t => all.FirstOrDefault(x => x.Equals(t))).Where(x => x != null).ToList();
         }
 
