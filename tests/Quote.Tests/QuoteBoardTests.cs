@@ -279,18 +279,34 @@ namespace Quote.Tests
         }
 
         [Fact]
-        public void Trading_windows_open_through_the_host_for_the_selected_contract()
+        public void Trading_windows_open_through_the_host_for_the_selected_contract_and_batch_order_only_in_TBSmart()
         {
             Isolated.Run(() => Screen(quotes =>
             {
                 Focus(quotes, "au2506");
                 quotes.QuotesUC.ShowNormalPlaceOrder();
-                quotes.QuotesUC.ViewModel.AddToBatchOrderCmd.Execute(null);
                 var order = Application.OpenForms.Cast<Form>().Single(x => x.Text == "普通下单");
-                var batch = Application.OpenForms.Cast<Form>().Single(x => x.Text == "批量下单");
                 Assert.Equal("au2506", order.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
-                Assert.Equal("au2506", batch.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
+                // 批量下单 is for the TBSmart edition only; the default account is not.
+                Assert.False(Field<TBControls.ExtendToolBar.ButtonBarItem>(quotes.QuotesUC, "barBtnAddToBatchOrder").Visible);
+                Call(quotes.QuotesUC, "ResetContextMenu");
+                Assert.DoesNotContain(Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.Cast<ToolStripItem>(), x => x.Text == "批量下单");
             }));
+            Isolated.Run(() =>
+            {
+                var account = Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "account.txt");
+                File.WriteAllLines(account, File.ReadAllLines(TBPlus.Services.Authen.AuthenService.AccountFile).Concat(new[] { "Edition=TBSmart" }));
+                TBPlus.Services.Authen.AuthenService.AccountFile = account;
+                Screen(quotes =>
+                {
+                    Focus(quotes, "au2506");
+                    Assert.True(Field<TBControls.ExtendToolBar.ButtonBarItem>(quotes.QuotesUC, "barBtnAddToBatchOrder").Visible);
+                    Call(quotes.QuotesUC, "ResetContextMenu");
+                    Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.Cast<ToolStripItem>().Single(x => x.Text == "批量下单").PerformClick();
+                    var batch = Application.OpenForms.Cast<Form>().Single(x => x.Text == "批量下单");
+                    Assert.Equal("au2506", batch.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
+                });
+            });
         }
 
         [Fact]
