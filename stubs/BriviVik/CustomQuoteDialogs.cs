@@ -227,9 +227,6 @@ namespace BriviVik.Common.CustomQuote
             set => groups.SelectedItem = value?.GroupName;
         }
 
-        /// <summary>名称框：新建分组、板块的名称，或要添加的合约代码（逗号分隔）</summary>
-        public string InputText { get => txtName.Text; set => txtName.Text = value; }
-
         private CustomQuoteGroup CurrentGroup => SysGlobals.CustomQuoteList.Find(x => x.Name == (string)groups.SelectedItem);
 
         private CustomQuoteItem CurrentItem => CurrentGroup?.CustomQuoteItems.ElementAtOrDefault(items.SelectedIndex);

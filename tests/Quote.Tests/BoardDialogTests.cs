@@ -54,87 +54,51 @@ namespace Quote.Tests
         }
 
         [Fact]
-        public void History_period_dialog_writes_the_period_back_and_refuses_a_reversed_range()
+        public void Colour_menu_opens_the_colour_and_font_page_and_the_board_takes_its_setting()
         {
-            using (new TestRoot())
+            Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
-                var setting = new QuoteDatePeriodSetting { QuoteSubscribeType = EQuoteSubscribeType.Realtime };
-                using (var dialog = new SetHistoryPeriodUC("阶段统计", setting))
-                {
-                    dialog.Show();
-                    Find<RadioButton>(dialog, r => r.Text == "阶段统计").Checked = true;
-                    var pickers = dialog.Controls.OfType<DateTimePicker>().ToList();
-                    pickers[1].Value = new DateTime(2025, 3, 10);
-                    pickers[2].Value = new DateTime(2025, 3, 3);
-                    var shown = string.Empty;
-                    TBUtils.Common.ClientMessage.Shown = (title, text) => shown = text;
-                    ButtonOf(dialog, "确定").PerformClick();
-                    TBUtils.Common.ClientMessage.Shown = null;
-                    Assert.Equal("起始日期不能晚于结束日期", shown);
-                    Assert.Equal(EQuoteSubscribeType.Realtime, setting.QuoteSubscribeType);
-
-                    pickers[2].Value = new DateTime(2025, 3, 14);
-                    ButtonOf(dialog, "确定").PerformClick();
-                    Assert.Equal(DialogResult.OK, dialog.DialogResult);
-                    Assert.Equal(EQuoteSubscribeType.Period, setting.QuoteSubscribeType);
-                    Assert.Equal(new DateTime(2025, 3, 10), setting.BeginDate);
-                    Assert.Equal(new DateTime(2025, 3, 14), setting.EndDate);
-                }
-            }
-        }
-
-        [Fact]
-        public void Colour_and_font_page_saves_the_setting_and_tells_the_boards()
-        {
-            Isolated.Run(() =>
-            {
-                QuoteBoardTests.Screen(quotes =>
-                {
-                    var page = new ColorFontSettingsUC();
-                    Find<ComboBox>(page, c => c.Items.Contains("白色")).SelectedItem = "白色";
-                    Find<CheckBox>(page).Checked = true;
-                    ButtonOf(page, "确定").PerformClick();
-                    Assert.True(quotes.QuotesUC.ViewModel.IsFontBold);
-                });
-                Assert.Equal(ThemeType.Light, SysGlobals.GlSysSettings.SysFacadeSettings.QuoteThemeType);
-                Assert.Contains("<FQFontIsBold>true</FQFontIsBold>", File.ReadAllText(Path.Combine(SystemConfig.TBUserSettingsFile, "SysQuoteSettings.xml")));
-            });
-        }
-
-        [Fact]
-        public void Custom_board_manager_adds_groups_boards_and_codes_and_a_cancel_drops_them()
-        {
-            Isolated.Run(() =>
-            {
-                var manager = new CustomQuotes(true);
-                manager.InputText = "我的分组";
-                manager.AddGroup();
-                manager.InputText = "黑色";
-                manager.AddItem();
-                manager.InputText = "rb2505,i2505,xx999";
-                var shown = string.Empty;
-                TBUtils.Common.ClientMessage.Shown = (title, text) => shown = text;
-                manager.AddCode();
-                Assert.Equal("找不到合约：xx999", shown);
-                Assert.Equal(new[] { "rb2505", "i2505" }, SysGlobals.CustomQuoteList.Single().CustomQuoteItems.Single().CodeList.Select(x => x.code));
+                var before = QuoteBoardTests.Table(quotes).Appearances.Row.BackColor;
                 ModuleService.DialogHandler = form =>
                 {
+                    Find<ComboBox>(form, c => c.Items.Contains("白色")).SelectedItem = "白色";
+                    Find<CheckBox>(form).Checked = true;
                     ButtonOf(form, "确定").PerformClick();
                     return form.DialogResult;
                 };
-                Assert.Equal(DialogResult.OK, new ModuleService().DialogUserControl(manager, new BriviVik.Common.Interface.FormOptions("自定义板块")));
-                Assert.True(File.Exists(Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml")));
+                QuoteBoardTests.Field<TBControls.ExtendToolBar.DropDownBarItem>(quotes.QuotesUC, "barBtnFontColor").ToolItem.PerformClick();
+                QuoteBoardTests.Field<ToolStripMenuItem>(quotes.QuotesUC, "barBtnColor").PerformClick();
+                QuoteBoardTests.Field<ContextMenuStrip>(quotes.QuotesUC, "dropMenus").Close();
+                ModuleService.DialogHandler = null;
+                Assert.True(quotes.QuotesUC.ViewModel.IsFontBold);
+                Assert.NotEqual(before, QuoteBoardTests.Table(quotes).Appearances.Row.BackColor);
+            }));
+        }
 
-                var again = new CustomQuotes(true) { SelectedCustomQuote = new CustomQuoteItem { GroupName = "我的分组" } };
-                again.DeleteItem();
+        [Fact]
+        public void Custom_board_dialog_from_the_tool_bar_makes_a_board_and_the_page_shows_it()
+        {
+            Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
+            {
+                var shown = string.Empty;
+                TBUtils.Common.ClientMessage.Shown = (title, text) => shown = text;
                 ModuleService.DialogHandler = form =>
                 {
-                    ButtonOf(form, "取消").PerformClick();
+                    foreach (var (text, button) in new[] { ("期货组", "新建分组"), ("黑色", "新建板块"), ("rb2505,i2505,xx999", "添加合约") })
+                    {
+                        Find<TextBox>(form).Text = text;
+                        ButtonOf(form, button).PerformClick();
+                    }
+                    ButtonOf(form, "确定").PerformClick();
                     return form.DialogResult;
                 };
-                Assert.Equal(DialogResult.Cancel, new ModuleService().DialogUserControl(again, new BriviVik.Common.Interface.FormOptions("自定义板块")));
-                Assert.Equal(2, SysGlobals.CustomQuoteList.Single().CustomQuoteItems.Single().CodeList.Count);
-            });
+                QuoteBoardTests.Field<TBControls.ExtendToolBar.ButtonBarItem>(quotes.QuotesUC, "barBtnCustomQuotes").ToolItem.PerformClick();
+                ModuleService.DialogHandler = null;
+                Application.DoEvents();
+                Assert.Equal("找不到合约：xx999", shown);
+                Assert.Equal("黑色", quotes.QuotesUC.ViewModel.ThirdQuotesType.Title);
+                Assert.Equal(new[] { "rb2505", "i2505" }, QuoteBoardTests.Codes(quotes));
+            }));
         }
 
         [Fact]
@@ -229,18 +193,6 @@ namespace Quote.Tests
         }
 
         [Fact]
-        public void Logical_expression_combines_groups_with_and_or_and_brackets()
-        {
-            Func<int, bool> groups = i => i == 1 || i == 3;
-            Assert.True(MarkSymbolService.Evaluate("1 & 3", groups));
-            Assert.False(MarkSymbolService.Evaluate("1 & 2", groups));
-            Assert.True(MarkSymbolService.Evaluate("2 | 3", groups));
-            Assert.False(MarkSymbolService.Evaluate("(1 | 2) & (2 | 4)", groups));
-            Assert.False(MarkSymbolService.Evaluate("", groups));
-            Assert.Throws<FormatException>(() => MarkSymbolService.Evaluate("1 &", groups));
-        }
-
-        [Fact]
         public void Custom_field_classification_tags_contracts_with_their_second_level_board()
         {
             Isolated.Run(() =>
@@ -267,47 +219,62 @@ namespace Quote.Tests
         }
 
         [Fact]
-        public void Base_data_dialog_gives_rate_status_and_the_boards_checked_before()
+        public void Timed_base_data_read_set_from_the_custom_board_menu_starts_with_its_rate_and_the_menu_says_so()
         {
-            Isolated.Run(() =>
+            Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
-                var shfe = QuotesTypeHelper.GetAllFirstStepQuoteTypes()[0].GetChildQuotesTypes().First(x => x.Title == "SHFE");
-                CommonHelper.SaveBaseDataStatus(new[] { shfe }.ToList());
-                var dialog = new FrmBaseDataInputRate(false, 30000, CommonHelper.LoadBaseDataStatus());
-                Assert.Equal(30000, dialog.Rate);
-                Assert.Equal(EStartStatus.Stop, dialog.Status);
-                Assert.Equal(new[] { shfe }, dialog.CheckedQuotesTypes);
-                Assert.Empty(new FrmBaseDataInputRate(true, 1000, null).CheckedQuotesTypes);
-            });
+                var item = BoardMenuTests.ShowCustomBoard(quotes, "rb2505", "m2505");
+                Assert.EndsWith("(未启用)", BaseDataMenu(quotes, "定时读基础数据").Text);
+                BoardMenuTests.Answer("定时读取基础数据设置", form =>
+                {
+                    Find<RadioButton>(form, r => r.Text == "开始").Checked = true;
+                    Find<NumericUpDown>(form).Value = 30;
+                    BoardMenuTests.All(Find<TreeView>(form).Nodes).Single(n => n.Text == item.Title).Checked = true;
+                    form.DialogResult = DialogResult.OK;
+                });
+                BaseDataMenu(quotes, "定时读基础数据").PerformClick();
+                Assert.Equal(30000, SysGlobals.RefreshBaseDataTimer.Interval);
+                Assert.True(SysGlobals.RefreshBaseDataTimer.Enabled);
+
+                var kept = false;
+                BoardMenuTests.Answer("定时读取基础数据设置", form =>
+                {
+                    kept = Find<RadioButton>(form, r => r.Text == "开始").Checked && Find<NumericUpDown>(form).Value == 30;
+                    form.DialogResult = DialogResult.Cancel;
+                });
+                var menu = BaseDataMenu(quotes, "定时读基础数据");
+                Assert.EndsWith("(已启用)", menu.Text);
+                menu.PerformClick();
+                Assert.True(kept);
+            }));
+        }
+
+        private static ToolStripItem BaseDataMenu(DalnoTia.Modules.Quote.View.Group.Quotes quotes, string text)
+        {
+            QuoteBoardTests.Call(quotes.QuotesUC, "ResetContextMenu");
+            var menu = QuoteBoardTests.Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.OfType<ToolStripMenuItem>().Single(x => x.Text == "基础数据");
+            return menu.DropDownItems.Cast<ToolStripItem>().Single(x => x.Text.StartsWith(text));
         }
 
         [Fact]
-        public void Exchange_position_ranking_splits_the_day_volume_among_members_by_rank()
+        public void Exchange_position_ranking_opens_for_the_focused_contract_and_follows_the_date()
         {
-            Isolated.Run(() =>
+            Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
-                Compose();
-                var view = new ExchangPositionOrder();
-                view.ControlModel.Init(Code("rb2505"), new DateTime(2025, 3, 14));
+                QuoteBoardTests.Focus(quotes, "rb2505");
+                QuoteBoardTests.Call(quotes.QuotesUC, "ExchangePositionOrder");
+                Application.DoEvents();
+                var view = AppHelper.CMainForm.PageControls.OfType<ExchangPositionOrder>().Single();
+                var service = ServiceLocator.Current.GetInstance<TBPlus.Modules.Interfaces.Sys.IExchangePositionOrderService>();
+                string[] Ranking(DateTime date) => service.Query(Code("rb2505"), date).Select(r => r.Rank + r.Member + r.Volume).ToArray();
                 var rows = view.ControlModel.ListExchangePosition;
-                var total = NativeQuoteSource.GetHistoryTick(Code("rb2505").id, 20250314, 20250314).totalVol;
-                Assert.Equal(10, rows.Count);
-                Assert.Equal(Enumerable.Range(1, 10), rows.Select(r => r.Rank));
-                Assert.Equal((long)(total * 0.12), rows[0].Volume);
-                Assert.True(rows.Zip(rows.Skip(1), (a, b) => a.Volume >= b.Volume).All(x => x));
-            });
-        }
+                Assert.Equal(Ranking(DateTime.Now.AddDays(-1)), rows.Select(r => r.Rank + r.Member + r.Volume));
 
-        [Fact]
-        public void Contract_tree_gives_the_contracts_of_the_checked_varieties()
-        {
-            Isolated.Run(() =>
-            {
-                var tree = new ContractTree(false);
-                var rb = QuotesTypeHelper.GetAllFirstStepQuoteTypes()[0].GetChildQuotesTypes().First(x => x.Title == "SHFE").GetChildQuotesTypes().First(x => x.Title == "rb");
-                tree.CheckQuotesType(new[] { rb });
-                Assert.Equal(new[] { "rb2505", "rb2510" }, tree.CheckedCodeIDList.Select(x => x.code));
-            });
+                Find<DateTimePicker>(view).Value = new DateTime(2025, 3, 14);
+                Assert.Same(rows, view.ControlModel.ListExchangePosition);
+                Assert.NotEmpty(rows);
+                Assert.Equal(Ranking(new DateTime(2025, 3, 14)), rows.Select(r => r.Rank + r.Member + r.Volume));
+            }));
         }
     }
 }

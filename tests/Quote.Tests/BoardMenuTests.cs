@@ -24,7 +24,7 @@ namespace Quote.Tests
         private static Button ButtonOf(Control root, string text) => Find<Button>(root, b => b.Text == text);
 
         /// <summary>模态窗口出现时由 act 作答</summary>
-        private static void Answer(string title, Action<Form> act)
+        internal static void Answer(string title, Action<Form> act)
         {
             EventHandler idle = null;
             idle = (s, e) =>
@@ -41,7 +41,7 @@ namespace Quote.Tests
 
         private static NativeCodeID Code(string code) => NativeQuoteSource.FindProperty(code).codeId;
 
-        private static CustomQuoteItem ShowCustomBoard(Quotes quotes, params string[] codes)
+        internal static CustomQuoteItem ShowCustomBoard(Quotes quotes, params string[] codes)
         {
             var item = DefaultBoard(codes);
             CustomQuoteHelper.RefreshCustomQuote();   // what the custom-board dialog sends on OK
@@ -87,7 +87,7 @@ namespace Quote.Tests
             }));
         }
 
-        private static System.Collections.Generic.IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>
+        internal static System.Collections.Generic.IEnumerable<TreeNode> All(TreeNodeCollection nodes) =>
             nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
 
         [Fact]
@@ -152,19 +152,28 @@ namespace Quote.Tests
         }
 
         [Fact]
-        public void History_period_menu_puts_the_board_on_the_chosen_period()
+        public void History_period_menu_puts_the_board_on_the_chosen_period_and_refuses_a_reversed_range()
         {
             Isolated.Run(() => Screen(quotes =>
             {
+                var shown = string.Empty;
+                var refused = false;
                 Answer("阶段统计", dialog =>
                 {
                     Find<RadioButton>(dialog, r => r.Text == "阶段统计").Checked = true;
                     var pickers = dialog.Controls.OfType<DateTimePicker>().ToList();
                     pickers[1].Value = new DateTime(2025, 3, 10);
+                    pickers[2].Value = new DateTime(2025, 3, 3);
+                    TBUtils.Common.ClientMessage.Shown = (title, text) => shown = text;
+                    ButtonOf(dialog, "确定").PerformClick();
+                    TBUtils.Common.ClientMessage.Shown = null;
+                    refused = dialog.Visible && quotes.QuotesUC.ViewModel.IsRealtimeQuote;
                     pickers[2].Value = new DateTime(2025, 3, 14);
                     ButtonOf(dialog, "确定").PerformClick();
                 });
                 Call(quotes.QuotesUC, "MenuItemPeriodSetting_ItemClick", null, EventArgs.Empty);
+                Assert.Equal("起始日期不能晚于结束日期", shown);
+                Assert.True(refused);
                 var vm = quotes.QuotesUC.ViewModel;
                 Assert.False(vm.IsRealtimeQuote);
                 Assert.Equal(new DateTime(2025, 3, 10), vm.DatePeriodSetting.BeginDate);

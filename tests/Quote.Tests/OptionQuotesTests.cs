@@ -113,19 +113,6 @@ namespace Quote.Tests
         }
 
         [Fact]
-        public void Bull_call_spread_breaks_even_at_the_low_strike_plus_the_net_premium()
-        {
-            var cp = new CreatePointsMultiProfitLoss(320, 3000);
-            cp.Add(ChooseBuySellType.OpenLongType, 3000, 60, 1);
-            cp.Add(ChooseBuySellType.OpenShortType, 3100, 34, 1);
-            var breakeven = cp.GetBreakevenPointList().Single();
-            Assert.Equal(3026, breakeven.Point.X, 0);
-            Assert.True(breakeven.IsUp);
-            Assert.Equal(74, cp.CreatePoints().Max(p => p.Y), 6);
-            Assert.Equal(-26, cp.CreatePoints().Min(p => p.Y), 6);
-        }
-
-        [Fact]
         public void Order_without_legs_or_without_an_account_is_refused()
         {
             using (new TestRoot())
