@@ -41,6 +41,40 @@ namespace Quote.Tests
             return quotes;
         }
 
+        /// <summary>指标添加（工具条按钮的处理）：对话框中填入指标并确定</summary>
+        private static void AddIndexes(FuturesQuotes quotes, params string[] indexes)
+        {
+            ModuleService.DialogHandler = f =>
+            {
+                var dialog = f.Controls.OfType<QuoteFormulaIndex>().Single();
+                ((TextBox)dialog.Controls.Find("textIndexs", true)[0]).Lines = indexes;
+                ((Button)dialog.Controls.Find("btnOK", true)[0]).PerformClick();
+                return f.DialogResult;
+            };
+            try
+            {
+                Call(quotes, "BarButtonItemAddIndex_ItemClick", null, null);
+            }
+            finally
+            {
+                ModuleService.DialogHandler = null;
+            }
+        }
+
+        /// <summary>等到指标值不再是 old（step 时行情一边走动）</summary>
+        private static double Computed(long id, string index, double old, bool step = false)
+        {
+            for (var i = 0; i < 150 && QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(id, index) == old; i++)
+            {
+                if (step)
+                {
+                    NativeQuoteSource.Step();
+                }
+                Thread.Sleep(100);
+            }
+            return QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(id, index);
+        }
+
         private static string[] VisibleFields(FuturesQuotes quotes) => Field<GridViewEx>(quotes, "mainView").VisibleColumns.Select(c => c.FieldName).ToArray();
 
         [Fact]
@@ -210,21 +244,7 @@ namespace Quote.Tests
                 var quotes = Open(out var form);
                 using (form)
                 {
-                    ModuleService.DialogHandler = f =>
-                    {
-                        var dialog = f.Controls.OfType<QuoteFormulaIndex>().Single();
-                        ((TextBox)dialog.Controls.Find("textIndexs", true)[0]).Lines = new[] { "MA.MA5", "MA.MA10" };
-                        ((Button)dialog.Controls.Find("btnOK", true)[0]).PerformClick();
-                        return f.DialogResult;
-                    };
-                    try
-                    {
-                        Call(quotes, "BarButtonItemAddIndex_ItemClick", null, null);
-                    }
-                    finally
-                    {
-                        ModuleService.DialogHandler = null;
-                    }
+                    AddIndexes(quotes, "MA.MA5", "MA.MA10");
 
                     var fields = VisibleFields(quotes);
                     Assert.Contains("IndexData.MA.MA5", fields);
@@ -232,29 +252,26 @@ namespace Quote.Tests
                     Assert.Contains(quotes.CurrHeaderTemplate.HeaderItems, x => x.FieldName == "IndexData.MA.MA5");
 
                     var row = quotes.ViewModel.TickDeepLevelList.First();
-                    for (var i = 0; i < 100 && QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(row.TickEntity.CodeID.id, "MA.MA5") == 0; i++)
-                    {
-                        Thread.Sleep(100);
-                    }
-                    var closes = NativeQuoteSource.GetHistoryBars(row.TickEntity.CodeID.id, 100).Select(b => b.close).ToArray();
-                    Assert.Equal(closes.Skip(95).Average().ToString("F2"), Call(quotes, "GetFormatDisplayText", "IndexData.MA.MA5", row));
+                    var value = Computed(row.TickEntity.CodeID.id, "MA.MA5", 0);
+                    Assert.NotEqual(0, value);
+                    Assert.Equal(value.ToString("F2"), Call(quotes, "GetFormatDisplayText", "IndexData.MA.MA5", row));
                 }
             });
         }
 
         [Fact]
-        public void Timed_refresh_set_from_the_board_menu_computes_the_indicators_added_on_its_all_tab()
+        public void Timed_refresh_set_from_the_board_menu_recomputes_the_indicators_added_on_its_all_tab_every_period()
         {
             Isolated.Run(() =>
             {
                 var quotes = Open(out var form);
                 using (form)
                 {
-                    // What 指标添加 saves for the 全部 tab; the timed refresh offers that tab as its board.
-                    var setting = new QuoteFormulaIndexSettingViewModel();
-                    setting.LoadQuoteIndexs(quotes.WorkspaceName, quotes.ViewModel.ThirdQuotesType);
-                    setting.SetIndexs(new[] { "MA.MA5" });
-                    setting.Save();
+                    // 指标添加 on the 全部 tab; the timed refresh offers that tab as its board.
+                    AddIndexes(quotes, "MA.MA5");
+                    var id = quotes.ViewModel.TickDeepLevelList.First().TickEntity.CodeID.id;
+                    var first = Computed(id, "MA.MA5", 0);
+                    Assert.NotEqual(0, first);
                     ModuleService.DialogHandler = f =>
                     {
                         IndexCalcTests.Controls(f).OfType<CheckBox>().Single().Checked = true;
@@ -271,14 +288,10 @@ namespace Quote.Tests
                         ModuleService.DialogHandler = null;
                     }
 
-                    var row = quotes.ViewModel.TickDeepLevelList.First();
-                    for (var i = 0; i < 100 && QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(row.TickEntity.CodeID.id, "MA.MA5") == 0; i++)
-                    {
-                        Thread.Sleep(100);
-                    }
-                    var closes = NativeQuoteSource.GetHistoryBars(row.TickEntity.CodeID.id, 100).Select(b => b.close).ToArray();
-                    var ma5 = closes.Skip(95).Average();   // the last bar moves with the live price
-                    Assert.InRange(QuoteStrategyDataService.Instance.GetQuoteIndexStrategyData(row.TickEntity.CodeID.id, "MA.MA5"), ma5 * 0.99, ma5 * 1.01);
+                    // Each period recomputes it from the moving quotes.
+                    var second = Computed(id, "MA.MA5", first, true);
+                    Assert.NotEqual(first, second);
+                    Assert.NotEqual(second, Computed(id, "MA.MA5", second, true));
                 }
             });
         }

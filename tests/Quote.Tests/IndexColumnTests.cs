@@ -3,13 +3,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using BriviVik.Common;
 using BriviVik.Modules.Entities;
 using BriviVik.Modules.Model;
-using BriviVik.Modules.Model.Quote;
-using DalnoTia.Modules.Quote.Model;
 using DalnoTia.Modules.Quote.Services.Layouts;
 using DalnoTia.Modules.Quote.View;
 using TBControls.TableControl;
+using TBControls.TableControl.Model;
 using tbnative;
 using Xunit;
 
@@ -18,7 +18,7 @@ namespace Quote.Tests
     public class IndexColumnTests
     {
         [Fact]
-        public void Applying_indicator_columns_fills_the_boards_MA5_column_and_the_column_sorts_by_it()
+        public void Indicator_settings_from_the_header_menu_fill_the_boards_MA5_column_and_the_column_sorts_by_it()
         {
             Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
@@ -26,15 +26,13 @@ namespace Quote.Tests
                 ((ToolStrip)uc.GetType().GetField("tsThirdBlocks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(uc)).Items.Cast<ToolStripItem>().Single(x => x.Text == "rb").PerformClick();
                 Application.DoEvents();
                 var board = uc.ViewModel.ThirdQuotesType;
-                // What 指标设置 does on OK: a group with MA5 merged into the board's columns, the template re-applied,
-                // which computes the board's indicators (the refresher button's path, tested in IndexCalcTests).
-                var group = new QuotesIndexSettingGroup { Name = "分组1" };
-                group.IndexSetting.TacticIndexs.Add(new TacticIndex { TacticCode = "MA", TacticAuth = "System", Vars = { new FormulaVarItem { Name = "MA5" } } });
+                ModuleService.DialogHandler = f => IndexGroupTests.AddMa5Group(f, "btnOK");
+                QuoteBoardTests.Call(uc, "ShowHeaderPopupMenu", new HitTestInfo { Type = HitTestType.Header }, System.Drawing.Point.Empty);
+                var menu = QuoteBoardTests.Field<ContextMenuStrip>(uc, "popupMenu");
+                menu.Items.Cast<ToolStripItem>().Single(x => x.Text == "指标设置").PerformClick();
+                menu.Close();
+                ModuleService.DialogHandler = null;
                 var grid = LayoutService.Instance.Get(board);
-                grid.IndexGroups.Add(group);
-                LayoutService.Instance.MergerIndexPlot(board, grid, null);
-                LayoutService.Instance.Save(board, grid);
-                uc.GetType().GetMethod("ApplyQuoteTemplate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(uc, new object[] { board });
 
                 var field = grid.TemplateLayout.Columns.Single(c => c.FieldName.StartsWith("IndexData.") && c.FieldName.EndsWith("|MA5")).FieldName;
                 var table = (TableControl)uc.GetType().GetField("mainView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(uc);

@@ -18,7 +18,7 @@ namespace Quote.Tests
         /// Answers the dialogs as a user would: a new group with MA's output MA5, then the button given;
         /// the template name dialog gets 均线模板.
         /// </summary>
-        private static DialogResult AddMa5Group(Form form, string button)
+        internal static DialogResult AddMa5Group(Form form, string button)
         {
             switch (form.Text)
             {
