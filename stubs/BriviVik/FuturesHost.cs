@@ -71,8 +71,6 @@ namespace BriviVik.Common
 
     public static partial class CommonHelper
     {
-        private static string SettingFile(string name) => Path.Combine(SystemConfig.TBUserSettingsFile, name);
-
         /// <summary>“添加到自定义行情”菜单的分组：除去给出的板块</summary>
         public static List<CustomQuoteGroup> GetMenuCustomQuoteGroupList(List<string> excludeIds)
         {

@@ -258,14 +258,6 @@ namespace BriviVik.Modules.Services
             }
         }
 
-        public NativeDatePeriod? GetHistoryPeriod(int spiId)
-        {
-            lock (spis)
-            {
-                return periods.TryGetValue(spiId, out var p) ? p : null;
-            }
-        }
-
         /// <summary>订阅即按时段生成快照，逐个推给 SPI（进度 0～1）</summary>
         public void subscribeSnapshot(int spiId, List<NativeCodeID> codeIDs)
         {

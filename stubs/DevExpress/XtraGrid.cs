@@ -707,8 +707,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public GridColumn Column { get; set; }
 
         public bool InRow => HitTest == GridHitTest.RowCell;
-
-        public bool InColumn => HitTest == GridHitTest.Column;
     }
 }
 
@@ -1871,8 +1869,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridDataController DataController => new GridDataController(this);
 
         internal void RaiseDataSourceChanged() => DataSourceChanged?.Invoke(this, EventArgs.Empty);
-
-        internal void RaiseMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
 
         /// <summary>自定义排序：事件没给结果时按值比较</summary>
         private int CompareCustom(GridColumnSortInfo sort, object row1, object row2)

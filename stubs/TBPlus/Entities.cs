@@ -115,8 +115,6 @@ namespace TBPlus.Modules.Entities.TradeUnit
 
         public int BarCount { get; set; } = 100;
 
-        public string TermDescEx => "日线 " + BarCount + " 根";
-
         public tbnative.NativeDataRange ConverToNative(KChartGoodsDataSetting setting) => new tbnative.NativeDataRange { CodeID = GoodsKey.ConvertToCodeID(), BarCount = BarCount };
     }
 
@@ -178,8 +176,6 @@ namespace TBPlus.Modules.Entities.TradeUnit
         {
             GoodsName = other.GoodsName;
         }
-
-        public string GoodsCode => DataRangeSetting.DataRange.GoodsKey.Goods;
 
         public string GoodsName { get; set; }
 

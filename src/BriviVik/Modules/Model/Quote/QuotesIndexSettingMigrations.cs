@@ -1,4 +1,5 @@
 using System.Linq;
+using DalnoTia.Modules.Quote;
 using TBUtils.Log;
 
 namespace BriviVik.Modules.Model.Quote
