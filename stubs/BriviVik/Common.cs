@@ -577,10 +577,20 @@ namespace BriviVik.Common
             return i >= 0 && i < names.Length ? names[i] : size.ToString();
         }
 
-        /// <summary>两段 XML 不同（忽略空白）时为 true</summary>
+        /// <summary>两段 XML 不同（忽略空白）时为 true；不是 XML 的一段按原文比较</summary>
         public static bool CompareXmlString(string a, string b)
         {
-            string Norm(string s) => string.IsNullOrEmpty(s) ? string.Empty : System.Xml.Linq.XDocument.Parse(s).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+            string Norm(string s)
+            {
+                try
+                {
+                    return string.IsNullOrEmpty(s) ? string.Empty : System.Xml.Linq.XDocument.Parse(s).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+                }
+                catch (System.Xml.XmlException)
+                {
+                    return s;
+                }
+            }
             return Norm(a) != Norm(b);
         }
 

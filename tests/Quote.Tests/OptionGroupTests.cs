@@ -232,6 +232,7 @@ namespace Quote.Tests
                 {
                     Assert.Equal((int)(group.Height * 0.35), Field<Panel>(group, "panelChart").Height);
                     Assert.Null(group.WorkspaceName);
+                    Assert.True(group.WorkspaceIsChanged);
                 }
             });
         }
