@@ -317,7 +317,7 @@ namespace BriviVik.Modules.Common
         }
     }
 
-    /// <summary>DevExpress 表格的常用操作：初始化、右键菜单项、布局保存与恢复</summary>
+    /// <summary>DevExpress 表格的常用操作：初始化、右键菜单项、布局保存与恢复（恢复布局如库一样不触发 ColumnPositionChanged）</summary>
     public static partial class DevWfHelper
     {
         private static GridView View(GridControl grid) => grid.MainView;
@@ -335,7 +335,7 @@ namespace BriviVik.Modules.Common
                     var c = View(grid).Columns.FirstOrDefault(x => x.Name == f[0]);
                     if (f.Length == 3 && c != null)
                     {
-                        c.VisibleIndex = int.Parse(f[1]);
+                        View(grid).MoveColumn(c, int.Parse(f[1]), false);
                         c.Width = int.Parse(f[2]);
                     }
                 }
@@ -360,7 +360,7 @@ namespace BriviVik.Modules.Common
             {
                 foreach (var c in tag.DefaultLayout.OrderBy(x => x.Item3))
                 {
-                    c.Item1.VisibleIndex = c.Item2 ? c.Item3 : -1;
+                    View(grid).MoveColumn(c.Item1, c.Item2 ? c.Item3 : -1, false);
                     c.Item1.Width = c.Item4;
                 }
             }

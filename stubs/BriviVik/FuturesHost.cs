@@ -206,7 +206,7 @@ namespace BriviVik.Modules.Common
                 .Where(x => x.Column != null).ToList();
             foreach (var x in items.OrderBy(x => x.Index))
             {
-                x.Column.VisibleIndex = x.Index;
+                view.MoveColumn(x.Column, x.Index, false);
                 x.Column.Width = x.Width;
             }
         }

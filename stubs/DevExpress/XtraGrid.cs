@@ -573,7 +573,7 @@ namespace DevExpress.XtraGrid.Columns
             column.view = view;
             if (index >= 0)
             {
-                column.VisibleIndex = index;
+                view.MoveColumn(column, index, false);
             }
         }
 
@@ -1184,8 +1184,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         #region 列
 
-        internal void MoveColumn(GridColumn column, int index)
+        /// <summary>移列或隐藏列；位置变了时如库一样以该列为 sender 触发 ColumnPositionChanged（加入列集合时不触发）</summary>
+        internal void MoveColumn(GridColumn column, int index, bool raise = true)
         {
+            var old = column.VisibleIndex;
             var visible = VisibleColumns;
             visible.Remove(column);
             if (index >= 0)
@@ -1201,6 +1203,10 @@ namespace DevExpress.XtraGrid.Views.Grid
                 visible[i].SetVisibleIndex(i);
             }
             Invalidate();
+            if (raise && column.VisibleIndex != old)
+            {
+                ColumnPositionChanged?.Invoke(column, EventArgs.Empty);
+            }
         }
 
         public void BestFitColumns()

@@ -52,6 +52,8 @@ namespace Quote.Tests
                 Assert.All(rows, r => Assert.True(r.Call.GetContractProperty().NativeCodeProperty.isCall && !r.Put.GetContractProperty().NativeCodeProperty.isCall));
                 var low = rows.Last();
                 Assert.True(low.ContractCall.Delta > 0.5 && low.ContractPut.Delta < 0 && low.ContractCall.InnerVol > 5);
+                Field<DevExpress.XtraGrid.Columns.GridColumn>(quotes, "colDelta_C").Visible = true;
+                Assert.True(Field<DevExpress.XtraGrid.Columns.GridColumn>(quotes, "colDelta_P").Visible);
 
                 quotes.ViewModel.SelectedTarget = quotes.ViewModel.TargetList.First(t => t.CodeID.code == "m2509");
                 Assert.Equal(new[] { 3100.0, 3000, 2900 }, rows.Select(r => r.PairTickID.Price));
