@@ -163,6 +163,8 @@ namespace BriviVik.Modules.Common.View.Common
         private readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, ShowNodeToolTips = true };
         private readonly bool leafOnly;
         private bool loaded;
+        // 所选节点：Mono 在模态对话框关闭后清掉 tree.SelectedNode，Windows 不清，故自己记下
+        private TreeNode selectedNode;
 
         private readonly string nativeRootId;
         private readonly bool showNative = true;
@@ -184,6 +186,7 @@ namespace BriviVik.Modules.Common.View.Common
         {
             this.leafOnly = leafOnly;
             tree.CheckBoxes = checkable;
+            tree.AfterSelect += (s, e) => selectedNode = e.Node ?? selectedNode;
             tree.AfterCheck += (s, e) =>
             {
                 if (e.Action != TreeViewAction.Unknown)
@@ -311,7 +314,7 @@ namespace BriviVik.Modules.Common.View.Common
             }
         }
 
-        public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
+        public QuotesType SelectedQuotesType => (tree.SelectedNode ?? selectedNode)?.Tag as QuotesType;
     }
 
     /// <summary>板块选择（单选）：选中的板块为结果</summary>
