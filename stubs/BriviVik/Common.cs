@@ -165,6 +165,15 @@ namespace BriviVik.Common
             {
                 list.AddRange(saved);
             }
+            // 默认自定义板块（“添加到自选”的去处）总在
+            if (!list.TryGetQuoteItem(QuotesTypeHelper.DefaultCustomQuoteID, out _))
+            {
+                if (!list.TryGet("我的分组", out var group))
+                {
+                    list.Insert(0, group = new CustomQuoteGroup("我的分组"));
+                }
+                group.CustomQuoteItems.Insert(0, new CustomQuoteItem { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = Properties.Resource.QuotesTypeCustom, GroupName = group.Name });
+            }
             return list;
         }
 

@@ -107,7 +107,7 @@ namespace Quote.Tests
             Isolated.Run(() =>
             {
                 var manager = new CustomQuotes(true);
-                manager.InputText = "我的分组";
+                manager.InputText = "期货组";
                 manager.AddGroup();
                 manager.InputText = "黑色";
                 manager.AddItem();
@@ -116,7 +116,7 @@ namespace Quote.Tests
                 TBUtils.Common.ClientMessage.Shown = (title, text) => shown = text;
                 manager.AddCode();
                 Assert.Equal("找不到合约：xx999", shown);
-                Assert.Equal(new[] { "rb2505", "i2505" }, SysGlobals.CustomQuoteList.Single().CustomQuoteItems.Single().CodeList.Select(x => x.code));
+                Assert.Equal(new[] { "rb2505", "i2505" }, SysGlobals.CustomQuoteList.Single(x => x.Name == "期货组").CustomQuoteItems.Single().CodeList.Select(x => x.code));
                 ModuleService.DialogHandler = form =>
                 {
                     ButtonOf(form, "确定").PerformClick();
@@ -125,7 +125,7 @@ namespace Quote.Tests
                 Assert.Equal(DialogResult.OK, new ModuleService().DialogUserControl(manager, new BriviVik.Common.Interface.FormOptions("自定义板块")));
                 Assert.True(File.Exists(Path.Combine(SystemConfig.TBUserSettingsFile, "CustomQuotes.xml")));
 
-                var again = new CustomQuotes(true) { SelectedCustomQuote = new CustomQuoteItem { GroupName = "我的分组" } };
+                var again = new CustomQuotes(true) { SelectedCustomQuote = new CustomQuoteItem { GroupName = "期货组" } };
                 again.DeleteItem();
                 ModuleService.DialogHandler = form =>
                 {
@@ -133,7 +133,7 @@ namespace Quote.Tests
                     return form.DialogResult;
                 };
                 Assert.Equal(DialogResult.Cancel, new ModuleService().DialogUserControl(again, new BriviVik.Common.Interface.FormOptions("自定义板块")));
-                Assert.Equal(2, SysGlobals.CustomQuoteList.Single().CustomQuoteItems.Single().CodeList.Count);
+                Assert.Equal(2, SysGlobals.CustomQuoteList.Single(x => x.Name == "期货组").CustomQuoteItems.Single().CodeList.Count);
             });
         }
 

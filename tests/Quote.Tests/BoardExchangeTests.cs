@@ -27,9 +27,7 @@ namespace Quote.Tests
                 NativeCodeID Code(string code) => NativeQuoteSource.FindProperty(code).codeId;
 
                 var item = new CustomQuoteItem { Title = "自选1", GroupName = "我的分组", CodeList = { Code("rb2505"), Code("m2505") } };
-                var group = new CustomQuoteGroup("我的分组");
-                group.CustomQuoteItems.Add(item);
-                SysGlobals.CustomQuoteList.Add(group);
+                SysGlobals.CustomQuoteList.Single().CustomQuoteItems.Add(item);
                 var board = new QuotesType { Type = EQuotesType.Custom, CustomQuotesID = item.ID, Title = item.Title };
 
                 var file = Path.Combine(CommonWorkDatas.Root, "boards.qst");

@@ -53,13 +53,7 @@ namespace Quote.Tests
 
         private static CustomQuoteItem DefaultBoard(params string[] codes)
         {
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
-            if (item == null)
-            {
-                var group = new BriviVik.Modules.Model.Quote.CustomQuoteGroup("我的分组");
-                group.CustomQuoteItems.Add(item = new CustomQuoteItem { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = "自选", GroupName = group.Name });
-                SysGlobals.CustomQuoteList.Add(group);
-            }
+            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).Single(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
             item.CodeList = codes.Select(Code).ToList();
             return item;
         }

@@ -119,7 +119,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() => Screen(quotes =>
             {
-                Assert.Equal(new[] { "期货", "期权", "股票", "指数" }, quotes.TabStripL1.TabItems.Select(x => x.Text));
+                Assert.Equal(new[] { "期货", "期权", "股票", "指数", "自定义" }, quotes.TabStripL1.TabItems.Select(x => x.Text));
                 Assert.Equal(new[] { "SHFE", "DCE", "CZCE", "CFFEX" }, quotes.TabStripL2.TabItems.Select(x => x.Text));
                 Assert.Equal(new[] { "rb2505", "rb2510", "cu2505", "au2506", "ag2506" }, Codes(quotes));
                 Assert.Equal(new[] { "序号", "代码", "名称", "最新价" }, Table(quotes).Columns.GetSortColumnsByDisplayIndex().Take(4).Select(x => x.ColumnText));
