@@ -41,7 +41,7 @@ namespace System.Windows.Forms.Controls
 
         /// <summary>
         /// 控件下方加“确定”“取消”按钮后以模态对话框显示。“确定”置 DialogResult.OK 并关闭窗口，
-        /// 控件可在窗口的 FormClosing 中取消关闭。
+        /// 控件可在窗口的 FormClosing 中取消关闭（窗口与所改内容都留着）。
         /// </summary>
         public static WrappedDialogResult ShowWrappedOkCancelDialog(this Control control, string title)
         {
@@ -58,7 +58,11 @@ namespace System.Windows.Forms.Controls
             {
                 var form = panel.FindForm();
                 form.DialogResult = result;
-                form.Close();
+                // 模态窗口置 DialogResult 即走 FormClosing 并关闭（取消时留着），如 Windows；再 Close() 会以 None 二次关闭
+                if (!form.Modal)
+                {
+                    form.Close();
+                }
             }
             ok.Click += (s, e) => Close(DialogResult.OK);
             cancel.Click += (s, e) => Close(DialogResult.Cancel);
