@@ -170,9 +170,9 @@ namespace BriviVik.Common
             {
                 if (!list.TryGet("我的分组", out var group))
                 {
-                    list.Insert(0, group = new CustomQuoteGroup("我的分组"));
+                    list.Add(group = new CustomQuoteGroup("我的分组"));
                 }
-                group.CustomQuoteItems.Insert(0, new CustomQuoteItem { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = Properties.Resource.QuotesTypeCustom, GroupName = group.Name });
+                group.CustomQuoteItems.Add(new CustomQuoteItem { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = Properties.Resource.QuotesTypeCustom, GroupName = group.Name });
             }
             return list;
         }
