@@ -224,7 +224,8 @@ namespace BriviVik.Modules.Common.View.Common
                 var root = new TreeNode("自定义") { Tag = new QuotesType { Title = "自定义", Type = EQuotesType.CustomQuotes } };
                 foreach (var g in SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems))
                 {
-                    root.Nodes.Add(new TreeNode(g.Title) { Tag = new QuotesType { Title = g.Title, CustomQuotesID = g.ID, Type = EQuotesType.CustomQuotes, ParentID = (QuotesType)root.Tag } });
+                    root.Nodes.Add(new TreeNode(g.Title) { Tag = new QuotesType { Title = g.Title, CustomQuotesID = g.ID, Type = EQuotesType.CustomQuotes,
+                        ParentID = new QuotesType { Title = g.GroupName, CustomGroup = g.GroupName, Type = EQuotesType.CustomQuotes, ParentID = (QuotesType)root.Tag } } });
                 }
                 tree.Nodes.Add(root);
             }
@@ -605,7 +606,10 @@ namespace BriviVik.Modules.Common
         /// <summary>放着控件的对话框窗口（由调用方显示）</summary>
         public static Form CreateUserControlForm(Control control, Form owner, bool isDialog)
         {
-            var form = new Form { Owner = owner, StartPosition = FormStartPosition.CenterParent };
+            var form = new Form { Owner = owner, StartPosition = FormStartPosition.CenterParent, ClientSize = control.Size };
+            // 窗口不小于控件：调用方再设的宽高只能放大窗口（Mono 在窗口建出前不按 MinimumSize 限宽高，载入时补上）
+            form.MinimumSize = form.Size;
+            form.Load += (s, e) => form.Size = new Size(Math.Max(form.Width, form.MinimumSize.Width), Math.Max(form.Height, form.MinimumSize.Height));
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
             return form;
