@@ -209,10 +209,18 @@ namespace BriviVik.Modules.KChart.Services
             return string.Empty;
         }
 
-        /// <summary>读签名导出文件的附加信息；备注不符时返回 null</summary>
+        /// <summary>读签名导出文件的附加信息；不是签名文件或备注不符时返回 null</summary>
         public string ReadExtInfoFromSignedFile(string fileName, string remark)
         {
-            var root = XElement.Load(fileName);
+            XElement root;
+            try
+            {
+                root = XElement.Load(fileName);
+            }
+            catch (System.Xml.XmlException)
+            {
+                return null;
+            }
             return (string)root.Attribute("Remark") == remark ? (string)root.Element("ExtInfo") : null;
         }
     }

@@ -140,6 +140,8 @@ namespace Quote.Tests
                     return form.DialogResult;
                 };
                 Call(quotes.QuotesUC, "ShowImportCustomQuotesDlg");
+                File.WriteAllText(file, "rb2505,m2505");   // a plain-text .qst imports nothing
+                Call(quotes.QuotesUC, "ShowImportCustomQuotesDlg");
                 ModuleService.DialogHandler = null;
                 Assert.Equal(new[] { "rb2505", "m2505" }, SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).First(x => x.ID == item.ID).CodeList.Select(x => x.code));
             }));
