@@ -192,7 +192,7 @@ namespace BriviVik.Modules.Common
             }
         }
 
-        /// <summary>从文件恢复列布局（列按字段名对应；文件里没有的列不动）</summary>
+        /// <summary>从文件恢复列布局（列按字段名或列名对应，表格的布局文件记列名；文件里没有的列不动）</summary>
         public static void RestoreGridControlLayout(GridControl grid, string file, string x3)
         {
             var path = file.Replace('\\', Path.DirectorySeparatorChar);
@@ -202,7 +202,7 @@ namespace BriviVik.Modules.Common
             }
             var view = grid.MainView;
             var items = File.ReadAllLines(path).Select(l => l.Split(',')).Where(f => f.Length == 3)
-                .Select(f => new { Column = view.Columns.ColumnByFieldName(f[0]), Index = int.Parse(f[1]), Width = int.Parse(f[2]) })
+                .Select(f => new { Column = view.Columns.ColumnByFieldName(f[0]) ?? view.Columns.FirstOrDefault(c => c.Name == f[0]), Index = int.Parse(f[1]), Width = int.Parse(f[2]) })
                 .Where(x => x.Column != null).ToList();
             foreach (var x in items.OrderBy(x => x.Index))
             {
