@@ -163,6 +163,8 @@ namespace BriviVik.Modules.Common.View.Common
         private readonly TreeView tree = new TreeView { Dock = DockStyle.Fill, ShowNodeToolTips = true };
         private readonly bool leafOnly;
         private bool loaded;
+        // 所选节点：Mono 在模态对话框关闭后清掉 tree.SelectedNode，Windows 不清，故自己记下
+        private TreeNode selectedNode;
 
         private readonly string nativeRootId;
         private readonly bool showNative = true;
@@ -184,6 +186,7 @@ namespace BriviVik.Modules.Common.View.Common
         {
             this.leafOnly = leafOnly;
             tree.CheckBoxes = checkable;
+            tree.AfterSelect += (s, e) => selectedNode = e.Node ?? selectedNode;
             tree.AfterCheck += (s, e) =>
             {
                 if (e.Action != TreeViewAction.Unknown)
@@ -221,7 +224,8 @@ namespace BriviVik.Modules.Common.View.Common
                 var root = new TreeNode("自定义") { Tag = new QuotesType { Title = "自定义", Type = EQuotesType.CustomQuotes } };
                 foreach (var g in SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems))
                 {
-                    root.Nodes.Add(new TreeNode(g.Title) { Tag = new QuotesType { Title = g.Title, CustomQuotesID = g.ID, Type = EQuotesType.CustomQuotes, ParentID = (QuotesType)root.Tag } });
+                    root.Nodes.Add(new TreeNode(g.Title) { Tag = new QuotesType { Title = g.Title, CustomQuotesID = g.ID, Type = EQuotesType.CustomQuotes,
+                        ParentID = new QuotesType { Title = g.GroupName, CustomGroup = g.GroupName, Type = EQuotesType.CustomQuotes, ParentID = (QuotesType)root.Tag } } });
                 }
                 tree.Nodes.Add(root);
             }
@@ -311,7 +315,7 @@ namespace BriviVik.Modules.Common.View.Common
             }
         }
 
-        public QuotesType SelectedQuotesType => tree.SelectedNode?.Tag as QuotesType;
+        public QuotesType SelectedQuotesType => (tree.SelectedNode ?? selectedNode)?.Tag as QuotesType;
     }
 
     /// <summary>板块选择（单选）：选中的板块为结果</summary>
@@ -602,7 +606,10 @@ namespace BriviVik.Modules.Common
         /// <summary>放着控件的对话框窗口（由调用方显示）</summary>
         public static Form CreateUserControlForm(Control control, Form owner, bool isDialog)
         {
-            var form = new Form { Owner = owner, StartPosition = FormStartPosition.CenterParent };
+            var form = new Form { Owner = owner, StartPosition = FormStartPosition.CenterParent, ClientSize = control.Size };
+            // 窗口不小于控件：调用方再设的宽高只能放大窗口（Mono 在窗口建出前不按 MinimumSize 限宽高，载入时补上）
+            form.MinimumSize = form.Size;
+            form.Load += (s, e) => form.Size = new Size(Math.Max(form.Width, form.MinimumSize.Width), Math.Max(form.Height, form.MinimumSize.Height));
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
             return form;

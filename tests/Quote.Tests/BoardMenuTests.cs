@@ -53,13 +53,7 @@ namespace Quote.Tests
 
         private static CustomQuoteItem DefaultBoard(params string[] codes)
         {
-            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).FirstOrDefault(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
-            if (item == null)
-            {
-                var group = new BriviVik.Modules.Model.Quote.CustomQuoteGroup("我的分组");
-                group.CustomQuoteItems.Add(item = new CustomQuoteItem { ID = QuotesTypeHelper.DefaultCustomQuoteID, Title = "自选", GroupName = group.Name });
-                SysGlobals.CustomQuoteList.Add(group);
-            }
+            var item = SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).Single(x => x.ID == QuotesTypeHelper.DefaultCustomQuoteID);
             item.CodeList = codes.Select(Code).ToList();
             return item;
         }
@@ -145,6 +139,8 @@ namespace Quote.Tests
                     ButtonOf(form, "导入").PerformClick();
                     return form.DialogResult;
                 };
+                Call(quotes.QuotesUC, "ShowImportCustomQuotesDlg");
+                File.WriteAllText(file, "rb2505,m2505");   // a plain-text .qst imports nothing
                 Call(quotes.QuotesUC, "ShowImportCustomQuotesDlg");
                 ModuleService.DialogHandler = null;
                 Assert.Equal(new[] { "rb2505", "m2505" }, SysGlobals.CustomQuoteList.SelectMany(x => x.CustomQuoteItems).First(x => x.ID == item.ID).CodeList.Select(x => x.code));
