@@ -25,8 +25,8 @@ namespace DalnoTia.Modules.Quote.Services
             // Files that fail to deserialize or hold a disabled template are dropped. ToArray
             // reads every file once, before the task is returned.
             return Task.FromResult(QuotesConfigs.Templates.EnumerateAllIndexTemplateFilePaths()
-                .Select(x => new PathTemplate(x, Serializer.XmlDeserializerFromFile<IndexTemplateItem>(x)))
-                .Where(x => x.Template != null && ((TemplateBase)x.Template).Enable)
+                .Select(x => Serializer.XmlDeserializerFromFile<IndexTemplateItem>(x) is IndexTemplateItem t ? new PathTemplate(x, t) : null)
+                .Where(x => x != null && ((TemplateBase)x.Template).Enable)
                 .ToArray()
                 .AsEnumerable());
         }

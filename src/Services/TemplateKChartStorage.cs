@@ -25,8 +25,8 @@ namespace DalnoTia.Modules.Quote.Services
             // Only templates that deserialize and are enabled survive. ToArray loads everything
             // eagerly, before Task.FromResult wraps it.
             return Task.FromResult(QuotesConfigs.Templates.EnumerateAllKChartTemplateFilePaths()
-                .Select(x => new PathTemplate(x, Serializer.XmlDeserializerFromFile<KChartTemplateItem>(x)))
-                .Where(x => x.Template != null && x.Template.Enable)
+                .Select(x => Serializer.XmlDeserializerFromFile<KChartTemplateItem>(x) is KChartTemplateItem t ? new PathTemplate(x, t) : null)
+                .Where(x => x != null && x.Template.Enable)
                 .ToArray()
                 .AsEnumerable());
         }

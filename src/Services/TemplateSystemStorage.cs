@@ -25,8 +25,8 @@ namespace DalnoTia.Modules.Quote.Services
             // Null results and disabled templates are filtered out. ToArray reads all files up
             // front, so enumerating the result never touches disk again.
             return Task.FromResult(QuotesConfigs.Templates.EnumerateAllSystemTemplateFilePaths()
-                .Select(x => new PathTemplate(x, Serializer.XmlDeserializerFromFile<SystemTemplateItem>(x)))
-                .Where(x => x.Template != null && ((TemplateBase)x.Template).Enable)
+                .Select(x => Serializer.XmlDeserializerFromFile<SystemTemplateItem>(x) is SystemTemplateItem t ? new PathTemplate(x, t) : null)
+                .Where(x => x != null && ((TemplateBase)x.Template).Enable)
                 .ToArray()
                 .AsEnumerable());
         }

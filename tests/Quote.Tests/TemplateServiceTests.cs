@@ -88,6 +88,7 @@ namespace Quote.Tests
                 var dir = Directory.CreateDirectory(Path.Combine(TemplatesDir, "System")).FullName;
                 var bundled = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Templates", "Quotes", "System", FuturesTemplate + ".st");
                 File.Copy(bundled, Path.Combine(dir, "zz-copy.st"));
+                File.WriteAllText(Path.Combine(dir, "broken.st"), "<SystemTemplateItem><Id>");
 
                 Load();
 
