@@ -138,9 +138,8 @@ namespace DalnoTia.Modules.Quote.Services
                         }
                     }
 
-                    // The user file's own system-owned links are dropped. Built-in entries either
-                    // re-own a remaining user link with the same board key or are appended after
-                    // the loop.
+                    // The user file's own system-owned links are dropped. A built-in entry whose
+                    // board the user linked is skipped; the others are appended after the loop.
                     item_.Maps.RemoveAll(x => x.Owner == TemplateOwner.System);
 
                     foreach (var curMap in item_.Maps)
@@ -150,11 +149,6 @@ namespace DalnoTia.Modules.Quote.Services
                             if (!string.IsNullOrEmpty(curMap.Board.CustomQuotesID)
                                 && internalDic.ContainsKey(curMap.Board.CustomQuotesID))
                             {
-                                var refMap = internalDic[curMap.Board.CustomQuotesID];
-                                curMap.Owner = refMap.Owner;
-                                curMap.KChartTemplateId = refMap.KChartTemplateId;
-                                curMap.SystemTemplateId = refMap.SystemTemplateId;
-
                                 // Matched keys are removed so that the leftovers in the dictionary
                                 // are exactly the built-in links with no counterpart, which are
                                 // then added as new entries.
@@ -165,11 +159,6 @@ namespace DalnoTia.Modules.Quote.Services
                         {
                             if (internalDic.ContainsKey(curMap.Board.NativeSecDataID))
                             {
-                                var refMap = internalDic[curMap.Board.NativeSecDataID];
-                                curMap.Owner = refMap.Owner;
-                                curMap.KChartTemplateId = refMap.KChartTemplateId;
-                                curMap.SystemTemplateId = refMap.SystemTemplateId;
-
                                 internalDic.Remove(curMap.Board.NativeSecDataID);
                             }
                         }

@@ -105,6 +105,7 @@ namespace Quote.Tests
                 var userMap = new SystemBoardMapItem { Id = new Guid("2b34914e-05d4-40ad-b9b9-ad45cb2774bf"), Version = "V0" };
                 userMap.Maps.Add(new MapRelationItem { Board = Board("F"), SystemTemplateId = StockTemplate, Owner = TemplateOwner.System });
                 userMap.Maps.Add(new MapRelationItem { Board = Board("F.DCE"), SystemTemplateId = StockTemplate, Owner = TemplateOwner.User });
+                userMap.Maps.Add(new MapRelationItem { Board = Board("O"), SystemTemplateId = StockTemplate, Owner = TemplateOwner.User });
                 Serializer.XmlSerializerToFile(userMap, Path.Combine(TemplatesDir, "Mapper", "DefaultMap.ptm"));
 
                 Load();
@@ -112,6 +113,7 @@ namespace Quote.Tests
                 var maps = SystemBoardMapService.Instance.GetAllMapRelations().ToList();
                 Assert.Equal(FuturesTemplate, maps.Single(x => x.Board.NativeSecDataID == "F").SystemTemplateId);
                 Assert.Equal(StockTemplate, maps.Single(x => x.Board.NativeSecDataID == "F.DCE").SystemTemplateId);
+                Assert.Equal(StockTemplate, maps.Single(x => x.Board.NativeSecDataID == "O").SystemTemplateId);
                 Assert.Contains(maps, x => x.Board.Level == BoardLevel.Level0);
                 Assert.Equal("V1", Serializer.XmlDeserializerFromFile<SystemBoardMapItem>(Path.Combine(TemplatesDir, "Mapper", "DefaultMap.ptm")).Version);
             });
