@@ -96,6 +96,8 @@ namespace Quote.Tests
                     var vm = All<SystemBoardMapView>(f).Single().ViewModel;
                     var shfe = vm.Items.Single(x => x.Board.NativeSecDataID == "F.SHFE");
                     var rebar = vm.Items.Single(x => x.Board.NativeSecDataID == "F.SHFE.rb");
+                    // Opened from SHFE's 全部 tab, which is not in the list: its board is chosen, not the root.
+                    Assert.Same(shfe, vm.SelectedItem);
                     vm.SetSystemTemplate(shfe, vm.SystemTemplates.Single(x => x.Id == StockTemplate));
                     Assert.Equal("SHFE", rebar.SysTmplViewInfo.InheritBoardTitle);
                     Assert.Equal("股票报价", rebar.SysTmplViewInfo.InheritSystemTemplateName);
@@ -107,7 +109,8 @@ namespace Quote.Tests
                     return DialogResult.Cancel;
                 };
 
-                Assert.False(new Control().ShowSystemBoardMapView(Board("F.SHFE")).GetAwaiter().GetResult());
+                var all = new QuotesType { Title = "全部", Type = Board("F.SHFE").Type, NativeSecDataID = "F.SHFE", ParentID = Board("F.SHFE") };
+                Assert.False(new Control().ShowSystemBoardMapView(all).GetAwaiter().GetResult());
                 Assert.Equal(FuturesTemplate, LayoutService.Instance.GetTemplate(Board("F.SHFE.rb")).Id);
             });
         }

@@ -55,7 +55,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Future
             }).ToList());
             RefreshInherit();
 
-            SelectedItem = Items.FirstOrDefault(x => x.Board.Equals(quotesType)) ?? Items.FirstOrDefault();
+            SelectedItem = Items.FirstOrDefault(x => x.Board.Equals(quotesType)) ?? Items.FirstOrDefault(x => x.Board.Equals(quotesType?.ParentID)) ?? Items.FirstOrDefault();
         }
 
         /// <summary>
