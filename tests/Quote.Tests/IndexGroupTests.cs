@@ -77,6 +77,11 @@ namespace Quote.Tests
                 Assert.Equal("MA5", saved.Groups.Single().IndexSetting.TacticIndexs.Single().Vars.Single().Name);
                 Assert.True(System.IO.File.Exists(System.IO.Path.Combine(TemplatesDir, "System", saved.Id.ToString("D") + ".st")));
                 Assert.Empty(template.Setting.Groups);
+                // The board keeps the MA5 column the new template's group makes, and so does a board linked to it later.
+                Assert.Single(LayoutService.Instance.Get(Board("F.SHFE.rb")).TemplateLayout.Columns, c => c.FieldName.EndsWith("|MA5"));
+                LayoutService.Instance.Get(Board("F.DCE"));
+                SystemBoardMapService.Instance.UpdateRelation(Board("F.DCE"), saved.Id);
+                Assert.Contains(LayoutService.Instance.Get(Board("F.DCE")).TemplateLayout.Columns, c => c.FieldName.EndsWith("|MA5"));
             });
         }
     }

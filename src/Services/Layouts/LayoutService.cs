@@ -173,8 +173,9 @@ namespace DalnoTia.Modules.Quote.Services.Layouts
             }
             var idxPlotTmp = new IndexTemplateItem();
             idxPlotTmp.Setting.Groups.AddRange(gridSetting.IndexGroups);
-            // The index columns are generated from the grid's own index groups, with the system
-            // template group count passed along.
+            idxPlotTmp.Setting.Groups.AddRange(sysTmp.Groups.Where(g => !gridSetting.IndexGroups.Exists(x => x.Id == g.Id)));
+            // The index columns are generated from the grid's own index groups and the system
+            // template's, with the system template group count passed along.
             var indexPlotCols = idxPlotTmp.Convert(sysTmp.Groups.Count);
             var justAddFieldName = new HashSet<string>();
             foreach (var item in indexPlotCols)
@@ -222,6 +223,7 @@ namespace DalnoTia.Modules.Quote.Services.Layouts
             }
             var idxPlotTmp = new IndexTemplateItem();
             idxPlotTmp.Setting.Groups.AddRange(gridSetting.IndexGroups);
+            idxPlotTmp.Setting.Groups.AddRange(sysTmp.Groups.Where(g => !gridSetting.IndexGroups.Exists(x => x.Id == g.Id)));
             var indexPlotCols = idxPlotTmp.Convert(sysTmp.Groups.Count);
             var newAddOrExisted = new List<TemplateColumnItem>();
             foreach (var col in indexPlotCols)
