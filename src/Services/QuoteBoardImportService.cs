@@ -62,10 +62,11 @@ namespace DalnoTia.Modules.Quote.Services
                         // next board.
                         addTemplateList.Clear();
                     }
-                    if(custquote.Template != null)
+                    if(custquote.Template != null && !SystemBoardMapService.Instance.GetAllMapRelations().Any(x => x.Board.Equals(quoteType) && x.SystemTemplateId == custquote.Template.Id))
                     {
                         // The board is linked to the template by Id whether the template was newly
-                        // added or already present.
+                        // added or already present; a board linked to it already is left as it is
+                        // (UpdateRelation would toggle the link off).
                         SystemBoardMapService.Instance.UpdateRelation(quoteType, custquote.Template.Id);
                     }
 
@@ -99,6 +100,7 @@ namespace DalnoTia.Modules.Quote.Services
                             }
                         }
                     }
+                    LayoutService.Instance.Save(quoteType, layoutModel);
                 }
             }
         }

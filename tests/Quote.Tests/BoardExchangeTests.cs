@@ -57,6 +57,9 @@ namespace Quote.Tests
                     ParentID = new QuotesType { Type = EQuotesType.Custom, Title = "我的分组", CustomGroup = "我的分组",
                         ParentID = new QuotesType { Type = EQuotesType.Custom, Title = "自定义" } } };
                 Assert.Equal(TemplateServiceTests.FuturesTemplate, SystemBoardMapService.Instance.SafeGetRelation(imported, ESearchMapWithTemplateType.Quote).SystemTemplateId);
+                // ... by a link of its own, which the second import kept; its imported layout is saved for the next start.
+                Assert.Equal(imported, SystemBoardMapService.Instance.SafeGetRelation(imported, ESearchMapWithTemplateType.Quote).Board);
+                Assert.True(DalnoTia.Modules.Quote.Services.Layouts.LayoutService.Instance.ExistsLayoutFile(imported));
                 Assert.Single(SysGlobals.CustomQuoteList);
             });
         }
