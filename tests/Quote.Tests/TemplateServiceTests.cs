@@ -143,7 +143,7 @@ namespace Quote.Tests
                 {
                     Load();
                     var columns = LayoutService.Instance.Get(Board("F.SHFE.rb")).TemplateLayout.Columns;
-                    Assert.Equal("TickEntity.PreClose", columns[0].FieldName);
+                    Assert.Equal("TickEntity.PreClosePrice", columns[0].FieldName);
                     Assert.Equal("TickEntity.Time", columns.Last().FieldName);
                     Assert.False(columns.Last().IsVisible);
                     Assert.Equal("SortIndex", LayoutService.Instance.Get(Board("F.SHFE.cu")).TemplateLayout.Columns[0].FieldName);
