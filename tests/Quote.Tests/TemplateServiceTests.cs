@@ -74,6 +74,8 @@ namespace Quote.Tests
                 var columns = LayoutService.Instance.Get(rebar).TemplateLayout.Columns;
                 Assert.Equal("SortIndex", columns[0].FieldName);
                 Assert.Contains(columns, c => c.FieldName == "TickEntity.OpenInt");
+                // The mark columns 标记排序 sorts by are there, hidden.
+                Assert.All(new[] { AllHeaderItemConstant.gcMark1, AllHeaderItemConstant.gcMark10 }, m => Assert.Contains(columns, c => c.FieldName == m.FieldName && !c.IsVisible));
                 // A custom board has no link of its own and falls back to the root entry.
                 var custom = new QuotesType { Type = EQuotesType.Custom, CustomQuotesID = "c1", Title = "我的" };
                 Assert.Equal(BoardLevel.Level0, SystemBoardMapService.Instance.SafeGetRelation(custom, ESearchMapWithTemplateType.Quote).Board.Level);
