@@ -10,7 +10,7 @@ namespace DalnoTia.Modules.Quote.Model
     {
         private static readonly string[] Fields =
         {
-            "Code:代码", "StrSymbolName:名称", "Last:最新价", "FluctuationCSpread:涨跌", "FluctuationC:涨幅%", "Bid0:买价", "BidVol0:买量",
+            "Code:代码", "StrSymbolName:名称", "Last:最新价", "FluctuationC:涨跌", "FluctuationCSpread:涨幅%", "Bid0:买价", "BidVol0:买量",
             "Ask0:卖价", "AskVol0:卖量", "TotalVol:成交量", "TickVol:现手", "OpenInt:持仓量", "OpenIntChg:日增仓", "OpenIntChgRange:增仓比%",
             "OpenCapital:沉淀资金", "TurnOver:成交额", "PreClosePrice:昨收", "Time:时间",
         };

@@ -212,6 +212,9 @@ namespace Quote.Tests
                     var view = All<SystemTemplateMgrView>(f).Single();
                     var item = view.ViewModel.Items.Single(x => x.Id == mine.Id);
                     item.PredefinedColumns.Single(x => x.Id == "TickEntity.TurnOver").Applied = true;
+                    // The offered columns carry the captions AllHeaderItemConstant gives their fields.
+                    Assert.All(new[] { AllHeaderItemConstant.gcFluctuationC, AllHeaderItemConstant.gcFluctuationCSpread, AllHeaderItemConstant.gcPreClosePrice },
+                        h => Assert.Equal(h.HeaderCaption, item.PredefinedColumns.Single(x => x.Id == h.FieldName).Name));
                     return Ok(f);
                 };
                 Assert.True(new Control().ShowSystemTemplateMgrView(mine.Id).GetAwaiter().GetResult().IsPressOK);
