@@ -202,6 +202,8 @@ namespace Quote.Tests
 
                 var mine = SystemTemplateService.Instance.GetAllTemplates().Single(x => x.Name == "我的期货");
                 Assert.Equal("TickEntity.StrSymbolName", mine.Columns[0].FieldName);
+                // The copy keeps the hidden mark columns 标记排序 needs.
+                Assert.Contains(mine.Columns, c => c.FieldName == AllHeaderItemConstant.gcMark10.FieldName && !c.IsVisible);
                 Assert.Contains("<Name>我的期货</Name>", Saved("System", mine.Id, ".st"));
                 Assert.Equal(mine.Id, received.AddedTmpls.Single().Id);
 
@@ -219,7 +221,7 @@ namespace Quote.Tests
                 };
                 Assert.True(new Control().ShowSystemTemplateMgrView(mine.Id).GetAwaiter().GetResult().IsPressOK);
 
-                Assert.Equal("TickEntity.TurnOver", LayoutService.Instance.Get(rebar).TemplateLayout.Columns.Last().FieldName);
+                Assert.Equal("TickEntity.TurnOver", LayoutService.Instance.Get(rebar).TemplateLayout.Columns.Last(c => c.IsVisible).FieldName);
                 Assert.Contains("TickEntity.TurnOver", Saved("System", mine.Id, ".st"));
             });
         }
@@ -239,7 +241,7 @@ namespace Quote.Tests
                     Click(view, "删除");
                     Click(view, "移除");
                     Assert.Contains(system, view.ViewModel.Items);
-                    Assert.Equal(17, system.AppliedColumns.Count);
+                    Assert.Equal(27, system.AppliedColumns.Count);
                     Assert.True(new[] { "gvPredefined", "gvApplied", "gvGroups" }.All(x => Named<DataGridView>(view, x).ReadOnly));
                     system.CacheName = "改名";
                     return Ok(f);
