@@ -134,7 +134,7 @@ namespace Quote.Tests
                     var grid = LayoutService.Instance.Get(board);
                     var columns = grid.TemplateLayout.Columns;
                     columns.Reverse();
-                    columns[0].IsVisible = false;
+                    columns.First(c => c.IsVisible).IsVisible = false;
                     grid.TemplateLayout.SelfTidyColumns();
                     LayoutService.Instance.Save(board, grid);
                     WaitFor(Path.Combine(CommonWorkDatas.Root, "Quotes", "Layouts", board.GetUniqueId(), FuturesTemplate.ToString("D") + ".lt"));
