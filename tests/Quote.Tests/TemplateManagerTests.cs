@@ -96,6 +96,8 @@ namespace Quote.Tests
                     var vm = All<SystemBoardMapView>(f).Single().ViewModel;
                     var shfe = vm.Items.Single(x => x.Board.NativeSecDataID == "F.SHFE");
                     var rebar = vm.Items.Single(x => x.Board.NativeSecDataID == "F.SHFE.rb");
+                    // Opened from SHFE's 全部 tab, which is not in the list: its board is chosen, not the root.
+                    Assert.Same(shfe, vm.SelectedItem);
                     vm.SetSystemTemplate(shfe, vm.SystemTemplates.Single(x => x.Id == StockTemplate));
                     Assert.Equal("SHFE", rebar.SysTmplViewInfo.InheritBoardTitle);
                     Assert.Equal("股票报价", rebar.SysTmplViewInfo.InheritSystemTemplateName);
@@ -107,7 +109,8 @@ namespace Quote.Tests
                     return DialogResult.Cancel;
                 };
 
-                Assert.False(new Control().ShowSystemBoardMapView(Board("F.SHFE")).GetAwaiter().GetResult());
+                var all = new QuotesType { Title = "全部", Type = Board("F.SHFE").Type, NativeSecDataID = "F.SHFE", ParentID = Board("F.SHFE") };
+                Assert.False(new Control().ShowSystemBoardMapView(all).GetAwaiter().GetResult());
                 Assert.Equal(FuturesTemplate, LayoutService.Instance.GetTemplate(Board("F.SHFE.rb")).Id);
             });
         }
@@ -199,6 +202,8 @@ namespace Quote.Tests
 
                 var mine = SystemTemplateService.Instance.GetAllTemplates().Single(x => x.Name == "我的期货");
                 Assert.Equal("TickEntity.StrSymbolName", mine.Columns[0].FieldName);
+                // The copy keeps the hidden mark columns 标记排序 needs.
+                Assert.Contains(mine.Columns, c => c.FieldName == AllHeaderItemConstant.gcMark10.FieldName && !c.IsVisible);
                 Assert.Contains("<Name>我的期货</Name>", Saved("System", mine.Id, ".st"));
                 Assert.Equal(mine.Id, received.AddedTmpls.Single().Id);
 
@@ -209,11 +214,14 @@ namespace Quote.Tests
                     var view = All<SystemTemplateMgrView>(f).Single();
                     var item = view.ViewModel.Items.Single(x => x.Id == mine.Id);
                     item.PredefinedColumns.Single(x => x.Id == "TickEntity.TurnOver").Applied = true;
+                    // The offered columns carry the captions AllHeaderItemConstant gives their fields.
+                    Assert.All(new[] { AllHeaderItemConstant.gcFluctuationC, AllHeaderItemConstant.gcFluctuationCSpread, AllHeaderItemConstant.gcPreClosePrice },
+                        h => Assert.Equal(h.HeaderCaption, item.PredefinedColumns.Single(x => x.Id == h.FieldName).Name));
                     return Ok(f);
                 };
                 Assert.True(new Control().ShowSystemTemplateMgrView(mine.Id).GetAwaiter().GetResult().IsPressOK);
 
-                Assert.Equal("TickEntity.TurnOver", LayoutService.Instance.Get(rebar).TemplateLayout.Columns.Last().FieldName);
+                Assert.Equal("TickEntity.TurnOver", LayoutService.Instance.Get(rebar).TemplateLayout.Columns.Last(c => c.IsVisible).FieldName);
                 Assert.Contains("TickEntity.TurnOver", Saved("System", mine.Id, ".st"));
             });
         }
@@ -233,7 +241,7 @@ namespace Quote.Tests
                     Click(view, "删除");
                     Click(view, "移除");
                     Assert.Contains(system, view.ViewModel.Items);
-                    Assert.Equal(17, system.AppliedColumns.Count);
+                    Assert.Equal(27, system.AppliedColumns.Count);
                     Assert.True(new[] { "gvPredefined", "gvApplied", "gvGroups" }.All(x => Named<DataGridView>(view, x).ReadOnly));
                     system.CacheName = "改名";
                     return Ok(f);

@@ -74,6 +74,8 @@ namespace Quote.Tests
                 var columns = LayoutService.Instance.Get(rebar).TemplateLayout.Columns;
                 Assert.Equal("SortIndex", columns[0].FieldName);
                 Assert.Contains(columns, c => c.FieldName == "TickEntity.OpenInt");
+                // The mark columns 标记排序 sorts by are there, hidden.
+                Assert.All(new[] { AllHeaderItemConstant.gcMark1, AllHeaderItemConstant.gcMark10 }, m => Assert.Contains(columns, c => c.FieldName == m.FieldName && !c.IsVisible));
                 // A custom board has no link of its own and falls back to the root entry.
                 var custom = new QuotesType { Type = EQuotesType.Custom, CustomQuotesID = "c1", Title = "我的" };
                 Assert.Equal(BoardLevel.Level0, SystemBoardMapService.Instance.SafeGetRelation(custom, ESearchMapWithTemplateType.Quote).Board.Level);
@@ -88,6 +90,7 @@ namespace Quote.Tests
                 var dir = Directory.CreateDirectory(Path.Combine(TemplatesDir, "System")).FullName;
                 var bundled = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Templates", "Quotes", "System", FuturesTemplate + ".st");
                 File.Copy(bundled, Path.Combine(dir, "zz-copy.st"));
+                File.WriteAllText(Path.Combine(dir, "broken.st"), "<SystemTemplateItem><Id>");
 
                 Load();
 
@@ -104,6 +107,7 @@ namespace Quote.Tests
                 var userMap = new SystemBoardMapItem { Id = new Guid("2b34914e-05d4-40ad-b9b9-ad45cb2774bf"), Version = "V0" };
                 userMap.Maps.Add(new MapRelationItem { Board = Board("F"), SystemTemplateId = StockTemplate, Owner = TemplateOwner.System });
                 userMap.Maps.Add(new MapRelationItem { Board = Board("F.DCE"), SystemTemplateId = StockTemplate, Owner = TemplateOwner.User });
+                userMap.Maps.Add(new MapRelationItem { Board = Board("O"), SystemTemplateId = StockTemplate, Owner = TemplateOwner.User });
                 Serializer.XmlSerializerToFile(userMap, Path.Combine(TemplatesDir, "Mapper", "DefaultMap.ptm"));
 
                 Load();
@@ -111,6 +115,7 @@ namespace Quote.Tests
                 var maps = SystemBoardMapService.Instance.GetAllMapRelations().ToList();
                 Assert.Equal(FuturesTemplate, maps.Single(x => x.Board.NativeSecDataID == "F").SystemTemplateId);
                 Assert.Equal(StockTemplate, maps.Single(x => x.Board.NativeSecDataID == "F.DCE").SystemTemplateId);
+                Assert.Equal(StockTemplate, maps.Single(x => x.Board.NativeSecDataID == "O").SystemTemplateId);
                 Assert.Contains(maps, x => x.Board.Level == BoardLevel.Level0);
                 Assert.Equal("V1", Serializer.XmlDeserializerFromFile<SystemBoardMapItem>(Path.Combine(TemplatesDir, "Mapper", "DefaultMap.ptm")).Version);
             });
@@ -129,7 +134,7 @@ namespace Quote.Tests
                     var grid = LayoutService.Instance.Get(board);
                     var columns = grid.TemplateLayout.Columns;
                     columns.Reverse();
-                    columns[0].IsVisible = false;
+                    columns.First(c => c.IsVisible).IsVisible = false;
                     grid.TemplateLayout.SelfTidyColumns();
                     LayoutService.Instance.Save(board, grid);
                     WaitFor(Path.Combine(CommonWorkDatas.Root, "Quotes", "Layouts", board.GetUniqueId(), FuturesTemplate.ToString("D") + ".lt"));
@@ -140,7 +145,7 @@ namespace Quote.Tests
                 {
                     Load();
                     var columns = LayoutService.Instance.Get(Board("F.SHFE.rb")).TemplateLayout.Columns;
-                    Assert.Equal("TickEntity.PreClose", columns[0].FieldName);
+                    Assert.Equal("TickEntity.PreClosePrice", columns[0].FieldName);
                     Assert.Equal("TickEntity.Time", columns.Last().FieldName);
                     Assert.False(columns.Last().IsVisible);
                     Assert.Equal("SortIndex", LayoutService.Instance.Get(Board("F.SHFE.cu")).TemplateLayout.Columns[0].FieldName);
