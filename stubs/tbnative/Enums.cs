@@ -55,14 +55,16 @@ namespace tbnative
         Futures,
         OPTIONS,
         FutureOption,
-        cat_option,
         Stock,
         index,
-        cmdtiy,
         Spfc,
         Foreign,
         CustomIndices,
         CustomFutureIndices,
+        /// <summary>期权：与行情源给期权的 OPTIONS 同值</summary>
+        cat_option = OPTIONS,
+        /// <summary>国内商品期货：与行情源给国内期货的 Futures 同值</summary>
+        cmdtiy = Futures,
     }
 
     public enum NativeExchange
