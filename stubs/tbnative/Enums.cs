@@ -34,7 +34,8 @@ namespace tbnative
     {
         NativePlotType_Number,
         NativePlotType_String,
-        INDEX_LINE,
+        /// <summary>指标线：按数值读取</summary>
+        INDEX_LINE = NativePlotType_Number,
     }
 
     /// <summary>公式执行的加载阶段</summary>
