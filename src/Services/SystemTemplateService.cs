@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
+using BriviVik.Modules.Model.Quote;
 using BriviVik.Modules.Model.Templates;
 using BriviVik.Common.Quote;
 
@@ -72,6 +73,8 @@ namespace DalnoTia.Modules.Quote.Services
                     storage.GetAll().ForEach(x =>
                     {
                         SystemTemplateNameResolver.Instance.Cache(x.Name);
+                        // 旧版（v1.0）的指标设置读入时迁移
+                        x.Groups.ForEach(g => g.IndexSetting.EnsureMigrate());
                     });
 
                     Log.Logger.Info(LogHeader + "初始化任务执行结束");

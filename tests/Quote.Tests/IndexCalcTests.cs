@@ -1,10 +1,14 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
+using BriviVik.Base;
 using BriviVik.Common;
+using BriviVik.Common.Quote;
 using BriviVik.Common.Interface;
 using BriviVik.Modules.KChart.Services;
 using BriviVik.Modules.Model;
@@ -88,6 +92,50 @@ namespace Quote.Tests
                 Assert.False(service.TestRunning(board));
                 service.Dispose();
             });
+        }
+
+        [Fact]
+        public void A_v1_indicator_group_saved_with_a_board_is_migrated_on_the_next_start_and_computes()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "quote-v1-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Isolated.Run(() =>
+                {
+                    var board = Start();
+                    AddGroup(board, "MA", "MA5");
+                    TemplateServiceTests.WaitFor(Path.Combine(CommonWorkDatas.Root, "Quotes", "Layouts", board.GetUniqueId(), TemplateServiceTests.FuturesTemplate.ToString("D") + ".lt"));
+                    // The layout as v1.0 wrote it: the outputs by name only.
+                    var file = QuotesConfigs.Layouts.GetLayoutFile(board.GetUniqueId());
+                    var xml = XDocument.Load(file);
+                    foreach (var index in xml.Descendants("TacticIndex").ToList())
+                    {
+                        var names = index.Element("Vars").Elements().Select(x => x.Element("Name").Value).ToList();
+                        index.Element("Vars").ReplaceWith(new XElement("VarNames", names.Select(x => new XElement("string", x))));
+                    }
+                    xml.Descendants("IndexConfig").Single().Element("Version").Value = "v1.0";
+                    xml.Save(file);
+                }, root);
+
+                Isolated.Run(() =>
+                {
+                    var board = Start();
+                    var ended = PassEnded();
+                    var service = new IndexCalcService("ws", QuoteStrategyDataService.Instance);
+
+                    service.ManualStart(board);
+
+                    Assert.True(ended.WaitOne(10000));
+                    var id = QuotesTypeHelper.GetCodeIDs(board)[0].id;
+                    var ma5 = (NumberValue)service.IndexCalcResultDic.ReadCalcResult(board, id, Field(board, "MA5"));
+                    Assert.Equal(NativeQuoteSource.GetHistoryBars(id, 100).Select(b => b.close).Skip(95).Average(), ma5.Value, 6);
+                    service.Dispose();
+                }, root);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
         }
 
         [Fact]

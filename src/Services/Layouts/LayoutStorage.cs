@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using BriviVik.Common;
 using BriviVik.Common.Quote;
 using BriviVik.Modules.Model;
+using BriviVik.Modules.Model.Quote;
 using DalnoTia.Modules.Quote.Model;
 using TBUtils.Log;
 
@@ -68,6 +69,8 @@ namespace DalnoTia.Modules.Quote.Services.Layouts
             }
             
             item = path.XmlDeserializerFromFile<LayoutItem>();
+            // 旧版（v1.0）的指标设置读入时迁移
+            item?.Grid.IndexGroups.ForEach(g => g.IndexSetting.EnsureMigrate());
 
             return item != null;
         }
