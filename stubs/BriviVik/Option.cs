@@ -708,6 +708,7 @@ namespace BriviVik.Modules.Services.Option
         private readonly int pointCount;
         private readonly List<Tuple<ChooseBuySellType, double, double, int>> legs = new List<Tuple<ChooseBuySellType, double, double, int>>();
         private List<ProfitPoint> points;
+        private List<BreakevenPoint> breakevens;
 
         public CreatePointsMultiProfitLoss(int pointCount, double targetPrice)
         {
@@ -731,7 +732,9 @@ namespace BriviVik.Modules.Services.Option
             return (isBuy ? 1 : -1) * payoff * number;
         }
 
-        /// <summary>标的价格在中心价上下 30% 内等分的盈亏点；无腿时为 null</summary>
+        /// <summary>
+        /// 标的价格在中心价上下 30% 内等分的盈亏点，另加各盈亏平衡点上的一点（X 与平衡点的 X 相同，概率图在此分段）；无腿时为 null
+        /// </summary>
         public List<ProfitPoint> CreatePoints()
         {
             if (legs.Count == 0)
@@ -745,35 +748,32 @@ namespace BriviVik.Modules.Services.Option
             var center = TargetPrice > 0 ? TargetPrice : legs.Average(l => l.Item2);
             var low = center * 0.7;
             var step = center * 0.6 / (pointCount - 1);
-            points = Enumerable.Range(0, pointCount).Select(i =>
+            var grid = Enumerable.Range(0, pointCount).Select(i => Point(Math.Round(low + i * step, 4))).ToList();
+            breakevens = new List<BreakevenPoint>();
+            for (var i = 1; i < grid.Count; i++)
             {
-                var x = Math.Round(low + i * step, 4);
-                var y = legs.Sum(l => LegProfit(l.Item1, l.Item2, l.Item3, l.Item4, x));
-                return new ProfitPoint { X = x, Y = y, DY = y };
-            }).ToList();
+                var a = grid[i - 1];
+                var b = grid[i];
+                if (a.Y == 0 && (i == 1 || grid[i - 2].Y != 0) || a.Y * b.Y < 0)
+                {
+                    var x = a.Y == 0 ? a.X : a.X + (b.X - a.X) * (0 - a.Y) / (b.Y - a.Y);
+                    breakevens.Add(new BreakevenPoint { Point = new PointF((float)Math.Round(x, 2), 0), IsEquiPoint = true, IsUp = b.Y > a.Y });
+                }
+            }
+            points = grid.Concat(breakevens.Select(e => Point(e.Point.X)).Where(e => !grid.Any(g => g.X == e.X))).OrderBy(p => p.X).ToList();
             return points;
         }
 
-        /// <summary>盈亏曲线穿过零的价格（线性插值）</summary>
+        private ProfitPoint Point(double x)
+        {
+            var y = legs.Sum(l => LegProfit(l.Item1, l.Item2, l.Item3, l.Item4, x));
+            return new ProfitPoint { X = x, Y = y, DY = y };
+        }
+
+        /// <summary>盈亏曲线穿过零的价格（等分点间线性插值）</summary>
         public List<BreakevenPoint> GetBreakevenPointList()
         {
-            var list = new List<BreakevenPoint>();
-            var p = CreatePoints();
-            if (p == null)
-            {
-                return list;
-            }
-            for (var i = 1; i < p.Count; i++)
-            {
-                var a = p[i - 1];
-                var b = p[i];
-                if (a.Y == 0 && (i == 1 || p[i - 2].Y != 0) || a.Y * b.Y < 0)
-                {
-                    var x = a.Y == 0 ? a.X : a.X + (b.X - a.X) * (0 - a.Y) / (b.Y - a.Y);
-                    list.Add(new BreakevenPoint { Point = new PointF((float)Math.Round(x, 2), 0), IsEquiPoint = true, IsUp = b.Y > a.Y });
-                }
-            }
-            return list;
+            return CreatePoints() == null ? new List<BreakevenPoint>() : breakevens.ToList();
         }
     }
 }
