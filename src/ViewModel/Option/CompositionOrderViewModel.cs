@@ -533,9 +533,11 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
         /// </summary>
         public void UpdateCOSummaryItem()
         {
-            // MaxProfit and MaxLoss are reset to zero here and are not summed in the loop below.
-            COSummaryItem.MaxProfit = 0;
-            COSummaryItem.MaxLoss = 0;
+            // MaxProfit and MaxLoss are the highest and lowest points of the expiry profit curve
+            // that the composition's profit chart draws (320 points, as in ResetProfitChart).
+            var profitPoints = GetCreatePointsMultiProfitLoss(320).CreatePoints();
+            COSummaryItem.MaxProfit = profitPoints == null ? 0 : profitPoints.Max(x => x.Y);
+            COSummaryItem.MaxLoss = profitPoints == null ? 0 : profitPoints.Min(x => x.Y);
             COSummaryItem.Delta = 0;
             COSummaryItem.Gamma = 0;
             COSummaryItem.Vega = 0;
