@@ -86,6 +86,11 @@ namespace Quote.Tests
                 var chart = Field<OptionProfitChart>(group, "profitChart");
                 Assert.Equal(40, chart.ViewModel.MaxValidDays);
                 Assert.Single(chart.ViewModel.CP.GetBreakevenPointList());
+                // The probability below the breakeven is split at its point; the summary's extremes are the chart's.
+                Assert.InRange(Field<TB.TradeChart.DefinedShape.ProbabilityShape>(chart, "probabilityShape").EquiPointDic.Values.Single().Percent, 0.01, 0.99);
+                Assert.Equal(chart.ViewModel.CP.CreatePoints().Max(p => p.Y), order.ViewModel.COSummaryItem.MaxProfit, 6);
+                Assert.Equal(chart.ViewModel.CP.CreatePoints().Min(p => p.Y), order.ViewModel.COSummaryItem.MaxLoss, 6);
+                Assert.True(order.ViewModel.COSummaryItem.MaxProfit > 0 && order.ViewModel.COSummaryItem.MaxLoss < 0);
 
                 var placed = DataManager.Instance.TradeCenterClr.PlacedOrders.Count;
                 ModuleService.DialogHandler = f =>
