@@ -306,9 +306,9 @@ namespace TBUtils.Common
 
     public static partial class NormalCommon
     {
-        /// <summary>毫秒时间戳显示为日期（withTime 时带时分秒）</summary>
+        /// <summary>Unix 毫秒时间戳显示为本地日期（withTime 时带时分秒）</summary>
         public static string UnixMillTimeToSecFormatString(this long value, bool withTime) =>
-            value == 0 ? "-" : BriviVik.Common.CommonHelper.TBLongDateToDateTime(value, "MS").ToString(withTime ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd");
+            value == 0 ? "-" : new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(value).ToLocalTime().ToString(withTime ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd");
     }
 
     public static partial class FileHelper

@@ -1,7 +1,10 @@
 // Stand-in for the terminal's BriviVik.Modules.Entities: contract properties and the tick entities built from the quote source's snapshots.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BriviVik.Modules.Common.Forms;
+using BriviVik.Modules.Entities.Option;
+using BriviVik.Modules.Services.Futures;
 using tbnative;
 
 namespace BriviVik.Modules.Entities
@@ -171,10 +174,18 @@ namespace BriviVik.Modules.Entities
 
         public int TickVol => tick.tickVol;
 
-        /// <summary>量比（无历史成交量时为 0）</summary>
-        public double QuantityRange => 0;
+        /// <summary>量比：今日每分钟成交量（按行情源开市以来的分钟数）比过去 5 日的每分钟平均成交量（每日 240 分钟）</summary>
+        public double QuantityRange => TotalVolRadio * 240 / Math.Min(240, Math.Max(1, (DateTime.Now - NativeQuoteSource.OpenTime).TotalMinutes));
 
-        public double TotalVolRadio => 0;
+        /// <summary>总量比：今日成交量比过去 5 日的日均成交量（无历史成交量时为 0）</summary>
+        public double TotalVolRadio
+        {
+            get
+            {
+                var past = NativeQuoteSource.GetHistoryBars(CodeID.id, 6).Take(5).Select(b => b.volume).DefaultIfEmpty().Average();
+                return past == 0 ? 0 : tick.totalVol / past;
+            }
+        }
 
         public double TurnOver => tick.turnover;
 
@@ -190,35 +201,51 @@ namespace BriviVik.Modules.Entities
         /// <summary>沉淀资金</summary>
         public double OpenCapital => tick.openInt * tick.last * property.NativeCodeProperty.multiplier;
 
-        /// <summary>持仓相关（无持仓时为 0）</summary>
-        public double NetPosition => 0;
+        /// <summary>交易中心已受理的本合约委托：（买 +1、卖 -1 乘数量，成交价）</summary>
+        private IEnumerable<Tuple<int, double>> Trades => DataManager.Instance.TradeCenterClr.PlacedOrders.Where(o => o.detail.codeId.id == CodeID.id)
+            .Select(o => Tuple.Create((o.detail.direct == tbnative.FutureBiz.Direct.Buy ? 1 : -1) * o.quantity, o.detail.price));
 
-        public double NetLever => 0;
+        /// <summary>净持仓：已受理委托的买量减卖量</summary>
+        public double NetPosition => Trades.Sum(t => t.Item1);
 
-        public double NetLeverSort => 0;
+        /// <summary>净杠杆：净市值比登录账户的权益之和</summary>
+        public double NetLever
+        {
+            get
+            {
+                var equity = DataManager.Instance.DataCenter.TradeAccountData.GetTradeAccountList().Sum(a => a.Equity);
+                return equity == 0 ? 0 : NetMarketValue / equity;
+            }
+        }
 
-        public double NetMarketValue => 0;
+        public double NetLeverSort => NetLever;
 
-        public double TodayProfit => 0;
+        /// <summary>净市值：净持仓 × 最新价 × 合约乘数</summary>
+        public double NetMarketValue => NetPosition * tick.last * property.NContractUnit;
 
-        /// <summary>期权：内在价值、时间价值、隐含波动率与希腊值（无期权计算时为 0）</summary>
-        public double InnerValue => 0;
+        /// <summary>今日盈亏：各笔委托按最新价对成交价的盈亏（数量 × 合约乘数）</summary>
+        public double TodayProfit => Trades.Sum(t => t.Item1 * (tick.last - t.Item2)) * property.NContractUnit;
 
-        public double TimeValue => 0;
+        /// <summary>期权：内在价值、时间价值、隐含波动率（%）、理论价与希腊值（OptionHelper 按标的行情算；非期权为 0）</summary>
+        private OptionCalcEntity OptionData => IsOption ? OptionHelper.CalcOptionData(this) ?? new OptionCalcEntity() : new OptionCalcEntity();
 
-        public double InnerVol => 0;
+        public double InnerValue => OptionData.InnerValue;
 
-        public double AbstractPrice => 0;
+        public double TimeValue => OptionData.TimeValue;
 
-        public double Delta => 0;
+        public double InnerVol => OptionData.InnerVol;
 
-        public double Gamma => 0;
+        public double AbstractPrice => OptionData.AbstractPrice;
 
-        public double Theta => 0;
+        public double Delta => OptionData.Delta;
 
-        public double Vega => 0;
+        public double Gamma => OptionData.Gamma;
 
-        public double Rho => 0;
+        public double Theta => OptionData.Theta;
+
+        public double Vega => OptionData.Vega;
+
+        public double Rho => OptionData.Rho;
 
         public int ValidDays => IsOption ? Math.Max(0, (property.NativeCodeProperty.expireDate.Date - DateTime.Today).Days) : 0;
 

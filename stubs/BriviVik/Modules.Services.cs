@@ -85,7 +85,7 @@ namespace BriviVik.Modules.Services.Futures
         public BriviVik.Modules.Entities.Settings.QuoteDatePeriodSetting DatePeriodSetting { get; } = new BriviVik.Modules.Entities.Settings.QuoteDatePeriodSetting();
     }
 
-    /// <summary>登录的交易账户：读自 Data/accounts.csv（账号,经纪商,可用）</summary>
+    /// <summary>登录的交易账户：读自 Data/accounts.csv（账号,经纪商,可用,权益）</summary>
     public class TradeAccountData
     {
         public event EventHandler<tbnative.FutureBiz.TradeAccountArgs> TradeAccountDataChanged;
@@ -94,7 +94,7 @@ namespace BriviVik.Modules.Services.Futures
         {
             var file = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(new Uri(typeof(TradeAccountData).Assembly.CodeBase).LocalPath), "Data", "accounts.csv");
             return System.IO.File.ReadAllLines(file).Where(l => l.Length > 0 && l[0] != '#').Select(l => l.Split(','))
-                .Select(f => new TradeAccountEntity { TradeId = f[0], Broker = f[1], IsEnabled = f[2] == "1" }).ToList();
+                .Select(f => new TradeAccountEntity { TradeId = f[0], Broker = f[1], IsEnabled = f[2] == "1", Equity = double.Parse(f[3], System.Globalization.CultureInfo.InvariantCulture) }).ToList();
         }
     }
 

@@ -585,6 +585,9 @@ namespace BriviVik.Modules.Entities
 
         public bool IsEnabled { get; set; } = true;
 
+        /// <summary>账户权益</summary>
+        public double Equity { get; set; }
+
         public bool IsChecked { get; set; }
 
         public TBUtils.Common.NativeTradeAccountID GetTradeAccount() => new TBUtils.Common.NativeTradeAccountID(new NativeInterLoginId(), TradeId, Broker, 0, TBUtils.Common.NativeMarketType.NMT_FUTURE);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using tbnative;
@@ -141,10 +142,40 @@ namespace TBPlus.Services
             }
         }
 
-        /// <summary>财务数据：换手率由成交股数与流通股本得出；此行情源无财务报表，其余为 0</summary>
+        /// <summary>各股票的报表项（Data/financials.csv：首行为项名，其后每行一只股票）</summary>
+        private static readonly Lazy<Dictionary<string, Dictionary<string, string>>> financials = new Lazy<Dictionary<string, Dictionary<string, string>>>(() =>
+        {
+            var file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(FinanceInfoService).Assembly.CodeBase).LocalPath), "Data", "financials.csv");
+            var rows = File.ReadLines(file).Where(x => x.Length > 0 && x[0] != '#').Select(x => x.Split(',')).ToList();
+            return rows.Skip(1).ToDictionary(f => f[0], f => rows[0].Zip(f, (k, v) => new { k, v }).ToDictionary(x => x.k, x => x.v));
+        });
+
+        /// <summary>
+        /// 财务数据：总市值、流通市值为股本乘最新价，换手率为成交股数比流通股本，市盈率、市净率为最新价比每股收益、每股净资产；
+        /// 其余取报表项（时间项为 Unix 毫秒）；无此股票或此项时为 0
+        /// </summary>
         public double GetStockFinancialDatas(string codeExch, string valueID, long volume, double last)
         {
-            return 0;
+            if (!financials.Value.TryGetValue(codeExch, out var items))
+            {
+                return 0;
+            }
+            double Item(string name) => items.TryGetValue(name, out var v) && double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
+            double Ratio(double a, double b) => b == 0 ? 0 : a / b;
+            switch (valueID)
+            {
+                case "总市值": return Item("总股本") * last;
+                case "流通市值": return Item("流通股本") * last;
+                case "换手率": return Ratio(volume, Item("流通股本"));
+                case "市盈率": return Ratio(last, Item("每股收益"));
+                case "市净率": return Ratio(last, Item("每股净资产"));
+            }
+            if (valueID.Contains("时间"))
+            {
+                return items.TryGetValue(valueID, out var text) && DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
+                    ? new DateTimeOffset(date).ToUnixTimeMilliseconds() : 0;
+            }
+            return Item(valueID);
         }
 
         public void WriteUserIndustry(string name, List<NativeCodeID> codes)

@@ -91,6 +91,9 @@ namespace tbnative
         private static readonly Random random = new Random();
         private static Timer timer;
 
+        /// <summary>开市时间：行情源启动之时（当日成交量从此累计）</summary>
+        public static DateTime OpenTime { get; } = DateTime.Now;
+
         /// <summary>订阅合约的行情变化</summary>
         public static event Action<List<NativeTickDeepLevel>> TicksChanged;
 
