@@ -34,7 +34,8 @@ namespace tbnative
     {
         NativePlotType_Number,
         NativePlotType_String,
-        INDEX_LINE,
+        /// <summary>指标线：按数值读取</summary>
+        INDEX_LINE = NativePlotType_Number,
     }
 
     /// <summary>公式执行的加载阶段</summary>
@@ -55,14 +56,16 @@ namespace tbnative
         Futures,
         OPTIONS,
         FutureOption,
-        cat_option,
         Stock,
         index,
-        cmdtiy,
         Spfc,
         Foreign,
         CustomIndices,
         CustomFutureIndices,
+        /// <summary>期权：与行情源给期权的 OPTIONS 同值</summary>
+        cat_option = OPTIONS,
+        /// <summary>国内商品期货：与行情源给国内期货的 Futures 同值</summary>
+        cmdtiy = Futures,
     }
 
     public enum NativeExchange
