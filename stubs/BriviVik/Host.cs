@@ -629,6 +629,10 @@ namespace BriviVik.Modules.Common.Forms
             get => isMaximize;
             set
             {
+                if (isMaximize == value)
+                {
+                    return;
+                }
                 isMaximize = value;
                 IsMaximizeChanged?.Invoke(this, EventArgs.Empty);
             }

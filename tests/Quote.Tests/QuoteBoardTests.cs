@@ -290,6 +290,10 @@ namespace Quote.Tests
                 var batch = Application.OpenForms.Cast<Form>().Single(x => x.Text == "批量下单");
                 Assert.Equal("au2506", order.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
                 Assert.Equal("au2506", batch.Controls.Find("codes", true).OfType<ListView>().Single().Items[0].Text);
+
+                var max = Field<TBControls.ExtendToolBar.ButtonBarItem>(quotes.QuotesUC, "barButtonMax");
+                max.ToolItem.PerformClick();
+                Assert.Equal(AppHelper.CMainForm.WindowState == FormWindowState.Maximized ? "还原" : "最大化", max.Hint);
             }));
         }
 
