@@ -196,7 +196,8 @@ namespace TBControls.Common
         {
             AutoSize = false;
             Padding = Padding.Empty;
-            Items.Add(new ToolStripControlHost(content) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty });
+            // 控件贴左上角：Mono 按控件改尺寸前的高度居中，会把它放到弹出框下方
+            Items.Add(new ToolStripControlHost(content) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty, ControlAlign = ContentAlignment.TopLeft });
         }
 
         protected override void OnSizeChanged(EventArgs e)
