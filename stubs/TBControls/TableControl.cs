@@ -460,6 +460,7 @@ namespace TBControls.TableControl
         private IList dataSource;
         private int updateCount;
         private bool rebuilding;
+        private int topRowIndex;
 
         public event EventHandler<CellFormattingDisplayTextEventArgs> CellFormattingDisplayText;
         public event EventHandler<RowCellStyleEventArgs> RowCellStyle;
@@ -496,9 +497,13 @@ namespace TBControls.TableControl
             grid.ColumnHeaderMouseClick += Grid_ColumnHeaderMouseClick;
             grid.Scroll += (s, e) =>
             {
-                if (e.ScrollOrientation == ScrollOrientation.VerticalScroll)
+                // Mono 纵向滚动也报 HorizontalScroll：按滚动后的顶行判断
+                var top = TopRowIndex;
+                if (top != topRowIndex)
                 {
-                    TopRowChanged?.Invoke(this, new RowChangedEventArgs { OldRowIndex = e.OldValue, NewRowIndex = e.NewValue });
+                    var old = topRowIndex;
+                    topRowIndex = top;
+                    TopRowChanged?.Invoke(this, new RowChangedEventArgs { OldRowIndex = old, NewRowIndex = top });
                 }
             };
             grid.CurrentCellChanged += (s, e) =>
@@ -656,9 +661,10 @@ namespace TBControls.TableControl
 
         public int DisplayRowCount => grid.DisplayedRowCount(false);
 
+        /// <summary>顶行：按纵向滚动条的滚动量算（Mono 的 FirstDisplayedScrollingRowIndex 总是 0）</summary>
         public int TopRowIndex
         {
-            get => Math.Max(0, grid.FirstDisplayedScrollingRowIndex);
+            get => Math.Max(0, Math.Min(grid.RowCount - 1, grid.VerticalScrollingOffset / Math.Max(1, grid.RowTemplate.Height)));
             set
             {
                 SyncRows();
