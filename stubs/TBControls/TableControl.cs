@@ -720,6 +720,7 @@ namespace TBControls.TableControl
 
         private void ApplyRowCount()
         {
+            var focused = FocusedRowHandle;
             rebuilding = true;
             try
             {
@@ -732,6 +733,11 @@ namespace TBControls.TableControl
             finally
             {
                 rebuilding = false;
+            }
+            // 行数变动移动了焦点行（如首次有行时焦点落到第 1 行）：与用户移动焦点一样通知
+            if (FocusedRowHandle != focused)
+            {
+                FocusedRowChanged?.Invoke(this, new RowChangedEventArgs { NewRowIndex = FocusedRowHandle });
             }
             grid.Invalidate();
         }

@@ -19,7 +19,7 @@ namespace Quote.Tests
     {
         private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
-        private static IndexQuotesGroup Open()
+        private static IndexQuotesGroup Open(bool behindQuotePage = false)
         {
             var container = new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.AggregateCatalog(
                 new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(Quotes).Assembly), new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(AppHelper).Assembly)));
@@ -27,7 +27,20 @@ namespace Quote.Tests
             TemplateServiceTests.Load();
             CMainForm.ModuleFactories[ModuleItemConstant.IndexQuotesGroup.ModuleName] = () => new IndexQuotesGroup();
             AppHelper.CMainForm = new CMainForm();
+            if (behindQuotePage)
+            {
+                // 与启动相同：指数页在行情页之后打开，主窗口显示时停在行情页，再点到指数页
+                CMainForm.ModuleFactories[ModuleItemConstant.FormQuotePage.ModuleName] = () => new Quotes();
+                AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
+            }
             AppHelper.CMainForm.OpenPage(ModuleItemConstant.IndexQuotesGroup);
+            if (behindQuotePage)
+            {
+                AppHelper.CMainForm.OpenPage(ModuleItemConstant.FormQuotePage);
+                AppHelper.CMainForm.Show();
+                Application.DoEvents();
+                AppHelper.CMainForm.OpenPage(ModuleItemConstant.IndexQuotesGroup);
+            }
             AppHelper.CMainForm.Show();
             Application.DoEvents();
             return AppHelper.CMainForm.PageControls.OfType<IndexQuotesGroup>().Single();
@@ -52,7 +65,7 @@ namespace Quote.Tests
         {
             Isolated.Run(() =>
             {
-                var group = Open();
+                var group = Open(true);
                 try
                 {
                     var tabs = Field<IndexQuotesUC>(group, "indexQuotesUC").TabControl.TabPages.Cast<TabPage>().Select(x => x.Text);
@@ -60,6 +73,7 @@ namespace Quote.Tests
                     Assert.Equal(new[] { "000300", "000905" }, Codes(Left(group)));
 
                     var members = Field<QuotesUC>(group, "codeQuotesUC");
+                    Assert.Equal(new[] { "000001", "600000", "601318" }, Codes(members).OrderBy(x => x));
                     Pick(Left(group), "000905");
                     Assert.Equal(new[] { "000001", "600000" }, Codes(members).OrderBy(x => x));
                     Pick(Left(group), "000300");
