@@ -144,8 +144,21 @@ namespace DalnoTia.Modules.Quote.ViewModel
 
         protected override IEnumerable<TickDeepLevelModel> Rows => TickDeepLevelList;
 
-        /// <summary>载入后要定位的合约</summary>
-        public NativeCodeID InitCodeID { get; set; }
+        private NativeCodeID initCodeID;
+
+        /// <summary>载入后要定位的合约；板块已在载入时（如 QuotesUC.SelectQuotesType 在选板块后才给出）也定位到它</summary>
+        public NativeCodeID InitCodeID
+        {
+            get => initCodeID;
+            set
+            {
+                initCodeID = value;
+                if (!value.Equals(default(NativeCodeID)))
+                {
+                    view.LocateToCode(value, TopRowIndex);
+                }
+            }
+        }
 
         public NativeCodeID SelectedCodeID => QuoteSelectedTick?.CodeID ?? default(NativeCodeID);
 

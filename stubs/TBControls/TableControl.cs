@@ -460,6 +460,7 @@ namespace TBControls.TableControl
         private IList dataSource;
         private int updateCount;
         private bool rebuilding;
+        private int focusedBeforeRebuild = -1;
         private int topRowIndex;
 
         public event EventHandler<CellFormattingDisplayTextEventArgs> CellFormattingDisplayText;
@@ -703,6 +704,10 @@ namespace TBControls.TableControl
                     {
                         // 未显示时不能设当前单元格
                     }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        // Mono：表格还放不下一行时滚到该行越界（当前单元格已设好）
+                    }
                 }
             }
         }
@@ -718,28 +723,49 @@ namespace TBControls.TableControl
             ApplyRowCount();
         }
 
-        private void ApplyRowCount()
+        private void ApplyRowCount() => ApplyRowCount(FocusedRowHandle);
+
+        private void ApplyRowCount(int focused)
         {
-            var focused = FocusedRowHandle;
-            rebuilding = true;
-            try
+            KeepFocus(focused, () =>
             {
                 // 没有列时不能设行数（列建好后再设）
                 if (grid.ColumnCount > 0 && grid.RowCount != rows.Count)
                 {
                     grid.RowCount = rows.Count;
                 }
+            });
+            grid.Invalidate();
+        }
+
+        /// <summary>
+        /// 改动表格（设行数、重建列、Mono 无数据源时的重绑）时不报其间的焦点变化，之后回到原焦点行；
+        /// 焦点行仍变了（如首次有行时落到第 1 行）则与用户移动焦点一样通知
+        /// </summary>
+        private void KeepFocus(int focused, Action change)
+        {
+            rebuilding = true;
+            try
+            {
+                change();
+                if (focused >= 0 && focused < grid.RowCount && FocusedRowHandle != focused)
+                {
+                    FocusedRowHandle = focused;
+                }
             }
             finally
             {
                 rebuilding = false;
             }
-            // 行数变动移动了焦点行（如首次有行时焦点落到第 1 行）：与用户移动焦点一样通知
-            if (FocusedRowHandle != focused)
+            if (FocusedRowHandle >= 0 && FocusedRowHandle != focused)
             {
                 FocusedRowChanged?.Invoke(this, new RowChangedEventArgs { NewRowIndex = FocusedRowHandle });
             }
-            grid.Invalidate();
+        }
+
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
+            KeepFocus(FocusedRowHandle, () => base.OnBindingContextChanged(e));
         }
 
         /// <summary>数据源条数变了：按源顺序重排，有排序则重新排序</summary>
@@ -960,6 +986,11 @@ namespace TBControls.TableControl
 
         internal void RebuildColumns()
         {
+            // 清列时丢了当前单元格：记下清列前的焦点行，列建好后回到该行
+            if (grid.ColumnCount > 0)
+            {
+                focusedBeforeRebuild = FocusedRowHandle;
+            }
             rebuilding = true;
             try
             {
@@ -1002,7 +1033,7 @@ namespace TBControls.TableControl
             {
                 rebuilding = false;
             }
-            ApplyRowCount();
+            ApplyRowCount(focusedBeforeRebuild);
         }
 
         internal void OnColumnSortOrderChanged(TableColumn column)

@@ -313,6 +313,28 @@ namespace Quote.Tests
                 var again = AppHelper.CMainForm.PageControls.OfType<Quotes>().Single();
                 Assert.Equal("SHFE_rb", again.QuotesUC.ViewModel.ThirdQuotesType.TitleWithParent);
                 Assert.Contains("<code>rb2510</code>", again.ModuleItemInfo.SettingsXml);
+                Assert.Equal("rb2510", FocusedCode(again));
+            }));
+        }
+
+        private static string FocusedCode(Quotes quotes) => Codes(quotes)[Table(quotes).FocusedRowHandle];
+
+        [Fact]
+        public void A_caller_shows_a_board_with_its_contract_focused_on_the_page_or_in_a_new_pane()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                QuoteUCHelper.ActivateQuotesTypeUI(TemplateServiceTests.Board("F.DCE.m"), NativeQuoteSource.FindProperty("m2509").codeId);
+                Application.DoEvents();
+                Assert.Equal("DCE_m", quotes.QuotesUC.ViewModel.ThirdQuotesType.TitleWithParent);
+                Assert.Equal("m2509", FocusedCode(quotes));
+
+                CMainForm.ModuleFactories[ModuleItemConstant.Quotes.ModuleName] = () => new Quotes();
+                QuoteUCHelper.OpenQuotesPage(TemplateServiceTests.Board("F.SHFE.rb"), NativeQuoteSource.FindProperty("rb2510").codeId);
+                Application.DoEvents();
+                var pane = AppHelper.CMainForm.PageControls.OfType<Quotes>().Single(x => x != quotes);
+                Assert.Equal("SHFE_rb", pane.QuotesUC.ViewModel.ThirdQuotesType.TitleWithParent);
+                Assert.Equal("rb2510", FocusedCode(pane));
             }));
         }
 
