@@ -460,6 +460,8 @@ namespace TBControls.TableControl
         private IList dataSource;
         private int updateCount;
         private bool rebuilding;
+        private int focusedBeforeRebuild = -1;
+        private int topRowIndex;
 
         public event EventHandler<CellFormattingDisplayTextEventArgs> CellFormattingDisplayText;
         public event EventHandler<RowCellStyleEventArgs> RowCellStyle;
@@ -496,9 +498,13 @@ namespace TBControls.TableControl
             grid.ColumnHeaderMouseClick += Grid_ColumnHeaderMouseClick;
             grid.Scroll += (s, e) =>
             {
-                if (e.ScrollOrientation == ScrollOrientation.VerticalScroll)
+                // Mono 纵向滚动也报 HorizontalScroll：按滚动后的顶行判断
+                var top = TopRowIndex;
+                if (top != topRowIndex)
                 {
-                    TopRowChanged?.Invoke(this, new RowChangedEventArgs { OldRowIndex = e.OldValue, NewRowIndex = e.NewValue });
+                    var old = topRowIndex;
+                    topRowIndex = top;
+                    TopRowChanged?.Invoke(this, new RowChangedEventArgs { OldRowIndex = old, NewRowIndex = top });
                 }
             };
             grid.CurrentCellChanged += (s, e) =>
@@ -656,9 +662,10 @@ namespace TBControls.TableControl
 
         public int DisplayRowCount => grid.DisplayedRowCount(false);
 
+        /// <summary>顶行：按纵向滚动条的滚动量算（Mono 的 FirstDisplayedScrollingRowIndex 总是 0）</summary>
         public int TopRowIndex
         {
-            get => Math.Max(0, grid.FirstDisplayedScrollingRowIndex);
+            get => Math.Max(0, Math.Min(grid.RowCount - 1, grid.VerticalScrollingOffset / Math.Max(1, grid.RowTemplate.Height)));
             set
             {
                 SyncRows();
@@ -697,6 +704,10 @@ namespace TBControls.TableControl
                     {
                         // 未显示时不能设当前单元格
                     }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        // Mono：表格还放不下一行时滚到该行越界（当前单元格已设好）
+                    }
                 }
             }
         }
@@ -712,22 +723,49 @@ namespace TBControls.TableControl
             ApplyRowCount();
         }
 
-        private void ApplyRowCount()
+        private void ApplyRowCount() => ApplyRowCount(FocusedRowHandle);
+
+        private void ApplyRowCount(int focused)
         {
-            rebuilding = true;
-            try
+            KeepFocus(focused, () =>
             {
                 // 没有列时不能设行数（列建好后再设）
                 if (grid.ColumnCount > 0 && grid.RowCount != rows.Count)
                 {
                     grid.RowCount = rows.Count;
                 }
+            });
+            grid.Invalidate();
+        }
+
+        /// <summary>
+        /// 改动表格（设行数、重建列、Mono 无数据源时的重绑）时不报其间的焦点变化，之后回到原焦点行；
+        /// 焦点行仍变了（如首次有行时落到第 1 行）则与用户移动焦点一样通知
+        /// </summary>
+        private void KeepFocus(int focused, Action change)
+        {
+            rebuilding = true;
+            try
+            {
+                change();
+                if (focused >= 0 && focused < grid.RowCount && FocusedRowHandle != focused)
+                {
+                    FocusedRowHandle = focused;
+                }
             }
             finally
             {
                 rebuilding = false;
             }
-            grid.Invalidate();
+            if (FocusedRowHandle >= 0 && FocusedRowHandle != focused)
+            {
+                FocusedRowChanged?.Invoke(this, new RowChangedEventArgs { NewRowIndex = FocusedRowHandle });
+            }
+        }
+
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
+            KeepFocus(FocusedRowHandle, () => base.OnBindingContextChanged(e));
         }
 
         /// <summary>数据源条数变了：按源顺序重排，有排序则重新排序</summary>
@@ -948,6 +986,11 @@ namespace TBControls.TableControl
 
         internal void RebuildColumns()
         {
+            // 清列时丢了当前单元格：记下清列前的焦点行，列建好后回到该行
+            if (grid.ColumnCount > 0)
+            {
+                focusedBeforeRebuild = FocusedRowHandle;
+            }
             rebuilding = true;
             try
             {
@@ -990,7 +1033,7 @@ namespace TBControls.TableControl
             {
                 rebuilding = false;
             }
-            ApplyRowCount();
+            ApplyRowCount(focusedBeforeRebuild);
         }
 
         internal void OnColumnSortOrderChanged(TableColumn column)
