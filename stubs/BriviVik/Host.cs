@@ -116,7 +116,8 @@ namespace BriviVik.Common
             DevExpress.Mvvm.Messenger.Default.Register<ModuleItem>(this, TBUtils.Common.MessageIDs.AddModulePane, AddModulePane);
             FormClosing += (s, e) =>
             {
-                if (PageControls.Where(x => x.Created).OfType<IWorkspacePart>().Any(x => x.WorkspaceIsChanged))
+                // 页面交给宿主的设置（ModuleItemInfo.SettingsXml）与已存的不同时也要存
+                if (PageControls.Where(x => x.Created).OfType<IWorkspacePart>().Any(x => x.WorkspaceIsChanged || x is BriviVik.Modules.Common.Forms.BaseUserControl m && IsUnsaved(m)))
                 {
                     SaveWorkspace(this, false);
                 }
@@ -139,6 +140,10 @@ namespace BriviVik.Common
 
         /// <summary>工作区文件：用户数据根下 Workspace\模块名.xml</summary>
         private static string WorkspaceFile(ModuleItem item) => System.IO.Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "Workspace", item.ModuleName + ".xml");
+
+        /// <summary>模块的设置与它已存的工作区文件不同</summary>
+        private static bool IsUnsaved(BriviVik.Modules.Common.Forms.BaseUserControl module) => module.ModuleItemInfo != null
+            && (module.ModuleItemInfo.SettingsXml ?? string.Empty) != (System.IO.File.Exists(WorkspaceFile(module.ModuleItemInfo)) ? System.IO.File.ReadAllText(WorkspaceFile(module.ModuleItemInfo)) : string.Empty);
 
         /// <summary>按模块项建控件；带着设置的模块项交给控件，否则载入保存过的工作区设置</summary>
         private Control CreateModule(ModuleItem item)

@@ -84,6 +84,8 @@ namespace Quote.Tests
                 Assert.Equal(new[] { "SHFE" }, quotes.TabStripL2.TabItems.Select(x => x.Text));
                 Assert.Contains("SHFE", quotes.ModuleItemInfo.SettingsXml);
                 Assert.DoesNotContain("DCE", quotes.ModuleItemInfo.SettingsXml);
+                AppHelper.CMainForm.Close();
+                Assert.Equal(new[] { "SHFE" }, Start().TabStripL2.TabItems.Select(x => x.Text));
             }));
         }
 
