@@ -148,7 +148,7 @@ namespace DalnoTia.Modules.Quote.Common
 
 		public static void SetFontBold(this TableControl mainView, bool isFontBold)
 		{
-			var font = mainView.Font;
+			var font = mainView.Appearances.Row.Font;
 			var style = font.Style;
 			if (isFontBold)
 			{

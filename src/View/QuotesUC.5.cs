@@ -620,6 +620,8 @@ namespace DalnoTia.Modules.Quote.View
             {
                 ViewModel.SelectedsizeType = fsize;
             }
+            SysGlobals.GlSysSettings.SysQuoteSettings.FQSelectedSizeType = fsize;
+            SysGlobals.SaveSysQuoteSettings();
             ThemeColors.ApplyColorSettings();
         }
 

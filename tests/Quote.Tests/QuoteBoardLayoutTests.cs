@@ -78,9 +78,12 @@ namespace Quote.Tests
                 Field<DropDownBarItem>(quotes.QuotesUC, "barBtnFontColor").ToolItem.PerformClick();
                 var sizes = Field<ToolStripMenuItem>(quotes.QuotesUC, "barBtnFontSize");
                 Item(sizes.DropDownItems, CommonHelper.GetFontSizeText(TBFontSize.x0)).PerformClick();
+                Item(sizes.DropDownItems, "加粗").PerformClick();
                 Field<ContextMenuStrip>(quotes.QuotesUC, "dropMenus").Close();
                 Assert.Equal(18f, Table(quotes).Appearances.Row.Font.Size);
+                Assert.True(Table(quotes).Appearances.Row.Font.Bold);
                 Assert.Equal(TBFontSize.x0, quotes.QuotesUC.ViewModel.SelectedsizeType);
+                Assert.Contains("<FQSelectedSizeType>x0</FQSelectedSizeType>", System.IO.File.ReadAllText(System.IO.Path.Combine(SystemConfig.TBUserSettingsFile, "SysQuoteSettings.xml")));
             }));
         }
 
