@@ -959,6 +959,13 @@ namespace DalnoTia.Modules.Quote.View
                             QuotesDataSource.Instance.SmartError(error).TacticMessage(AppHelper.GetFormName(codeIDs));
                         }
                     }
+                }).ContinueWith(t =>
+                {
+                    // 测算结束（完成、取消或出错）后减回运行数
+                    if (m_runningReportCount > 0)
+                    {
+                        m_runningReportCount--;
+                    }
                 });
             }
         }

@@ -189,5 +189,32 @@ namespace Quote.Tests
                 Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text == "策略报告");
             }));
         }
+
+        [Fact]
+        public void Strategy_report_with_the_report_right_runs_and_is_offered_again_when_done()
+        {
+            Isolated.Run(() =>
+            {
+                var account = Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "account.txt");
+                File.WriteAllText(account, File.ReadAllText(TBPlus.Services.Authen.AuthenService.AccountFile) + "\nRights=E_AccessRight_BaoBiao\n");
+                TBPlus.Services.Authen.AuthenService.AccountFile = account;
+                Screen(quotes =>
+                {
+                    Focus(quotes, "cu2505");
+                    ModuleService.DialogHandler = form => DialogResult.OK;
+                    Call(quotes.QuotesUC, "ReportCratorExec");
+                    ModuleService.DialogHandler = null;
+                    var end = DateTime.Now.AddSeconds(20);
+                    while (Field<int>(quotes.QuotesUC, "m_runningReportCount") > 0 && DateTime.Now < end)
+                    {
+                        Application.DoEvents();
+                    }
+                    Call(quotes.QuotesUC, "ResetContextMenu");
+                    var items = Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.Cast<ToolStripItem>().Select(x => x.Text).ToList();
+                    Assert.Contains("策略报告", items);
+                    Assert.DoesNotContain("取消策略报告", items);
+                });
+            });
+        }
     }
 }
