@@ -63,6 +63,26 @@ namespace Quote.Tests
         }
 
         [Fact]
+        public void Classification_settings_opened_from_the_board_close_on_OK_and_on_Cancel()
+        {
+            Isolated.Run(() =>
+            {
+                var quotes = Open(out var form);
+                using (form)
+                {
+                    foreach (var text in new[] { "确定", "取消" })
+                    {
+                        Call(quotes, "ShowCustomFieldSettings");
+                        var dialog = Application.OpenForms.Cast<Form>().Single(f => f.Text == "分类设置");
+                        IndexCalcTests.Controls(dialog).OfType<Button>().Single(b => b.Text == text).PerformClick();
+                        Application.DoEvents();
+                        Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text == "分类设置");
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void Header_template_made_in_the_settings_is_offered_in_the_menu_and_applying_it_rebuilds_the_columns()
         {
             Isolated.Run(() =>

@@ -81,6 +81,11 @@ namespace DalnoTia.Modules.Quote.View.Setting
             if (ParentForm != null)
             {
                 ParentForm.DialogResult = result;
+                // 非模态打开时（期货报价的分类设置）设结果不关窗，要关掉
+                if (!ParentForm.Modal)
+                {
+                    ParentForm.Close();
+                }
             }
         }
     }
