@@ -187,14 +187,17 @@ namespace DalnoTia.Modules.Quote.ViewModel
             LoadTickList();
         }
 
-        /// <summary>一键整理：该类合约排前，各类内按代码</summary>
+        /// <summary>一键整理：按开关加入板块中各品种的指数（000）、连续（888）与主力合约；该类合约排前，各类内按代码</summary>
         public void OneClickArrange(NativeCategory category)
         {
             if (!SysGlobals.CustomQuoteList.TryGetQuoteItem(CurCustomQuoteID, out var item))
             {
                 return;
             }
-            item.CodeList = item.CodeList.OrderBy(x => x.category != category).ThenBy(x => x.code).ToList();
+            var varieties = item.CodeList.Select(x => NativeQuoteSource.GetProperty(x.id)).Where(p => p != null && p.codeId.IsFutureContract()).Select(p => p.variety).ToList();
+            var added = NativeQuoteSource.Contracts.Where(p => p.codeId.IsFutureContract() && varieties.Contains(p.variety) && item.CodeList.All(x => x.id != p.codeId.id)
+                && (IsAdd000 && p.codeId.code == p.variety + "000" || IsAdd888 && p.codeId.code == p.variety + "888" || IsAddMain && p.isMain)).Select(p => p.codeId);
+            item.CodeList = item.CodeList.Concat(added).OrderBy(x => x.category != category).ThenBy(x => x.code).ToList();
             SysGlobals.CustomQuoteList.Save();
             LoadTickList();
         }

@@ -33,6 +33,8 @@ namespace tbnative
         public double priceTick;
         public double multiplier;
         public double preClose;
+        /// <summary>品种的主力合约（合约表第 9 列为“主力”）</summary>
+        public bool isMain;
         /// <summary>期权：标的代码、C/P、行权价、到期日</summary>
         public string underlying;
         public bool isCall;
@@ -114,6 +116,7 @@ namespace tbnative
                     priceTick = double.Parse(f[5], CultureInfo.InvariantCulture),
                     multiplier = double.Parse(f[6], CultureInfo.InvariantCulture),
                     preClose = double.Parse(f[7], CultureInfo.InvariantCulture),
+                    isMain = f.Length > 8 && f[8] == "主力",
                 };
                 if (p.codeId.category == NativeCategory.OPTIONS)
                 {

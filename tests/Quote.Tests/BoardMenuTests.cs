@@ -125,6 +125,22 @@ namespace Quote.Tests
         }
 
         [Fact]
+        public void One_click_arrange_adds_the_index_continuous_and_main_contracts_its_switches_name()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var item = ShowCustomBoard(quotes, "rb2505", "m2505");
+                foreach (var text in new[] { "指数", "连续", "主力", "国内期货" })
+                {
+                    Call(quotes.QuotesUC, "ResetContextMenu");
+                    var arrange = Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.OfType<ToolStripMenuItem>().Single(x => x.Text == "期货一键整理");
+                    arrange.DropDownItems.OfType<ToolStripMenuItem>().Single(x => x.Text == text).PerformClick();
+                }
+                Assert.Equal(new[] { "m000", "m2505", "m2509", "m888", "rb2505", "rb2510" }, item.CodeList.Select(x => x.code));
+            }));
+        }
+
+        [Fact]
         public void Custom_boards_go_out_to_a_qst_file_and_come_back_from_the_board_menu()
         {
             Isolated.Run(() => Screen(quotes =>
