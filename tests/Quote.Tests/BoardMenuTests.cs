@@ -78,6 +78,8 @@ namespace Quote.Tests
                 Assert.Equal(new[] { "SHFE" }, quotes.TabStripL2.TabItems.Select(x => x.Text));
                 Assert.Contains("SHFE", quotes.ModuleItemInfo.SettingsXml);
                 Assert.DoesNotContain("DCE", quotes.ModuleItemInfo.SettingsXml);
+                AppHelper.CMainForm.Close();
+                Assert.Equal(new[] { "SHFE" }, Start().TabStripL2.TabItems.Select(x => x.Text));
             }));
         }
 
@@ -113,6 +115,22 @@ namespace Quote.Tests
                 Key(quotes, Keys.Delete);
                 Assert.Equal(new[] { "cu2505" }, item.CodeList.Select(x => x.code));
                 Assert.Equal(new[] { "cu2505" }, Codes(quotes));
+            }));
+        }
+
+        [Fact]
+        public void One_click_arrange_adds_the_index_continuous_and_main_contracts_its_switches_name()
+        {
+            Isolated.Run(() => Screen(quotes =>
+            {
+                var item = ShowCustomBoard(quotes, "rb2505", "m2505");
+                foreach (var text in new[] { "指数", "连续", "主力", "国内期货" })
+                {
+                    Call(quotes.QuotesUC, "ResetContextMenu");
+                    var arrange = Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.OfType<ToolStripMenuItem>().Single(x => x.Text == "期货一键整理");
+                    arrange.DropDownItems.OfType<ToolStripMenuItem>().Single(x => x.Text == text).PerformClick();
+                }
+                Assert.Equal(new[] { "m000", "m2505", "m2509", "m888", "rb2505", "rb2510" }, item.CodeList.Select(x => x.code));
             }));
         }
 
@@ -191,6 +209,33 @@ namespace Quote.Tests
                 Assert.Equal("当前账户没有此功能的权限。", shown);
                 Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Text == "策略报告");
             }));
+        }
+
+        [Fact]
+        public void Strategy_report_with_the_report_right_runs_and_is_offered_again_when_done()
+        {
+            Isolated.Run(() =>
+            {
+                var account = Path.Combine(BriviVik.Base.CommonWorkDatas.Root, "account.txt");
+                File.WriteAllText(account, File.ReadAllText(TBPlus.Services.Authen.AuthenService.AccountFile) + "\nRights=E_AccessRight_BaoBiao\n");
+                TBPlus.Services.Authen.AuthenService.AccountFile = account;
+                Screen(quotes =>
+                {
+                    Focus(quotes, "cu2505");
+                    ModuleService.DialogHandler = form => DialogResult.OK;
+                    Call(quotes.QuotesUC, "ReportCratorExec");
+                    ModuleService.DialogHandler = null;
+                    var end = DateTime.Now.AddSeconds(20);
+                    while (Field<int>(quotes.QuotesUC, "m_runningReportCount") > 0 && DateTime.Now < end)
+                    {
+                        Application.DoEvents();
+                    }
+                    Call(quotes.QuotesUC, "ResetContextMenu");
+                    var items = Field<ContextMenuStrip>(quotes.QuotesUC, "popupMenu").Items.Cast<ToolStripItem>().Select(x => x.Text).ToList();
+                    Assert.Contains("策略报告", items);
+                    Assert.DoesNotContain("取消策略报告", items);
+                });
+            });
         }
     }
 }

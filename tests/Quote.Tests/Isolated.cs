@@ -15,6 +15,9 @@ namespace Quote.Tests
         /// <summary>Mono's loader now and then fails on compiler-generated types in a new domain; such a run is tried again.</summary>
         private const string LoaderFault = "Recursive type definition detected";
 
+        /// <summary>Now and then a new domain's first window cannot reach the X server; such a run is tried again.</summary>
+        private const string DisplayFault = "Could not open display";
+
         public static void Run(Action body, string root = null)
         {
             for (int attempt = 1; ; attempt++)
@@ -27,7 +30,7 @@ namespace Quote.Tests
                     domain.DoCallBack(new Runner(body, root).Go);
                     return;
                 }
-                catch (Exception ex) when (attempt < 3 && ex.Message.Contains(LoaderFault))
+                catch (Exception ex) when (attempt < 3 && (ex.Message.Contains(LoaderFault) || ex.Message.Contains(DisplayFault)))
                 {
                 }
                 finally
