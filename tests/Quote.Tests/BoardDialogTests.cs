@@ -224,6 +224,8 @@ namespace Quote.Tests
             Isolated.Run(() => QuoteBoardTests.Screen(quotes =>
             {
                 var item = BoardMenuTests.ShowCustomBoard(quotes, "rb2505", "m2505");
+                // The board's base data as an outside tool leaves it: rb2505 only.
+                TBPlus.Services.FinanceInfoService.Instance.WriteUserIndustry(quotes.QuotesUC.ViewModel.ThirdQuotesType.TitleWithParent, new System.Collections.Generic.List<NativeCodeID> { NativeQuoteSource.FindProperty("rb2505").codeId });
                 Assert.EndsWith("(未启用)", BaseDataMenu(quotes, "定时读基础数据").Text);
                 BoardMenuTests.Answer("定时读取基础数据设置", form =>
                 {
@@ -235,6 +237,7 @@ namespace Quote.Tests
                 BaseDataMenu(quotes, "定时读基础数据").PerformClick();
                 Assert.Equal(30000, SysGlobals.RefreshBaseDataTimer.Interval);
                 Assert.True(SysGlobals.RefreshBaseDataTimer.Enabled);
+                Assert.Equal(new[] { "rb2505" }, QuoteBoardTests.Codes(quotes));
 
                 var kept = false;
                 BoardMenuTests.Answer("定时读取基础数据设置", form =>
