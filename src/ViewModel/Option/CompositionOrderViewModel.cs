@@ -533,11 +533,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
         /// </summary>
         public void UpdateCOSummaryItem()
         {
-            // MaxProfit and MaxLoss are the highest and lowest points of the expiry profit curve
-            // that the composition's profit chart draws (320 points, as in ResetProfitChart).
-            var profitPoints = GetCreatePointsMultiProfitLoss(320).CreatePoints();
-            COSummaryItem.MaxProfit = profitPoints == null ? 0 : profitPoints.Max(x => x.Y);
-            COSummaryItem.MaxLoss = profitPoints == null ? 0 : profitPoints.Min(x => x.Y);
+            // MaxProfit and MaxLoss are set in ResetProfitChart, from the curve the chart draws.
             COSummaryItem.Delta = 0;
             COSummaryItem.Gamma = 0;
             COSummaryItem.Vega = 0;
@@ -873,6 +869,10 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
         private void ResetProfitChart()
         {
             var pCreate = GetCreatePointsMultiProfitLoss(320);
+            // MaxProfit and MaxLoss are the highest and lowest points of this expiry profit curve.
+            var profitPoints = pCreate.CreatePoints();
+            COSummaryItem.MaxProfit = profitPoints == null ? 0 : profitPoints.Max(x => x.Y);
+            COSummaryItem.MaxLoss = profitPoints == null ? 0 : profitPoints.Min(x => x.Y);
             ActionResetProfitChart?.Invoke(pCreate);
         }
         #endregion
