@@ -192,6 +192,30 @@ namespace Quote.Tests
         }
 
         [Fact]
+        public void Legs_ticked_on_the_trade_tab_are_in_the_composition_order_when_its_tab_opens()
+        {
+            Isolated.Run(() =>
+            {
+                var group = new OptionQuotesGroup();
+                using (Show(group))
+                {
+                    var quotes = Field<OptionQuotes>(group, "simpleQuote");
+                    var rows = quotes.ViewModel.DisplayTickEntities;
+                    foreach (var cell in new[] { rows.First(r => r.PairTickID.Price == 2900).CheckStautsBuyCall, rows.First(r => r.PairTickID.Price == 3100).CheckStautsSellCall })
+                    {
+                        cell.Choosed = true;
+                        quotes.ViewModel.ActionAddOrUpdateCompositionOrder(cell);
+                    }
+                    Assert.Equal(0, Field<TabControl>(group, "tabControlQuote").SelectedIndex);
+                    Field<TabControl>(group, "tabControlQuote").SelectedIndex = (int)EOptionShowType.Composition;
+                    Application.DoEvents();
+                    Assert.Equal(new[] { "m2505-C-2900", "m2505-C-3100" }, Field<CompositionOrder>(group, "compOrder").ViewModel.CompositionOrderList.Select(l => l.GetCheckableWrappedTick().ExternWrappedTick.CodeID.code));
+                    Assert.NotNull(Field<OptionProfitChart>(group, "profitChart").ViewModel.CP);
+                }
+            });
+        }
+
+        [Fact]
         public void Group_layout_is_saved_to_the_workspace_and_restored_in_a_new_group()
         {
             Isolated.Run(() =>

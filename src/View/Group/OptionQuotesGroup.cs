@@ -399,6 +399,10 @@ namespace DalnoTia.Modules.Quote.View.Group
 
         private void AddOrUpdateCompositionOrder(CheckableWrappedTick checkableWrappedTick)
         {
+            // 看盘 hands its ticks here too, before 组合交易 may have been shown.
+            InitTabCompQuote();
+            InitCompOrder();
+            InitProfitChart();
             compOrder.ViewModel.AddOrUpdateCompositionOrder(checkableWrappedTick);
         }
 
