@@ -195,13 +195,13 @@ namespace Quote.Tests
                     var copy = view.ViewModel.Items.Last();
                     Assert.Equal("期货报价1", copy.CacheName);
                     copy.CacheName = "我的期货";
-                    copy.Unapply(copy.AppliedColumns.First());
+                    copy.Unapply(copy.AppliedColumns[1]);
                     return Ok(f);
                 };
                 new Control().ShowSystemTemplateMgrView(FuturesTemplate).GetAwaiter().GetResult();
 
                 var mine = SystemTemplateService.Instance.GetAllTemplates().Single(x => x.Name == "我的期货");
-                Assert.Equal("TickEntity.StrSymbolName", mine.Columns[0].FieldName);
+                Assert.Equal(new[] { "SortIndex", "TickEntity.StrSymbolName" }, mine.Columns.Take(2).Select(c => c.FieldName));
                 // The copy keeps the hidden mark columns 标记排序 needs.
                 Assert.Contains(mine.Columns, c => c.FieldName == AllHeaderItemConstant.gcMark10.FieldName && !c.IsVisible);
                 Assert.Contains("<Name>我的期货</Name>", Saved("System", mine.Id, ".st"));
@@ -241,7 +241,7 @@ namespace Quote.Tests
                     Click(view, "删除");
                     Click(view, "移除");
                     Assert.Contains(system, view.ViewModel.Items);
-                    Assert.Equal(27, system.AppliedColumns.Count);
+                    Assert.Equal(28, system.AppliedColumns.Count);
                     Assert.True(new[] { "gvPredefined", "gvApplied", "gvGroups" }.All(x => Named<DataGridView>(view, x).ReadOnly));
                     system.CacheName = "改名";
                     return Ok(f);
