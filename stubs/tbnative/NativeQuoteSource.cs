@@ -289,19 +289,26 @@ namespace tbnative
             return tick;
         }
 
-        /// <summary>每个已订阅合约的价格按最小变动价位随机游走一步，并推送变化</summary>
+        /// <summary>每个已订阅合约的价格按最小变动价位随机游走一步（期权不低于内在价值），并推送变化</summary>
         public static void Step()
         {
             List<NativeTickDeepLevel> changed;
             lock (sync)
             {
                 changed = new List<NativeTickDeepLevel>();
-                foreach (var id in subscribed)
+                // 期权排在标的之后，按标的本步的现价定下限
+                foreach (var id in subscribed.OrderBy(x => properties[x].underlying != null))
                 {
                     var p = properties[id];
                     var t = ticks[id];
                     var steps = random.Next(-3, 4);
                     var last = Math.Max(p.priceTick, Math.Round((t.last + steps * p.priceTick) / p.priceTick) * p.priceTick);
+                    if (p.underlying != null)
+                    {
+                        // 期权价不低于内在价值（看涨：标的价 − 行权价，看跌：行权价 − 标的价），向上取到最小变动价位
+                        var underlying = ticks[FindProperty(p.underlying).codeId.id].last;
+                        last = Math.Max(last, Math.Ceiling((p.isCall ? underlying - p.strike : p.strike - underlying) / p.priceTick) * p.priceTick);
+                    }
                     var vol = random.Next(1, 50);
                     t.last = last;
                     t.high = Math.Max(t.high, last);
