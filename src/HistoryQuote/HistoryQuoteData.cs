@@ -55,8 +55,8 @@ namespace DalnoTia.Modules.Quote.HistoryQuote
                 }
                 if (tickDeepLevelEntity == null)
                 {
-                    // If no contract property exists, the entity stays null and null is stored
-                    // under that id, and null is also added to the change list.
+                    // If no contract property exists, the entity stays null and the tick is
+                    // skipped.
                     var contractPropertyEntity = DataManager.Instance.DataCenter.ContractPropertyData.GetContractPropertyEntity(id, true, false);
                     if (contractPropertyEntity != null)
                     {
@@ -69,6 +69,10 @@ namespace DalnoTia.Modules.Quote.HistoryQuote
                 else
                 {
                     tickDeepLevelEntity.SetTick(tickDeepLevel);
+                }
+                if (tickDeepLevelEntity == null)
+                {
+                    return;
                 }
                 // Both add and update store the same entity, so the returned value equals
                 // tickDeepLevelEntity.
