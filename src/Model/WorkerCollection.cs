@@ -45,14 +45,22 @@ namespace DalnoTia.Modules.Quote.Model
         }
 
         /// <summary>
-        /// Ignores an identity that is already pending, and a known worker that is still running;
+        /// Ignores an identity that is already pending and uncancelled (a cancelled pending one is
+        /// uncancelled with the new settings), and a known worker that is still running;
         /// otherwise the worker is reset to Waiting, uncancelled, and queued again with its own
         /// copy of the settings.
         /// </summary>
         public void Enqueue(IndexWorkerIdentity workerIdentity, QuotesIndexSettingGroup indexSettingGroup)
         {
-            if (indexWorkerPrepareDic.ContainsKey(workerIdentity))
+            if (indexWorkerPrepareDic.TryGetValue(workerIdentity, out var pendingWorker))
+            {
+                if (pendingWorker.IsCancel)
+                {
+                    pendingWorker.IndexSettingGroup = QuotesIndexSettingGroup.CreateFullCopy(indexSettingGroup);
+                    pendingWorker.IsCancel = false;
+                }
                 return;
+            }
 
             if (indexWorkerDic.TryGetValue(workerIdentity, out var indexWorker))
             {
