@@ -18,6 +18,8 @@ namespace DalnoTia.Modules.Quote.Services.Layouts
     {
         private const string LogHeader = "布局持久化：";
 
+        private static readonly object SaveLock = new object();
+
         #region > 工具
 
         private string GetBoardId(QuotesType board)
@@ -114,32 +116,31 @@ namespace DalnoTia.Modules.Quote.Services.Layouts
         {
             if (item == null) throw new ArgumentNullException(nameof(item));
 
-            // Work runs in the background and the returned task is already complete, so callers
-            // cannot await the write or see its errors.
-            Task.Run(() =>
+            // Work runs in the background; callers can await the write but do not see its errors.
+            return Task.Run(() =>
             {
-                var path = GetItemPath(item);
-                var tpath = GetItemTemplatePath(item);
+                lock (SaveLock)
+                {
+                    var path = GetItemPath(item);
+                    var tpath = GetItemTemplatePath(item);
 
-                // Any write failure is swallowed; if the first file fails, the template file is
-                // not written either.
-                try
-                {
-                    // Layout is written before the template, so a failure between them leaves a
-                    // new layout beside an old template.
-                    item.XmlSerializerToFile(path);
-                    Logger.Info(LogHeader + "保存文件`" + path + "`");
-                    item.Grid.TemplateLayout.XmlSerializerToFile(tpath);
-                    Logger.Info(LogHeader + "保存文件`" + tpath + "`");
-                }
-                catch
-                {
-                    
+                    // Any write failure is swallowed; if the first file fails, the template file is
+                    // not written either.
+                    try
+                    {
+                        // Layout is written before the template, so a failure between them leaves a
+                        // new layout beside an old template.
+                        item.XmlSerializerToFile(path);
+                        Logger.Info(LogHeader + "保存文件`" + path + "`");
+                        item.Grid.TemplateLayout.XmlSerializerToFile(tpath);
+                        Logger.Info(LogHeader + "保存文件`" + tpath + "`");
+                    }
+                    catch
+                    {
+                        
+                    }
                 }
             });
-
-            return TaskEx.CompletedTask;
-
         }
 
         /// <summary>
