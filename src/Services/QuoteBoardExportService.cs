@@ -40,7 +40,7 @@ namespace DalnoTia.Modules.Quote.Services
 
             foreach (QuotesType quoteType in quoteBoardExportSetting.CheckedQuotesTypeList)
             {
-                if (dicCustomQuoteItem.ContainsKey(quoteType.CustomQuotesID))
+                if (quoteType.CustomQuotesID != null && dicCustomQuoteItem.ContainsKey(quoteType.CustomQuotesID))
                 {
                     GridSetting gridSetting = LayoutService.Instance.Get(quoteType);
                     SystemTemplateItem sysTemplate = LayoutService.Instance.GetTemplate(quoteType);
