@@ -161,6 +161,7 @@ namespace DalnoTia.Modules.Quote.Services
                         return;
                     }
                     var quoteItem = foundCustomquoteGroup.CustomQuoteItems[boradIndex];
+                    custBoard.ID = quoteItem.ID;
                     // Override replaces the whole code list; otherwise only codes with ids not
                     // already present are appended.
                     if(overrideOnGoods)
@@ -185,6 +186,10 @@ namespace DalnoTia.Modules.Quote.Services
             else
             {
                 // An unknown group is created with this board as its only item.
+                if(BriviVik.Common.SysGlobals.CustomQuoteList.TryGetQuoteItem(custBoard.ID,out var foundItem))
+                {
+                    custBoard.ID = Guid.NewGuid().ToString();
+                }
                 var group = new CustomQuoteGroup(custBoard.GroupName);
                 group.CustomQuoteItems.Add(custBoard);
                 BriviVik.Common.SysGlobals.CustomQuoteList.Add(group);
