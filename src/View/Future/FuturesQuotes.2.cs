@@ -438,9 +438,8 @@ namespace DalnoTia.Modules.Quote.View.Future
         /// </summary>
         private void AttachEvent()
         {
-            // The handlers are attached on a thread-pool task, so they may not yet be in place
+            // The handlers are attached on the calling UI thread, so they are in place
             // when OnLoad continues past this call.
-            Task.Run(() =>
             {
                 #region Grid control 、Grid view事件
                 //绑定行   
@@ -520,7 +519,7 @@ namespace DalnoTia.Modules.Quote.View.Future
                 TBPlus.Services.FinanceInfoService.Instance.BasicDataChanged += Instance_BasicDataChanged;             //ETF参考净值，IOPV
                 TBPlus.Services.QuoteStrategyDataService.Instance.IndexDataChanged += Instance_BasicDataChanged;              //恒生期货指数
 
-            });
+            }
         }
 
 
