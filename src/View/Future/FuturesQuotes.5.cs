@@ -618,11 +618,15 @@ namespace DalnoTia.Modules.Quote.View.Future
                     var firstValue = tick1.GetContractProperty()?.NativeCodeProperty?.optionProperty?.strikePrice;
                     var secondValue = tick2.GetContractProperty()?.NativeCodeProperty?.optionProperty?.strikePrice;
 
-                    // When either strike price is missing, Result stays at its incoming value but
-                    // the event is still marked handled.
+                    // When either strike price is missing, the row without one sorts before any
+                    // row that has one, and two missing values compare equal.
                     if (firstValue.HasValue && secondValue.HasValue)
                     {
                         e.Result = firstValue.Value.CompareTo(secondValue.Value);
+                    }
+                    else
+                    {
+                        e.Result = Nullable.Compare(firstValue, secondValue);
                     }
 
                     e.Handled = true;
@@ -637,6 +641,10 @@ namespace DalnoTia.Modules.Quote.View.Future
                     {
                         e.Result = temp1.Value.CompareTo(temp2.Value);
                     }
+                    else
+                    {
+                        e.Result = Nullable.Compare(temp1, temp2);
+                    }
 
                     e.Handled = true;
                     return;
@@ -649,6 +657,10 @@ namespace DalnoTia.Modules.Quote.View.Future
                     if (temp1.HasValue && temp2.HasValue)
                     {
                         e.Result = temp1.Value.CompareTo(temp2.Value);
+                    }
+                    else
+                    {
+                        e.Result = Nullable.Compare(temp1, temp2);
                     }
 
                     e.Handled = true;
