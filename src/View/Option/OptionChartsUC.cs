@@ -111,9 +111,9 @@ namespace DalnoTia.Modules.Quote.View.Option
             // what stops a second build.
             if (this.tabPageKLine.Controls.Count <= 0)
             {
-                // Until a tick arrives, an empty NativeCodeID is used. The real code is applied
+                // The chart starts with an empty NativeCodeID. The real code is applied
                 // below once Tick is set.
-                kLine = new SuperChart(IsKLineChart, ViewModel.Tick?.CodeID ?? new NativeCodeID(), null);
+                kLine = new SuperChart(IsKLineChart, new NativeCodeID(), null);
                 kLine.IgnoreTitle = true;
                 kLine.ViewModel.CancelAllGroupCmd.Execute(null);
 
@@ -141,7 +141,7 @@ namespace DalnoTia.Modules.Quote.View.Option
         {
             if (this.tabPageTargetK.Controls.Count <= 0)
             {
-                targetKLine = new SuperChart(IsKLineChart, ViewModel.Tick?.CodeID ?? new NativeCodeID(), null);
+                targetKLine = new SuperChart(IsKLineChart, new NativeCodeID(), null);
                 targetKLine.IgnoreTitle = true;
                 targetKLine.ViewModel.CancelAllGroupCmd.Execute(null);
 
