@@ -237,6 +237,8 @@ namespace DalnoTia.Modules.Quote.View.Option
         }
         public override void Cleanup()
         {
+            timer?.Stop();
+            timer?.Dispose();
             if (ViewModel != null)
             {
                 ViewModel.Cleanup();
@@ -1098,7 +1100,7 @@ namespace DalnoTia.Modules.Quote.View.Option
                     graphics.DrawString(isStock ? "-" : CommonHelper.OpenIntChgRangeToEmptyString(tick.OpenIntChgRange), font14, brush, 1010 * this.scaleX, 25 * this.scaleY);
 
                     //买一价
-                    graphics.DrawString($"{tick.Bid0:F0}", font14, brush, 1080 * this.scaleX, 25 * this.scaleY);
+                    graphics.DrawString(CommonHelper.FormatNumberString(tick.Bid0, tick.CodeID), font14, brush, 1080 * this.scaleX, 25 * this.scaleY);
 
                     //买一量
                     graphics.DrawString($"{tick.BidVol0:F0}", font14, brush, 1150 * this.scaleX, 25 * this.scaleY);
