@@ -328,7 +328,7 @@ namespace DalnoTia.Modules.Quote.View
 			{
 				Func<ToolStripMenuItem> createItem = () => new ToolStripMenuItem(
 					tmpl.Id.Equals(parentMapTmpl.KChartTemplateId)
-						? tmpl.Name + "(来源于 " + mapTmpl.Board.Title + ")"
+						? tmpl.Name + "(来源于 " + (mapTmpl ?? parentMapTmpl).Board.Title + ")"
 						: tmpl.Name)
 				{
 					Checked = mapTmpl != null && tmpl.Id.Equals(mapTmpl.KChartTemplateId)
