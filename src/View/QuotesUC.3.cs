@@ -291,9 +291,7 @@ namespace DalnoTia.Modules.Quote.View
 		/// </summary>
 		private void AttachEvent()
 		{
-			// These subscriptions run on a thread-pool task, so they can finish after OnLoad
-			// returns. Events raised in the meantime are not handled.
-			Task.Run(() =>
+			// These subscriptions run on the UI thread and finish before OnLoad returns.
 			{
 				this.mainView.CellFormattingDisplayText += this.TableControl_CellFormattingDisplayText;
 
@@ -314,7 +312,7 @@ namespace DalnoTia.Modules.Quote.View
 				this.IsMaximizeChanged += this.FuturesQuotes_IsMaximizeChanged;
 
 				this.AttachEventForThirdBlocksCtrls();
-			});
+			}
 		}
 
 		/// <summary>
