@@ -432,7 +432,7 @@ namespace DalnoTia.Modules.Quote.View
                 if (ret.IsPressOK)
                 {
                     // The grid is rebuilt only when the manager is closed with OK.
-                    SwitchQuoteTemplate(this.ViewModel.ThirdQuotesType);
+                    SwitchQuoteTemplate(type);
                 }
             };
             popupMenu.Items.Add(mi);
@@ -539,7 +539,7 @@ namespace DalnoTia.Modules.Quote.View
 
                         // The new association takes effect at once, so the grid is rebuilt from
                         // the newly linked template.
-                        SwitchQuoteTemplate(this.ViewModel.ThirdQuotesType);
+                        SwitchQuoteTemplate(currentBoard);
                     }
                 };
                 applySubButton.DropDownItems.Add(item);
