@@ -104,13 +104,15 @@ namespace DalnoTia.Modules.Quote.View
                     using (var markFont = new Font(e.Appearance.Font.FontFamily, e.Appearance.Font.Size - 2f))
                     {
                         var mark = "M";
-                        var brush = new SolidBrush(ThemeColors.GetElementColor(EElementColor.MainContractMark));
-                        var valueSize = e.Graphics.MeasureString(e.Value.ToString(), e.Appearance.Font);
-                        var markSize = e.Graphics.MeasureString(mark, markFont);
-                        // Places the mark so it overlaps the end of the value text by about 40% of
-                        // the mark's width, and never starts to the right of the cell.
-                        var markRect = new RectangleF(Math.Min(bounds.Left + valueSize.Width - markSize.Width / 2.5f, bounds.Right), bounds.Top, markSize.Width, bounds.Height);
-                        e.Graphics.DrawString(mark, markFont, brush, markRect);
+                        using (var brush = new SolidBrush(ThemeColors.GetElementColor(EElementColor.MainContractMark)))
+                        {
+                            var valueSize = e.Graphics.MeasureString(e.Value.ToString(), e.Appearance.Font);
+                            var markSize = e.Graphics.MeasureString(mark, markFont);
+                            // Places the mark so it overlaps the end of the value text by about 40% of
+                            // the mark's width, and never starts to the right of the cell.
+                            var markRect = new RectangleF(Math.Min(bounds.Left + valueSize.Width - markSize.Width / 2.5f, bounds.Right), bounds.Top, markSize.Width, bounds.Height);
+                            e.Graphics.DrawString(mark, markFont, brush, markRect);
+                        }
                     }
                 }
             }
