@@ -1010,6 +1010,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public object GetFocusedRow() => GetRow(focusedRowHandle);
 
         public int GetDataSourceRowIndex(int rowHandle) => rowHandle >= 0 && rowHandle < order.Count ? order[rowHandle] : -1;
+        public int GetRowHandle(int dataSourceIndex) => order.IndexOf(dataSourceIndex);
 
         public object GetRowCellValue(int rowHandle, GridColumn column) => GetValue(GetRow(rowHandle), column?.FieldName);
 

@@ -239,7 +239,7 @@ namespace DalnoTia.Modules.Quote.View.SubItems
         {
             if (e.Column.FieldName == ViewModel?.FIELD_NAME_NAME)
             {
-                var codeID = GetCodeID(e.ListSourceRowIndex);
+                var codeID = GetCodeID(gridView.GetRowHandle(e.ListSourceRowIndex));
                 if (codeID.HasValue)
                     e.DisplayText = $"{ e.Value}{CodeMarkHelper.GetMarkStarStr(codeID.Value.id)}";
             }
@@ -321,6 +321,8 @@ namespace DalnoTia.Modules.Quote.View.SubItems
         /// <summary> 过滤板块 </summary>
         private void ButtonFilter_Click(object sender, EventArgs e)
         {
+            if (!isLoaded)
+                return;
             FilterQuotesTypes(true);
         }
 
