@@ -609,6 +609,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
                 return;
             }
 
+            var poeList = RspPlaceOrderList.ToList();
             // Orders are sent on a worker thread so the UI does not block, which means error
             // messages are raised from that thread.
             Task.Run(
@@ -621,7 +622,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
                      type = ImplementRuleType.Immediately
                  };
                  var poList = new List<PlaceOrder>();
-                 foreach (var poe in RspPlaceOrderList)
+                 foreach (var poe in poeList)
                  {
                      // Only rows still checked on the confirm screen are sent, one request for
                      // each order, so a failure shows a message and the remaining orders are still
@@ -641,7 +642,12 @@ namespace DalnoTia.Modules.Quote.ViewModel.Option
                          }
                      }
                  }
-             });
+             }).ContinueWith(t =>
+             {
+                 ClientMessage.ShowMessage("错误",
+                     ENotifyMsgType.NMTMessageBox, ENotifyMsgLevel.NMLFatal,
+                     string.Format("下单失败: {0}", t.Exception?.GetBaseException().Message));
+             }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
