@@ -154,6 +154,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems {
 
 	    private async Task RunningHandlerAsync() {
 
+		    var ownSource = tokenSource;
 		    try {
 
 			    while (true) {
@@ -217,10 +218,14 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems {
 			    }
 		    } catch (OperationCanceledException) when (!disposedValue) {
 			    Logger.Info(Modules.Quote.Properties.Resource.UserHasStoppedAutoRefreshString);
-			    tokenSource.Cancel();
+			    if (ReferenceEquals(tokenSource, ownSource)) {
+				    ownSource.Cancel();
+			    }
 		    } catch (Exception e) when (!disposedValue) {
 			    Logger.Error(e.ToString());
-			    tokenSource.Cancel();
+			    if (ReferenceEquals(tokenSource, ownSource)) {
+				    ownSource.Cancel();
+			    }
 		    }
 
 	    }
@@ -322,6 +327,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems {
 			    CleanTokenSource();
 
 			    subTokenSource = new CancellationTokenSource();
+			    var ownSub = subTokenSource;
 			    // The linked source lets either the whole loop or a single-sector Stop cancel the
 			    // handler.
 			    using (var source = CancellationTokenSource.CreateLinkedTokenSource(token, subTokenSource.Token)) {
@@ -332,7 +338,9 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems {
 				    } finally {
 					    // The source is always cancelled when the handler returns, so IsRunning is
 					    // true only while the handler is running.
-					    subTokenSource.Cancel();
+					    if (ReferenceEquals(subTokenSource, ownSub)) {
+						    ownSub.Cancel();
+					    }
 				    }
 			    }
 		    }
@@ -346,12 +354,15 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems {
 			    CleanTokenSource();
 
 			    subTokenSource = new CancellationTokenSource();
+			    var ownSub = subTokenSource;
 				try {
-					Handler(Type, subTokenSource.Token);
+					Handler(Type, ownSub.Token);
 				} catch (Exception e) {
 					Logger.Error("IndexAutoRefreshWorker.Begin() 发生异常:", e);
 				} finally {
-					subTokenSource.Cancel();
+					if (ReferenceEquals(subTokenSource, ownSub)) {
+						ownSub.Cancel();
+					}
 				}
 		    }
 
