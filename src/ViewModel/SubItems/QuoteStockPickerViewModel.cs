@@ -434,6 +434,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
                 else
                 {
                     CreateTacticsGroupCmdExecuted();
+                    SelectedScreenTacticsGroup = ScreenTacticsGroups.LastOrDefault();
                 }
             }
 
