@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using BriviVik.Common.Quote;
@@ -28,7 +29,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
             // Each item becomes one line, e.g. code "IF2401" with weight 0.5 gives "IF2401,0.5;".
             group.ConstituentWeightItems.Aggregate(builder, (seed, x) =>
             {
-                seed.AppendFormat(FORMAT, x.CodeID.GetCodeExch(), x.Weight);
+                seed.AppendFormat(CultureInfo.InvariantCulture, FORMAT, x.CodeID.GetCodeExch(), x.Weight);
                 seed.AppendLine();
                 return seed;
             });
@@ -58,7 +59,7 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
                         string.Format(DalnoTia.Modules.Quote.Properties.Resource.CannotFoundContractFormatString, settingCode, group.TimeString, code));
                         return null;
                     }
-                    var weight = double.Parse(ctWeight[1]);
+                    var weight = double.Parse(ctWeight[1], CultureInfo.InvariantCulture);
 
                     return new ConstituentWeightItem
                     {
