@@ -437,11 +437,15 @@ namespace DalnoTia.Modules.Quote.View
                         // without a null check, so a row whose TickEntity is null throws.
                         var value1 = entity1.GetContractProperty()?.NativeCodeProperty?.optionProperty?.strikePrice;
                         var value2 = entity2.GetContractProperty()?.NativeCodeProperty?.optionProperty?.strikePrice;
-                        // If either strike price is missing the result stays 0, so such rows are
-                        // treated as equal to every other row for this column.
+                        // A row without a strike price sorts before any row that has one, and two
+                        // missing values compare equal.
                         if (value1.HasValue && value2.HasValue)
                         {
                             result = value1.Value.CompareTo(value2.Value);
+                        }
+                        else
+                        {
+                            result = Nullable.Compare(value1, value2);
                         }
                     }
                     else if (fieldName == AllHeaderItemConstant.gcTargetPrice.FieldName)
@@ -452,6 +456,10 @@ namespace DalnoTia.Modules.Quote.View
                         {
                             result = value1.Value.CompareTo(value2.Value);
                         }
+                        else
+                        {
+                            result = Nullable.Compare(value1, value2);
+                        }
                     }
                     else if (fieldName == AllHeaderItemConstant.gcTargetFluctuationCSpread.FieldName)
                     {
@@ -460,6 +468,10 @@ namespace DalnoTia.Modules.Quote.View
                         if (value1.HasValue && value2.HasValue)
                         {
                             result = value1.Value.CompareTo(value2.Value);
+                        }
+                        else
+                        {
+                            result = Nullable.Compare(value1, value2);
                         }
                     }
                     else if (fieldName == AllHeaderItemConstant.gcTargetName.FieldName)
