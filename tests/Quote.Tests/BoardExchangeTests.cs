@@ -40,6 +40,8 @@ namespace Quote.Tests
                 var content = TacticService.Instance.ReadExtInfoFromSignedFile(file, QuoteBoardExportOption.QSTID);
                 Assert.Contains("自选1", content);
 
+                // Here the board has another id than in the file, as on another machine.
+                item.ID = System.Guid.NewGuid().ToString();
                 var import = container.GetExportedValue<IQuoteBoardImportService>();
                 item.CodeList = new List<NativeCodeID> { Code("cu2505") };
                 import.Import(new QuoteBoardImportOption { BoardContentList = { content } }, out var messages);

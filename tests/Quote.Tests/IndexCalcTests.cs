@@ -166,6 +166,12 @@ namespace Quote.Tests
                 Assert.True(workers.TryDequeue(out var worker));
                 Assert.False(workers.TryDequeue(out _));
                 Assert.Equal(EWorkerStatus.Waiting, worker.Status);
+                // A pending worker that was cancelled and is asked for again runs.
+                workers.Enqueue(identity, group);
+                Assert.True(workers.Remove(identity));
+                workers.Enqueue(identity, group);
+                Assert.True(workers.TryDequeue(out worker));
+                Assert.False(worker.IsCancel);
 
                 FuturesQuotesViewModel.ExecuteHandler("ws", board, CancellationToken.None);
                 Assert.True(workers.ReadIndexWorker(identity, out _));
