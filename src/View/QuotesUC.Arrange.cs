@@ -11,7 +11,7 @@ namespace DalnoTia.Modules.Quote.View
         /// <summary>
         /// 表格绑定视图模型的行（行在原处刷新）
         /// </summary>
-        private void test()
+        private void BindDataSource()
         {
             mainView.DataSource = ViewModel.TickDeepLevelList;
         }

@@ -358,7 +358,7 @@ namespace DalnoTia.Modules.Quote.View
 
 			InitControls();
 
-			test();
+			BindDataSource();
 		}
 
 		private bool isBestFitColumns = true;
