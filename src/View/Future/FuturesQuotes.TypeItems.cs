@@ -752,9 +752,8 @@ namespace DalnoTia.Modules.Quote.View.Future
                                 ? ToolStripDropDownDirection.AboveLeft
                                 : ToolStripDropDownDirection.AboveRight;
 
-            // All categories are reset to visible, then those whose buttons are still shown on the
-            // strip are hidden. The popup therefore lists only visible-state items for overflowed
-            // or unbound categories.
+            // All categories are reset to visible, then those whose buttons sit in the strip's
+            // overflow are marked not visible, as on QuotesUC; the popup shows them in bold.
             ViewModel.CategoryItemList.ToList().ForEach(it => it.IsVisible = true);
 
             foreach (ToolStripButton item in tsTypeItem.Items)
