@@ -143,6 +143,12 @@ namespace DalnoTia.Modules.Quote.Services
         /// </summary>
         void HandleQuoteItem(CustomQuoteItem custBoard,bool overrideOnGoods)
         {
+            // A board whose ID is already used anywhere gets a fresh GUID so IDs stay unique; a
+            // board merged into an existing one takes that board's ID below.
+            if(BriviVik.Common.SysGlobals.CustomQuoteList.TryGetQuoteItem(custBoard.ID,out var foundItem))
+            {
+                custBoard.ID = Guid.NewGuid().ToString();
+            }
             if(BriviVik.Common.SysGlobals.CustomQuoteList.TryGet(custBoard.GroupName, out var foundCustomquoteGroup))
             {
                     int boradIndex = foundCustomquoteGroup.CustomQuoteItems
@@ -151,12 +157,6 @@ namespace DalnoTia.Modules.Quote.Services
 
                     if(boradIndex == -1)
                     {
-                        // A new board whose ID is already used anywhere gets a fresh GUID so IDs
-                        // stay unique.
-                        if(BriviVik.Common.SysGlobals.CustomQuoteList.TryGetQuoteItem(custBoard.ID,out var foundItem))
-                        {
-                            custBoard.ID = Guid.NewGuid().ToString();
-                        }
                         foundCustomquoteGroup.CustomQuoteItems.Add(custBoard);
                         return;
                     }
@@ -186,10 +186,6 @@ namespace DalnoTia.Modules.Quote.Services
             else
             {
                 // An unknown group is created with this board as its only item.
-                if(BriviVik.Common.SysGlobals.CustomQuoteList.TryGetQuoteItem(custBoard.ID,out var foundItem))
-                {
-                    custBoard.ID = Guid.NewGuid().ToString();
-                }
                 var group = new CustomQuoteGroup(custBoard.GroupName);
                 group.CustomQuoteItems.Add(custBoard);
                 BriviVik.Common.SysGlobals.CustomQuoteList.Add(group);
