@@ -397,13 +397,18 @@ namespace DalnoTia.Modules.Quote.Services
                 var maps = tmpl.Maps;
 
                 // ToArray takes a snapshot first, so removing from maps does not change the
-                // sequence being enumerated.
+                // sequence being enumerated. Only the quote link goes; an entry that still links a
+                // K-line template stays.
                 var removedMaps = maps
                     .Where(x => removedHash.Contains(x.SystemTemplateId))
                     .ToArray();
                 removedMaps.ForEach(x =>
                     {
-                        maps.Remove(x);
+                        x.SystemTemplateId = Guid.Empty;
+                        if (x.IsAllTemplateEmpty())
+                        {
+                            maps.Remove(x);
+                        }
                     });
 
                 // Maps is reassigned to the same list. What is saved is the Edition bump done in
@@ -459,7 +464,12 @@ namespace DalnoTia.Modules.Quote.Services
                     .ToArray()
                     .ForEach(x => 
                     {
-                        maps.Remove(x);
+                        // Only the K-line link goes; an entry that still links a quote template stays.
+                        x.KChartTemplateId = Guid.Empty;
+                        if (x.IsAllTemplateEmpty())
+                        {
+                            maps.Remove(x);
+                        }
                     });
 
                 tmpl.Maps = maps;

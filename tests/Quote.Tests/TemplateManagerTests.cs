@@ -309,6 +309,8 @@ namespace Quote.Tests
                 KChartTemplateService.Instance.CreateTemplateManageProvider().Save(new ChangeData<KChartTemplateItem> { Add = new[] { kchart }, Existing = new KChartTemplateItem[0], Remove = new KChartTemplateItem[0] });
                 SystemBoardMapService.Instance.UpdateRelation(rebar, quote.Id);
                 SystemBoardMapService.Instance.UpdateKChartRelation(Board("F.SHFE"), kchart.Id);
+                SystemBoardMapService.Instance.UpdateRelation(Board("F.SHFE"), FuturesTemplate);
+                SystemBoardMapService.Instance.UpdateKChartRelation(rebar, kchart.Id);
                 KChartRelationService.Instance.UpdateKChartRelation(NativeCategory.Futures, NativeExchange.DCE, string.Empty, null, kchart.Id);
                 Assert.Equal(quote.Id, LayoutService.Instance.GetTemplate(rebar).Id);
 
@@ -319,6 +321,8 @@ namespace Quote.Tests
                     return Ok(f);
                 };
                 new Control().ShowSystemTemplateMgrView(quote.Id).GetAwaiter().GetResult();
+                // A board's other link stays when one of its templates is deleted.
+                Assert.Equal(kchart.Id, SystemBoardMapService.Instance.GetMapKChartTemplateID(rebar, false));
                 ModuleService.DialogHandler = f =>
                 {
                     var view = All<KChartTemplateMgrView2>(f).Single();
@@ -331,6 +335,7 @@ namespace Quote.Tests
                 Assert.False(File.Exists(Path.Combine(TemplatesDir, "System", quote.Id.ToString("D") + ".st")));
                 Assert.Equal(FuturesTemplate, LayoutService.Instance.GetTemplate(rebar).Id);
                 Assert.DoesNotContain(SystemBoardMapService.Instance.GetAllMapRelations(), x => x.KChartTemplateId == kchart.Id);
+                Assert.Contains(SystemBoardMapService.Instance.GetAllMapRelations(), x => x.Board.Equals(Board("F.SHFE")) && x.SystemTemplateId == FuturesTemplate);
                 Assert.DoesNotContain(KChartRelationService.Instance.GetAllMapRelations(), x => x.KChartTemplateId == kchart.Id);
                 Assert.DoesNotContain(kchart.Id.ToString(), File.ReadAllText(Path.Combine(TemplatesDir, "Mapper", "DefaultKChartRelation.ptm")));
             });
