@@ -103,9 +103,13 @@ namespace DalnoTia.Modules.Quote.Services
             StrategyKeyCollection listEODtime = new StrategyKeyCollection();
             List<tbnative.CNativeStrategyKey> listFormularID = CKChartCopyHelper.Instance.ReadUserTacticIDList(listCTactic, false, listAll, listRealTime, listEODtime);
 
-            // The result string from CreateSignedFile is discarded here, so Export reports no
-            // failure to its caller.
-            CreateSignedFile(quoteBoardExportSetting, listFormularID, extInfo, QuoteBoardExportOption.QSTID);
+            // A failure is logged and leaves no file, so a caller that looks for the file sees it.
+            string operateResult = CreateSignedFile(quoteBoardExportSetting, listFormularID, extInfo, QuoteBoardExportOption.QSTID);
+            if (!string.IsNullOrEmpty(operateResult))
+            {
+                TBUtils.Log.Logger.Error(operateResult);
+                FileHelper.DeleteFile(quoteBoardExportSetting.FileName);
+            }
         }
 
         private Dictionary<string, CustomQuoteItem> ReadCustomQuoteItemDic()
