@@ -108,6 +108,11 @@ namespace Quote.Tests
                 try
                 {
                     Assert.InRange(Field<Panel>(group, "panelRight").Width / (double)group.Width, 0.24, 0.26);
+                    // The saved selection reaches the index control, and a new width stays a change on each read.
+                    Assert.Equal("全部", Field<IndexQuotesUC>(group, "indexQuotesUC").QuotesSetting.SelectedQuotesType.Title);
+                    Field<Panel>(group, "panelRight").Width = group.Width / 3;
+                    Assert.True(group.WorkspaceIsChanged);
+                    Assert.True(group.WorkspaceIsChanged);
                 }
                 finally
                 {

@@ -230,6 +230,7 @@ namespace Quote.Tests
                     Assert.False(group.WorkspaceIsChanged);
                     Field<Panel>(group, "panelChart").Height = 300;
                     Assert.True(group.WorkspaceIsChanged);
+                    Assert.True(group.WorkspaceIsChanged);
                 }
                 var setting = Serializer.XmlDeserializer<OptionQuotesUISetting>(xml);
                 Assert.Equal("ws1", setting.WorkspaceName);

@@ -53,10 +53,11 @@ namespace DalnoTia.Modules.Quote.View.Group
                 return;
             }
             this.isLoaded = true;
-            // InitUC runs before the settings are read from SettingsXml. Inside a page, settings
-            // are applied only through LoadWorkspaceSetting(string).
-            this.InitUC();
+            // The settings are read from SettingsXml before InitUC, which hands their QuotesSetting
+            // to the index control. Inside a page, the rest is applied only through
+            // LoadWorkspaceSetting(string).
             this.indexQuotesUISetting = this.GetQuotesSetting(this.ModuleItemInfo.SettingsXml);
+            this.InitUC();
             if (!this.InPage)
             {
                 this.LoadWorkspaceSetting(this.indexQuotesUISetting);
@@ -220,9 +221,10 @@ namespace DalnoTia.Modules.Quote.View.Group
 
         /// <summary>
         /// Reading this calls GetWorkspaceSetting, which overwrites SettingsXml. Arguments are
-        /// evaluated left to right, so the old SettingsXml is captured before it is replaced.
+        /// evaluated left to right, so the old SettingsXml is captured before it is replaced. The
+        /// result is kept, so a later read still reports a change until the workspace is saved.
         /// </summary>
-        public bool WorkspaceIsChanged => this.workspaceIsChanged || CommonHelper.CompareXmlString(this.ModuleItemInfo.SettingsXml, this.GetWorkspaceSetting(this.WorkspaceName));
+        public bool WorkspaceIsChanged => this.workspaceIsChanged = this.workspaceIsChanged || CommonHelper.CompareXmlString(this.ModuleItemInfo.SettingsXml, this.GetWorkspaceSetting(this.WorkspaceName));
 
         public string GetWorkspaceSetting(string workspaceName)
         {
@@ -258,6 +260,7 @@ namespace DalnoTia.Modules.Quote.View.Group
             // nothing to the saved XML.
             quotesUCList.Add(this.codeQuotesUC);
             this.ModuleItemInfo.SettingsXml = Serializer.XmlSerializer(quotesSetting);
+            this.workspaceIsChanged = false;
             foreach (var ucItem in quotesUCList)
             {
                 ucItem.WorkspaceName = this.WorkspaceName;

@@ -27,7 +27,9 @@ namespace DalnoTia.Modules.Quote.View.Group
                 // XML, stores it in ModuleItemInfo.SettingsXml and clears workspaceIsChanged. C#
                 // evaluates arguments left to right, so the old SettingsXml is read before it is
                 // replaced, and the comparison is between the previous XML and the current layout.
-                return workspaceIsChanged ||
+                // The result is kept in workspaceIsChanged, so a later read still reports a change
+                // until the workspace is saved or loaded.
+                return workspaceIsChanged = workspaceIsChanged ||
                     CommonHelper.CompareXmlString(ModuleItemInfo.SettingsXml, GetWorkspaceSetting(WorkspaceName));
             }
         }
@@ -581,8 +583,8 @@ namespace DalnoTia.Modules.Quote.View.Group
                 CustomBotomHeightPct = panelBottmo3.Height / Convert.ToDouble(Height),
                 CustomRightWidthPct = panelChart3.Width / Convert.ToDouble(Width)
             };
-            // Every call writes the XML back to ModuleItemInfo and marks the layout unchanged,
-            // including calls made through the WorkspaceIsChanged getter.
+            // Every call writes the XML back to ModuleItemInfo and marks the layout unchanged; the
+            // WorkspaceIsChanged getter then stores its own result.
             ModuleItemInfo.SettingsXml = Serializer.XmlSerializer(setting);
             workspaceIsChanged = false;
 
