@@ -390,9 +390,9 @@ namespace DalnoTia.Modules.Quote.View.Future
             };
             var frmBase = ServiceLocator.Current.GetInstance<IModuleService>().ShowUserControl(contractTree, fo);
             frmBase.ShowInTaskbar = false;
-            // The form is shown modally a second time here, and its result decides whether the
+            // The service has already shown the form modally; its result decides whether the
             // checked contracts are added.
-            if (frmBase.ShowDialog() == DialogResult.OK)
+            if (frmBase.DialogResult == DialogResult.OK)
             {
                 // A null or empty selection adds nothing to the custom group.
                 if (contractTree.CheckedCodeIDList != null && contractTree.CheckedCodeIDList.Count > 0)

@@ -36,9 +36,8 @@ namespace DalnoTia.Modules.Quote.View.Future
 
         private void SetModuleItemInfo(QuotesType quotesType)
         {
-            // This assigns the shared constant instance, so the title and parameters set next
-            // change that shared object.
-            ModuleItemInfo = ModuleItemConstant.QuoteCustom;
+            // A copy of the constant, so the title and parameters set next stay with this view.
+            ModuleItemInfo = ModuleItemConstant.QuoteCustom.Clone() as ModuleItem;
             ModuleItemInfo.ModuleTitle = Title;
             ModuleItemInfo.Parameters = new object[] { quotesType };
         }
