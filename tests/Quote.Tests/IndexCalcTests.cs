@@ -152,6 +152,17 @@ namespace Quote.Tests
         }
 
         [Fact]
+        public void The_refresh_tree_knows_a_board_with_both_ids_by_its_custom_id()
+        {
+            var board = new QuotesType { Title = "我的", CustomQuotesID = "c1", NativeSecDataID = "F" };
+            var setting = new QuotesIndexSetting { QuotesType = board };
+            setting.TacticIndexs.Add(new TacticIndex { TacticCode = "MA", Vars = { new FormulaVarItem { Name = "MA5" } } });
+            var view = new IndexRefreshQuotesTypesView(new[] { setting });
+            Assert.False((bool)QuoteBoardTests.Call(view, "NeedSkip", board));
+            Assert.Equal("我的(MA.MA5)", QuoteBoardTests.Call(view, "GetLeafNodeTitle", board));
+        }
+
+        [Fact]
         public void A_worker_is_queued_once_and_ends_complete_counting_its_runs()
         {
             Isolated.Run(() =>

@@ -119,16 +119,16 @@ namespace DalnoTia.Modules.Quote.View.SubItems
 
         private string GetTypeId(QuotesType type)
         {
-            // NativeSecDataID is checked before CustomQuotesID, so a type that has both is looked
-            // up by its native id.
-            if (!string.IsNullOrEmpty(type.NativeSecDataID))
-            {
-                return type.NativeSecDataID;
-            }
-            
+            // CustomQuotesID is checked before NativeSecDataID, as in SuperQuotesType.GetIds, so a
+            // type that has both is looked up by its custom id.
             if (!string.IsNullOrEmpty(type.CustomQuotesID))
             {
                 return type.CustomQuotesID;
+            }
+            
+            if (!string.IsNullOrEmpty(type.NativeSecDataID))
+            {
+                return type.NativeSecDataID;
             }
 
             return string.Empty;
