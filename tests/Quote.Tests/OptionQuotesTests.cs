@@ -175,6 +175,17 @@ namespace Quote.Tests
 
                 calc.ViewModel.DeleteCompositionCalcItem(list[1]);
                 Assert.Equal(list[0].Delta, calc.ViewModel.CompositionCalcSummary.Delta, 6);
+
+                // Quotes recompute the totals until the calculator is closed.
+                var updates = 0;
+                calc.ViewModel.ActionUpdateSummaries = () => updates++;
+                var quotes = DataManager.Instance.DataCenter.MarketDataDeepLevelData;
+                quotes.AddTickDeepLevel(new[] { NativeQuoteSource.GetTick(call.id) });
+                Assert.True(updates > 0);
+                calc.Dispose();
+                updates = 0;
+                quotes.AddTickDeepLevel(new[] { NativeQuoteSource.GetTick(call.id) });
+                Assert.Equal(0, updates);
             }
         }
     }

@@ -74,6 +74,12 @@ namespace DalnoTia.Modules.Quote.View.Option
 
         #region 控件事件
 
+        public override void Cleanup()
+        {
+            base.Cleanup();
+            ViewModel.Cleanup();
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

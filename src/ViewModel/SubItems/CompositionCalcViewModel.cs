@@ -56,6 +56,14 @@ namespace DalnoTia.Modules.Quote.ViewModel.SubItems
 
         #region 方法
         /// <summary>
+        /// 解绑行情事件（视图销毁时）
+        /// </summary>
+        public void Cleanup()
+        {
+            DataManager.Instance.DataCenter.MarketDataDeepLevelData.DataDeepLevelDataChanged -= MarketDataDeepLevelData_DataDeepLevelDataChanged;
+        }
+
+        /// <summary>
         /// 更新计算快照
         /// </summary>
         private void UpdateSummaries(IEnumerable<CompositionCalcEntity> summaryList)
